@@ -1,0 +1,11 @@
+namespace ValroRio.Log
+{
+    public enum LogLevels
+    {
+        Debug,
+        Info,
+        Warn,
+        Error,
+        Fatal
+    }
+}

@@ -1,0 +1,9 @@
+namespace ValroRio.Log
+{
+    public enum LogTypes
+    {
+        Operate,
+        System,
+        Alarm
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace ExtendCtl.ArcGIS
+{
+  public class UrlFailedException : Exception
+  {
+    public UrlFailedException(string message)
+      :base(message)
+    { }
+  }
+}

@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace BELLETO.Model.Data
+{
+    public class MGISMapInputLogDataCollection : ObservableCollection<MGISMapInputLogData>
+    {
+       
+    }
+}

@@ -1,0 +1,9 @@
+using ValroRio.Event;
+
+namespace BELLETO.Model.ISDK
+{
+    public class GetEntityOnLineStatusEvent : CompositePresentationEvent<bool>
+    {
+
+    }
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace BELLETO.Model.ISDK
+{
+    [Serializable]
+    public class MEventLog : MServerLog
+    {
+
+    }
+}

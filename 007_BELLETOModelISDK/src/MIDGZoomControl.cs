@@ -1,0 +1,8 @@
+namespace BELLETO.Model.ISDK
+{
+    public interface MIDGZoomControl
+    {
+        bool SetDGZoom(MOSDRect osdRect);
+        bool CloseDGZoom();
+    }
+}

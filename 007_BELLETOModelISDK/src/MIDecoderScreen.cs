@@ -1,0 +1,8 @@
+namespace BELLETO.Model.ISDK
+{
+
+    public interface MIDecoderScreen : MIVideoWin
+    {
+        MIEntity Decoder { get; set; }
+    }
+}

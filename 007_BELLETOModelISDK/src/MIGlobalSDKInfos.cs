@@ -1,0 +1,8 @@
+namespace BELLETO.Model.ISDK
+{
+    public interface MIGlobalSDKInfos
+    {
+        string SdkVersion { get; }
+        string SdkSVNRange { get; }
+    }
+}

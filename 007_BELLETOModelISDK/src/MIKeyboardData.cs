@@ -1,0 +1,12 @@
+using System;
+using BELLETO.Model.Business;
+
+namespace BELLETO.Model.ISDK
+{
+    public interface MIKeyboardData
+    {
+        DateTime RecevidTime { get; set; }
+        int Cmd { get; set; }
+        String Params { get; set; }
+    }
+}

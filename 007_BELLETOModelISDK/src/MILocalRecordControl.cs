@@ -1,0 +1,8 @@
+namespace BELLETO.Model.ISDK
+{
+    public interface MILocalRecordControl
+    {
+        MRecord Record { get; }
+        bool GetSetRecordInfo(MRecord record);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BELLETO.Model.ISDK
+{
+    public interface MIStreamInfoControl
+    {
+        double StreamValue { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace BELLETO.Model.ISDK
+{
+    public interface MIUserData
+    {
+        MIFavorites Favorister { get; set; }
+
+        MIUserDataAssist Parent { get; set; }
+    }
+}

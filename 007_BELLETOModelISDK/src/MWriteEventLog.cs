@@ -1,0 +1,17 @@
+namespace BELLETO.Model.ISDK
+{
+    public class MWriteEventLog : MWriteServerLog
+    {
+      
+
+        public string obj;
+
+        public string title;
+
+        public string channel;
+
+        public string device;
+
+        public string server;
+    }
+}

@@ -1,0 +1,6 @@
+namespace BELLETO.Model.WELSANIX
+{
+    public class SetRecordRInfo : RInfoBase
+    {
+    }
+}

@@ -1,0 +1,101 @@
+using System.Windows;
+using System.Windows.Input;
+using BELLETO.Model.Common;
+using BELLETO.ViewModel.Base;
+
+namespace BELLETO.ViewModel.Main
+{
+    public class GroupVideoWinLTOperator : AVideoWinLTOperator
+    {
+        public GroupVideoWinLTOperator() { }
+
+        public override void AddPlayContainer(ControlData controlData)
+        {
+        }
+
+        protected override void LoopPauseEvent()
+        {
+            if (VideoWinList.Count <= 0) return;
+            for (int i = 0; i < VideoWinList.Count; i++)
+            {
+                if (IsPlay)
+                {
+                    VideoWinList[i].IsLoopPause = false;
+                    continue;
+                }
+                VideoWinList[i].IsLoopPause = true;
+            }
+        }
+
+        protected override void InitPlayContainer()
+        {
+            var relationName = ((VMGroup)RelationObject).Name;
+            var videoWinOper = ((VMGroup)RelationObject).Plan.PlanRealTimeOper.VideoWinOper;
+            if (VideoWinList.Count > 0)
+            {
+                foreach (var videoWin in VideoWinList)
+                {
+                    if (GlobalManager.CurrentVideoPlayCount > 0)
+                        GlobalManager.CurrentVideoPlayCount--;
+                }
+            }
+            VideoWinList.Clear();
+            if (videoWinOper == null) return;
+            var isCustomLoopCount = GlobalVMData.IsCustomLoopCount;
+            if (isCustomLoopCount)
+            {
+                foreach (AVideoWin av in videoWinOper.ObjectControlS)
+                {
+                    if (av.HandleString != relationName)
+                        continue;
+                    if (av.IsChecked && av.HostVis == Visibility.Visible)
+                    {
+                        if (VideoWinList.Count >= GlobalVMData.CustomLoopCount) continue;
+                        if (GlobalManager.CurrentVideoPlayCount>= GlobalManager.CustVideoPlayCount) break;
+                        VideoWinList.Add(av);
+                        if (GlobalManager.IsCustVideoPlayCount)
+                        {
+                            GlobalManager.CurrentVideoPlayCount++;
+                        }
+                        continue;
+                    }
+
+                    if (av.IsLock || av.VideoWinUseType != VideoWinUseTypes.LoopTest) continue;
+                    av.CloseVideoWin();
+                }
+            }
+            else
+            {
+                foreach (AVideoWin av in videoWinOper.ObjectControlS)
+                {
+                    if (av.HandleString != relationName)
+                        continue;
+                    if (av.IsChecked && av.HostVis == Visibility.Visible) VideoWinList.Add(av);
+                    else
+                    {
+                        if (av.IsLock || av.VideoWinUseType != VideoWinUseTypes.LoopTest) continue;
+                        av.CloseVideoWin();
+                    }
+                }
+            }
+            ContainerCount = VideoWinList.Count;
+        }
+
+
+
+
+        private ICommand _playCmd;
+        public ICommand PlayCmd
+        {
+            get
+            {
+                return _playCmd ?? (_playCmd = new DelegateCommand(param => ExPlayCmd()));
+            }
+        }
+
+        private void ExPlayCmd()
+        {
+            OnPlayChanged();
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using ValroRio.Event;
+
+namespace BELLETO.ViewModel.Main
+{
+    public class LoadedEvent : CompositePresentationEvent<bool>
+    {
+    }
+}

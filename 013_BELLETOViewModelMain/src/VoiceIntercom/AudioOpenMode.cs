@@ -1,0 +1,9 @@
+namespace BELLETO.ViewModel.Main.VoiceIntercom
+{
+    public enum AudioOpenMode
+        {
+            Talk,
+            Listen,
+            ListenAndTalk
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.Windows;
+using System.Windows.Data;
+using System.Globalization;
+
+namespace BrilaVia
+{
+    [ValueConversion(typeof(Boolean), typeof(Visibility))]
+    public class BoolToInVisConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            bool? n = value as bool?;
+            if (n != null)
+            {
+                if (n == false)
+                {
+                    return Visibility.Visible;
+                }
+                else
+                {
+                    return Visibility.Hidden;
+                }
+            }
+            return Visibility.Hidden;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            Visibility result;
+            Enum.TryParse(value.ToString(), out result);
+            switch (result)
+            {
+                case Visibility.Collapsed:
+                    return true;
+                case Visibility.Hidden:
+                    return null;
+                case Visibility.Visible:
+                    return false;
+            }
+            return false;
+        }
+    }
+}

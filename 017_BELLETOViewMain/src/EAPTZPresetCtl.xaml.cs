@@ -1,0 +1,28 @@
+/*
+ * Code-behind of the PTZ preset-call panel for alarm actions; its constructor only loads the XAML
+ * layout, whose root Grid is empty.
+ */
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using ValroRio.Event;
+using BELLETO.Model.ISDK;
+using BELLETO.ViewModel.Main;
+
+namespace BELLETO.View.Main
+{
+    /// <summary>
+    /// PTZ预置位调用自定义控件类
+    /// </summary>
+    public partial class EAPTZPresetCtl : UserControl
+    {
+        /// <summary>
+        /// 构造方法
+        /// </summary>
+        public EAPTZPresetCtl()
+        {
+            InitializeComponent();
+        }       
+    }
+}

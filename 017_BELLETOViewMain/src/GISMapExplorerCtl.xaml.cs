@@ -1,0 +1,18 @@
+using ValroRio.Event;
+using BELLETO.View.Theme.Helper;
+using BELLETO.ViewModel.Main;
+using WPFCtl.Simple.Events;
+
+namespace BELLETO.View.Main
+{
+    /// <summary>
+    /// 地图浏览控件
+    /// </summary>
+    public partial class GISMapExplorerCtl
+    {
+        public GISMapExplorerCtl()
+        {
+            InitializeComponent();
+        }
+    }
+}
