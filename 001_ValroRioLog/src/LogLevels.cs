@@ -2,6 +2,7 @@ namespace ValroRio.Log
 {
     public enum LogLevels
     {
+        Trace,
         Debug,
         Info,
         Warn,

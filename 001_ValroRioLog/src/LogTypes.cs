@@ -4,6 +4,16 @@ namespace ValroRio.Log
     {
         Operate,
         System,
-        Alarm
+        Alarm,
+        Trace,
+        Debug,
+        Log,
+        Common,
+        Entry,
+        Error,
+        Normal,
+        Local,
+        View,
+        BELLETO
     }
 }

@@ -200,7 +200,7 @@ namespace BrilaVia.ViewModel
         /// <param name="ex"></param>
         void model_ErrorEvent(System.Exception ex)
         {
-            _exceptionLogM.AddLog(LogTypes.Log, LogLevels.错误, DateTime.Now, ex.Message);
+            _exceptionLogM.AddLog(LogTypes.Log, LogLevels.Error, DateTime.Now, ex.Message);
             Text = "下载完成，请重启程序";
         }
 

@@ -22,7 +22,7 @@ namespace BELLETO.Model.Data
                                      };
 
             // 记录日志
-            GlobalManager.EventLocalLogM.AddLog(LogTypes.Operation, LogLevels.Normal, DateTime.Now, "事件：" + eaLocalLogData.EventName + "动作" + eaLocalLogData.ActionName + "具体：" +
+            GlobalManager.EventLocalLogM.AddLog(LogTypes.Operate, LogLevels.Info, DateTime.Now, "事件：" + eaLocalLogData.EventName + "动作" + eaLocalLogData.ActionName + "具体：" +
                 eaLocalLogData.EventDetail);
         }
     }

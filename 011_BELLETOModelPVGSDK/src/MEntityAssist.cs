@@ -301,7 +301,7 @@ namespace BELLETO.Model.PVGSDK
         /// </summary>
         private bool InitEntitysByPVG()
         {
-            GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Common, DateTime.Now, "按PVG结构构建目录");
+            GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Info, DateTime.Now, "按PVG结构构建目录");
             return InitEntitys();
         }
         #endregion
@@ -313,7 +313,7 @@ namespace BELLETO.Model.PVGSDK
         /// </summary>
         private bool InitEntitysByORG()
         {
-            GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Common, DateTime.Now, "按认证服务组织结构构建目录");
+            GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Info, DateTime.Now, "按认证服务组织结构构建目录");
             return InitOrganization() && InitEntitys();
         }
         /// <summary>
@@ -590,7 +590,7 @@ namespace BELLETO.Model.PVGSDK
 
             catch (Exception ex)
             {
-                GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Common, DateTime.Now, "ListObjects节点解析异常");
+                GlobalManager.DebugLogM.AddLog(LogTypes.Common, LogLevels.Info, DateTime.Now, "ListObjects节点解析异常");
                 GlobalManager.ThrowException(ex);
             }
 

@@ -172,7 +172,7 @@ namespace BELLETO.Model.PVGSDK
             int iSupport = NP_PlaySDK.NP_PLAY_SetHwDecType(hwDecType,out status);
 
             ErrorHelper.TestErrorNum(iSupport, "");
-            GlobalManager.DebugLogM.AddLog(LogTypes.Normal, LogLevels.Normal, DateTime.Now, "NP_PLAY_SetHwDecType接口输出参数为:" + status + "\n硬解类型:" + hwDecType);
+            GlobalManager.DebugLogM.AddLog(LogTypes.Normal, LogLevels.Info, DateTime.Now, "NP_PLAY_SetHwDecType接口输出参数为:" + status + "\n硬解类型:" + hwDecType);
 
             return status;//支持1=CUDA解码,2=INTEL解码
         }

@@ -40,7 +40,7 @@ namespace BELLETO.Model.PVGSDK
 
             GlobalManager.DebugLogM.AddLog(
                ValroRio.Log.LogTypes.Entry,
-               ValroRio.Log.LogLevels.Exception,
+               ValroRio.Log.LogLevels.Error,
                DateTime.Now,
                string.Format("Error Code mean:{0},Method={1}", strError, method)
                );
@@ -261,7 +261,7 @@ namespace BELLETO.Model.PVGSDK
                     Trace.WriteLine(method);
                     GlobalManager.DebugLogM.AddLog(
                       ValroRio.Log.LogTypes.Entry,
-                      ValroRio.Log.LogLevels.Exception,
+                      ValroRio.Log.LogLevels.Error,
                       DateTime.Now,
                       method);
                     result = false;
@@ -295,7 +295,7 @@ namespace BELLETO.Model.PVGSDK
                 result = false;
                 GlobalManager.DebugLogM.AddLog(
                     ValroRio.Log.LogTypes.Entry,
-                    ValroRio.Log.LogLevels.Exception,
+                    ValroRio.Log.LogLevels.Error,
                     DateTime.Now,
                     method
                     );

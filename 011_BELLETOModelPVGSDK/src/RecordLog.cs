@@ -31,7 +31,7 @@ namespace BELLETO.Model.PVGSDK
                 Trace.WriteLine(ex.Message);
                 Trace.WriteLine(ex.StackTrace);
 
-                GlobalManager.DebugLogM.AddLog(LogTypes.Error, LogLevels.Normal, DateTime.Now, "本机写入日志异常！！");
+                GlobalManager.DebugLogM.AddLog(LogTypes.Error, LogLevels.Info, DateTime.Now, "本机写入日志异常！！");
             }
         }
 

@@ -459,7 +459,7 @@ namespace BELLETO.ViewModel.Main
                     else
                     {
                         GlobalVMData.CurrentUserFingerImgData = img;
-                        GlobalManager.DebugLogM.AddLog(ValroRio.Log.LogTypes.Debug_Log, ValroRio.Log.LogLevels.DefaultLog, DateTime.Now, "获取指静脉成功");
+                        GlobalManager.DebugLogM.AddLog(ValroRio.Log.LogTypes.Debug, ValroRio.Log.LogLevels.Info, DateTime.Now, "获取指静脉成功");
                         fingerOper.CloseFingerDev();
                         _FingerGrabFlag = false;
                         ExOKCommand();

@@ -106,5 +106,4 @@ namespace Calrolia.DecoderService
         void ExecuteCmd_test(object obj);
     }
 
-    public delegate void MessageEventHandler(string message, MessageLevel messageLevel);
 }

@@ -18,7 +18,7 @@ namespace WPFCtl.Complex
     /// <summary>
     /// Class DrawCompletedArgs
     /// </summary>
-     public class DrawCompletedArgs
+     public partial class DrawCompletedArgs
     {
          /// <summary>
          /// Gets or sets the content bounds.

@@ -6,7 +6,7 @@ namespace WPFCtl.Complex
     /// <summary>
     /// 绘制完成管理参数
     /// </summary>
-    public class DrawCompletedArgs : EventArgs
+    public partial class DrawCompletedArgs : EventArgs
     {
         private Point _startPoint;
         private Point _endPoint;

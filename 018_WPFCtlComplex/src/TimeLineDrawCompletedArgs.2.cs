@@ -13,7 +13,7 @@ namespace WPFCtl.Complex
     /// <summary>
     /// Class TimeLineDrawCompletedArgs
     /// </summary>
-    public class TimeLineDrawCompletedArgs
+    public partial class TimeLineDrawCompletedArgs
     {
         /// <summary>
         /// Gets or sets the text parts.

@@ -5,7 +5,7 @@ namespace WPFCtl.Complex
     /// <summary>
     /// TimeLine控件时间线绘制事件参数，传递时间范围
     /// </summary>
-    public class TimeLineDrawCompletedArgs : EventArgs
+    public partial class TimeLineDrawCompletedArgs : EventArgs
     {
         /// <summary>
         /// TimeLineDrawCompletedArgs ctor

@@ -154,15 +154,15 @@ namespace Network.Updatework
         public UpdateNotify CheckUpdate()
         {
             UpdateNotify upstate = UpdateNotify.Non;
-            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "判断是否需要升级CheckUpdate()");
+            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "判断是否需要升级CheckUpdate()");
 
             try
             {
                 var serversion = ServerConfig.Version;
                 
                 ClientConfig.Version -= 1;
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "FTP上PE3版本号为：" + serversion);
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "本地PE3版本号为：" + ClientConfig.Version);
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "FTP上PE3版本号为：" + serversion);
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "本地PE3版本号为：" + ClientConfig.Version);
                 //检查本地是否有未安装的版本
                 if (CheckLocal()==UpdateNotify.Local)
                 {
@@ -237,13 +237,13 @@ namespace Network.Updatework
         /// </summary>
         protected virtual void DownLoadFiles()
         {
-            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "准备连接FTP，FTPUser="+FtpUser);
+            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "准备连接FTP，FTPUser="+FtpUser);
             var ftp = new FTP(ClientManage.ServerIP, "", FtpUser, FtpPassword);
             ftp.DownloadEvent += DoDownLoadEvent;
             ftp.BeforeDownloadEvent += DoBeforeDownloadEvent;
-            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "准备进入ftp.FtpDownLoadDirectory");
+            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "准备进入ftp.FtpDownLoadDirectory");
             ftp.FtpDownLoadDirectory(ServerConfig.UpdateFilePath, ClientManage.TempFilePath);
-            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "FtpDownLoadDirectory下载完成");
+            _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "FtpDownLoadDirectory下载完成");
             ClientConfig.DownLoadSuccess = true;
             DoEndDownloadEvent();
 
@@ -307,15 +307,15 @@ namespace Network.Updatework
         {
             try
             {
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "开始复制文件StartCopy");
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "开始复制文件StartCopy");
                 CloseHost();
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "关闭主程序CloseHost");
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "关闭主程序CloseHost");
                 totalfiles = Directory.GetFiles(ClientManage.TempFilePath, "*.*", SearchOption.AllDirectories).Length;
                 totalfiles -= SecondUpdateFiles.Count;
                 currentfiles = 0;
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "开始CopyFiles");
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "开始CopyFiles");
                 CopyFiles(ClientManage.TempFilePath, target);
-                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Information, DateTime.Now, "本地文件更新已完成 ClientConfig.UpdateSuccess = true");
+                _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "本地文件更新已完成 ClientConfig.UpdateSuccess = true");
                 ClientConfig.UpdateSuccess = true;
                 ClientManage.Save();
                 DoUpdateDoneEvent();

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using PERegister.Model;
+using Xunit;
+
+namespace BELLETO.Tests
+{
+    public class AccessTests
+    {
+        [Fact]
+        public void WithoutAKey1TheClientWritesAKey0AndIsNotGranted()
+        {
+            var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+
+            var access = MAccessAssist.VerifyAccess(dir, "BELLETO");
+
+            Assert.NotNull(access);
+            Assert.False(access.IsAccess);
+            var key0 = Path.Combine(dir, "BELLETO" + MAccess.Key0Extensions);
+            Assert.True(File.Exists(key0));
+            Assert.False(File.Exists(Path.Combine(dir, "BELLETO" + MAccess.Key1Extensions)));
+            var stored = (MAccess)SerializeCom.BinaryDeSerialize(key0);
+            Assert.False(stored.IsAccess);
+            Assert.Equal(access.MacAddress, stored.MacAddress);
+        }
+    }
+}
