@@ -230,11 +230,11 @@ namespace BELLETO.ViewModel.Main
             while (GetEmptyWin() == null && LayoutCount < 16)
             {
                 if (LayoutCount < 4)
-                    ExSetLayoutCmd(LayoutTypes.Four);
+                    ExSetLayoutCmd(LayoutTypes.L_2X2);
                 else if (LayoutCount < 9)
-                    ExSetLayoutCmd(LayoutTypes.Nine);
+                    ExSetLayoutCmd(LayoutTypes.L_3X3);
                 else if (LayoutCount < 16)
-                    ExSetLayoutCmd(LayoutTypes.Sixteen);
+                    ExSetLayoutCmd(LayoutTypes.L_4X4);
             }
         }
 
@@ -248,7 +248,7 @@ namespace BELLETO.ViewModel.Main
             else
             {
                 _isFullControl = true;
-                LayoutType = LayoutTypes.OneFullControl;
+                LayoutType = LayoutTypes.FullPane;
                 if (_currentObject != null)
                 {
                     foreach (var vw in _objectControlS)

@@ -75,7 +75,7 @@ namespace BELLETO.ViewModel.Main
             get
             {
                 if (string.IsNullOrEmpty(_mPlanItem.RealTimeParam))
-                    _mPlanItem.RealTimeParam = LayoutTypes.BT_Layout_4.ToString();
+                    _mPlanItem.RealTimeParam = LayoutTypes.L_2X2.ToString();
                 return (LayoutTypes)Enum.Parse(typeof(LayoutTypes), _mPlanItem.RealTimeParam);
             }
             set

@@ -362,7 +362,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                if (string.IsNullOrEmpty(_mGroupItem.RealTimeParam)) _mGroupItem.RealTimeParam = LayoutTypes.FourWin.ToString();
+                if (string.IsNullOrEmpty(_mGroupItem.RealTimeParam)) _mGroupItem.RealTimeParam = LayoutTypes.L_2X2.ToString();
                 return (LayoutTypes)Enum.Parse(typeof(LayoutTypes), _mGroupItem.RealTimeParam);
             }
             set

@@ -86,7 +86,7 @@ namespace BELLETO.ViewModel.Main
             _openWins = new ControlDataCollection();
             OpenWinCheckBoxItems = new ObservableCollection<VideoWinCheckBoxItems>();
             CurrentObjectChanged += VideoWinOperatorCurrentObjectChanged;
-            ExSetLayoutCmd(LayoutTypes.FourPane);
+            ExSetLayoutCmd(LayoutTypes.L_2X2);
         }
 
         private void VideoWinOperatorCurrentObjectChanged(object sender, DataChangedArgs e)
@@ -177,7 +177,7 @@ namespace BELLETO.ViewModel.Main
 
             if (CurrentObject == null) return;
             VideoWin v;
-            if (_layoutType == LayoutTypes.FullPane || _layoutType == LayoutTypes.SinglePane)
+            if (_layoutType == LayoutTypes.FullPane || _layoutType == LayoutTypes.L_1X1)
             {
                 v = (VideoWin)CurrentObject;
                 if (v.VideoPlayCtrl != null && v.VideoWinUseType == VideoWinUseTypes.RealTimeSub)

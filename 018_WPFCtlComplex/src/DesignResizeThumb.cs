@@ -97,7 +97,7 @@ namespace WPFCtl.Complex
                 switch (VerticalAlignment)
                 {
                     case VerticalAlignment.Bottom:
-                        if (MoveDistrictMode == MoveDistrictModes.MoveInPanel)
+                        if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
                             if (Math.Abs(designerTop - -0.0) < Double.Epsilon)
                                 deltaVertical = Math.Min(-e.VerticalChange, designerHeight);
@@ -112,7 +112,7 @@ namespace WPFCtl.Complex
                         designerItem.Height = designerItem.ActualHeight - deltaVertical;
                         break;
                     case VerticalAlignment.Top:
-                        if (MoveDistrictMode == MoveDistrictModes.MoveInPanel)
+                        if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
                             deltaVertical = Math.Min(Math.Max(-designerTop, e.VerticalChange), designerHeight);
                         }
@@ -129,7 +129,7 @@ namespace WPFCtl.Complex
                 switch (HorizontalAlignment)
                 {
                     case HorizontalAlignment.Left:
-                        if (MoveDistrictMode == MoveDistrictModes.MoveInPanel)
+                        if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
                             deltaHorizontal = Math.Min(Math.Max(-designerLeft, e.HorizontalChange), designerWidth);
                         }
@@ -141,7 +141,7 @@ namespace WPFCtl.Complex
                         designerItem.Width = designerItem.ActualWidth - deltaHorizontal;
                         break;
                     case HorizontalAlignment.Right:
-                        if (MoveDistrictMode == MoveDistrictModes.MoveInPanel)
+                        if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
                             if (Math.Abs(designerLeft - -0.0) < Double.Epsilon)
                                 deltaHorizontal = Math.Min(-e.HorizontalChange, designerWidth);

@@ -135,7 +135,7 @@ namespace WPFCtl.Complex
         {
             double deltaHorizontal;
             double deltaVertical;
-            if (_districtMode != MoveDistrictModes.NoControl)
+            if (_districtMode != MoveDistrictModes.None)
             {
                 double minLeft = double.MaxValue;
                 double minTop = double.MaxValue;
@@ -147,7 +147,7 @@ namespace WPFCtl.Complex
                     
                     var designerItem = _parentContain.ItemContainerGenerator.ContainerFromItem(item) as ContentControl;
                     if (designerItem == null) continue;
-                    if (_districtMode == MoveDistrictModes.MoveInPanel)
+                    if (_districtMode == MoveDistrictModes.Boundary)
                     {
                         minLeft = Math.Min(Canvas.GetLeft(designerItem), minLeft);
                         minTop = Math.Min(Canvas.GetTop(designerItem), minTop);

@@ -229,7 +229,7 @@ namespace WPFCtl.Complex
 
                 switch (_districtMode)
                 {
-                    case MoveDistrictModes.Complete:
+                    case MoveDistrictModes.Boundary:
                         if (des.ActualWidth > canvas.ActualWidth)
                         {
                             if (left > 0)

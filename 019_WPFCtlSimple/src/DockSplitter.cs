@@ -145,7 +145,7 @@ namespace WPFCtl.Simple
                         case Dock.Left:
                         case Dock.Right:
                             _oldColumn = _parentGrid.ColumnDefinitions[_columnNum].Width;
-                            if (DockShow == DockShowTypes.Line)
+                            if (DockShow == DockShowTypes.ShowBar)
                             {
                                 _oldMinValue = _parentGrid.ColumnDefinitions[_columnNum].MinWidth;
                                 _parentGrid.ColumnDefinitions[_columnNum].MinWidth = 0;
@@ -165,7 +165,7 @@ namespace WPFCtl.Simple
                         case Dock.Bottom:
                             _oldRow = _parentGrid.RowDefinitions[_rowNum].Height;
 
-                            if (DockShow == DockShowTypes.Line)
+                            if (DockShow == DockShowTypes.ShowBar)
                             {
                                 _oldMinValue = _parentGrid.RowDefinitions[_rowNum].MinHeight;
                                 _parentGrid.RowDefinitions[_rowNum].MinHeight = 0;
@@ -205,7 +205,7 @@ namespace WPFCtl.Simple
                             break;
                     }
 
-                    if (DockShow == DockShowTypes.Line)
+                    if (DockShow == DockShowTypes.ShowBar)
                     {
                         ToolTip = null;
                     }
