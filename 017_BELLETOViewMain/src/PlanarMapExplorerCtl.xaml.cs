@@ -88,7 +88,7 @@ namespace BELLETO.View.Main
                 {
                    // The chained assignment gives the map and _currentModes the same value, so a
                    // later tab switch restores pan.
-                   this._currentModes = map.ToolMode = ToolModes.ModePan;
+                   this._currentModes = map.ToolMode = ToolModes.Pan;
                 }
             }
         }
@@ -111,7 +111,7 @@ namespace BELLETO.View.Main
                 {
                     // Region selection is remembered as well, so a newly activated map opens with
                     // box selection.
-                    this._currentModes = map.ToolMode = ToolModes.ModeRegionSelection;
+                    this._currentModes = map.ToolMode = ToolModes.Region;
                 }
             }
         }
@@ -137,7 +137,7 @@ namespace BELLETO.View.Main
 
             var map = item.FindName("MyMap") as PlanarMap;
 
-            this._currentModes = map.ToolMode = ToolModes.ModeZoomIn;
+            this._currentModes = map.ToolMode = ToolModes.RegionZoomIn;
         }
 
         private void RegionZoomOut(object sender, RoutedEventArgs e)
@@ -156,7 +156,7 @@ namespace BELLETO.View.Main
             }
 
             var map = item.FindName("MyMap") as PlanarMap;
-            this._currentModes = map.ToolMode = ToolModes.ModeZoomOut;
+            this._currentModes = map.ToolMode = ToolModes.RegionZoomOut;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace BELLETO.View.Main
             }
 
             var map = item.FindName("MyMap") as PlanarMap;
-            this._currentModes = map.ToolMode = ToolModes.ModeMeasure;
+            this._currentModes = map.ToolMode = ToolModes.Measure;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace BELLETO.View.Main
         /// </summary>
         private void PanChecked(object sender, RoutedEventArgs e)
         {
-            MyMap.ToolMode = WPFCtl.Complex.ToolModes.Normal;
+            MyMap.ToolMode = WPFCtl.Complex.ToolModes.Pan;
         }
 
         /// <summary>
@@ -40,17 +40,17 @@ namespace BELLETO.View.Main
         /// </summary>
         private void RegionChecked(object sender, RoutedEventArgs e)
         {
-            MyMap.ToolMode = WPFCtl.Complex.ToolModes.Roam;
+            MyMap.ToolMode = WPFCtl.Complex.ToolModes.Region;
         }
 
         private void RegionZoomIn(object sender, RoutedEventArgs e)
         {
-            MyMap.ToolMode = WPFCtl.Complex.ToolModes.ZoomInRoam;
+            MyMap.ToolMode = WPFCtl.Complex.ToolModes.RegionZoomIn;
         }
 
         private void RegionZoomOut(object sender, RoutedEventArgs e)
         {
-            MyMap.ToolMode = WPFCtl.Complex.ToolModes.ZoomOutRoam;
+            MyMap.ToolMode = WPFCtl.Complex.ToolModes.RegionZoomOut;
         }
 
         private void Measure(object sender, RoutedEventArgs e)

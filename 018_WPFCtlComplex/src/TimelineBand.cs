@@ -6,7 +6,6 @@ namespace WPFCtl.Complex
     using System.Windows.Controls;
     using System.Windows.Input;
 
-    using WPFCtl.Attachs;
     using WPFCtl.Simple;
 
     ///<summary>
