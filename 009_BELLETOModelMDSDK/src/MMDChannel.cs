@@ -118,7 +118,7 @@ namespace BELLETO.Model.MDSDK
             Calrolia.DecoderService.Commands.Screen closeAllScreenCommend = new Screen()
             {
                 ScreenIndex = ChannelID,
-                OperType = Screen.ScreenOperType.CloseAll
+                OperType = Screen.ScreenOperType.StopAll
             };
             _tvWallControl.ExecuteScreenCmd(closeAllScreenCommend);
             return true;
@@ -145,7 +145,7 @@ namespace BELLETO.Model.MDSDK
             {
                 ScreenIndex = ChannelID,               
                 CellCount = _screenCount,
-                OperType = Screen.ScreenOperType.SetUpOnOneScreen
+                OperType = Screen.ScreenOperType.SetCellCount
 
             };
             _tvWallControl.ExecuteScreenCmd(screenCount);

@@ -3,8 +3,6 @@ using Calrolia.DecoderService;
 using Calrolia.DecoderService.Commands;
 using BELLETO.Model.ISDK;
 using AvObject = Calrolia.DecoderService.Commands.AvObject;
-using CACHEZONE = Calrolia.DecoderService.Commands.CACHEZONE;
-using Duration = Calrolia.DecoderService.Commands.Duration;
 using VideoCell = Calrolia.DecoderService.Commands.VideoCell;
 
 namespace BELLETO.Model.MDSDK
@@ -143,6 +141,16 @@ namespace BELLETO.Model.MDSDK
             {
                 return false;
             }
+        }
+
+        public bool Capture(string filename)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void PausePlay(bool p)
+        {
+            TimePlayCtrl.IsPlay = !p;
         }
         #endregion
 

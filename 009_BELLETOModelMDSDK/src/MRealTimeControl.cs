@@ -110,6 +110,16 @@ namespace BELLETO.Model.MDSDK
             }
 
         }
+
+        public bool Capture(string filename)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void PausePlay(bool p)
+        {
+
+        }
         #endregion
     }
 

@@ -3,8 +3,6 @@ using Calrolia.DecoderService;
 using Calrolia.DecoderService.Commands;
 using BELLETO.Model.ISDK;
 using AvObject = Calrolia.DecoderService.Commands.AvObject;
-using CACHEZONE = Calrolia.DecoderService.Commands.CACHEZONE;
-using Duration = Calrolia.DecoderService.Commands.Duration;
 using VideoCell = Calrolia.DecoderService.Commands.VideoCell;
 
 namespace BELLETO.Model.MDSDK
@@ -66,20 +64,20 @@ namespace BELLETO.Model.MDSDK
         {
             IsEnd = false;
             _isPlay = true;
-            return  PlaybackControl(VideoCell.VideoOperType.IncreaseSpeed);
+            return  PlaybackControl(VideoCell.VideoOperType.PLAY_Fast);
         }
 
         public bool PlayNormal()
         {
             IsEnd = false;
             _isPlay = true;
-            return  PlaybackControl(VideoCell.VideoOperType.RecoverPlay);
+            return  PlaybackControl(VideoCell.VideoOperType.PLAY_Normal);
         }
         public bool PlaySlow()
         {
             IsEnd = false;
             _isPlay = true;
-            return PlaybackControl(VideoCell.VideoOperType.DecreaseSpeed);
+            return PlaybackControl(VideoCell.VideoOperType.PLAY_Slow);
         }
         public bool PlayBackward()
         {
@@ -88,17 +86,17 @@ namespace BELLETO.Model.MDSDK
         public bool PlayFrame()
         {
             IsEnd = false;
-            return  PlaybackControl(VideoCell.VideoOperType.AdvanceOneFrame);
+            return  PlaybackControl(VideoCell.VideoOperType.PLAY_Step);
         }
         protected void PlayVideo()
         {
             IsEnd = false;
-            PlaybackControl(VideoCell.VideoOperType.Resume);
+            PlaybackControl(VideoCell.VideoOperType.PLAY_Play);
 
         }
         protected void PauseVideo()
         {
-            PlaybackControl(VideoCell.VideoOperType.Pause);
+            PlaybackControl(VideoCell.VideoOperType.PLAY_Pause);
         }
         protected void SetPlayTime()
         {
@@ -106,12 +104,12 @@ namespace BELLETO.Model.MDSDK
             TimeSpan ts = _currentPlayTime - BeginPlayTime;
             var futureIs = (int)ts.TotalMilliseconds;
             _videoCell.Play_SetTime = futureIs;
-            PlaybackControl(VideoCell.VideoOperType.SetPos);
+            PlaybackControl(VideoCell.VideoOperType.PLAY_SetTime);
 
         }
         protected void GetPlayTime()
         {
-            PlaybackControl(VideoCell.VideoOperType.GetPos);
+            PlaybackControl(VideoCell.VideoOperType.PLAY_GetTime);
             _currentPlayTime = BeginPlayTime.AddMilliseconds(_screenInfo.Postime);
         }
         public bool Stop()
@@ -136,7 +134,7 @@ namespace BELLETO.Model.MDSDK
 
             _videoCell.OperType = operationType;
            
-            if (operationType != Calrolia.DecoderService.Commands.VideoCell.VideoOperType.SetPos)
+            if (operationType != Calrolia.DecoderService.Commands.VideoCell.VideoOperType.PLAY_SetTime)
                 _videoCell.Play_SetTime = 0;
 
             _tvWallControl.ExecuteVideoCellCmd(_videoCell);

@@ -122,7 +122,7 @@ namespace BELLETO.Model.MDSDK
 
         protected void SetVideoEffect()
         {
-            _videoCell.OperType = VideoCell.VideoOperType.ControlVideoScreenSeting;
+            _videoCell.OperType = VideoCell.VideoOperType.SetClientColor;
             _videoCell.brightness = _bright;
             _videoCell.contrast = _constrast;
             _videoCell.saturation = _saturation;

@@ -100,7 +100,7 @@ namespace BELLETO.Model.MDSDK
             List<AvObject> lsAv = new List<AvObject>();
             AvObject av = new AvObject(portVodInfo.PVGIPAddress, portVodInfo.PVGPort, portVodInfo.PVGUid, portVodInfo.PVGPassWord, portVodInfo.AvName, portVodInfo.StreamType, portVodInfo.Description);
             lsAv.Add(av);
-            _videoCell.OperType = VideoCell.VideoOperType.CmdDecoder;
+            _videoCell.OperType = VideoCell.VideoOperType.Play;
             _videoCell.AvObjectList = lsAv;
             try
             {
@@ -153,7 +153,7 @@ namespace BELLETO.Model.MDSDK
             _videoCell.StartTime = beginPlayTime;
             _videoCell.EndTime = endPlayTime;
 
-            _videoCell.OperType = VideoCell.VideoOperType.OpenVod;
+            _videoCell.OperType = VideoCell.VideoOperType.Playback;
             _videoCell.AvObjectList = lsAv;
             try
             {
@@ -161,7 +161,7 @@ namespace BELLETO.Model.MDSDK
                 IsOpenWin = true;
                 MPlaybackControl mPlaybackControl = new MPlaybackControl(_videoCell, ScreenInfo, _tvWallControl);
                 
-                mPlaybackControl.SetPlaybacked(PlaybackTypes.ServerRecord);
+                mPlaybackControl.SetPlaybacked(PlaybackTypes.Server);
                 mPlaybackControl.TimePlayCtrl.BeginPlayTime = serverRecordInfo.BeginPlayTime;
                 mPlaybackControl.TimePlayCtrl.EndPlayTime = serverRecordInfo.EndPlayTime;
                 mPlaybackControl.TimePlayCtrl.BeginDateTime = serverRecordInfo.BeginDateTime;
@@ -193,7 +193,7 @@ namespace BELLETO.Model.MDSDK
         {
             if (_tvWallControl == null)
                 return false;
-            _videoCell.OperType = VideoCell.VideoOperType.CloseStream;
+            _videoCell.OperType = VideoCell.VideoOperType.Stop;
             _videoCell.AvObjectList = null;
             try
             {

@@ -129,7 +129,7 @@ namespace Calrolia.DecoderService
         /// <returns></returns>
         public NetWorkAdapterInfo[] GetNetWorkAdapter()
         { 
-            List<Calrolia.Common.GenericObject.NetWorkAdapterInfo> infoList = Calrolia.Common.ComHelper.NetWorkAdapter.GetNetWorkAdapter();
+            List<NetWorkAdapterInfo> infoList = Calrolia.Common.ComHelper.NetWorkAdapter.GetNetWorkAdapter();
             NetWorkAdapterInfo[] infoArray = null;
             if (infoList.Count > 0)
             {

@@ -83,7 +83,7 @@ namespace Calrolia.DecoderService
 
         public System.Collections.Generic.List<NetWorkAdapterInfo> GetNetWorkAdapter()
         {
-            List<Calrolia.Common.GenericObject.NetWorkAdapterInfo> list = Calrolia.Common.ComHelper.NetWorkAdapter.GetNetWorkAdapter();
+            List<NetWorkAdapterInfo> list = Calrolia.Common.ComHelper.NetWorkAdapter.GetNetWorkAdapter();
             List<NetWorkAdapterInfo> outlist = new List<NetWorkAdapterInfo>();
             if (list.Count > 0)
             {
