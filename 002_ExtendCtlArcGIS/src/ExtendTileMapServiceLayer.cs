@@ -199,7 +199,7 @@ namespace ExtendCtl.ArcGIS
       if (IsInitialized)
         Refresh();
       else
-        Initialize();
+        base.Initialize();
 
       if (Map.SpatialReference.WKID == SpatialReference.WKID)
         Map.Background = Brushes.Transparent;

@@ -5,6 +5,9 @@ namespace ESRI.ArcGIS.Client.Geometry
     public abstract class Geometry
     {
         public SpatialReference SpatialReference { get; set; }
+
+        /// <summary>The smallest envelope that holds the geometry.</summary>
+        public abstract Envelope Extent { get; }
     }
 
     public class SpatialReference
@@ -41,6 +44,11 @@ namespace ESRI.ArcGIS.Client.Geometry
         public double X { get; set; }
 
         public double Y { get; set; }
+
+        public override Envelope Extent
+        {
+            get { return new Envelope(X, Y, X, Y) { SpatialReference = SpatialReference }; }
+        }
     }
 
     /// <summary>A rectangle given by any two opposite corners; the corners are kept as minimum and maximum.</summary>
@@ -80,6 +88,11 @@ namespace ESRI.ArcGIS.Client.Geometry
         public double Height
         {
             get { return YMax - YMin; }
+        }
+
+        public override Envelope Extent
+        {
+            get { return this; }
         }
 
         public MapPoint GetCenter()

@@ -1,0 +1,33 @@
+// Stand-in for ESRI.ArcGIS.Client.Symbols (ArcGIS API for WPF): the symbols the project sets up; the plain
+// map draws no graphics, so they only hold their settings.
+using System.Windows.Media;
+
+namespace ESRI.ArcGIS.Client.Symbols
+{
+    public abstract class Symbol
+    {
+    }
+
+    public class MarkerSymbol : Symbol
+    {
+        public double OffsetX { get; set; }
+
+        public double OffsetY { get; set; }
+    }
+
+    public class SimpleFillSymbol : Symbol
+    {
+        public Brush Fill { get; set; }
+
+        public Brush BorderBrush { get; set; }
+
+        public double BorderThickness { get; set; }
+    }
+
+    public class LineSymbol : Symbol
+    {
+        public Brush Color { get; set; }
+
+        public double Width { get; set; }
+    }
+}
