@@ -53,7 +53,7 @@ namespace BrilaVia
             // 是否显示升级窗体
             var isShowForm = true;
             // 升级状态
-            var updateState = UpdateState.VersionUpdate;
+            var updateState = UpdateState.Server;
 
             switch (e.Args.Length)
             {
@@ -117,7 +117,7 @@ namespace BrilaVia
                 // 显示窗体
                 window.ShowDialog();
             }
-            else if (updateState == UpdateState.VersionUpdate)
+            else if (updateState == UpdateState.Server)
             {
                 model.StartDownload();
             }
