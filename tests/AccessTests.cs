@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using BELLETO.Model.Common;
 using PERegister.Model;
 using Xunit;
 

@@ -46,8 +46,8 @@ namespace BELLETO.Model.Common
             var excelColumns = dictionary.Keys.ToList();
             var propertyInfoList = dictionary.Values.ToList();
             #region 开始向Excel中写数据
-            using (IWorkbook workbook = new HSSFWorkbook())
-            using (ISheet sheet = workbook.CreateSheet(sheetName))
+            IWorkbook workbook = new HSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet(sheetName);
             {
                 IRow firstRow = sheet.CreateRow(0);
                 //创建第一行列名行

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BELLETO.Model.Business;
 
 
 namespace BELLETO.Model.ISDK

@@ -1,6 +1,5 @@
 using System;
 using System.Net.Sockets;
-using BELLETO.Model.Business;
 using System.Timers;
 
 namespace BELLETO.Model.ISDK

@@ -1,5 +1,4 @@
 using System;
-using BELLETO.Model.Business;
 
 namespace BELLETO.Model.ISDK
 {

@@ -1,4 +1,3 @@
-using BELLETO.Model.Business;
 
 namespace BELLETO.Model.ISDK
 {

@@ -95,7 +95,7 @@ namespace BELLETO.Model.VideoShare
                 xmlDoc["Message"].Attributes.RemoveAll();
                 xmlDoc.Save("./aaa.xml");
                 var xml = xmlDoc.InnerXml;
-                List<MNodeInfo> sender = needSender.FindAll(x => x.Type == NodeType.Receiver && x.IsCheck);
+                List<MNodeInfo> sender = needSender.FindAll(x => x.Type == NodeType.Superior && x.IsCheck);
                 UdpClient udpc = new UdpClient(0);
                 foreach (MNodeInfo item in sender)
                 {
@@ -184,7 +184,7 @@ namespace BELLETO.Model.VideoShare
             }
 
             var nodeList = needReceive as List<MNodeInfo>;
-            List<MNodeInfo> receiver = nodeList.FindAll(x => x.Type == NodeType.Sender && x.IsCheck);
+            List<MNodeInfo> receiver = nodeList.FindAll(x => x.Type == NodeType.Lower && x.IsCheck);
             IPEndPoint remoteEP = null;
             while (true)
             {
@@ -222,7 +222,7 @@ namespace BELLETO.Model.VideoShare
 
         private bool ValidateTimeCondition(MDateTimeAssist dateTimeA)
         {
-            if (dateTimeA.DateUnitType != DateUnitTypes.None)
+            if (dateTimeA.DateUnitType != DateUnitTypes.ByEveryTime)
             {
                 DateTime beginTime = DateTime.Parse(DateTime.Parse(dateTimeA.BeginTime).ToLongTimeString());
                 DateTime endTime = DateTime.Parse(DateTime.Parse(dateTimeA.EndTime).ToLongTimeString());
@@ -233,11 +233,11 @@ namespace BELLETO.Model.VideoShare
 
                 if (begin - cur > 0 || end - cur < 0) return false;
 
-                if (dateTimeA.DateUnitType == DateUnitTypes.OneDay)
+                if (dateTimeA.DateUnitType == DateUnitTypes.ByOneDay)
                 {
                     if (dateTimeA.OneDayA.OneDay.ToShortDateString() != DateTime.Now.ToShortDateString()) return false;
                 }
-                else if (dateTimeA.DateUnitType == DateUnitTypes.WeekDay)
+                else if (dateTimeA.DateUnitType == DateUnitTypes.ByWeekDay)
                 {
                     if (!dateTimeA.WeekDayA.CheckHitDay(DateTime.Now)) return false;
                 }

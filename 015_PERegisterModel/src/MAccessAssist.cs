@@ -1,4 +1,5 @@
 using System;
+using BELLETO.Model.Common;
 using System.IO;
 
 namespace PERegister.Model

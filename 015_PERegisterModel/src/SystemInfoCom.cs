@@ -9,7 +9,8 @@ using System.Net.Sockets;
 
 namespace PERegister.Model
 {
-    public static class SystemInfoCom
+    // The licence files' own copy (a failed WMI read gives "unknow"); the client's other parts use BELLETO.Model.Common.SystemInfoCom.
+    internal static class SystemInfoCom
     {
         /// <summary>
         /// 返回本机的IP地址 我们用第一个IPV4的IP地址，或返回回环测试地址
