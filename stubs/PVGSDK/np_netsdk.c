@@ -661,16 +661,19 @@ int NP_NET_GetTagNames(int userHD, int *nameCount, TagNamesFn fn, int userParam)
 }
 
 /* For the tests: the platform raises an event on an object; each subscribed session's callback gets
- * it on the platform's own thread. Returns how many sessions got it, or the error. */
+ * it on the platform's own thread, with the object's info and the server that reports it. Returns
+ * how many sessions got it, or the error. */
 typedef struct { int type, status; const char *name; } Raised;
 
 static void *raise_thread(void *arg)
 {
-    Raised *r = arg; Object *o = object(r->name); char when[32];
+    Raised *r = arg; Object *o = object(r->name); char when[32], info[2048];
     now_text(when, sizeof when, 0);
+    const char *rest = o->info[0] == '{' ? o->info + 1 : "}";
+    snprintf(info, sizeof info, "{\"server\":\"%s\"%s%s", address, *rest == '}' ? "" : ",", rest);
     intptr_t delivered = 0;
     for (int i = 0; i < MAX; i++)
-        if (sessions[i].used && sessions[i].onEvent) { sessions[i].onEvent(sessions[i].eventParam, i + 1, when, o->name, o->info, r->type, r->status); delivered++; }
+        if (sessions[i].used && sessions[i].onEvent) { sessions[i].onEvent(sessions[i].eventParam, i + 1, when, o->name, info, r->type, r->status); delivered++; }
     return (void *)delivered;
 }
 
