@@ -30,13 +30,10 @@
 #define ERR_OBJECT -20007
 #define ERR_PARAM -20008
 #define ERR_NO_RECORD -20009
-#define ERR_NOT_EXIST -20015
 #define ERR_LOGIN -20020
 #define ERR_NO_KEY -20023
 #define ERR_BUFFER -20033
 
-#define PTZ_VIEW 13
-#define PTZ_SETVIEW 14
 #define TYPE_CAMERA 0x10
 #define TYPE_MONITOR 0x20
 #define TYPE_AUDIO 0x40
@@ -59,7 +56,7 @@ typedef void (*TagNamesFn)(const char *, int);
 typedef struct { char name[64], password[64]; int level; char *userData; } User;
 typedef struct { char id[64], title[128], parent[64]; } Group;
 typedef struct { char group[64], addr[64]; } Pvg;
-typedef struct { int type; char name[128]; char *info; int presets[MAX]; int presetCount; int lastCmd, lastParam, ptzCount; char recordStart[32]; } Object;
+typedef struct { int type; char name[128]; char *info; int lastCmd, lastParam, ptzCount; char recordStart[32]; } Object;
 typedef struct { char camera[128], begin[32], end[32]; } Record;
 typedef struct { int used, user; EventFn onEvent; int eventParam; } Session;
 typedef struct { char source[128], target[128], user[64]; } Transfer;
@@ -342,7 +339,7 @@ int NP_NET_GetTransferStatus(int userHD, const char *serName, TransferStatusFn f
     return 0;
 }
 
-/* PTZ: known cameras that have a PTZ (avType 1) take every command; a preset can be gone to once set. */
+/* PTZ: known cameras that have a PTZ (avType 1) take every command; each keeps the last it took. */
 static int ptz(int userHD, const char *avPath, int cmd, int param)
 {
     Object *o;
@@ -350,12 +347,9 @@ static int ptz(int userHD, const char *avPath, int cmd, int param)
     if (ret) return ret;
     if (info_int(o, "avType") != 1) return ERR_NOT_SUPPORTED;
     pthread_mutex_lock(&lock);
-    int known = 0;
-    for (int i = 0; i < o->presetCount; i++) known |= o->presets[i] == param;
-    if (cmd == PTZ_SETVIEW && !known && o->presetCount < MAX) o->presets[o->presetCount++] = param;
-    if (cmd != PTZ_VIEW || known) { o->lastCmd = cmd; o->lastParam = param; o->ptzCount++; }
+    o->lastCmd = cmd; o->lastParam = param; o->ptzCount++;
     pthread_mutex_unlock(&lock);
-    return cmd == PTZ_VIEW && !known ? ERR_NOT_EXIST : 0;
+    return 0;
 }
 
 int NP_NET_PtzControl(int userHD, const char *avPath, int cmd, int param) { return ptz(userHD, avPath, cmd, param); }
