@@ -119,7 +119,7 @@ namespace BELLETO.ViewModel.Main
             if (currObj != null)
             {
                 var cloneMG = currObj.GroupItem.DeepCopy();
-                var vmg = new VMGroup(cloneMG, _groupA) { ParentObject = this, ConfigType = ConfigStatusTypes.Modify };
+                var vmg = new VMGroup(cloneMG, _groupA) { ParentObject = this, ConfigType = ConfigStatusTypes.Edit };
                 vmg.ObjectNotified += currObj.EditObjectNotified;
                 var winDataObj = new WindowData
                 {

@@ -98,7 +98,7 @@ namespace BELLETO.ViewModel.Main
             {
                 ParentObject =this,
                 LinkRuleName = ConfigHepler.GetFreeName(_linkRuleA.LinkRuleList, "事件规则"),
-                ConfigType = ConfigStatusTypes.Added
+                ConfigType = ConfigStatusTypes.Add
             };
             WindowData winData = new WindowData { WinName = "联动规则配置", RefStr = "LinkRuleConfigCtl", DataContext = linkRule };
             GlobalManager.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(winData);
@@ -123,7 +123,7 @@ namespace BELLETO.ViewModel.Main
                 MLinkRule config = CloneCom.DeepCopy(linkRule.LinkRuleItem);
                 LinkRule target = new LinkRule(config, _linkRuleA)
                 {
-                    ConfigType = ConfigStatusTypes.Editable,
+                    ConfigType = ConfigStatusTypes.Edit,
                     ParentObject =this
                 };
                 target.ObjectNotified += linkRule.EditObjectNotified;

@@ -81,7 +81,7 @@ namespace BELLETO.ViewModel.Main
             {
                 InitMDecoder(_multiDecoderDataItem);
 
-                if (ConfigType == ConfigStatusTypes.Normal)
+                if (ConfigType == ConfigStatusTypes.InBrowser)
                 {
                     InitData();
                 }
@@ -270,13 +270,13 @@ namespace BELLETO.ViewModel.Main
         {
             if (!TestInputData()) return;
             //操作类型：编辑
-            if (ConfigType == ConfigStatusTypes.Edit)
+            if (ConfigType == ConfigStatusTypes.InEdit)
             {
                 if(!TestEditData()) return;
                 OnObjectNotified();
             }
             //操作类型：新建
-            else if (ConfigType == ConfigStatusTypes.New)
+            else if (ConfigType == ConfigStatusTypes.InAdd)
             {
                 MultiDecoderDataItem.ObjName = String.Format("{0}:{1}", MultiDecoderDataItem.IPAddress, MultiDecoderDataItem.Port);
                 if (!TestAddData()) return;

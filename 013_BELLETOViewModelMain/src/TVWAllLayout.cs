@@ -211,9 +211,9 @@ namespace BELLETO.ViewModel.Main
         }
         internal void OnAsyncCallbackDispatcher()
         {
-            if (ConfigType == ConfigStatusTypes.NormalEdit)
+            if (ConfigType == ConfigStatusTypes.InEdit)
                 OnObjectNotified();
-            else if (ConfigType == ConfigStatusTypes.AddNew)
+            else if (ConfigType == ConfigStatusTypes.InAdd)
             {
                 _tvWallLayoutA.TVWallLayoutList.Add(_tvWallLayoutItem);
                 ParentObject.ObjectControlS.Add(this);

@@ -310,7 +310,7 @@ namespace BELLETO.ViewModel.Main
                 if (mEntity.EntityObjectType != EntityDataTypes.Encoder) continue;
                 _groupItem.MEntityInfoList.Add(mEntity);
             }
-            if (ConfigType == ConfigStatusTypes.Replace)
+            if (ConfigType == ConfigStatusTypes.Edit)
                 OnObjectNotified();
             else if (ConfigType == ConfigStatusTypes.Add)
             {

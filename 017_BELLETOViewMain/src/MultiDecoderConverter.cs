@@ -28,7 +28,7 @@ namespace BELLETO.View.Main
             {
                 case ConfigStatusTypes.Add:
                     return Visibility.Visible;
-                case ConfigStatusTypes.Default:
+                case ConfigStatusTypes.Normal:
                 case ConfigStatusTypes.History:
                 default:
                     break;
