@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using BELLETO.Model.Common;
+using BELLETO.ViewModel.Main;
 using PERegister.Model;
 using Xunit;
 
@@ -23,6 +24,24 @@ namespace BELLETO.Tests
             var stored = (MAccess)SerializeCom.BinaryDeSerialize(key0);
             Assert.False(stored.IsAccess);
             Assert.Equal(access.MacAddress, stored.MacAddress);
+        }
+
+        [Fact]
+        public void WithTestAccessOnAndNoKeyFileTheClientRefuses()
+        {
+            var config = BELLETO.Model.Common.GlobalManager.ConfigM;
+            var before = config["IsTestAccess"];
+            config["IsTestAccess"] = "True";
+            try
+            {
+                Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BELLETO.key1")));
+
+                Assert.False(new AccessOperator().InitAccessObj());
+            }
+            finally
+            {
+                config["IsTestAccess"] = before ?? "False";
+            }
         }
     }
 }

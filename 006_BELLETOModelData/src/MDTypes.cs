@@ -10,6 +10,16 @@ namespace BELLETO.Model.Data
         /// <summary>
         /// 8001解码器
         /// </summary>
-        MDNew
+        MDNew,
+
+        /// <summary>
+        /// 不需要解码器
+        /// </summary>
+        不需要,
+
+        /// <summary>
+        /// HTTP解码器
+        /// </summary>
+        HTTP
     }
 }

@@ -1,8 +1,5 @@
 using System.Windows;
-using Common;
-using BELLETO.Model.Data.NC.DataModel;
 using BELLETO.ViewModel.Base;
-using ServerModule;
 
 namespace BELLETO.ViewModel.Main
 {
