@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using ValroRio.Log;
 using BELLETO.Model.Common;
 using BELLETO.Model.Data;
-using BELLETO.Model.Data.IVEC810SDK;
 using BELLETO.Model.ISDK;
 using BELLETO.Model.VideoShare;
 using BELLETO.ViewModel.Base;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using BELLETO.Model.Common;
 using BELLETO.Model.Data;
-using BELLETO.Model.Data.IVEC810SDK;
 using BELLETO.Model.ISDK;
 using BELLETO.ViewModel.Base;
 using Xceed.Wpf.Toolkit;

@@ -8,7 +8,6 @@ using System.Windows;
 using ESRI.ArcGIS.Client.Geometry;
 using ESRI.ArcGIS.Client;
 using System.Windows.Input;
-using Xceed.Wpf.AvalonDock.Layout;
 using BELLETO.Model.Common;
 using ExtendCtl.ArcGIS;
 using System.Windows.Interop;

@@ -1,6 +1,3 @@
-using BELLETO.ViewModel.Main.Plan;
-using BELLETO.ViewModel.Main.Setting;
-using BELLETO.ViewModel.Main.TVWall;
 using BELLETO.Model.Common;
 
 namespace BELLETO.ViewModel.Main

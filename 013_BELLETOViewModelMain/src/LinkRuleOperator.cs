@@ -7,7 +7,6 @@ using BELLETO.Model.Data;
 using BELLETO.Model.Common;
 using BELLETO.Model.ISDK;
 using BELLETO.ViewModel.Base;
-using BELLETO.ViewModel.Help;
 using Xceed.Wpf.Toolkit;
 
 namespace BELLETO.ViewModel.Main

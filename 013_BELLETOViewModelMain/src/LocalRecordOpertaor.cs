@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Microsoft.Win32;
-using BELLETO.Layout;
 using BELLETO.Model.Common;
 using BELLETO.Model.Data;
 using BELLETO.ViewModel.Base;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Windows.Input;
 using System.Windows.Forms;
-using AvalonDock;
 
 namespace BELLETO.ViewModel.Main
 {

@@ -3,7 +3,6 @@ using BELLETO.ViewModel.Base;
 using BELLETO.Model.Data;
 using System.Collections.Generic;
 using System.Windows;
-using BELLETO.ViewModel.DockManage;
 
 using WPFCtl.Complex;
 using AvalonDock;

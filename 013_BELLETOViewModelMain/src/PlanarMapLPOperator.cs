@@ -11,7 +11,6 @@ using BELLETO.Model.Common;
 using BELLETO.Model.Data;
 using BELLETO.Model.ISDK;
 using BELLETO.ViewModel.Base;
-using BELLETO.Model.ISDK.DataSDK;
 
 #endregion
 

@@ -5,7 +5,6 @@ using BELLETO.ViewModel.Base;
 using System;
 using System.Data;
 using System.IO;
-using System.Ext;
 using System.Windows;
 using System.Windows.Controls;
 using WPFCtl.Simple;

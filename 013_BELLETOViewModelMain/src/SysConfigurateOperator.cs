@@ -1,7 +1,6 @@
 using BELLETO.ViewModel.Base;
 using BELLETO.Model.Common;
 using System.Windows.Input;
-using BELLETO.Model.Communication;
 using System;
 using System.Windows.Threading;
 using System.Windows;
@@ -9,7 +8,6 @@ using BELLETO.Model.Data;
 using BELLETO.Model.ISDK;
 using System.Diagnostics;
 using System.IO;
-using BELLETO.ViewModel.Main.Setting;
 
 namespace BELLETO.ViewModel.Main
 {
