@@ -10,6 +10,7 @@ using MessageBoxImage = System.Windows.MessageBoxImage;
 using MessageBoxResult = System.Windows.MessageBoxResult;
 using MessageBoxButton = System.Windows.MessageBoxButton;
 using BELLETO.ViewModel.Base;
+using Network.Updatework;
 using System.Collections.Generic;
 
 namespace BELLETO.ViewModel.Main
