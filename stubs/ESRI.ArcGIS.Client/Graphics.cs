@@ -13,15 +13,35 @@ using ESRI.ArcGIS.Client.Symbols;
 
 namespace ESRI.ArcGIS.Client
 {
+    /// <summary>A graphic's attributes by name; a name that isn't there reads as null.</summary>
+    public class GraphicAttributes : Dictionary<string, object>
+    {
+        public new object this[string key]
+        {
+            get
+            {
+                object value;
+                TryGetValue(key, out value);
+                return value;
+            }
+            set { base[key] = value; }
+        }
+
+        public void Add(KeyValuePair<string, object> item)
+        {
+            Add(item.Key, item.Value);
+        }
+    }
+
     public class Graphic
     {
-        private readonly IDictionary<string, object> _attributes = new Dictionary<string, object>();
+        private readonly GraphicAttributes _attributes = new GraphicAttributes();
 
         public Geometry.Geometry Geometry { get; set; }
 
         public Symbol Symbol { get; set; }
 
-        public IDictionary<string, object> Attributes
+        public GraphicAttributes Attributes
         {
             get { return _attributes; }
         }
