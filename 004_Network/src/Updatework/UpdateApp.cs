@@ -160,7 +160,6 @@ namespace Network.Updatework
             {
                 var serversion = ServerConfig.Version;
                 
-                ClientConfig.Version -= 1;
                 _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "FTP上PE3版本号为：" + serversion);
                 _updateDebugLog.AddLog(LogTypes.Trace, LogLevels.Info, DateTime.Now, "本地PE3版本号为：" + ClientConfig.Version);
                 //检查本地是否有未安装的版本
@@ -465,7 +464,7 @@ namespace Network.Updatework
                                 currentfiles += dirInfo.GetFiles().Length;
                             }
                         }
-                        else if (file.Attributes == (FileAttributes.Archive | FileAttributes.NotContentIndexed) || file.Attributes == FileAttributes.Archive)
+                        else if (file is FileInfo)
                         {
                             DoCopyEvent(Path.GetFileName(file.FullName), totalfiles, currentfiles++);
                             CopyFile(file.FullName, Path.Combine(target, Path.GetFileName(file.FullName)));
