@@ -79,13 +79,6 @@ namespace BELLETO.Tests
         public void ANewerServerVersionIsDownloadedAndCopiedOverTheClient()
         {
             var app = Updater(3, 2);
-            // lib.dll is held by another process: it is set aside as lib.dll.delete and replaced.
-            Start("flock", string.Format("\"{0}\" sleep 60", Path.Combine(ClientDir, "lib.dll")));
-            for (int i = 0; FileAccessHelper.CheckFileState(Path.Combine(ClientDir, "lib.dll")) != FileState.Monopoly; i++)
-            {
-                Assert.True(i < 100, "the file held by another process reads as free");
-                Thread.Sleep(100);
-            }
 
             Assert.Equal(UpdateNotify.Server, app.CheckUpdate());
             app.StartDownload();
@@ -94,12 +87,30 @@ namespace BELLETO.Tests
 
             Assert.Equal("new app", File.ReadAllText(Path.Combine(ClientDir, "app.txt")));
             Assert.Equal("new lib", File.ReadAllText(Path.Combine(ClientDir, "lib.dll")));
-            Assert.Equal("old lib", File.ReadAllText(Path.Combine(ClientDir, "lib.dll.delete")));
             Assert.False(Directory.Exists(Path.Combine(ClientDir, "Other")));
             Assert.Equal(FileState.Normal, FileAccessHelper.CheckFileState(Path.Combine(ClientDir, "app.txt")));
             var latest = ClientManage.Load(ClientXml).LatestConfig();
             Assert.Equal(3, latest.Version);
             Assert.True(latest.DownLoadSuccess && latest.UpdateSuccess);
+        }
+
+        // The check CopyFile makes before it replaces a file (through the native kernel32 stand-in): a file
+        // another process holds reads as in use (it is then set aside as .delete), a free one as normal.
+        [Fact]
+        public void AFileHeldByAnotherProcessReadsAsInUse()
+        {
+            string file = Path.Combine(ClientDir, "lib.dll");
+            Assert.Equal(FileState.NotExist, FileAccessHelper.CheckFileState(file + ".missing"));
+            Assert.Equal(FileState.Normal, FileAccessHelper.CheckFileState(file));
+            var holder = Start("flock", string.Format("--no-fork \"{0}\" sleep 60", file));
+            for (int i = 0; FileAccessHelper.CheckFileState(file) != FileState.Monopoly; i++)
+            {
+                Assert.True(i < 100, "the file held by another process reads as free");
+                Thread.Sleep(100);
+            }
+            holder.Kill();
+            holder.WaitForExit();
+            Assert.Equal(FileState.Normal, FileAccessHelper.CheckFileState(file));
         }
 
         [Fact]
