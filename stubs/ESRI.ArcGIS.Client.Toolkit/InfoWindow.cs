@@ -19,6 +19,7 @@ namespace ESRI.ArcGIS.Client.Toolkit
             HorizontalAlignment = HorizontalAlignment.Left;
             VerticalAlignment = VerticalAlignment.Top;
             Visibility = Visibility.Collapsed;
+            SizeChanged += (sender, e) => Place();
         }
 
         public Map Map

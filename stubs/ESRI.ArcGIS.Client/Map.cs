@@ -85,13 +85,13 @@ namespace ESRI.ArcGIS.Client
 
         public LayerCollection Layers { get; private set; }
 
-        /// <summary>The spatial reference of the first layer that has one.</summary>
+        /// <summary>The spatial reference of the first layer that has one, else that of the extent.</summary>
         public SpatialReference SpatialReference
         {
             get
             {
                 var layer = Layers.FirstOrDefault(l => l.SpatialReference != null);
-                return layer == null ? null : layer.SpatialReference;
+                return layer != null ? layer.SpatialReference : _extent == null ? null : _extent.SpatialReference;
             }
         }
 
@@ -177,6 +177,7 @@ namespace ESRI.ArcGIS.Client
         internal void Attach(Layer layer)
         {
             layer.Map = this;
+            layer.Initialized -= LayerInitialized;
             layer.Initialized += LayerInitialized;
             if (!layer.IsInitialized)
             {
