@@ -20,6 +20,14 @@ namespace BELLETO.Model.Data
         /// <summary>
         /// HTTP解码器
         /// </summary>
-        HTTP
+        HTTP,
+
+        MDN,
+
+        BestV5,
+
+        MD2x2,
+
+        MD3x3
     }
 }

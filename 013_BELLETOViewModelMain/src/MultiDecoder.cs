@@ -64,16 +64,16 @@ namespace BELLETO.ViewModel.Main
 
             if (_multiDecoderDataItem.Port == -1)
             {
-                _mdType = GlobalManager.ConfigM["MDType", MDTypes._880m.ToString()];
+                _mdType = GlobalManager.ConfigM["MDType", MDTypes.MD880.ToString()];
 
-                if (_mdType == MDTypes._880m.ToString())
+                if (_mdType == MDTypes.MD880.ToString())
                 {
-                    _multiDecoderDataItem.MDType = MDTypes._880m;
+                    _multiDecoderDataItem.MDType = MDTypes.MD880;
                     _multiDecoderDataItem.Port = 30001;
                 }
-                else if (_mdType == MDTypes._900.ToString())
+                else if (_mdType == MDTypes.MDNew.ToString())
                 {
-                    _multiDecoderDataItem.MDType = MDTypes._900;
+                    _multiDecoderDataItem.MDType = MDTypes.MDNew;
                     _multiDecoderDataItem.Port = 8081; //沈海万解默认端口
                 }
             }
@@ -95,13 +95,13 @@ namespace BELLETO.ViewModel.Main
         private void InitMDecoder(MMultiDecoderData multiDecoderData)
         {
             object[] param = null;
-            _mdType = GlobalManager.ConfigM["MDType", MDTypes._880m.ToString()];
+            _mdType = GlobalManager.ConfigM["MDType", MDTypes.MD880.ToString()];
 
-            if (_mdType == MDTypes._880m.ToString())
+            if (_mdType == MDTypes.MD880.ToString())
             {
                 param = new object[] { multiDecoderData.IPAddress, multiDecoderData.Port};
             }
-            else if (_mdType == MDTypes._900.ToString())
+            else if (_mdType == MDTypes.MDNew.ToString())
             {
                 param = new object[] { multiDecoderData.IPAddress, multiDecoderData.Port , multiDecoderData.UserName ,multiDecoderData.Password};
             }
