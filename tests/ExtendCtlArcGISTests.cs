@@ -39,6 +39,17 @@ namespace BELLETO.Tests
         }
 
         [Fact]
+        public void WebMercatorLintuMapProjectsItsExtentAndBuildsLintuUrls()
+        {
+            var mapData = WGS84WebMercatorMaps.GetMapData(WGS84WebMercatorTypes.Lintu);
+
+            Assert.Equal(20037508.343, mapData.Extent.XMax, 3);
+            Assert.Equal(19971868.880, mapData.Extent.YMax, 3);
+            Assert.Equal(102100, mapData.Extent.SpatialReference.WKID);
+            Assert.Equal("http://cache8.51ditu.com/6/0001/6597101223939.png", TileUrl(mapData, 2, 1, 3));
+        }
+
+        [Fact]
         public void WebMercatorRoundTripThroughTheHelperGivesTheSamePoint()
         {
             var point = (MapPoint)WebMercatorHepler.FromGeographic(102100, new MapPoint(116.4, 39.9));
