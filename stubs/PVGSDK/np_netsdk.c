@@ -655,26 +655,26 @@ int NP_NET_GetTagNames(int userHD, int *nameCount, TagNamesFn fn, int userParam)
 }
 
 /* For the tests: the platform raises an event on an object; each subscribed session's callback gets
- * it on the platform's own thread, with the object's info and the server that reports it. Returns
- * how many sessions got it, or the error. */
-typedef struct { int type, status; const char *name; } Raised;
+ * it on the platform's own thread, with the object's info, the server that reports it and the event's
+ * message. Returns how many sessions got it, or the error. */
+typedef struct { int type, status; const char *name, *msg; } Raised;
 
 static void *raise_thread(void *arg)
 {
     Raised *r = arg; Object *o = object(r->name); char when[32], info[2048];
     now_text(when, sizeof when, 0);
     const char *rest = o->info[0] == '{' ? o->info + 1 : "}";
-    snprintf(info, sizeof info, "{\"server\":\"%s\"%s%s", address, *rest == '}' ? "" : ",", rest);
+    snprintf(info, sizeof info, "{\"server\":\"%s\",\"msg\":\"%s\"%s%s", address, r->msg ? r->msg : "", *rest == '}' ? "" : ",", rest);
     intptr_t delivered = 0;
     for (int i = 0; i < MAX; i++)
         if (sessions[i].used && sessions[i].onEvent) { sessions[i].onEvent(sessions[i].eventParam, i + 1, when, o->name, info, r->type, r->status); delivered++; }
     return (void *)delivered;
 }
 
-int NP_STANDIN_RaiseEvent(const char *objName, int eventType, int status)
+int NP_STANDIN_RaiseEvent(const char *objName, int eventType, int status, const char *msg)
 {
     if (!object(objName)) return ERR_OBJECT;
-    Raised r = {eventType, status, objName}; pthread_t t; void *delivered;
+    Raised r = {eventType, status, objName, msg}; pthread_t t; void *delivered;
     pthread_create(&t, NULL, raise_thread, &r);
     pthread_join(t, &delivered);
     return (int)(intptr_t)delivered;
