@@ -42,6 +42,8 @@ namespace BELLETO.Model.ISDK
         PVG6_7_RECORD = 9,//PVG6.7录像流
         PVG6_3 = 10,
         PVG6_3_RECORD = 11,
+        // WELSANIX 多路解码器的流类型
+        DECORD, RTMP, DECORD_PLUS, RTSPTRANS, DAHUA, HANWHA, ONVIF, AJA, BMD, QT, SYvision_Video, SYvision_Component,
     };
 
     public enum PTZControlTypes

@@ -9,7 +9,7 @@ namespace BELLETO.Model.WELSANIX
     {
         private readonly StreamType _sType;
 
-        public AddStreamCommand(StreamType sType, object[] infos)
+        public AddStreamCommand(StreamType sType, params object[] infos)
             : base(true)
         {
             _sType = sType;

@@ -3,7 +3,6 @@ using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
 using BELLETO.Model.ISDK;
-using BELLETO.Model.WELSANIX.Utility;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -82,7 +82,7 @@ namespace BELLETO.Model.WELSANIX
                 MRealTimeControl realTimeControl = null;
 
                 AddStreamCommand command = new AddStreamCommand(
-                    StreamType.Live,
+                    StreamType.PVG6_7,
                         _videoCell.DecodreIndex,
                         _videoCell.CellIndex,
                         encoder.HostServer.LoginInfo.ServerIP,
@@ -211,7 +211,7 @@ namespace BELLETO.Model.WELSANIX
 
                 MPlaybackControl playbackControl = null;
                 AddStreamCommand command = new AddStreamCommand(
-                    StreamType.Playback,
+                    StreamType.PVG6_7_RECORD,
                     _videoCell.DecodreIndex,
                     _videoCell.CellIndex,
                     playbackinfo.PVGIPAddress,
@@ -238,7 +238,7 @@ namespace BELLETO.Model.WELSANIX
                 {
                     //生成实时控制对象
                     playbackControl = new MPlaybackControl(_videoCell, _screenInfo, _tvWallControl);
-                    playbackControl.SetPlaybacked(PlaybackTypes.LocalRecord);
+                    playbackControl.SetPlaybacked(PlaybackTypes.Local);
                     playbackControl.TimePlayCtrl.BeginPlayTime = serverRecordInfo.BeginPlayTime;
                     playbackControl.TimePlayCtrl.EndPlayTime = serverRecordInfo.EndPlayTime;
 

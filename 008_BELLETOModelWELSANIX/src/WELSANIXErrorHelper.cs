@@ -1,7 +1,7 @@
 /*
  * Maps the device's numeric result codes to Chinese messages and records a message whenever a code
  * signals failure. Codes below zero are errors, while zero and the positive entries describe
- * success or stream states. TestErrorNum is the only public entry point. It checks the sign and,
+ * success or stream states. TestErrorNum is the main entry point (011 shares the table through its ErrorHelper). It checks the sign and,
  * for a negative code, builds the text through GetError and hands it to ErrorMsgCom. It then
  * returns false so the caller can stop at once.
  */
@@ -12,7 +12,7 @@ namespace BELLETO.Model.WELSANIX
     /// <summary>
     /// 错误代码
     /// </summary>
-    internal static class WELSANIXErrorHelper
+    public static class WELSANIXErrorHelper
 	{
 		/// <summary>
 		/// The table is filled once, in the static constructor, before the first call to
@@ -537,7 +537,7 @@ namespace BELLETO.Model.WELSANIX
 		/// Builds the display text as the message followed by the code in parentheses, so the
 		/// number is always shown even when the text is known. For -29 the result is "IO操作超时(-29)".
 		/// </summary>
-		private static string GetError(int num)
+		public static string GetError(int num)
 		{
 			string error;
 			// TryGetValue leaves error null when the key is absent, and the next check depends on

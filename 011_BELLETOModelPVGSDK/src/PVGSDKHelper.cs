@@ -7,7 +7,7 @@ namespace BELLETO.Model.PVGSDK
     /// <summary>
     /// 用于从SDK返回的JSON结果中提取指定key的值
     /// </summary>
-    public class PVGSDKHelper
+    public static class PVGSDKHelper
     {
         /// <summary>
         /// 从响应的JSON结果占位中提取指定key的值
@@ -15,7 +15,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="objInfo">响应的JSON结果占位</param>
         /// <param name="key">指定的key</param>
         /// <returns>指定key的值</returns>
-        public static string GetSDKValueByKey(string objInfo, string key)
+        public static string GetSDKValueByKey(this string objInfo, string key)
         {
             StringBuilder infoBuf = new StringBuilder(256);
             int realLen;
@@ -24,7 +24,7 @@ namespace BELLETO.Model.PVGSDK
             return infoBuf.ToString();
         }
 
-        public static int GetSDKIntValueByKey(string objInfo, string key)
+        public static int GetSDKIntValueByKey(this string objInfo, string key)
         {
             int result;
             NP_NetSDK.NP_NET_InfoParseIntKeyValue(objInfo, key, out result);
