@@ -15,14 +15,14 @@ namespace BELLETO.ViewModel.Main
         {
             _dateTimeA = assist;
             _controlNameKey = "每天";
-            IsChecked = _dateTimeA.DateUnitType == DateUnitTypes.EveryDay;
+            IsChecked = _dateTimeA.DateUnitType == DateUnitTypes.ByEveryDay;
             IsCheckedChanged += EveryDayOperatorIsCheckedChanged;
         }
 
         private void EveryDayOperatorIsCheckedChanged(object sender, EventArgs e)
         {
             if (IsChecked)
-                _dateTimeA.DateUnitType = DateUnitTypes.EveryDay;
+                _dateTimeA.DateUnitType = DateUnitTypes.ByEveryDay;
         }
     }
 
@@ -37,14 +37,14 @@ namespace BELLETO.ViewModel.Main
         {
             _dataTimeA = assist;
             _controlNameKey = "任意";
-            IsChecked = _dataTimeA.DateUnitType == DateUnitTypes.EveryTime;
+            IsChecked = _dataTimeA.DateUnitType == DateUnitTypes.ByEveryTime;
             IsCheckedChanged += EveryTimeOperator_IsCheckedChanged;
         }
 
         private void EveryTimeOperator_IsCheckedChanged(object sender, EventArgs e)
         {
             if (IsChecked)
-                _dataTimeA.DateUnitType = DateUnitTypes.EveryTime;
+                _dataTimeA.DateUnitType = DateUnitTypes.ByEveryTime;
         }
     }
 
@@ -60,7 +60,7 @@ namespace BELLETO.ViewModel.Main
         {
             _datetimeA = datetimeA;
             _controlNameKey = "某天";
-            IsChecked = _datetimeA.DateUnitType == DateUnitTypes.OneDay;
+            IsChecked = _datetimeA.DateUnitType == DateUnitTypes.ByOneDay;
             IsCheckedChanged += OneDayOperatorIsCheckedChanged;
         }
 
@@ -81,7 +81,7 @@ namespace BELLETO.ViewModel.Main
         private void OneDayOperatorIsCheckedChanged(object sender, EventArgs e)
         {
             if (_isChecked)
-                _datetimeA.DateUnitType = DateUnitTypes.OneDay;
+                _datetimeA.DateUnitType = DateUnitTypes.ByOneDay;
         }
     }
     #endregion

@@ -32,7 +32,7 @@ namespace BELLETO.ViewModel.Main
         {
             _dateTimeA = assist;
             _controlNameKey = "每周";
-            IsChecked = (_dateTimeA.DateUnitType == DateUnitTypes.Week);
+            IsChecked = (_dateTimeA.DateUnitType == DateUnitTypes.ByWeekDay);
             IsCheckedChanged += WeekDayOperatorIsCheckedChanged;
             InitData();
         }
@@ -60,7 +60,7 @@ namespace BELLETO.ViewModel.Main
         private void WeekDayOperatorIsCheckedChanged(object sender, EventArgs e)
         {
             if (IsChecked)
-                _dateTimeA.DateUnitType = DateUnitTypes.Week;
+                _dateTimeA.DateUnitType = DateUnitTypes.ByWeekDay;
         }
 
         private void WeekDayIsCheckedChanged(object sender, EventArgs e)
