@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using BELLETO.Model.Common;
+using BELLETO.Model.Data;
+using BELLETO.Model.ISDK;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using ValroRio.Event;
@@ -44,6 +46,19 @@ namespace BELLETO.Tests
             Assert.Equal("x", fresh["Key", "x"]);
             fresh["Key"] = "a=b";
             Assert.Equal("a=b", fresh["Key"]);
+        }
+
+        [Fact]
+        public void TheSDKClassesAreCreatedByNameFromTheAssembliesTheSettingsMap()
+        {
+            string mdType = GlobalManager.ConfigM["MDType"];
+            var decoder = (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM[mdType + "AssemblyName"], "MMultiDecoder", "127.0.0.1", 30001);
+            Assert.Equal(mdType, decoder.MultiDecoderType);
+            var welsanix = (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM["MDNewAssemblyName"], "MMultiDecoder", "127.0.0.1", 8081, "admin", "admin");
+            Assert.Equal("MDNew", welsanix.MultiDecoderType);
+
+            Assert.IsType<MEAPTZPreset>(CreatorCom.CreateObject("BELLETO.Model.Data", "MEAPTZPreset"));
+            Assert.Null(CreatorCom.CreateObject("BELLETO.Model.Data", "NoSuchAction"));
         }
 
         public class TextEvent : CompositePresentationEvent<string> { }
