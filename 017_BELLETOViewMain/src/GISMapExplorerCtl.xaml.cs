@@ -1,7 +1,6 @@
 using ValroRio.Event;
 using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
-using WPFCtl.Simple.Events;
 
 namespace BELLETO.View.Main
 {

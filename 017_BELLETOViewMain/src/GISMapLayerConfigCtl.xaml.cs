@@ -1,6 +1,5 @@
 using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
-using WPFCtl.Simple.Events;
 
 namespace BELLETO.View.Main
 {

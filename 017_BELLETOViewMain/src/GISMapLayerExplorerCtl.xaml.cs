@@ -2,7 +2,6 @@ using System.Windows.Controls;
 using ValroRio.Event;
 using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
-using WPFCtl.Simple.Events;
 using System.Windows.Input;
 
 namespace BELLETO.View.Main

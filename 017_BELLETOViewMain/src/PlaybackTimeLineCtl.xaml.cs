@@ -11,7 +11,6 @@ using BELLETO.ViewModel.Main;
 using WPFCtl.Complex;
 using WPFCtl.Simple;
 using WPFCtl.Common;
-using WPFCtl.Theme;
 
 namespace BELLETO.View.Main
 {
