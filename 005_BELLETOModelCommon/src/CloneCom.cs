@@ -4,9 +4,9 @@ using System.Runtime.Serialization.Formatters.Binary;
 
 namespace BELLETO.Model.Common
 {
-    public class CloneCom
+    public static class CloneCom
     {
-        public static T DeepCopy<T>(T obj)
+        public static T DeepCopy<T>(this T obj)
         {
             try
             {

@@ -80,5 +80,10 @@ namespace BELLETO.Model.ISDK
         User = 65536,
 
         FavoritesGroup = 131072,
+
+        /// <summary>
+        /// 电视墙;
+        /// </summary>
+        TVWall = 262144,
     }
 }

@@ -3,7 +3,7 @@ namespace BELLETO.Model.ISDK
 {
     public enum PlaybackTypes
     {
-        Server, Local
+        Server, Local, Realtime
     }
 
     public enum StreamT
@@ -24,7 +24,8 @@ namespace BELLETO.Model.ISDK
         Rect = 0x02,
         Round = 0x03,
         Text = 0x04,
-        Point = 0x05
+        Point = 0x05,
+        Curve = 0x06
     }
 
 

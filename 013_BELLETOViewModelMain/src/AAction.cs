@@ -79,7 +79,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                return _entityOper ?? (_entityOper = new EntityOperator(EntityTypes.Entity_Encoder, ActionParamInit));
+                return _entityOper ?? (_entityOper = new EntityOperator(EntityTypes.Encoder, ActionParamInit));
             }
         }
         public MAAction ActionItem
@@ -121,7 +121,7 @@ namespace BELLETO.ViewModel.Main
             newVMAction.ObjectNotified += EditObjectNotified;
             newVMAction.ParentObject = ParentObject;
             String groupName = ResourceCom.GetString(_actionItem.ActionType.ToString());
-            if (newVMAction.ActionItem.ActionType == ActionTypes.OpenByTVWall)
+            if (newVMAction.ActionItem.ActionType == ActionTypes.MEAOpenByTVWall)
             {
                 EAOpenByTVWall eaOpenByTVWall = (EAOpenByTVWall)newVMAction;
                 eaOpenByTVWall.InitTVWallData();
@@ -222,7 +222,7 @@ namespace BELLETO.ViewModel.Main
             Entity entity = _entityOper.CurrentObject as Entity;
             if (_actionItem.IsNeedParam)  //必要参数过滤
             {
-                if (entity == null || entity.EntityType != EntityTypes.Entity_Encoder)
+                if (entity == null || entity.EntityType != EntityTypes.Encoder)
                 {
                     String head = isPre ? String.Format("【{0}】", ControlName) : "";
                     String msg = String.Format("{0}{1}!", head, "请选择摄像头");
@@ -263,7 +263,7 @@ namespace BELLETO.ViewModel.Main
                     };
                     if (entity.IsGroupNode)
                     {
-                        entityData.EntityObjectType = EntityDataTypes.Group;
+                        entityData.EntityObjectType = EntityDataTypes.Other;
                     }
                     _actionItem.EntityDataList.Add(entityData);
                 }
@@ -276,7 +276,7 @@ namespace BELLETO.ViewModel.Main
                 return;
             }
             Entity entity = _entityOper.CurrentObject as Entity;
-            if (entity != null && entity.EntityType == EntityTypes.Entity_Encoder)
+            if (entity != null && entity.EntityType == EntityTypes.Encoder)
             {
                 _actionItem.EntityDataList.Clear();
                 MEntityData entityData = new MEntityData

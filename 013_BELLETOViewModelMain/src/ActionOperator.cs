@@ -128,14 +128,14 @@ namespace BELLETO.ViewModel.Main
         private bool ValidateRoot(ActionTypes type)
         {
             bool retValue = false;
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.Actor) retValue = true;//是否拥有实时浏览限制
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.Alarm) retValue = true;
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.Camera) retValue = true;
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.EMap) retValue = true;
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.TourPlan) retValue = true;
-            if (!GlobalBinding.Instance.AccessOper.IsPTZPreset && type == ActionTypes.Preset) retValue = true;//是否拥有预置位限制
-            if (!GlobalBinding.Instance.AccessOper.IsPlayRecord && type == ActionTypes.VideoPlay) retValue = true;
-            if (!GlobalBinding.Instance.AccessOper.IsClientRecord && type == ActionTypes.VideoPlay) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.MEAOpenByWin) retValue = true;//是否拥有实时浏览限制
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.MEAWinHighlight) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.MEACapture) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.MEAEntityShine) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime && type == ActionTypes.MEAOpenByTVWall) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsPTZPreset && type == ActionTypes.MEAPTZPreset) retValue = true;//是否拥有预置位限制
+            if (!GlobalBinding.Instance.AccessOper.IsPlayRecord && type == ActionTypes.MEAClientRecord) retValue = true;
+            if (!GlobalBinding.Instance.AccessOper.IsClientRecord && type == ActionTypes.MEAClientRecord) retValue = true;
             return retValue;
         }
         #endregion

@@ -25,11 +25,11 @@ namespace BELLETO.ViewModel.Main
             var newArcGISLayer = new MArcGISLayer();
             switch ((ArcGISLayerTypes)param)
             {
-                case ArcGISLayerTypes.ArcGISTiledMapServiceLayer:
+                case ArcGISLayerTypes.Tiled:
                     newArcGISLayer.Name = ConfigHepler.GetFreeName(_gisMapSource.ArcGISLayerList, "缓存地图服务");
                     newArcGISLayer.ObjName = ConfigHepler.GetFreeObjName(_gisMapSource.ArcGISLayerList, "Tiled");
                     break;
-                case ArcGISLayerTypes.ArcGISDynamicMapServiceLayer:
+                case ArcGISLayerTypes.Dynamic:
                     newArcGISLayer.Name = ConfigHepler.GetFreeName(_gisMapSource.ArcGISLayerList, "动态地图服务");
                     newArcGISLayer.ObjName = ConfigHepler.GetFreeObjName(_gisMapSource.ArcGISLayerList, "Dynamic");
                     break;

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using BELLETO.Model.Common;
 using BELLETO.ViewModel.Base;
 
 namespace BELLETO.ViewModel.Main

@@ -260,7 +260,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         break;
                     }
-                    _ptzCtrl.PTZPresetSet(PTZPresetTypes.CRUISEGO,
+                    _ptzCtrl.PTZPresetSet(PTZPresetTypes.GOTO_PRESET,
                                           ((CruiseData) CurrentObject).LoucsCollection[i].PreIndex);
                     Thread.Sleep(((CruiseData)CurrentObject).LoucsCollection[i].TimeSpan * 1000);
                 }

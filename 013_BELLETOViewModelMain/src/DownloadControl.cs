@@ -65,7 +65,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                if (DownloadStatusType == DownloadStatusTypes.DownloadFinished)
+                if (DownloadStatusType == DownloadStatusTypes.Completed)
                 {
                     if (!File.Exists(_downloadRecordItem.FilePath))
                         _downLoadFileState = "已删除";
@@ -155,15 +155,15 @@ namespace BELLETO.ViewModel.Main
             {
                 switch (DownloadStatusType)
                 {
-                    case DownloadStatusTypes.WaitingDownload:
+                    case DownloadStatusTypes.Waiting:
                         return "等待下载";
                     case DownloadStatusTypes.Downloading:
                         return "下载中";
-                    case DownloadStatusTypes.DownloadWrong:
+                    case DownloadStatusTypes.Error:
                         return "下载异常";
-                    case DownloadStatusTypes.DownloadCanceled:
+                    case DownloadStatusTypes.Cancle:
                         return "下载取消";
-                    case DownloadStatusTypes.DownloadFinished:
+                    case DownloadStatusTypes.Completed:
                         return "下载完成";
                     default:
                         return "";
@@ -228,7 +228,7 @@ namespace BELLETO.ViewModel.Main
             }
             else if (dlCtrl.IsStartDownloading)//下载中的任务
             {
-                DownloadStatusType = DownloadStatusTypes.WaitingDownload;
+                DownloadStatusType = DownloadStatusTypes.Waiting;
             }
 
         }
@@ -251,7 +251,7 @@ namespace BELLETO.ViewModel.Main
             if (DownloadStatusType == DownloadStatusTypes.Downloading)
                 OnDownloaded(isProceed, "ExCancleDownloadCmd");
 
-            DownloadStatusType = DownloadStatusTypes.DownloadCanceled;
+            DownloadStatusType = DownloadStatusTypes.Cancle;
         }
 
         /// <summary>
@@ -396,7 +396,7 @@ namespace BELLETO.ViewModel.Main
                             };
 
                         string jsonStr = SerializeCom.JsonSerialize(MInsertLogInfo, typeof(MAInsertServerOperatorLogInfo));
-                        bool resultBool = GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.GPSDownLoadRecord, jsonStr);
+                        bool resultBool = GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, jsonStr);
                         
                         //录播放信息
                         _streamInfoCtrl.StopTimer();
@@ -422,11 +422,11 @@ namespace BELLETO.ViewModel.Main
                             {
                                 if (methodName == "ExCancleDownloadCmd")
                                 {
-                                    DownloadStatusType = DownloadStatusTypes.DownloadCanceled;
+                                    DownloadStatusType = DownloadStatusTypes.Cancle;
                                 }
                                 else
                                 {
-                                    DownloadStatusType = DownloadStatusTypes.DownloadFinished;
+                                    DownloadStatusType = DownloadStatusTypes.Completed;
 
                                     AddLocalRecord();
 
@@ -434,7 +434,7 @@ namespace BELLETO.ViewModel.Main
                             }
                             else
                             {
-                                DownloadStatusType = DownloadStatusTypes.DownloadFinished;
+                                DownloadStatusType = DownloadStatusTypes.Completed;
                             }
                         }
                         else
@@ -442,7 +442,7 @@ namespace BELLETO.ViewModel.Main
 
                             AddLocalRecord();
 
-                            DownloadStatusType = DownloadStatusTypes.DownloadFinished;
+                            DownloadStatusType = DownloadStatusTypes.Completed;
                         }
                         if (!GlobalBinding.Instance.BindingInstance.SysConfigOper.DownloadOper.IsWinShow)
                         {
@@ -520,7 +520,7 @@ namespace BELLETO.ViewModel.Main
                         _downloadRecordCtrl.IsErrorStop = false;
                         _downloadRecordCtrl.StopRecord();
                         _streamInfoCtrl.StopTimer();
-                        DownloadStatusType = DownloadStatusTypes.DownloadCanceled;
+                        DownloadStatusType = DownloadStatusTypes.Cancle;
                         _playTimer.Abort();
                         var p = this.ParentObject as DownloadOperator;
                         p.DownloadCompleteAndGotoNext(this);
@@ -677,7 +677,7 @@ namespace BELLETO.ViewModel.Main
         public void StartDownload()
         {
             var dlCtrl = this.ParentObject as DownloadOperator;
-            if (null != _downloadRecordCtrl && DownloadStatusType == DownloadStatusTypes.DownloadCanceled)
+            if (null != _downloadRecordCtrl && DownloadStatusType == DownloadStatusTypes.Cancle)
             {
                 if (_downloadRecordCtrl.ContinueDownload(_serverRecordA.RelationEncoder, _downloadRecordItem.LevelID))
                 {
@@ -688,7 +688,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    DownloadStatusType = DownloadStatusTypes.DownloadWrong;
+                    DownloadStatusType = DownloadStatusTypes.Error;
                     dlCtrl.DownloadCompleteAndGotoNext(this);
                 }
             }
@@ -735,7 +735,7 @@ namespace BELLETO.ViewModel.Main
                         };
 
                     string jsonStr = SerializeCom.JsonSerialize(MInsertLogInfo, typeof(MAInsertServerOperatorLogInfo));
-                    bool resultBool = GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.GPSDownLoadRecord, jsonStr);
+                    bool resultBool = GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, jsonStr);
                     //封装 StreamInfoControl
                     _streamInfoCtrl = new StreamInfoControl(_downloadRecordCtrl.StreamInfoCtrl);
                     _totalTime = new TimeSpan((long)_downloadRecordCtrl.TotalLength * 10000);

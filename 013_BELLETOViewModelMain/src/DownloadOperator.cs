@@ -145,20 +145,20 @@ namespace BELLETO.ViewModel.Main
             int index = DownloadList.IndexOf(oldDownloadControl);
             if (index < DownloadList.Count - 1)
             {
-                if (DownloadList[index + 1].DownloadStatusType == DownloadStatusTypes.Waitting)
+                if (DownloadList[index + 1].DownloadStatusType == DownloadStatusTypes.Waiting)
                 {
                     DownloadList[index + 1].StartDownload();
                 }
                 else
                 {
-                    DownloadControl control = DownloadList.Find(p => p.DownloadStatusType == DownloadStatusTypes.Waitting);
+                    DownloadControl control = DownloadList.Find(p => p.DownloadStatusType == DownloadStatusTypes.Waiting);
                     if (null != control)
                         control.StartDownload();
                 }
             }
             else
             {
-                DownloadControl control = DownloadList.Find(p => p.DownloadStatusType == DownloadStatusTypes.Waitting);
+                DownloadControl control = DownloadList.Find(p => p.DownloadStatusType == DownloadStatusTypes.Waiting);
                 if (null == control)
                 {
                     _isStartDownloading = false;
@@ -179,7 +179,7 @@ namespace BELLETO.ViewModel.Main
             _isStartDownloading = false;
             foreach (DownloadControl downloadControl in DownloadList)
             {
-                downloadControl.DownloadStatusType = DownloadStatusTypes.Canceled;
+                downloadControl.DownloadStatusType = DownloadStatusTypes.Cancle;
             }
             DownloadList.Clear();
         }
@@ -258,7 +258,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (downloadControl.DownloadStatusType == DownloadStatusTypes.Downloading ||
                     downloadControl.DownloadStatusType == DownloadStatusTypes.Completed ||
-                    downloadControl.DownloadStatusType == DownloadStatusTypes.Waitting) continue;
+                    downloadControl.DownloadStatusType == DownloadStatusTypes.Waiting) continue;
                 if (!File.Exists(downloadControl.FilePath)) continue;
                 try
                 {

@@ -132,7 +132,7 @@ namespace BELLETO.ViewModel.Main
                     Boolean isScreenSelected = false;
                     foreach (TVWallScreen screen in layout.ObjectControlS)
                     {
-                        if (screen.ScreenType == TVWallScreenTypes.Single)
+                        if (screen.ScreenType == TVWallScreenTypes.Decoder)
                         {
                             EAScreenData vmScreen = new EAScreenData
                             {
@@ -149,7 +149,7 @@ namespace BELLETO.ViewModel.Main
                                 isScreenSelected = true;
                             }
                         }
-                        else if (screen.ScreenType == TVWallScreenTypes.Multi)
+                        else if (screen.ScreenType == TVWallScreenTypes.MultiDecord)
                         {
                             foreach (VideoScreen videoScreen in screen.ObjectControlS)
                             {

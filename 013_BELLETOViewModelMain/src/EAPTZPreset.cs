@@ -30,7 +30,7 @@ namespace BELLETO.ViewModel.Main
                 base.ActionParamInit();
                 //特殊处理
                 Entity encoder = (Entity)_entityOper.CurrentObject;
-                if (encoder != null && encoder.EntityType == EntityTypes.Entity_Encoder)
+                if (encoder != null && encoder.EntityType == EntityTypes.Encoder)
                 {
                     EntityOper.CurrentObject = encoder;
                     PTZPreset newItem = (PTZPreset)encoder.EncoderCtrl.PresetInfoOper.GetObjectControl(ActionObject.PresetIndex.ToString());

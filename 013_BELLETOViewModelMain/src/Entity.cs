@@ -25,15 +25,15 @@ namespace BELLETO.ViewModel.Main
         /// <summary>
         /// _groupType:分组类型
         /// </summary>
-        const EntityTypes _groupType = EntityTypes.Domains |
-                                       EntityTypes.SubDomains |
-                                       EntityTypes.Clients |
-                                       EntityTypes.Servers;
+        const EntityTypes _groupType = EntityTypes.PVGGroup |
+                                       EntityTypes.ORGGroup |
+                                       EntityTypes.GatewayServer |
+                                       EntityTypes.Server;
         /// <summary>
         /// _filterType:过滤类型
         /// </summary>
-        const EntityTypes _filterType = EntityTypes.Domains |
-                                       EntityTypes.SubDomains;
+        const EntityTypes _filterType = EntityTypes.PVGGroup |
+                                       EntityTypes.ORGGroup;
 
         /// <summary>
         /// _entityUseType：entity使用的类型
@@ -177,7 +177,7 @@ namespace BELLETO.ViewModel.Main
             IsControlCheckedThreeStatus = true;
             HandleString = _entityItem.HandleString;
             this._controlName = _entityItem.Name;
-            if (_entityItem.EntityType == EntityTypes.Encoders && _entityItem.IsPTZ)
+            if (_entityItem.EntityType == EntityTypes.Encoder && _entityItem.IsPTZ)
                 _controlImageKey = string.Format("Entity{0}ExIcoSource", _entityItem.EntityType);
             else
                 _controlImageKey = string.Format("Entity{0}IcoSource", _entityItem.EntityType);
@@ -336,7 +336,7 @@ namespace BELLETO.ViewModel.Main
 
         public bool IsPTZControl
         {
-            get { return (IsOnLine || IsAllowOperate) && _entityItem.EntityType == EntityTypes.Encoders && _entityItem.IsPTZ; }
+            get { return (IsOnLine || IsAllowOperate) && _entityItem.EntityType == EntityTypes.Encoder && _entityItem.IsPTZ; }
         }
         /// <summary>
         /// 获取或设置entity的状态:实时视频：黄色；远程回放：绿色
@@ -575,7 +575,7 @@ namespace BELLETO.ViewModel.Main
                 _preData.Add(temp);
                 return temp;
             }
-            if (entity.EntityType == EntityTypes.Clients || entity.EntityType == EntityTypes.Servers)
+            if (entity.EntityType == EntityTypes.GatewayServer || entity.EntityType == EntityTypes.Server)
             {
                 temp = ParentOper == null ? new Entity(entity, _entityUseType, _moduleUseType) : new Entity(entity, _entityUseType, ParentOper, _moduleUseType);
                 temp.ControlVis = Visibility.Collapsed;
@@ -625,7 +625,7 @@ namespace BELLETO.ViewModel.Main
                 return temp;
             }
 
-            if (entity.EntityType == EntityTypes.Clients || entity.EntityType == EntityTypes.Servers)//客户端服务器节点可以被折叠
+            if (entity.EntityType == EntityTypes.GatewayServer || entity.EntityType == EntityTypes.Server)//客户端服务器节点可以被折叠
             {
                 temp.ControlVis = Visibility.Collapsed;
                 temp.ParentObject = this;
@@ -633,7 +633,7 @@ namespace BELLETO.ViewModel.Main
                 return temp;
             }
 
-            if (entityType == EntityTypes.Favorites)//如果是favorite类型的，则添加进去
+            if (entityType == EntityTypes.FavoritesGroup)//如果是favorite类型的，则添加进去
             {
                 SetParentVis(Visibility.Visible);
                 temp.ParentObject = this;
@@ -649,7 +649,7 @@ namespace BELLETO.ViewModel.Main
                 return temp;
             }
 
-            if (entityType == EntityTypes.Encoders && entity.EntityType == EntityTypes.Encoders)//如果是新建电视墙布局，则设置父节点的可见性
+            if (entityType == EntityTypes.Encoder && entity.EntityType == EntityTypes.Encoder)//如果是新建电视墙布局，则设置父节点的可见性
             {
                 SetParentVis(Visibility.Visible);
                 temp.ParentObject = this;
@@ -756,7 +756,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="child">待删除的节点</param>
         public void DeleteEntity(Entity child)
         {
-            if (child.EntityItem.EntityType != EntityTypes.Favorites)
+            if (child.EntityItem.EntityType != EntityTypes.FavoritesGroup)
             {
                 DeleteCameraCount();
                 ObjectControlS.Remove(child);
@@ -779,7 +779,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="child">待删除的节点</param>
         public void DeleteEntityInFavEdit(Entity child)
         {
-            if (child.EntityItem.EntityType != EntityTypes.Favorites)
+            if (child.EntityItem.EntityType != EntityTypes.FavoritesGroup)
             {
                 ObjectControlS.Remove(child);
                 _preData.Remove(child);
@@ -790,7 +790,7 @@ namespace BELLETO.ViewModel.Main
                 while (i < child.ObjectControlS.Count)
                 {
                     var sub = (Entity)child.ObjectControlS[i];
-                    if (sub.EntityItem.EntityType == EntityTypes.Favorites)
+                    if (sub.EntityItem.EntityType == EntityTypes.FavoritesGroup)
                         i++;
                     else
                         child.DeleteEntityInFavEdit(sub);
@@ -1025,7 +1025,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitGISMapExplorer()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1098,7 +1098,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitMonitorFavorites()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1113,7 +1113,7 @@ namespace BELLETO.ViewModel.Main
         }
         private void InitTVWallFavorites()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1129,7 +1129,7 @@ namespace BELLETO.ViewModel.Main
 
         private void InitGroupPlanFavorites()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1191,7 +1191,7 @@ namespace BELLETO.ViewModel.Main
                 if (!IsAllowOperate) return;
             }
 
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (FEncoderCtrl != null)
                 {
@@ -1208,7 +1208,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void MonitorFavoritesMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1285,7 +1285,7 @@ namespace BELLETO.ViewModel.Main
                 if (!IsAllowOperate) return;
             }
 
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (FEncoderCtrl != null)
                 {
@@ -1300,7 +1300,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void TVWallFavoritesMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1333,7 +1333,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitGroupPlan()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1376,7 +1376,7 @@ namespace BELLETO.ViewModel.Main
                 if (!IsAllowOperate) return;
             }
 
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 //根据当前的左键的情况进行处理
                 if (GPEncoderCtrl != null)
@@ -1392,7 +1392,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void GroupPlanMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1403,7 +1403,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void GroupPlanIsSelected()
         {
-            if ((IsOnLine || IsAllowOperate) && _isSelected && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && _isSelected && EntityType == EntityTypes.Encoder)
             {
                 var groupPlanContent = (GroupPlanManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.GroupPlanManage];
                 if (groupPlanContent == null) return;
@@ -1491,7 +1491,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitTVWallExplorer()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1537,7 +1537,7 @@ namespace BELLETO.ViewModel.Main
                 if (!IsAllowOperate) return;
             }
 
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsQueryRecord)
                     RTEncoderCtrl.ServerRecordOper.OnQueryRecordCmd();
@@ -1549,7 +1549,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void TVWallExplorerMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1562,7 +1562,7 @@ namespace BELLETO.ViewModel.Main
         {
             var tvWallManageOper = (TVWallManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.TVWallManage];
             if (tvWallManageOper == null) return;
-            if ((IsOnLine || IsAllowOperate) && _isSelected && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && _isSelected && EntityType == EntityTypes.Encoder)
                 tvWallManageOper.TVWallExplorerOper.TVWallLayoutOper.SetVideoScreenSelect(this);
         }
 
@@ -1575,7 +1575,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitTVWallExplorerLP()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1595,7 +1595,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitTVWallDecoder()
         {
-            if (EntityType == EntityTypes.Decoders)
+            if (EntityType == EntityTypes.Decoder)
             {
             }
         }
@@ -1604,7 +1604,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void TVWallDecoderMouseDBClick()
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Decoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Decoder)
             {
                 var temp = GlobalBinding.Instance.MainMenuOper[ModuleTypes.TVWallManage] as TVWallManageContent;
                 if (temp != null)
@@ -1620,7 +1620,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void TVWallDecoderMouseDown()
         {
-            if (EntityType == EntityTypes.Decoders)
+            if (EntityType == EntityTypes.Decoder)
             {
             }
         }
@@ -1630,7 +1630,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void TVWallDecoderMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Decoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Decoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1641,7 +1641,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void TVWallDecoderIsSelected()
         {
-            if (EntityType == EntityTypes.Decoders)
+            if (EntityType == EntityTypes.Decoder)
             {
             }
         }
@@ -1687,7 +1687,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitNormal()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1703,7 +1703,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitMonitor()
         {
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {
@@ -1749,7 +1749,7 @@ namespace BELLETO.ViewModel.Main
                 if (!IsAllowOperate) return;
             }
 
-            if (EntityType == EntityTypes.Encoders)
+            if (EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsQueryRecord)
                     RTEncoderCtrl.ServerRecordOper.OnQueryRecordCmd();
@@ -1761,7 +1761,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="param"></param>
         private void MonitorMouseDrag(object param)
         {
-            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoders)
+            if ((IsOnLine || IsAllowOperate) && EntityType == EntityTypes.Encoder)
             {
                 if (GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     DragDrop.DoDragDrop((DependencyObject)param, this, DragDropEffects.All);
@@ -1788,7 +1788,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void InitMonitorLP()
         {
-            if (_entityItem.EntityType == EntityTypes.Encoders)
+            if (_entityItem.EntityType == EntityTypes.Encoder)
             {
                 if (_encoderCtrl == null)
                 {

@@ -33,11 +33,11 @@ namespace BELLETO.ViewModel.Main
             _linkRuleItem = linkRule;
             HandleString = _eventItem.EventName;
             _eventLinkItem = new MEventLink(_eventItem.EventName, _eventItem.TypeValue);
-            if (_eventItem.ParamEntityType != EntityTypes.None)
+            if (_eventItem.ParamEntityType != EntityTypes.Empty)
                 _eventLinkItem.IsNeedParam = true;
             if (_eventItem.ParamEntityType == EntityTypes.Encoder)
                 _eventLinkItem.IsEncoderParam = true;
-            if (_eventItem.ParamEntityType == EntityTypes.None)
+            if (_eventItem.ParamEntityType == EntityTypes.Empty)
                 _eventLinkItem.IsAllEntity = false;
 
 
@@ -223,7 +223,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     var curObj = new MEntityData { ObjName = curEntity.EntityItem.ObjName };
                     if (curEntity.IsGroupNode)
-                        curObj.EntityObjectType = EntityDataTypes.Group;
+                        curObj.EntityObjectType = EntityDataTypes.Other;
                     _eventLinkItem.EntityDataList.Add(curObj);
                 }
             }

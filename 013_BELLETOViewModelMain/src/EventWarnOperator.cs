@@ -337,7 +337,7 @@ namespace  BELLETO.ViewModel.Main
                 EntityData = new MEntityData
                 {
                     EntityName = mEntity.Name,
-                    EntityObjectType = EntityDataTypes.Channel,
+                    EntityObjectType = EntityDataTypes.Encoder,
                     IsPTZ = mEntity.IsPTZ,
                     Name = mEntity.Name,
                     ObjName = mEntity.ObjName,

@@ -142,7 +142,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     foreach (AVideoWin videoWin in UseVideoWinOper.ObjectControlS)
                     {
-                        if ((videoWin.VideoWinUseType == VideoWinUseTypes.AloneVideo || 
+                        if ((videoWin.VideoWinUseType == VideoWinUseTypes.Empty || 
                             videoWin.VideoWinUseType == VideoWinUseTypes.LoopTest) &&
                             videoWin.HostVis == Visibility.Visible)
                             VideoWinList.Add(videoWin);

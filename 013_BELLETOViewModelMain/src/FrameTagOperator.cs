@@ -158,7 +158,7 @@ namespace BELLETO.ViewModel.Main
                 if (_encoderOper == null)
                 {
                     _allEntitySelect = new ButtonControlData { ControlName = "全部" };
-                    _encoderOper = new EntityOperator(_allEntitySelect, EntityTypes.ENT_TYPE_VIDEO_CHANNEL);
+                    _encoderOper = new EntityOperator(_allEntitySelect, EntityTypes.Encoder);
                 }
 
                 return _encoderOper;
@@ -536,7 +536,7 @@ namespace BELLETO.ViewModel.Main
             if (!ReferenceEquals(_encoderOper.CurrentObject, _allEntitySelect))
             {
                 var curEncoder = (Entity)_encoderOper.CurrentObject;
-                if (curEncoder.EntityType != EntityTypes.ENT_TYPE_VIDEO_CHANNEL)
+                if (curEncoder.EntityType != EntityTypes.Encoder)
                 {
                     MessageBox.Show("请选择摄像机通道！");
                     return;

@@ -6,7 +6,7 @@ namespace BELLETO.ViewModel.Main
 {
     public class GISMapConfigOperator : OperatorControl
     {
-        private const EntityTypes _entityType = EntityTypes.GISMapConfigEntity;
+        private const EntityTypes _entityType = EntityTypes.Encoder;
         private readonly MGISMapAssist _gisMapA;
         private GISMapSourceOperator _gisMapSourceOper;
         private GISMapDataGroupOperator _gisMapDataGroupOper;

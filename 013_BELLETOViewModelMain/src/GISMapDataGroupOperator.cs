@@ -272,10 +272,10 @@ namespace BELLETO.ViewModel.Main
         {
             try
             {
-                using (IWorkbook workbook = new HSSFWorkbook(excelStream))
+                IWorkbook workbook = new HSSFWorkbook(excelStream);
                 {
                     //只有一个sheet
-                    using (var sheet = workbook.GetSheetAt(0))
+                    var sheet = workbook.GetSheetAt(0);
                     {
                         var dt = new DataTable(); //生成空的DataTable
                         var headerRow = sheet.GetRow(0);

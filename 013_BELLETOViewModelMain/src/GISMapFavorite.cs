@@ -26,7 +26,7 @@ namespace BELLETO.ViewModel.Main
         {
             switch (_gisMapFavoriteItem.FavoriteType)
             {
-                case MGISMapFavoriteTypes.Extent:
+                case MGISMapFavoriteTypes.Area:
                     ControlToolTip = string.Format("范围：({0},{1}) ({2},{3})", _gisMapFavoriteItem.Extent.Left,
                         _gisMapFavoriteItem.Extent.Top,
                         _gisMapFavoriteItem.Extent.Right, _gisMapFavoriteItem.Extent.Bottom);
@@ -60,7 +60,7 @@ namespace BELLETO.ViewModel.Main
             GISMapFavoriteOperator gisMapFavoriteOper = (GISMapFavoriteOperator)ParentObject;
             switch (_gisMapFavoriteItem.FavoriteType)
             {
-                case MGISMapFavoriteTypes.Extent:
+                case MGISMapFavoriteTypes.Area:
                     MapPoint mapPointLT = new MapPoint(_gisMapFavoriteItem.Extent.Left, _gisMapFavoriteItem.Extent.Top);
                     MapPoint mapPointRB = new MapPoint(_gisMapFavoriteItem.Extent.Right,
                         _gisMapFavoriteItem.Extent.Bottom);

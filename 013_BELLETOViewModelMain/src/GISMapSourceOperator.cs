@@ -169,7 +169,7 @@ namespace BELLETO.ViewModel.Main
             }
             else
             {
-                if (this._gisMapSource.SourceType == GISMapSourceTypes.Custom)
+                if (this._gisMapSource.SourceType == GISMapSourceTypes.ArcGIS)
                 {
                     foreach (var item in this._gisMapSource.ArcGISLayerList)
                     {

@@ -487,7 +487,7 @@ namespace BELLETO.ViewModel.Main
             bool isLogin = GlobalBinding.Instance.LoginInfo != null &&
                            GlobalBinding.Instance.LoginInfo.IsLoginORG;
             GlobalSDKData.EntityA.InitEntitys(isLogin ? 
-                EntityTreeTypes.Org : EntityTreeTypes.Video);
+                EntityTreeTypes.ORG : EntityTreeTypes.PVG);
             if (ct.IsCancellationRequested)
             {
                 ct.ThrowIfCancellationRequested();
@@ -522,7 +522,7 @@ namespace BELLETO.ViewModel.Main
                                 ct.ThrowIfCancellationRequested();
                                 return;
                             }
-                            PinYinCom.GetPinYin(entity.Name, ref pinYin, ref pinYinFirst);
+                            PinYinCom.GetPinYin(entity.Name, out pinYin, out pinYinFirst);
 
                             entity.PinYin = pinYin;
                             entity.PinYinFirst = pinYinFirst;

@@ -59,7 +59,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var mGroup in _groupA.GroupList)
                 {
                     var mg = (MGroup)mGroup;
-                    if (_currentPlanType == PlanTypes.Browse)
+                    if (_currentPlanType == PlanTypes.VideoWin)
                     {
                         ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, new GroupVideoWinOperator(mg)) { ParentObject = this });
                     }
@@ -87,7 +87,7 @@ namespace BELLETO.ViewModel.Main
             foreach (var mGroup in _groupA.GroupList)
             {
                 var mg = (MGroup)mGroup;
-                if (_currentPlanType == PlanTypes.Browse)
+                if (_currentPlanType == PlanTypes.VideoWin)
                 {
                     ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, (VMPlan)ParentObject) { ParentObject = this });
                 }
@@ -154,7 +154,7 @@ namespace BELLETO.ViewModel.Main
             get
             {
                 return _entityOper ??
-                       (_entityOper = new EntityOperator(EntityTypes.GroupPlan, "GroupPlan"));
+                       (_entityOper = new EntityOperator(EntityTypes.Encoder, "GroupPlan"));
             }
         }
     }

@@ -40,7 +40,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if(_groupOper == null)
                 {
-                    _groupOper= new GroupOperator(_groupA, PlanTypes.Auto)
+                    _groupOper= new GroupOperator(_groupA, PlanTypes.VideoWin)
                     {
                         ParentObject = this,
                     };

@@ -461,7 +461,7 @@ namespace BELLETO.ViewModel.Main
             {
                 var tempStatus = _actionOper.LinkRuleItem.ActionList.Exists(delegate(MAAction action)
                 {
-                    return action.ActionType == ActionTypes.PTZ;
+                    return action.ActionType == ActionTypes.MEAPTZPreset;
                 });
                 if (tempStatus)
                 {
@@ -482,7 +482,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var encoder in GlobalSDKData.EntityA.EncoderList)
                 {
                     if (encoder.EntityType == EntityTypes.Encoder ||
-                        encoder.EntityType == EntityTypes.EncoderNvr)
+                        encoder.EntityType == EntityTypes.Device)
                     {
                         var entity = new MEntityData { ObjName = encoder.ObjName };
                         tempentitylist.Add(entity);

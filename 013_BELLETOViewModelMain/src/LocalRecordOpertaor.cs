@@ -72,9 +72,9 @@ namespace BELLETO.ViewModel.Main
         {
             lock (_objLock)
             {
-                if (!string.IsNullOrEmpty(_downloadPath) && Directory.Exists(_downloadPath)) GetFoldAll(_downloadPath, LocalRecordTypes.服务器下载);
-                if (!string.IsNullOrEmpty(_localrecordPath) && Directory.Exists(_localrecordPath)) GetFoldAll(_localrecordPath, LocalRecordTypes.本地录像);
-                if (!string.IsNullOrEmpty(_eventRecordPath) && Directory.Exists(_eventRecordPath)) GetFoldAll(_eventRecordPath, LocalRecordTypes.报警录像);
+                if (!string.IsNullOrEmpty(_downloadPath) && Directory.Exists(_downloadPath)) GetFoldAll(_downloadPath, LocalRecordTypes.Download);
+                if (!string.IsNullOrEmpty(_localrecordPath) && Directory.Exists(_localrecordPath)) GetFoldAll(_localrecordPath, LocalRecordTypes.Client);
+                if (!string.IsNullOrEmpty(_eventRecordPath) && Directory.Exists(_eventRecordPath)) GetFoldAll(_eventRecordPath, LocalRecordTypes.Event);
                 _localRecordA.SaveData();
 
                 base.InitData();
@@ -99,7 +99,7 @@ namespace BELLETO.ViewModel.Main
                     localrecord = new LocalRecord(mlocalrecord, _moduleUseType)
                     {
                         ParentObject = this,
-                        ControlVis = (_localRecordShowType == LocalRecordTypes.所有 || localRecordType == _localRecordShowType ? Visibility.Visible : Visibility.Collapsed)
+                        ControlVis = (_localRecordShowType == LocalRecordTypes.Empty || localRecordType == _localRecordShowType ? Visibility.Visible : Visibility.Collapsed)
                     };
                     Application.Current.Dispatcher.Invoke(new Action<object>(AddLocalObjectS), localrecord);
                 }
@@ -130,7 +130,7 @@ namespace BELLETO.ViewModel.Main
         {
             foreach (LocalRecord local in ObjectControlS)
             {
-                if (_localRecordShowType == LocalRecordTypes.所有 || local.LocalRecordType == _localRecordShowType) local.ControlVis = Visibility.Visible;
+                if (_localRecordShowType == LocalRecordTypes.Empty || local.LocalRecordType == _localRecordShowType) local.ControlVis = Visibility.Visible;
                 else local.ControlVis = Visibility.Collapsed;
             }
         }
@@ -178,7 +178,7 @@ namespace BELLETO.ViewModel.Main
             var localRecords = ObjectControlS.Cast<LocalRecord>().ToList();
             foreach (var localRecord in localRecords)
             {
-                if (localRecord.LocalRecordType == LocalRecordTypes.外部添加)
+                if (localRecord.LocalRecordType == LocalRecordTypes.Added)
                 {//外部添加文件检测文件是否存在
                     if (!File.Exists(localRecord.LocalRecordItem.FilePath))
                         localRecord.ErrorMsg = "无效";
@@ -215,19 +215,19 @@ namespace BELLETO.ViewModel.Main
         {
             if (Path.GetDirectoryName(filepath) == _downloadPath)
             {
-                AddRecordToList(filepath, LocalRecordTypes.服务器下载, entityName);
+                AddRecordToList(filepath, LocalRecordTypes.Download, entityName);
             }
             else if (Path.GetDirectoryName(filepath) == _localrecordPath)
             {
-                AddRecordToList(filepath, LocalRecordTypes.本地录像, entityName);
+                AddRecordToList(filepath, LocalRecordTypes.Client, entityName);
             }
             else if (Path.GetDirectoryName(filepath) == _eventRecordPath)
             {
-                AddRecordToList(filepath, LocalRecordTypes.报警录像, entityName);
+                AddRecordToList(filepath, LocalRecordTypes.Event, entityName);
             }
             else
             {
-                AddRecordToList(filepath, LocalRecordTypes.外部添加, entityName);
+                AddRecordToList(filepath, LocalRecordTypes.Added, entityName);
             }
         }
         private void AddRecordToList(string filepath, LocalRecordTypes localRecordState, string parentEntityName = "")

@@ -158,7 +158,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                return _deviceSearchCtl ?? (_deviceSearchCtl = new DeviceSearchControl(DeviceTypes.ServerDevice));
+                return _deviceSearchCtl ?? (_deviceSearchCtl = new DeviceSearchControl(DeviceTypes.PVG));
             }
             set
             {
@@ -429,7 +429,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    fingerOper.SetLED(FingerColor.green, true);
+                    fingerOper.SetLED(FingerColor.COLOR_GREEN, true);
                 }
             }
         }

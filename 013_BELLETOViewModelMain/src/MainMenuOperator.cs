@@ -117,7 +117,7 @@ namespace BELLETO.ViewModel.Main
         {
             var isLocalORG = GlobalBinding.Instance.LoginInfo?.IsLoginORG ?? false;
 
-            GlobalSDKData.EntityA.InitEntitys(isLocalORG ? EntityTreeTypes.Local : EntityTreeTypes.Remote);
+            GlobalSDKData.EntityA.InitEntitys(isLocalORG ? EntityTreeTypes.ORG : EntityTreeTypes.PVG);
 
             GlobalVMData.IsInitEntity = true;
 

@@ -269,7 +269,7 @@ namespace BELLETO.ViewModel.Main
                         client = GlobalVMData.LocalIPAddress
                     };
                     var logInfoJson = SerializeCom.JsonSerialize(logInfo, typeof(MAInsertServerOperatorLogInfo));
-                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.CustomOperator, logInfoJson);
+                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, logInfoJson);
                 }
             }
         }

@@ -77,7 +77,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         public EntityOperator EncoderOper
         {
-            get { return _encoderOper ?? (_encoderOper = new EntityOperator(EntityTypes.TVW, "Monitor")); }
+            get { return _encoderOper ?? (_encoderOper = new EntityOperator(EntityTypes.Encoder, "Monitor")); }
             set
             {
                 _encoderOper = value;
@@ -104,7 +104,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         public EntityOperator LPEncoderOper
         {
-            get { return _lpEncoderOper ?? (_lpEncoderOper = new EntityOperator(EntityTypes.TVW, "MonitorLP")); }
+            get { return _lpEncoderOper ?? (_lpEncoderOper = new EntityOperator(EntityTypes.Encoder, "MonitorLP")); }
             set
             {
                 _lpEncoderOper = value;

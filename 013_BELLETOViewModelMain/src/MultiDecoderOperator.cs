@@ -53,7 +53,7 @@ namespace BELLETO.ViewModel.Main
         protected void ExControlCommand()
         {
             //搜索解码器
-            var devSearchCtl = new DeviceSearchControl(BELLETO.Model.ISDK.DeviceTypes.MultiDecoder);
+            var devSearchCtl = new DeviceSearchControl(BELLETO.Model.ISDK.DeviceTypes.MD);
             var win = new WindowData
             {
                 WinName = "万解设备搜索",
@@ -103,7 +103,7 @@ namespace BELLETO.ViewModel.Main
                 RefStr = "MultiDecoderConfigCtl",
                 DataContext = md
             };
-            Event.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(win);
+            GlobalManager.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(win);
             if (md.IsConfigSucceed)
                 CurrentObject = md;
         }
@@ -123,7 +123,7 @@ namespace BELLETO.ViewModel.Main
                     RefStr = "MultiDecoderConfigCtl",
                     DataContext = md
                 };
-                Event.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(win);
+                GlobalManager.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(win);
             }
         }
 

@@ -97,15 +97,15 @@ namespace BELLETO.ViewModel.Main
             get
             {
                 if ((_osdUseType & OSDUseTypes.MarkLine) == OSDUseTypes.MarkLine)
-                    _drawOSDType = OSDTypes.MOSDLine;
+                    _drawOSDType = OSDTypes.Line;
                 else if ((_osdUseType & (OSDUseTypes.DigitalRect | OSDUseTypes.PTZ3DRect|OSDUseTypes.MarkRect)) != 0)
-                    _drawOSDType = OSDTypes.MIRectBase;
+                    _drawOSDType = OSDTypes.Rect;
                 else if ((_osdUseType & OSDUseTypes.MarkRound) == OSDUseTypes.MarkRound)
-                    _drawOSDType = OSDTypes.MOSDRound;
+                    _drawOSDType = OSDTypes.Round;
                 else if ((_osdUseType & OSDUseTypes.MarkText) == OSDUseTypes.MarkText)
-                    _drawOSDType = OSDTypes.MOSDText;
+                    _drawOSDType = OSDTypes.Text;
                 else if ((_osdUseType & OSDUseTypes.InterestPoint) == OSDUseTypes.InterestPoint)
-                    _drawOSDType = OSDTypes.MOSDPoint;
+                    _drawOSDType = OSDTypes.Point;
                 return _drawOSDType;
             }
         }
@@ -148,16 +148,16 @@ namespace BELLETO.ViewModel.Main
             OSDTypes type = _drawOSDType;
             switch(_drawOSDType)
             {
-                case OSDTypes.MOSDLine:
+                case OSDTypes.Line:
                     osdObject = GetOSDLineByPoint(drawPoints, sourceRect);
                     break;
-                case OSDTypes.MIRectBase:
+                case OSDTypes.Rect:
                     osdObject = GetOSDRectByRect(destRect, sourceRect);
                     break;
-                case OSDTypes.MOSDRound:
+                case OSDTypes.Round:
                     break;
-                case OSDTypes.MOSDText:
-                    type = OSDTypes.MIRectBase;
+                case OSDTypes.Text:
+                    type = OSDTypes.Rect;
                     osdObject = GetOSDRectByRect(destRect, sourceRect);
                     break;
             }
@@ -193,7 +193,7 @@ namespace BELLETO.ViewModel.Main
             };
             switch (_drawOSDType)
             {
-                case OSDTypes.MOSDLine:
+                case OSDTypes.Line:
                     if (Math.Abs(destRect.Height - 0) < double.Epsilon || Math.Abs(destRect.Width - 0) < double.Epsilon) return;
                     MOSDLine osdLine = GetOSDLineByPoint(drawPoints, sourceRect);
                     isdkData.OSDObj = osdLine;
@@ -206,7 +206,7 @@ namespace BELLETO.ViewModel.Main
                             break;
                     }
                     break;
-                case OSDTypes.MIRectBase:
+                case OSDTypes.Rect:
                     MOSDRect osdRect = GetOSDRectByRect(destRect, sourceRect);
                     isdkData.OSDObj = osdRect;
                     switch (_osdUseType)
@@ -239,9 +239,9 @@ namespace BELLETO.ViewModel.Main
                             break;
                     }
                     break;
-                case OSDTypes.MOSDRound:
+                case OSDTypes.Round:
                     break;
-                case OSDTypes.MOSDText:
+                case OSDTypes.Text:
                     if (Math.Abs(destRect.Height - 0) < double.Epsilon || Math.Abs(destRect.Width - 0) < double.Epsilon) return;
                     OSDTextMark osdText = new OSDTextMark(isdkData);
                     WindowData wData = new WindowData
@@ -259,7 +259,7 @@ namespace BELLETO.ViewModel.Main
                         VideoMark.OnDrawComplate(isdkData);
                     }
                     break;
-                case OSDTypes.MOSDPoint:
+                case OSDTypes.Point:
                     string clickPoint = destRect.X + "," + destRect.Y;
                     _relationVideoWin.VideoPlayCtrl.RelationEncoder.EncoderCtrl.PTZControl.PTZControlByPoint(clickPoint);
                     break;

@@ -38,7 +38,7 @@ namespace BELLETO.ViewModel.Main
             set
             {
                 _isLeft = value;
-                _osdText.AlignType = _isLeft ? OSDTextAlignTypes.LeftBottom : OSDTextAlignTypes.RightTop;
+                _osdText.AlignType = _isLeft ? OSDTextAlignTypes.Left : OSDTextAlignTypes.Right;
 
                 double x, y;
                 if (_isLeft)

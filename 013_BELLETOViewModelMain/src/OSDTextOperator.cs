@@ -189,12 +189,12 @@ namespace BELLETO.ViewModel.Main
         private MOSDText ConventOSDText(OSDText osdTextInfo)
         {
             MOSDText osdText = new MOSDText();
-            if (osdTextInfo.AlignType == OSDTextDataAlignTypes.AlignLeft)
+            if (osdTextInfo.AlignType == OSDTextDataAlignTypes.Left)
                 osdText.PointX = osdTextInfo.MOSDTextInfoItem.PointX;
-            else if (osdTextInfo.AlignType == OSDTextDataAlignTypes.AlignRight)
+            else if (osdTextInfo.AlignType == OSDTextDataAlignTypes.Right)
                 osdText.PointX = osdTextInfo.MOSDTextInfoItem.EndPointX;
             osdText.PointY = osdTextInfo.MOSDTextInfoItem.PointY;
-            osdText.AlignType = (OSDAlignTypes)((int)osdTextInfo.AlignType);
+            osdText.AlignType = (OSDTextAlignTypes)((int)osdTextInfo.AlignType);
             return osdText;
         }
 

@@ -109,7 +109,7 @@ namespace BELLETO.ViewModel.Main
         {
             if ((int)sender < 0)
             {
-                if (!_ptzCtrl.PTZAdjustSet(PTZControlTypes.Zoom, true))
+                if (!_ptzCtrl.PTZAdjustSet(PTZControlTypes.ZOOM_OUT, true))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
                     return;
@@ -117,12 +117,12 @@ namespace BELLETO.ViewModel.Main
 
                 //此处要注意进入不同界面不同处理方法
                 Thread.Sleep(500);
-                _ptzCtrl.PTZAdjustSet(PTZControlTypes.Zoom, false);
+                _ptzCtrl.PTZAdjustSet(PTZControlTypes.ZOOM_OUT, false);
 
             }
             else
             {
-                if (!_ptzCtrl.PTZAdjustSet(PTZControlTypes.Focus, true))
+                if (!_ptzCtrl.PTZAdjustSet(PTZControlTypes.ZOOM_IN, true))
                 {
                     Xceed.Wpf.Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
                     return;
@@ -130,7 +130,7 @@ namespace BELLETO.ViewModel.Main
 
                 //此处要注意进入不同界面不同处理方法
                 Thread.Sleep(500);
-                _ptzCtrl.PTZAdjustSet(PTZControlTypes.Focus, false);
+                _ptzCtrl.PTZAdjustSet(PTZControlTypes.ZOOM_IN, false);
             }
         }
 
@@ -143,13 +143,13 @@ namespace BELLETO.ViewModel.Main
         /// <param name="osdRect">当前点位的坐标</param>
         public void PTZControlBy3D(bool isZoomIn, MOSDRect osdRect)
         {
-            if (!_ptzCtrl.PTZ3DSet(isZoomIn ? PTZ3DTypes.ZoomIn : PTZ3DTypes.ZoomOut, osdRect))
+            if (!_ptzCtrl.PTZ3DSet(isZoomIn ? PTZ3DTypes.PTZZoom : PTZ3DTypes.PTZOut, osdRect))
                 Xceed.Wpf.Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
         }
 
         public void PTZControlBy3D(MOSDRect osdRect)
         {
-            if (!_ptzCtrl.PTZ3DSet(PTZ3DTypes.Point, osdRect))
+            if (!_ptzCtrl.PTZ3DSet(PTZ3DTypes.PTZZoom, osdRect))
                 Xceed.Wpf.Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
         }
 

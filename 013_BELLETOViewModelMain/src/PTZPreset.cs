@@ -136,9 +136,9 @@ namespace BELLETO.ViewModel.Main
                 client = GlobalVMData.LocalIPAddress,
             };
             string jsonStr = SerializeCom.JsonSerialize(info, typeof(MAInsertServerOperatorLogInfo));
-            GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.OperatorLog, jsonStr);
+            GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, jsonStr);
 
-            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.Set, PreIndex))
+            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.SET_PRESET, PreIndex))
             {
                 Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
                 return; 
@@ -167,7 +167,7 @@ namespace BELLETO.ViewModel.Main
 
         private void ExGotoPresetCmd()
         {
-            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.Goto, _ptzPresetDataItem.PreIndex))
+            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.GOTO_PRESET, _ptzPresetDataItem.PreIndex))
                 Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
         }
         public void OnGotoPreset()
@@ -176,7 +176,7 @@ namespace BELLETO.ViewModel.Main
         }
         public void EventDoGotoPreset()
         {
-            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.Goto, _ptzPresetDataItem.PreIndex))
+            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.GOTO_PRESET, _ptzPresetDataItem.PreIndex))
             {
                 
             }

@@ -95,7 +95,7 @@ namespace BELLETO.ViewModel.Main
             var planExItemCtl = CreatorCom.CreateObject("SVCP", "BELLETO.View.Main", "GroupPlanExItemCtl") as FrameworkElement;
             if (planExItemCtl != null)
                 planExItemCtl.DataContext = plan;
-            foreach (var document in _documentOper.Documents)
+            foreach (Document document in _documentOper.Documents)
             {
                 if (document.Content.Title == plan.ControlName)
                 {
@@ -120,7 +120,7 @@ namespace BELLETO.ViewModel.Main
             var groupExItemCtl = CreatorCom.CreateObject("SVCP", "BELLETO.View.Main", "GroupPlanGroupDetialCtl") as FrameworkElement;
             if (groupExItemCtl != null)
                 groupExItemCtl.DataContext = group;
-            foreach (var document in _documentOper.Documents)
+            foreach (Document document in _documentOper.Documents)
             {
                 if (document.Content.Title == group.ControlName)
                 {

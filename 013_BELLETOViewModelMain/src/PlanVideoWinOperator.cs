@@ -36,7 +36,7 @@ namespace BELLETO.ViewModel.Main
                 o.ControlVis = Visibility.Collapsed;
             }
             _videoWinOper = new ExVideoWinOperator() { LayoutType = LayoutType, LayoutCount = (int)LayoutType };
-            if (_mPlanItem.PlanType == PlanTypes.Realtime)
+            if (_mPlanItem.PlanType == PlanTypes.VideoWin)
             {
                 for (int i = 0; i < _mPlanItem.PlanWinList.Count; i++)
                 {

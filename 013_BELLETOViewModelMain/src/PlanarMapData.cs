@@ -80,7 +80,7 @@ namespace BELLETO.ViewModel.Main
             OpacityP = 1.0;
             InitData();
 
-            if (_mapData.EntityObjectType != EntityDataTypes.EDE_ChildPanarMapItem)
+            if (_mapData.EntityObjectType != EntityDataTypes.ChildMap)
             {
                 this._relationEntity = this.GetEntity();
                 this.ControlName = Name;
@@ -106,7 +106,7 @@ namespace BELLETO.ViewModel.Main
 
             this.HandleString = GlobalSDKData.EntityA.GetHandleString(_mapData.ObjName);
 
-            if (_mapData.EntityObjectType != BELLETO.Model.Data.EntityDataTypes.EDE_ChildPanarMapItem)
+            if (_mapData.EntityObjectType != BELLETO.Model.Data.EntityDataTypes.ChildMap)
             {
                 this.OpacityP = 1.0;
 
@@ -137,11 +137,11 @@ namespace BELLETO.ViewModel.Main
             this._controlImageKey = "MapEntity" + _mapData.EntityObjectType + "IcoSource";
             switch (_mapData.EntityObjectType)
             {
-                case EntityDataTypes.EDE_Camera:
+                case EntityDataTypes.Encoder:
                     if (_mapData.IsPTZ)
                         this._controlImageKey = "MapEntity" + _mapData.EntityObjectType + "ExIcoSource";
                     break;
-                case EntityDataTypes.EDE_ChildPanarMapItem:
+                case EntityDataTypes.ChildMap:
                     _isEnabled = true;
                     break;
             }
@@ -210,10 +210,10 @@ namespace BELLETO.ViewModel.Main
                 if (lPlanarMapData != this)
                     return;
 
-                if (_mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+                if (_mapData.EntityObjectType == EntityDataTypes.ChildMap)
                     this.ContextMenuData.Add(_gotoMapMenu);
 
-                if (_mapData.EntityObjectType == EntityDataTypes.EDE_Camera
+                if (_mapData.EntityObjectType == EntityDataTypes.Encoder
                     && GlobalBinding.Instance.AccessOper.IsPlayRealTime
                     && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
                 {
@@ -231,10 +231,10 @@ namespace BELLETO.ViewModel.Main
                 {
                     if (planarMapData == this)
                     {
-                        if (_mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+                        if (_mapData.EntityObjectType == EntityDataTypes.ChildMap)
                             this.ContextMenuData.Add(_gotoMapMenu);
 
-                        if (_mapData.EntityObjectType == EntityDataTypes.EDE_Camera
+                        if (_mapData.EntityObjectType == EntityDataTypes.Encoder
                             && GlobalBinding.Instance.AccessOper.IsPlayRealTime
                             && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
                         {
@@ -250,7 +250,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     var lRelatedObjs = this.ParentObject.SelectedObjectControlS
                         .Cast<PlanarMapData>()
-                        .Where(planarMapData => planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.EDE_Camera)
+                        .Where(planarMapData => planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.Encoder)
                         .Select(planarMapData => planarMapData.RelationEntity)
                         .ToList();
 
@@ -309,7 +309,7 @@ namespace BELLETO.ViewModel.Main
             foreach (PlanarMapData planarMapData in ParentObject.SelectedObjectControlS
                 .Cast<PlanarMapData>()
                 .Where(item => item.RelationEntity != null)
-                .Where(mapdata => mapdata.RelationEntity.EntityType == EntityTypes.ET_Encoder))
+                .Where(mapdata => mapdata.RelationEntity.EntityType == EntityTypes.Encoder))
             {
                 lLpList.Add(planarMapData.RelationEntity);
                 planarMapData.RelationEntity.RelationObject = planarMapData;
@@ -337,7 +337,7 @@ namespace BELLETO.ViewModel.Main
             foreach (PlanarMapData planarMapData in ParentObject.SelectedObjectControlS
                 .Cast<PlanarMapData>()
                 .Where(item => item.RelationEntity != null)
-                .Where(mapdata => mapdata.RelationEntity.EntityType == EntityTypes.ET_Encoder))
+                .Where(mapdata => mapdata.RelationEntity.EntityType == EntityTypes.Encoder))
             {
                 planarMapData.ExDelLPCmd();
             }
@@ -378,7 +378,7 @@ namespace BELLETO.ViewModel.Main
                 if (lPlanarMapData != this)
                     return;
 
-                if (_mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+                if (_mapData.EntityObjectType == EntityDataTypes.ChildMap)
                 {
                     this.ContextMenuData.Add(_setMapSelectedMenu);
 
@@ -387,12 +387,12 @@ namespace BELLETO.ViewModel.Main
                     this.ContextMenuData.Add(_removeMenu);
                 }
 
-                if (_mapData.EntityObjectType == EntityDataTypes.EDE_Camera)
+                if (_mapData.EntityObjectType == EntityDataTypes.Encoder)
                     this.ContextMenuData.Add(_removeMenu);
             }
             else
             {
-                if (ParentObject.SelectedObjectControlS.Cast<PlanarMapData>().Where(planarMapData => this._mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem).Any(planarMapData => planarMapData == this))
+                if (ParentObject.SelectedObjectControlS.Cast<PlanarMapData>().Where(planarMapData => this._mapData.EntityObjectType == EntityDataTypes.ChildMap).Any(planarMapData => planarMapData == this))
                 {
                     this.ContextMenuData.Add(_setMapSelectedMenu);
                     this.ContextMenuData.Add(new SeparatorControlData());
@@ -418,7 +418,7 @@ namespace BELLETO.ViewModel.Main
             var lPlanarMapDatas = ((ObjectControl)_planarMapItemOper).SelectedObjectControlS.Cast<PlanarMapData>().ToList();
             foreach (var planarMapData in lPlanarMapDatas)
             {
-                if (planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+                if (planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.ChildMap)
                     this.OnDelMapItem(planarMapData);
             }
         }
@@ -479,7 +479,7 @@ namespace BELLETO.ViewModel.Main
         {
             get 
             {
-                if (_mapData.EntityObjectType != EntityDataTypes.EDE_ChildPanarMapItem
+                if (_mapData.EntityObjectType != EntityDataTypes.ChildMap
                     && this._relationEntity != null)
                     return this._relationEntity.ControlName;
 
@@ -542,7 +542,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                if (_mapData.EntityObjectType != EntityDataTypes.EDE_ChildPanarMapItem)
+                if (_mapData.EntityObjectType != EntityDataTypes.ChildMap)
                 {
                     return this._relationEntity.FullPath;
                 }
@@ -637,7 +637,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (planarMapData.RelationEntity == null) continue;
                 var lDrag = planarMapData.RelationEntity;
-                if (lDrag.EntityType != EntityTypes.ET_Encoder) continue;
+                if (lDrag.EntityType != EntityTypes.Encoder) continue;
                 lDrags.Add(planarMapData.RelationEntity);
                 planarMapData.RelationEntity.RelationObject = planarMapData;
             }
@@ -705,11 +705,11 @@ namespace BELLETO.ViewModel.Main
             if (!GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                 return;
 
-            if (_mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+            if (_mapData.EntityObjectType == EntityDataTypes.ChildMap)
             {
                 this.ExGotoPlanarmap();
             }
-            else if (_mapData.EntityObjectType == EntityDataTypes.EDE_Camera)
+            else if (_mapData.EntityObjectType == EntityDataTypes.Encoder)
             {
                 if (!_relationEntity.IsOnLine)
                 {
@@ -718,7 +718,7 @@ namespace BELLETO.ViewModel.Main
                         StatusType = StatusTypes.Msg,
                         Description = string.Format("【{0}】设备处于断线状态", this._relationEntity.FullPath)
                     };
-                    lStatusInfo.SetCurrentStatusInfo();
+                    GlobalMethod.SetCurrentStatusInfo(lStatusInfo);
 
                     if (!_relationEntity.IsAllowOperate)
                     {
@@ -761,7 +761,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (this._contentModel == ContentModels.Explorer)
                 {
-                    lEntity = new Entity(lMIEntity, EntityTypes.ET_Encoder, "");
+                    lEntity = new Entity(lMIEntity, EntityTypes.Encoder, "");
                     lEntity.EntityStateChanged += this.EntityEntityStateChanged;
                     this._controlToolTip = lEntity.HandleString;
                 }
@@ -815,7 +815,7 @@ namespace BELLETO.ViewModel.Main
             if (lOper != null)
                 lOper.planarMapItem.MapDataList.Remove(_mapData);
 
-            if (_mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem)
+            if (_mapData.EntityObjectType == EntityDataTypes.ChildMap)
             {
                 if (lManageContent != null)
                 {
@@ -858,7 +858,7 @@ namespace BELLETO.ViewModel.Main
 
             foreach (PlanarMapData planarMapData in ParentObject.ObjectControlS)
             {
-                if (planarMapData._mapData.EntityObjectType == EntityDataTypes.EDE_ChildPanarMapItem
+                if (planarMapData._mapData.EntityObjectType == EntityDataTypes.ChildMap
                     && planarMapData.IsSelected)
                 {
                     planarMapData.IsSelected = false;

@@ -95,7 +95,7 @@ namespace BELLETO.ViewModel.Main
             if (newPlanarMapData != null)
             {
                 foreach (var controlData in newPlanarMapData.PanarMapItemOper.ObjectControlS.Cast<PlanarMapData>()
-                                                                .Where(item => item.MapDataItem.EntityObjectType == EntityDataTypes.Entity))
+                                                                .Where(item => item.MapDataItem.EntityObjectType == EntityDataTypes.Encoder))
                 {
                     newPlanarMapData.PanarMapItemOper.RealTimeVideoWin.CloseVideoWin(controlData.RelationEntity);
                 }
@@ -287,9 +287,9 @@ namespace BELLETO.ViewModel.Main
             var encoder = param as Entity;
 
             if (encoder != null
-                && (encoder.EntityType == EntityTypes.Ecoder
-                || encoder.EntityType == EntityTypes.Alarmer
-                || encoder.EntityType == EntityTypes.Talker
+                && (encoder.EntityType == EntityTypes.Encoder
+                || encoder.EntityType == EntityTypes.AlarmIn
+                || encoder.EntityType == EntityTypes.AudioTalk
                 ))
             {
                 var mapItem = (PlanarMapItem)CurrentObject;

@@ -318,7 +318,7 @@ namespace BELLETO.ViewModel.Main
                     foreach (var data in vmParentMapItem.PanarMapItemOper.ObjectControlS)
                     {
                         PlanarMapData planarMapData = (PlanarMapData)data;
-                        if (planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.MapData &&
+                        if (planarMapData.MapDataItem.EntityObjectType == EntityDataTypes.ChildMap &&
                             planarMapData.MapDataItem.DataPath == vmMapItem.MPlanarMapItem.ID)
                         {
                             planarMapData.Name = vmMapItem.Name;
@@ -328,7 +328,7 @@ namespace BELLETO.ViewModel.Main
 
                     foreach (MMapData item in vmParentMapItem.PanarMapItemOper.planarMapItem.MapDataList)
                     {
-                        if (item.EntityObjectType == EntityDataTypes.MapData && item.DataPath == vmMapItem.MPlanarMapItem.ID)
+                        if (item.EntityObjectType == EntityDataTypes.ChildMap && item.DataPath == vmMapItem.MPlanarMapItem.ID)
                         {
                             item.Name = vmMapItem.Name;
                             item.ObjName = vmMapItem.MPlanarMapItem.ObjName;
@@ -347,7 +347,7 @@ namespace BELLETO.ViewModel.Main
                             foreach (var data in parentItem.PanarMapItemOper.ObjectControlS)
                             {
                                 PlanarMapData vmPlanarMapData = (PlanarMapData)data;
-                                if (vmPlanarMapData.MapDataItem.EntityObjectType == EntityDataTypes.MapData &&
+                                if (vmPlanarMapData.MapDataItem.EntityObjectType == EntityDataTypes.ChildMap &&
                                     vmPlanarMapData.MapDataItem.DataPath == item.MPlanarMapItem.ID)
                                 {
                                     vmPlanarMapData.Name = item.Name;
@@ -376,7 +376,7 @@ namespace BELLETO.ViewModel.Main
                             foreach (var planarMapData in item.PanarMapItemOper.ObjectControlS)
                             {
                                 PlanarMapData vmPlanarMapData = (PlanarMapData)planarMapData;
-                                if (vmPlanarMapData.MapDataItem.EntityObjectType == EntityDataTypes.MapData &&
+                                if (vmPlanarMapData.MapDataItem.EntityObjectType == EntityDataTypes.ChildMap &&
                                     vmPlanarMapData.MapDataItem.DataPath == item.MPlanarMapItem.ID)
                                 {
                                     vmPlanarMapData.Name = item.Name;

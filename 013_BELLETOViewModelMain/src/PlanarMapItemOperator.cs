@@ -79,7 +79,7 @@ namespace BELLETO.ViewModel.Main
                     mapData.ObjName = map.ObjName;
                     mapData.DataPath = map.ID;
                 }
-                mapData.EntityObjectType = EntityDataTypes.Planar;
+                mapData.EntityObjectType = EntityDataTypes.ChildMap;
                 mapData.Longitude = point2.X;
                 mapData.Latitude = point2.Y;
                 if (item != null)
@@ -149,7 +149,7 @@ namespace BELLETO.ViewModel.Main
                     Name = item.Name,
                     DataPath = item.ID,
                     ObjName = item.ObjName,
-                    EntityObjectType = EntityDataTypes.Planar,
+                    EntityObjectType = EntityDataTypes.ChildMap,
                     Longitude = tnt.X,
                     Latitude = tnt.Y
                 };

@@ -110,7 +110,7 @@ namespace BELLETO.ViewModel.Main
         {
             VideoWinList.Clear();
             foreach (AVideoWin videoWin in _videoWinOper.ObjectControlS.Cast<AVideoWin>().Where(
-                videoWin => (videoWin.VideoWinUseType == VideoWinUseTypes.Preview
+                videoWin => (videoWin.VideoWinUseType == VideoWinUseTypes.Empty
                              || videoWin.VideoWinUseType == VideoWinUseTypes.LoopTest)
                             && videoWin.HostVis == Visibility.Visible)) {
                VideoWinList.Add(videoWin);
@@ -170,7 +170,7 @@ namespace BELLETO.ViewModel.Main
             var entity = param as Entity;
             if (entity != null)
             {
-                return entity.EntityType == EntityTypes.Ecoder && (entity.IsOnLine || entity.IsAllowOperate)
+                return entity.EntityType == EntityTypes.Encoder && (entity.IsOnLine || entity.IsAllowOperate)
                            && !_planarMapItemCol.Contains((param as ObjectControl).RelationObject);
             }
             #endregion
@@ -197,7 +197,7 @@ namespace BELLETO.ViewModel.Main
             var entity = param as Entity;
             if (entity != null)
             {
-                if (entity.EntityType == EntityTypes.Ecoder && (entity.IsOnLine || entity.IsAllowOperate))
+                if (entity.EntityType == EntityTypes.Encoder && (entity.IsOnLine || entity.IsAllowOperate))
                 {
                     var controlData = (ControlData)(param as ObjectControl).RelationObject;
                     _planarMapItemCol.Add(controlData);

@@ -203,7 +203,7 @@ namespace BELLETO.ViewModel.Main
                         client = GlobalVMData.LocalIPAddress
                     };
                     var item = SerializeCom.JsonSerialize(temp, typeof(MAInsertServerOperatorLogInfo));
-                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.ServerOperator, item);
+                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, item);
                 }
                 else
                 {
@@ -221,7 +221,7 @@ namespace BELLETO.ViewModel.Main
                         client = GlobalVMData.LocalIPAddress
                     };
                     var item = SerializeCom.JsonSerialize(temp, typeof(MAInsertServerOperatorLogInfo));
-                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.ServerOperator, item);
+                    GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, item);
                 }
             }
             else

@@ -108,7 +108,7 @@ namespace BELLETO.ViewModel.Main
                     client = GlobalVMData.LocalIPAddress
                 };
                 string jsonStr = SerializeCom.JsonSerialize(info,typeof(MAInsertServerOperatorLogInfo));
-                GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.OperatorLog, jsonStr);
+                GlobalSDKData.ServerLogA.AddServerLog(ServerLogType.Operator, jsonStr);
             }
             else
             {

@@ -252,7 +252,7 @@ namespace BELLETO.ViewModel.Main
                     foreach (var controlData in sortWinItems)
                     {
                         var videoWin = (AVideoWin)controlData;
-                        if ((videoWin.VideoWinUseType == VideoWinUseTypes.Normal || videoWin.VideoWinUseType == VideoWinUseTypes.LoopTest) && videoWin.HostVis == Visibility.Visible)
+                        if ((videoWin.VideoWinUseType == VideoWinUseTypes.Empty || videoWin.VideoWinUseType == VideoWinUseTypes.LoopTest) && videoWin.HostVis == Visibility.Visible)
                         {
                             VideoWinList.Add(videoWin);
                         }
@@ -405,7 +405,7 @@ namespace BELLETO.ViewModel.Main
             if (IsStarted) return;
 
             var entity = _encoderOper != null ? _encoderOper.CurrentObject as Entity : _favOper.CurrentObject as Entity;
-            if (entity != null && entity.EntityType != EntityTypes.ENCODER && _oldEntity != entity)
+            if (entity != null && entity.EntityType != EntityTypes.Encoder && _oldEntity != entity)
             {
                 lock (_syncObj)
                 {
@@ -425,7 +425,7 @@ namespace BELLETO.ViewModel.Main
         {
             foreach (Entity tchildEntity in entity.ObjectControlS)
             {
-                if (tchildEntity.EntityType == EntityTypes.ENCODER && (tchildEntity.IsOnLine || tchildEntity.IsAllowOperate)) EncoderCol.Add(tchildEntity);
+                if (tchildEntity.EntityType == EntityTypes.Encoder && (tchildEntity.IsOnLine || tchildEntity.IsAllowOperate)) EncoderCol.Add(tchildEntity);
                 if (tchildEntity.ObjectControlS.Count > 0) AddEncoderS(tchildEntity);
             }
         }
@@ -437,7 +437,7 @@ namespace BELLETO.ViewModel.Main
             if (IsStarted) return;
 
             var entity = _encoderOper != null ? _encoderOper.CurrentObject as Entity : _favOper.CurrentObject as Entity;
-            if (entity != null && entity.EntityType != EntityTypes.ENCODER)
+            if (entity != null && entity.EntityType != EntityTypes.Encoder)
             {
                 EncoderCol.Clear();
                 AddEncoderS(entity);

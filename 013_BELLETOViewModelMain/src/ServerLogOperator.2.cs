@@ -583,7 +583,7 @@ namespace BELLETO.ViewModel.Main
             var isOver = false;
 
             //根据日志类型确认存放容器
-            var logtype = _conditionOper.IsOperatorLog ? ServerLogType.OperatorLog : ServerLogType.EventLog;
+            var logtype = _conditionOper.IsOperatorLog ? ServerLogType.Operator : ServerLogType.Event;
 
             var lqinfo = _conditionOper.CreateQueryInfo();
             if (lqinfo == null) return false;
@@ -601,11 +601,11 @@ namespace BELLETO.ViewModel.Main
                 if (_serverQureyDataCol.Count > 0)
                     _startCount = _serverQureyDataCol.Count - 1;
                 lqinfo.startPos = _startCount;
-                if (!_serverLogA.QureyServerLog(logtype, lqinfo, ref isOver))
+                if (!_serverLogA.QureyServerLog(logtype, lqinfo, out isOver))
                     return false;
                 int headcount;
 
-                if (logtype == ServerLogType.EventLog)
+                if (logtype == ServerLogType.Event)
                 {
                     if (_serverLogA.EventLogList.Count == 0)
                     {
@@ -668,7 +668,7 @@ namespace BELLETO.ViewModel.Main
 
                 if (isOver)
                 {
-                    if (logtype == ServerLogType.OperatorLog)
+                    if (logtype == ServerLogType.Operator)
                         Debug.WriteLine(isOver);
                     break;
                 }
@@ -690,26 +690,26 @@ namespace BELLETO.ViewModel.Main
 
                 //根据日志类型确认存放容器
                 {
-                    var logtype = _conditionOper.IsOperatorLog ? ServerLogType.OperatorLog : ServerLogType.EventLog;
+                    var logtype = _conditionOper.IsOperatorLog ? ServerLogType.Operator : ServerLogType.Event;
 
                     var lqinfo = _conditionOper.CreateQueryInfo();
                     if (lqinfo == null) return false;
                     var OverMaxQureyCount = false;
-                    if (!_serverLogA.QureyServerLog(logtype, lqinfo, ref OverMaxQureyCount))
+                    if (!_serverLogA.QureyServerLog(logtype, lqinfo, out OverMaxQureyCount))
                         return false;
 
                     Application.Current.Dispatcher.Invoke(new Action(() =>
                         {
                             switch (logtype)
                             {
-                                case ServerLogType.EventLog:
+                                case ServerLogType.Event:
                                     foreach (var temp in _serverLogA.EventLogList)
                                     {
                                         var servertemp = new ServerEventLog(temp);
                                         _serverQureyDataCol.Add(servertemp);
                                     }
                                     break;
-                                case ServerLogType.OperatorLog:
+                                case ServerLogType.Operator:
                                     foreach (var temp in _serverLogA.OperatorLogList)
                                     {
                                         var servertemp = new ServerOperatorLog(temp);

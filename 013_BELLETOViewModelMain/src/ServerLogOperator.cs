@@ -177,7 +177,7 @@ namespace BELLETO.ViewModel.Main
     /// </summary>
     public class LogConditionOperator : ConfigControl
     {
-        private const EntityTypes _entityType = EntityTypes.EType_Camera;
+        private const EntityTypes _entityType = EntityTypes.Encoder;
 
 
         private ButtonControlData _allEntitySelectO;

@@ -427,10 +427,10 @@ namespace BELLETO.ViewModel.Main
         // 录像更新单一事件
         private void MRecordAItemRecordUpdateEvent(object sender, InfoUpdateEventArgs e)
         {
-            if (e.InfoUpdateType == InfoUpdateTypes.Single)
+            if (e.InfoUpdateType == InfoUpdateTypes.UpdateSingle)
                 UpdateSingle(sender);
 
-            if (e.InfoUpdateType == InfoUpdateTypes.List)
+            if (e.InfoUpdateType == InfoUpdateTypes.UpdateList)
                 UpdateList(sender);
         }
 

@@ -405,7 +405,7 @@ namespace BELLETO.ViewModel.Main
                 return TestContains(selectedChl.TVWallScreenItem.ObjName);
             }
             Entity obj = data as Entity;
-            if (obj != null && obj.EntityType == EntityTypes.MDChannel)
+            if (obj != null && obj.EntityType == EntityTypes.Decoder)
             {
                 return TestContains(obj.EntityItem.ObjName);
             }
@@ -449,16 +449,16 @@ namespace BELLETO.ViewModel.Main
                 MDChannel selectedChl = (MDChannel)data;
                 mChannelData = CloneCom.DeepCopy(selectedChl.TVWallScreenItem);
                 mChannelData.LayoutName = LayoutName;
-                mChannelData.ScreenType = TVWallScreenTypes.TVWallChannel;
+                mChannelData.ScreenType = TVWallScreenTypes.MultiDecord;
             }
-            else if (channel != null && channel.EntityType == EntityTypes.MDChannel)
+            else if (channel != null && channel.EntityType == EntityTypes.Decoder)
             {
                 mChannelData = new MTVWallScreen();
                 mChannelData.Name = channel.EntityItem.Name;
                 mChannelData.ObjName = channel.EntityItem.ObjName;
                 mChannelData.ChannelPath = channel.EntityItem.NamePath;
                 mChannelData.LayoutName = LayoutName;
-                mChannelData.ScreenType = TVWallScreenTypes.VMSChannel;
+                mChannelData.ScreenType = TVWallScreenTypes.Decoder;
             }
             if (mChannelData != null)
             {

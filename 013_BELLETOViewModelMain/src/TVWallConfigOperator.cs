@@ -52,7 +52,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         public EntityOperator DecoderOper
         {
-            get { return _decoderOper ?? (_decoderOper = new EntityOperator(EntityTypes.TVWallDecoder, "TVWallDecoder")); }
+            get { return _decoderOper ?? (_decoderOper = new EntityOperator(EntityTypes.Decoder, "TVWallDecoder")); }
             set { _decoderOper = value; NotifyChange(); }
         }
 

@@ -115,7 +115,7 @@ namespace BELLETO.ViewModel.Main
           GlobalManager.EventAggreator.GetEvent<DecoderStatusChangedEvent>().Publish(_isPvgDeviceEnable);
           RefreshDecoderScreen();
           break;
-        case TVWallScreenTypes.MultiDecoder: //MD
+        case TVWallScreenTypes.MultiDecord: //MD
           _errorMsg = "设备连接中";
           InitHostItem();
           break;
@@ -628,7 +628,7 @@ namespace BELLETO.ViewModel.Main
               case TVWallScreenTypes.Decoder:
                 multiDecoderScreen = new VideoScreen(_hostDecoder) { ParentObject = this };
                 break;
-              case TVWallScreenTypes.MultiDecoder:
+              case TVWallScreenTypes.MultiDecord:
                 multiDecoderScreen = new VideoScreen(_hostChannel.MDChannelItem.CreateVideoScreen(index), _tvWallScreenItem.LayoutName, _hostChannel.ChannelGuid) { ParentObject = this };
                 break;
             }
@@ -696,7 +696,7 @@ namespace BELLETO.ViewModel.Main
         VideoScreen screen = ObjectControlS[0] as VideoScreen;
         if (screen != null) screen.CloseVideoWin();
       }
-      else if (_tvWallScreenItem.ScreenType == TVWallScreenTypes.MultiDecoder)
+      else if (_tvWallScreenItem.ScreenType == TVWallScreenTypes.MultiDecord)
       {
         if (_hostChannel == null || _hostChannel.MDChannelItem == null)
           return;
@@ -838,7 +838,7 @@ namespace BELLETO.ViewModel.Main
         }));
       _videoWinCount = -1;
       _errorMsg = "无法连接设备";
-      if (_tvWallScreenItem.ScreenType == TVWallScreenTypes.MultiDecoder)
+      if (_tvWallScreenItem.ScreenType == TVWallScreenTypes.MultiDecord)
         _isMultiDeviceEnable = false;
       if (_tvWallScreenItem.ScreenType == TVWallScreenTypes.Decoder)
         _isPvgDeviceEnable = false;
@@ -1037,7 +1037,7 @@ namespace BELLETO.ViewModel.Main
             case TVWallScreenTypes.Decoder:
               sendDecoderMenuItemItem.RelationObject = _hostDecoder;
               break;
-            case TVWallScreenTypes.MultiDecoder:
+            case TVWallScreenTypes.MultiDecord:
             default:
               sendDecoderMenuItemItem.RelationObject = _hostChannel;
               break;

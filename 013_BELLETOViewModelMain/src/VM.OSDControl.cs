@@ -59,7 +59,7 @@ namespace BELLETO.ViewModel.Main
         {
             _osdData = osdData;
             _osdCtrl = _osdData.OSDControl;
-            if (osdData.OSDType != OSDTypes.String)
+            if (osdData.OSDType != OSDTypes.Text)
             {
                 PointX = osdData.SourceRect.Left;
                 PointY = osdData.SourceRect.Top;
@@ -146,7 +146,7 @@ namespace BELLETO.ViewModel.Main
                         break;
                     case OSDTypes.Curve:
                         break;
-                    case OSDTypes.String:
+                    case OSDTypes.Text:
                         osdObject = SetOSDText();
                         break;
                 }

@@ -280,7 +280,7 @@ namespace BELLETO.ViewModel.Main
             if (!IsStarted)
             {
                 var entity = _encoderOper != null ? _encoderOper.CurrentObject as Entity : _favOper.CurrentObject as Entity;
-                if (entity != null && entity.EntityType != EntityTypes.Encorder && _oldEntity != entity)
+                if (entity != null && entity.EntityType != EntityTypes.Encoder && _oldEntity != entity)
                 {
                     lock (_syncObj)
                     {
@@ -297,7 +297,7 @@ namespace BELLETO.ViewModel.Main
         {
             foreach (Entity entityData in entity.ObjectControlS)
             {
-                if (entityData.EntityType == EntityTypes.Encorder && (entityData.IsOnLine || entityData.IsAllowOperate))
+                if (entityData.EntityType == EntityTypes.Encoder && (entityData.IsOnLine || entityData.IsAllowOperate))
                     EncoderCol.Add(entityData);
                 if (entityData.ObjectControlS.Count > 0)
                     AddEncoderS(entityData);
@@ -309,7 +309,7 @@ namespace BELLETO.ViewModel.Main
             if (!IsStarted)
             {
                 var entity = _encoderOper != null ? _encoderOper.CurrentObject as Entity : _favOper.CurrentObject as Entity;
-                if (entity != null && entity.EntityType != EntityTypes.Encorder)
+                if (entity != null && entity.EntityType != EntityTypes.Encoder)
                 {
                     EncoderCol.Clear();
                     AddEncoderS(entity);

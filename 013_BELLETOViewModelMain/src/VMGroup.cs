@@ -78,7 +78,7 @@ namespace BELLETO.ViewModel.Main
             _controlName = mGroup.Name;
             _contentModel = ContentModels.Explorer;
             _planType = planType;
-            if (planType == PlanTypes.Auto)
+            if (planType == PlanTypes.VideoWin)
             {
                 _groupVideoWinOper = (GroupVideoWinOperator)config;
             }
@@ -216,7 +216,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (_groupLoopTestOper == null)
                 {
-                    if (_planType == PlanTypes.Auto)
+                    if (_planType == PlanTypes.VideoWin)
                     {
                         _groupLoopTestOper = new GroupVideoWinLTOperator()
                         {
@@ -306,7 +306,7 @@ namespace BELLETO.ViewModel.Main
                 if (encoder == null || encoder.ControlVis != Visibility.Visible) continue;
                 var mEntity = new MEntityData {ObjName = encoder.EntityItem.ObjName, EntityObjectType = EntityDataTypes.Encoder};
                 if (encoder.IsGroupNode)
-                    mEntity.EntityObjectType = EntityDataTypes.EncoderGroup;
+                    mEntity.EntityObjectType = EntityDataTypes.Other;
                 if (mEntity.EntityObjectType != EntityDataTypes.Encoder) continue;
                 _groupItem.MEntityInfoList.Add(mEntity);
             }

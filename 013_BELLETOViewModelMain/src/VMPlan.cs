@@ -27,7 +27,7 @@ namespace BELLETO.ViewModel.Main
         private EntityOperator _entityOper;
         public EntityOperator EntityOper
         {
-            get { return _entityOper ?? (_entityOper = new EntityOperator(EntityTypes.Security)); }
+            get { return _entityOper ?? (_entityOper = new EntityOperator(EntityTypes.Encoder)); }
         }
        
         /// <summary>
@@ -205,7 +205,7 @@ namespace BELLETO.ViewModel.Main
 
         protected sealed override  void InitData()
         {
-            if (MPlanItem.PlanType == PlanTypes.RealTime)
+            if (MPlanItem.PlanType == PlanTypes.VideoWin)
             {
                 InitGroup(MPlanItem.PlanType);
                 _planRealTimeOper = new PlanVideoWinOperator(MPlanItem,_groupOper) { ParentObject = this };
@@ -255,7 +255,7 @@ namespace BELLETO.ViewModel.Main
             //保存预案上实时预览的信息
             switch (MPlanItem.PlanType)
             {
-                case PlanTypes.RealTime:
+                case PlanTypes.VideoWin:
                     _planRealTimeOper.ManageList();
                     break;
 
@@ -286,7 +286,7 @@ namespace BELLETO.ViewModel.Main
             }
 
             ((PlanOperator)ParentObject).IsCanEdit = false;
-            if (MPlanItem.PlanType == PlanTypes.RealTime) PlanRealTimeOper.CurrentObject = null;
+            if (MPlanItem.PlanType == PlanTypes.VideoWin) PlanRealTimeOper.CurrentObject = null;
       
             ConfigType = ConfigStatusTypes.Normal;
 
@@ -322,7 +322,7 @@ namespace BELLETO.ViewModel.Main
             if (controlS != null)
             {
                 controlS.IsCanEdit = false;
-                controlS.EditObject = controlS.CurrentObject;
+                controlS.EditObject = (ConfigControl)controlS.CurrentObject;
             }
            
             ConfigType = ConfigStatusTypes.Normal;
@@ -438,7 +438,7 @@ namespace BELLETO.ViewModel.Main
             //暂时暂停状态symbol不做任何的变化,只是结束所有的playWins视频画面
             IsStarted = false;
             IsPlay = false;
-            if (MPlanItem.PlanType == PlanTypes.RealTime)
+            if (MPlanItem.PlanType == PlanTypes.VideoWin)
             {
                 _planRealTimeOper.StopTimer();
                 _planRealTimeOper.VideoWinOper.CloseAllPlayWin();
@@ -540,7 +540,7 @@ namespace BELLETO.ViewModel.Main
             {
                 Thread.Sleep(500);
                 //遍历组，查看控制组里面的视频画面，在窗口上是否关联这些组
-                if (MPlanItem.PlanType == PlanTypes.RealTime)
+                if (MPlanItem.PlanType == PlanTypes.VideoWin)
                 {
                     foreach (var item in PlanRealTimeOper.GroupOper.ObjectControlS)
                     {
@@ -614,7 +614,7 @@ namespace BELLETO.ViewModel.Main
             ControlDataCollection objectControlS = null;
             switch (MPlanItem.PlanType)
             {
-                case PlanTypes.RealTime:
+                case PlanTypes.VideoWin:
                     objectControlS = _planRealTimeOper.ObjectControlS;
                     break;
                 case PlanTypes.TVWall:
@@ -752,7 +752,7 @@ namespace BELLETO.ViewModel.Main
             if (!IsPlay) return;
 
             IsPlay = false;
-            if (MPlanItem.PlanType == PlanTypes.RealTime)
+            if (MPlanItem.PlanType == PlanTypes.VideoWin)
             {
                 _planRealTimeOper.StopTimer();
                 _planRealTimeOper.VideoWinOper.CloseAllPlayWin();

@@ -2,7 +2,6 @@ using BELLETO.ViewModel.Base;
 using System.Windows;
 using System.Windows.Controls;
 using ESRI.ArcGIS.Client.Geometry;
-using ESRI.ArcGIS.Client.Geometry.Index;
 using BELLETO.Model.Common;
 
 namespace BELLETO.ViewModel.Main

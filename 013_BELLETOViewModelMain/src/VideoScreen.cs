@@ -58,7 +58,7 @@ namespace BELLETO.ViewModel.Main {
         {
             //打开实时视频，返回实时视频操作对象。
             MIRealTimeControl realTimeCtl = null;
-            if (_tvWallScreenType == TVWallScreenTypes.TVWall) {
+            if (_tvWallScreenType == TVWallScreenTypes.Decoder) {
                 realTimeCtl = _decoderScreenItem.OpenEncoder(encoder.EntityItem);
 
                 if (realTimeCtl == null) {
@@ -91,7 +91,7 @@ namespace BELLETO.ViewModel.Main {
 
                 _statusPrompt = encoder.ControlName;
             }
-            else if (_tvWallScreenType == TVWallScreenTypes.MultiDecoder) {
+            else if (_tvWallScreenType == TVWallScreenTypes.MultiDecord) {
                 //先生成屏幕描述，解码器再打开。
                 string infoText = string.Format("{0}${1}${2}", _prefix, _videoWinUseTypeTemp.ToString(), encoder.EntityItem.Name);
                 encoder.EntityItem.Remark = infoText;
@@ -146,7 +146,7 @@ namespace BELLETO.ViewModel.Main {
 
             _decoderScreenItem.Decoder = decoder.EntityItem;
 
-            _tvWallScreenType = TVWallScreenTypes.TVWall;
+            _tvWallScreenType = TVWallScreenTypes.Decoder;
 
             InitData();
         }
@@ -154,7 +154,7 @@ namespace BELLETO.ViewModel.Main {
         {
             _videoScreenItem = videoScreen;
             _prefix = $"{GlobalVMData.LocalIPAddress}_{GlobalVMData.AppThreadID}_{channelGuid}@{layoutName}";
-            _tvWallScreenType = TVWallScreenTypes.MultiDecoder;
+            _tvWallScreenType = TVWallScreenTypes.MultiDecord;
 
             InitData();
         }
@@ -166,10 +166,10 @@ namespace BELLETO.ViewModel.Main {
 
             _controlVis = Visibility.Hidden;           
             switch(_tvWallScreenType){
-                case TVWallScreenTypes.TVWall:
+                case TVWallScreenTypes.Decoder:
                     ContextMenuData.Add(closeNormal);
                     break;
-                case TVWallScreenTypes.MultiDecoder:
+                case TVWallScreenTypes.MultiDecord:
                     ContextMenuData.Add(closeNormal);
                     NormalMenuItemControlData closeAllNormal = new NormalMenuItemControlData
                     {
@@ -207,9 +207,9 @@ namespace BELLETO.ViewModel.Main {
             {
                 switch (_tvWallScreenType)
                 {
-                    case TVWallScreenTypes.TVWall:
+                    case TVWallScreenTypes.Decoder:
                         return 0;
-                    case TVWallScreenTypes.MultiDecoder:
+                    case TVWallScreenTypes.MultiDecord:
                         return _videoScreenItem.ScreenID;
 
                     default:
@@ -400,7 +400,7 @@ namespace BELLETO.ViewModel.Main {
             }else if(_videoPlayCtrl != null)
                 _videoPlayCtrl.Close();
 
-            if(_tvWallScreenType == TVWallScreenTypes.TVWall)
+            if(_tvWallScreenType == TVWallScreenTypes.Decoder)
             {
                 _statusPrompt = null;
                 CloseState();
@@ -466,7 +466,7 @@ namespace BELLETO.ViewModel.Main {
                 if (_videoScreenItem.ScreenInfo != null)
                 {
                     StreamType stType = _videoScreenItem.ScreenInfo.StreamT;
-                    if(stType == StreamType.System)
+                    if(stType == StreamType.SYvision_Video)
                         IsInitGetScreeninfo = GetTVWallEntitySet(_videoScreenItem.ScreenInfo.ChannelName, ref useType, ref usePrompt);
                     else
                         IsInitGetScreeninfo = true;
@@ -745,13 +745,13 @@ namespace BELLETO.ViewModel.Main {
 
         public void SetPrompt()
         {
-            if (_tvWallScreenType == TVWallScreenTypes.MultiDecoder) 
+            if (_tvWallScreenType == TVWallScreenTypes.MultiDecord) 
                 SetMultiDecoderPrompt();
         }
 
         public void SetPrompt(MIVideoScreen screen)
         {
-            if(_tvWallScreenType == TVWallScreenTypes.MultiDecoder)
+            if(_tvWallScreenType == TVWallScreenTypes.MultiDecord)
                 SetMultiDecoderPrompt(screen);
         }
 
@@ -908,7 +908,7 @@ namespace BELLETO.ViewModel.Main {
             _videoWinUseType = _videoWinUseTypeTemp;
 
             VideoPlayCtrl = new PlaybackControl(playbackCtrl, serverRecordOper);
-            PlaybackCtl.RecordPlayType = serverRecordOper.IsFrontDevice ? RecordPlayTypes.OnlineRecord : RecordPlayTypes.ServerRecordFile;
+            PlaybackCtl.RecordPlayType = serverRecordOper.IsFrontDevice ? RecordPlayTypes.DVR : RecordPlayTypes.PVG;
             IsSelected = true;
 
             Name = serverRecordOper.RelationEncoder.ControlName;
@@ -943,7 +943,7 @@ namespace BELLETO.ViewModel.Main {
             }
 
             VideoPlayCtrl = new PlaybackControl(playbackCtrl, serverRecord);
-            PlaybackCtl.RecordPlayType = serverRecord.IsFrontDevice ? RecordPlayTypes.OnlineRecord : RecordPlayTypes.ServerRecordFile;
+            PlaybackCtl.RecordPlayType = serverRecord.IsFrontDevice ? RecordPlayTypes.DVR : RecordPlayTypes.PVG;
 
             _videoWinUseType = _videoWinUseTypeTemp;
 

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using BELLETO.Model.Common;
+using BELLETO.Model.Data;
 using BELLETO.ViewModel.Base;
 using Xceed.Wpf.Toolkit;
 using MessageBox = Xceed.Wpf.Toolkit.MessageBox;

@@ -1015,8 +1015,8 @@ namespace BELLETO.ViewModel.Main
                 List<DGZoomControl> dgList = _osd.ObjectControlS.Cast<DGZoomControl>().ToList();
                 foreach (DGZoomControl dgZoomCtrl in dgList)
                 {
-                    if (dgZoomCtrl.DGZoomVideoWin.WinMode != Win32ControlModes.Stretch)
-                        dgZoomCtrl.DGZoomVideoWin.WinMode = Win32ControlModes.Stretch;
+                    if (dgZoomCtrl.DGZoomVideoWin.WinMode != Win32ControlModes.DGOther)
+                        dgZoomCtrl.DGZoomVideoWin.WinMode = Win32ControlModes.DGOther;
                 }
             }
         }
@@ -1247,7 +1247,7 @@ namespace BELLETO.ViewModel.Main
                 VideoPlayCtrl = new PlaybackControl(playbackControl, serverRecordOper);
                 playbackControl.RobbedEvent += OnRobbedClosePlayEvent;
                 _videoPlayCtrl.RelationEncoder.PlaybackCount += 1;
-                PlaybackCtl.RecordPlayType = serverRecordOper.IsFrontDevice ? RecordPlayTypes.Front : RecordPlayTypes.Server;
+                PlaybackCtl.RecordPlayType = serverRecordOper.IsFrontDevice ? RecordPlayTypes.DVR : RecordPlayTypes.PVG;
                 _videoWinUseType = _videoWinUseTypeTemp;
                 Name = serverRecordOper.RelationEncoder.ControlName;
                 OSD = new OSD(playbackControl.OSD, this);
@@ -1286,7 +1286,7 @@ namespace BELLETO.ViewModel.Main
                 VideoPlayCtrl = new PlaybackControl(playbackControl, serverRecord);
                 playbackControl.RobbedEvent += OnRobbedClosePlayEvent;
                 _videoPlayCtrl.RelationEncoder.PlaybackCount += 1;
-                PlaybackCtl.RecordPlayType = serverRecord.IsFrontDevice ? RecordPlayTypes.Front : RecordPlayTypes.Server;
+                PlaybackCtl.RecordPlayType = serverRecord.IsFrontDevice ? RecordPlayTypes.DVR : RecordPlayTypes.PVG;
                 _videoWinUseType = _videoWinUseTypeTemp;
                 Name = serverRecord.RelationEncoder.ControlName;
                 OSD = new OSD(playbackControl.OSD, this);

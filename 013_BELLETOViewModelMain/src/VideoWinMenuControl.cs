@@ -408,7 +408,7 @@ namespace BELLETO.ViewModel.Main
             {
                 ControlName = "多目标跟踪",
                 HandleString = "multitargettrackingMenu",
-                ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.Multitargettracking, multitargettrackingMenu.IsChecked))
+                ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.MulitTargetTrack, multitargettrackingMenu.IsChecked))
             };
             targettrackingMenu.ObjectControlS.Add(multitargettrackingMenu);
 
@@ -416,7 +416,7 @@ namespace BELLETO.ViewModel.Main
              {
                  ControlName = "单目标跟踪",
                  HandleString = "singletargettrackingMenu",
-                 ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.Singletargettracking, singletargettrackingMenu.IsChecked))
+                 ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.SingleTargetTrack, singletargettrackingMenu.IsChecked))
              };
             targettrackingMenu.ObjectControlS.Add(singletargettrackingMenu);
 
@@ -424,7 +424,7 @@ namespace BELLETO.ViewModel.Main
              {
                  ControlName = "手动跟踪",
                  HandleString = "handletargettrackingMenu",
-                 ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.Handletargettracking, handletargettrackingMenu.IsChecked))
+                 ControlCommand = new DelegateCommand(p => TargetTracking(PTZ3DTypes.HandleTargetTrack, handletargettrackingMenu.IsChecked))
              };
             targettrackingMenu.ObjectControlS.Add(handletargettrackingMenu);
         }
@@ -730,15 +730,15 @@ namespace BELLETO.ViewModel.Main
             {
                 switch (type)
                 {
-                    case PTZ3DTypes.Multitargettracking:
+                    case PTZ3DTypes.MulitTargetTrack:
                         SingleTargettrackingMenu.IsChecked = false;
                         HandleTargettrackingMenu.IsChecked = false;
                         break;
-                    case PTZ3DTypes.Singletargettracking:
+                    case PTZ3DTypes.SingleTargetTrack:
                         MultiTargettrackingMenu.IsChecked = false;
                         HandleTargettrackingMenu.IsChecked = false;
                         break;
-                    case PTZ3DTypes.Handletargettracking:
+                    case PTZ3DTypes.HandleTargetTrack:
                         MultiTargettrackingMenu.IsChecked = false;
                         SingleTargettrackingMenu.IsChecked = false;
                         break;

@@ -425,7 +425,7 @@ namespace BELLETO.ViewModel.Main
             }
             else
             {
-                foreach (AVideoWin win in _objectControlS.Cast<AVideoWin>().Where(win => win.VideoWinUseType == VideoWinUseTypes.NotOpen && win.HostVis != Visibility.Collapsed))
+                foreach (AVideoWin win in _objectControlS.Cast<AVideoWin>().Where(win => win.VideoWinUseType == VideoWinUseTypes.Empty && win.HostVis != Visibility.Collapsed))
                 {
                     resAble = win;
                     _winIndex = 0;
@@ -473,7 +473,7 @@ namespace BELLETO.ViewModel.Main
                 return null;
             }
 
-            return _objectControlS.Cast<AVideoWin>().FirstOrDefault((win) => win.VideoWinUseType == VideoWinUseTypes.NotOpen && win.HostVis == Visibility.Visible);
+            return _objectControlS.Cast<AVideoWin>().FirstOrDefault((win) => win.VideoWinUseType == VideoWinUseTypes.Empty && win.HostVis == Visibility.Visible);
         }
 
         /// <summary>

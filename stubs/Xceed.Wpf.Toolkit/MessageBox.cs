@@ -1,4 +1,4 @@
-// Stand-in for Xceed.Wpf.Toolkit.MessageBox (Extended WPF Toolkit, not served here): the four Show
+// Stand-in for Xceed.Wpf.Toolkit.MessageBox (Extended WPF Toolkit, not served here): the Show
 // overloads the project calls, shown as a plain WPF message box.
 using System.Windows;
 
@@ -24,6 +24,11 @@ namespace Xceed.Wpf.Toolkit
         public static MessageBoxResult Show(string messageText, string caption, MessageBoxButton button, MessageBoxImage icon)
         {
             return System.Windows.MessageBox.Show(messageText, caption, button, icon);
+        }
+
+        public static MessageBoxResult Show(Window owner, string messageText)
+        {
+            return System.Windows.MessageBox.Show(owner, messageText);
         }
     }
 }
