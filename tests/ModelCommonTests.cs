@@ -61,6 +61,17 @@ namespace BELLETO.Tests
             Assert.Null(CreatorCom.CreateObject("BELLETO.Model.Data", "NoSuchAction"));
         }
 
+        [Fact]
+        public void ADeviceNameGetsThePinyinInitialsOfItsChineseCharactersAndKeepsTheRest()
+        {
+            string quanPin, firstPin;
+            PinYinCom.GetPinYin("中国门A1", out quanPin, out firstPin);
+
+            Assert.Equal("ZGMA1", firstPin);
+            PinYinCom.GetPinYin("中国门A1", out quanPin, out firstPin);
+            Assert.Equal("ZGMA1", firstPin);
+        }
+
         public class TextEvent : CompositePresentationEvent<string> { }
 
         [Fact]
