@@ -1,15 +1,18 @@
 using System;
 using System.IO;
+using System.Windows.Threading;
 using System.Xml;
 using BELLETO.Model.Common;
 using BELLETO.Model.Data;
 using BELLETO.Model.ISDK;
+using BELLETO.Model.WELSANIX;
 using Xunit;
 
 namespace BELLETO.Tests
 {
     // TV wall (jobs 55-57) on the decoders' stand-ins on 127.0.0.1: 016's decoder service in its
-    // example host (stubs/DecoderServiceHost), driven by 009 over Remoting.
+    // example host (stubs/DecoderServiceHost), driven by 009 over Remoting; the WELSANIX decoder's
+    // HTTP stand-in (stubs/WELSANIX/decoder.py), driven by 008.
     public class TVWallTests : IDisposable
     {
         private readonly Hosts _hosts = new Hosts();
@@ -21,11 +24,12 @@ namespace BELLETO.Tests
         {
             string path = Path.Combine(_hosts.Dir, "TVWallMultiDecoderInfo.xml");
             var written = new MMultiDecoderDataAssist(path);
-            written.MultiDecoderDataList.Add(new MMultiDecoderData { Name = "wall", IPAddress = "127.0.0.1", Port = port, MDType = type });
+            written.MultiDecoderDataList.Add(new MMultiDecoderData { Name = "wall", IPAddress = "127.0.0.1", Port = port, MDType = type, UserName = "admin", Password = "secret" });
             Assert.True(written.SaveData());
 
             var data = new MMultiDecoderDataAssist(path).MultiDecoderDataList[0];
-            return (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM[type + "AssemblyName"], "MMultiDecoder", data.IPAddress, data.Port);
+            object[] param = type == MDTypes.MD880 ? new object[] { data.IPAddress, data.Port } : new object[] { data.IPAddress, data.Port, data.UserName, data.Password };
+            return (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM[type + "AssemblyName"], "MMultiDecoder", param);
         }
 
         [Fact]
@@ -50,6 +54,36 @@ namespace BELLETO.Tests
             Assert.True(Hosts.WaitFor(() => channel.ScreenCount == 4));
             Assert.Equal(1, decoder.CreateMDChannel(1).ScreenCount);
 
+            Assert.True(channel.CloseAllScreen());
+        }
+    
+
+        [Fact]
+        public void AScreenOfTheWELSANIXDecoderIsSplitAndClosedThrough008()
+        {
+            int port = Hosts.FreePort();
+            string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WELSANIX", "decoder.py");
+            _hosts.Start("python3", string.Format("\"{0}\" {1} admin secret 2", script, port), "decoder stand-in");
+            var decoder = (BELLETO.Model.WELSANIX.MMultiDecoder)Decoder(MDTypes.MDNew, port);
+
+            // MMultiDecoder connects through ClientFactory.CreateClientAndConnect, which asks WPF's
+            // Application first (Mono has none): its client is made here as it makes it, with the
+            // decoder's user, and logs in through 008's own TestConnection.
+            var client = ClientFactory.CreateClientNotConnect(decoder.IPAddress, decoder.Port, Dispatcher.CurrentDispatcher);
+            typeof(MDClient).GetProperty("UserName").SetValue(client, decoder.UserName);
+            typeof(MDClient).GetProperty("Password").SetValue(client, "wrong");
+            ClientFactory.TestConnection(client);
+            Assert.False(client.IsConnected);
+            typeof(MDClient).GetProperty("Password").SetValue(client, decoder.Password);
+            ClientFactory.TestConnection(client);
+            Assert.True(client.IsConnected);
+
+            var channel = new MMDChannel(1, client);
+            Assert.Equal(1, channel.ScreenCount);
+            channel.ScreenCount = 4;
+            Assert.Equal(4, channel.ScreenCount);
+            Assert.Equal(1, new MMDChannel(0, client).ScreenCount);
+            Assert.Equal(16, channel.TotleCount);
             Assert.True(channel.CloseAllScreen());
         }
     }
