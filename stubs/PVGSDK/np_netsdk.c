@@ -60,7 +60,7 @@ typedef struct { int type; char name[128]; char *info; int lastCmd, lastParam, p
 typedef struct { char camera[128], begin[32], end[32]; } Record;
 typedef struct { int used, user; EventFn onEvent; int eventParam; } Session;
 typedef struct { char source[128], target[128], user[64]; } Transfer;
-typedef struct { int type; char *info; } LogEntry;
+typedef struct { int type; long long at; char *info; } LogEntry;
 typedef struct { int id, type, level; char *name, *time, *channel, *description, *user, *created; } Tag;
 typedef struct {
     int used; volatile int stop; int kind, frames, next, end; double speed; int mode, userParam; char object[128];
@@ -114,6 +114,13 @@ static int json_value(const char *json, const char *key, char *out, size_t outLe
     else for (; *p && *p != ',' && *p != '}' && *p != ' ' && n + 1 < outLen; p++) out[n++] = *p;
     out[n] = 0;
     return 1;
+}
+
+/* The JSON object json with the members in first (text such as "key":"value") put before its own. */
+static void json_with(char *out, size_t size, const char *first, const char *json)
+{
+    const char *rest = json && json[0] == '{' ? json + 1 : "}";
+    snprintf(out, size, "{%s%s%s", first, *rest == '}' ? "" : ",", rest);
 }
 
 static char *dup_text(const char *s) { return strdup(s ? s : ""); }
@@ -553,15 +560,16 @@ int NP_NET_CancelEventSubscription(int userHD)
     return 0;
 }
 
-/* Logs: the info the client inserts (JSON) is kept with its type; a query gives back those whose
- * "time" lies in the query's beginTime..endTime, from startPos, at most count. */
+/* Logs: the info the client inserts (a JSON object) is kept with its type and the server's time; a
+ * query gives back those of its type whose server time lies in the query's beginTime..endTime (JSON
+ * too), from startPos, at most count, each with its "serverTime" put first. */
 int NP_NET_InsertLog(int userHD, int logType, const char *info)
 {
     if (!session(userHD)) return ERR_HANDLE;
     if (!info || !*info) return ERR_PARAM;
     pthread_mutex_lock(&lock);
     int full = logCount >= MAX * 4;
-    if (!full) logs[logCount++] = (LogEntry){logType, strdup(info)};
+    if (!full) logs[logCount++] = (LogEntry){logType, (long long)time(NULL), strdup(info)};
     pthread_mutex_unlock(&lock);
     return full ? ERR_TOO_MANY : 0;
 }
@@ -576,12 +584,16 @@ int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, 
     int count = json_value(queryInfo, "count", text, sizeof text) ? atoi(text) : MAX * 4;
     pthread_mutex_lock(&lock);
     int n = 0, skipped = 0; char *found[MAX * 4];
+    long long from = text_time(begin), to = text_time(end);
     for (int i = 0; i < logCount && n < count; i++) {
-        char t[64] = "";
-        if (logs[i].type != logType) continue;
-        json_value(logs[i].info, "time", t, sizeof t);
-        if ((*begin && strcmp(t, begin) < 0) || (*end && strcmp(t, end) > 0)) continue;
-        if (skipped++ >= start) found[n++] = strdup(logs[i].info);
+        LogEntry *l = &logs[i];
+        if (l->type != logType || (from >= 0 && l->at < from) || (to >= 0 && l->at > to) || skipped++ < start) continue;
+        time_t at = (time_t)l->at; struct tm tm; char when[32];
+        localtime_r(&at, &tm); strftime(when, sizeof when, "%Y-%m-%d %H:%M:%S", &tm);
+        char first[64]; size_t size = strlen(l->info) + sizeof first;
+        snprintf(first, sizeof first, "\"serverTime\":\"%s\"", when);
+        json_with(found[n] = malloc(size), size, first, l->info);
+        n++;
     }
     pthread_mutex_unlock(&lock);
     for (int i = 0; i < n; i++) { if (fn) fn(logType, found[i], userParam); free(found[i]); }
@@ -661,10 +673,10 @@ typedef struct { int type, status; const char *name, *msg; } Raised;
 
 static void *raise_thread(void *arg)
 {
-    Raised *r = arg; Object *o = object(r->name); char when[32], info[2048];
+    Raised *r = arg; Object *o = object(r->name); char when[32], first[512], info[2048];
     now_text(when, sizeof when, 0);
-    const char *rest = o->info[0] == '{' ? o->info + 1 : "}";
-    snprintf(info, sizeof info, "{\"server\":\"%s\",\"msg\":\"%s\"%s%s", address, r->msg ? r->msg : "", *rest == '}' ? "" : ",", rest);
+    snprintf(first, sizeof first, "\"server\":\"%s\",\"msg\":\"%s\"", address, r->msg ? r->msg : "");
+    json_with(info, sizeof info, first, o->info);
     intptr_t delivered = 0;
     for (int i = 0; i < MAX; i++)
         if (sessions[i].used && sessions[i].onEvent) { sessions[i].onEvent(sessions[i].eventParam, i + 1, when, o->name, info, r->type, r->status); delivered++; }
