@@ -27,14 +27,6 @@ namespace BELLETO.ViewModel.Main
         Non,
         Err
     }
-    public enum UpdateNotify
-    {
-        Local,
-        Server,
-        Non,
-        Err,
-        SecondUpdate
-    }
     public enum UpdateMode
     {
         AutoSetup,

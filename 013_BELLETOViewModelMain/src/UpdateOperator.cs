@@ -200,7 +200,6 @@ namespace BELLETO.ViewModel.Main
                         MessageBox.Show("PE3有新版本，是否进行更新？", "提示", MessageBoxButton.YesNo,
                             MessageBoxImage.Question) != MessageBoxResult.Yes)
                         return false;
-                    model.UpdateClientXML();
                     break;
                 case UpdateNotify.Err:
                     MessageBox.Show("连接更新服务器超时,无法检测更新。", "提示", MessageBoxButton.OK,
