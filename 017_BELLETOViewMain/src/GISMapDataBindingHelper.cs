@@ -93,7 +93,7 @@ namespace BELLETO.View.Main
                 }
             }
 
-            ContentData ocf = GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMap];
+            ContentData ocf = GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMapManage];
             ocf.IsExplorerChanged += isExp => {
                     GlobalManager.EventAggreator.GetEvent<PopupIsExploreChangedEvent>().Publish(false);
             };
@@ -161,7 +161,7 @@ namespace BELLETO.View.Main
                             amaplayer.ID = "AMap" + Guid.NewGuid();
                             _myMap.Layers.Add(amaplayer);
                             break;
-                        case GISMapSourceTypes.TIANDITU:
+                        case GISMapSourceTypes.QinHai:
                             string urlzs = mapsorceopar.GISMapSourceItem.SourceUrl;
                             string urlex = mapsorceopar.GISMapSourceItem.SourceBUrl;
                             var tdtzslayer = new ArcGISTiledMapServiceLayer
@@ -189,14 +189,14 @@ namespace BELLETO.View.Main
                                 Layer mslayer = null;
                                 switch (arcGISLayer.LayerType)
                                 {
-                                    case ArcGISLayerTypes.TiledService:
+                                    case ArcGISLayerTypes.Tiled:
                                         var tslayer = new ArcGISTiledMapServiceLayer
                                         {
                                             Url = arcGISLayer.SourceUrl
                                         };
                                         mslayer = tslayer;
                                         break;
-                                    case ArcGISLayerTypes.DynamicService:
+                                    case ArcGISLayerTypes.Dynamic:
                                         var dslayer = new ArcGISDynamicMapServiceLayer
                                         {
                                             Url = arcGISLayer.SourceUrl
@@ -390,7 +390,7 @@ namespace BELLETO.View.Main
 
                         if (explorerOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.ArcGIS)
                             isArcGISType = true;
-                        if (explorerOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.TIANDITU)
+                        if (explorerOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.QinHai)
                         {
                             isTITANDJIType = true;
                         }
@@ -406,7 +406,7 @@ namespace BELLETO.View.Main
 
                         if (configOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.ArcGIS)
                             isArcGISType = true;
-                        if (configOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.TIANDITU)
+                        if (configOpar.GISMapSourceOper.GISMapSourceItem.SourceType == GISMapSourceTypes.QinHai)
                         {
 
                             isTITANDJIType = true;
@@ -470,7 +470,7 @@ namespace BELLETO.View.Main
                                     amaplayer.ID= "AMap"+ Guid.NewGuid();
                                     _overviewMap.Layer = amaplayer;
                                     break;
-                                case GISMapSourceTypes.TIANDITU:
+                                case GISMapSourceTypes.QinHai:
                                     break;
                                 case GISMapSourceTypes.ArcGIS:
                                     break;
@@ -501,7 +501,7 @@ namespace BELLETO.View.Main
                                     amaplayer.ID = "AMap"+ Guid.NewGuid();
                                     _overviewMap.Layer = amaplayer;
                                     break;
-                                case GISMapSourceTypes.TIANDITU:
+                                case GISMapSourceTypes.QinHai:
                                     break;
                                 case GISMapSourceTypes.ArcGIS:
                                     break;
@@ -660,9 +660,9 @@ namespace BELLETO.View.Main
             {
                 try
                 {
-                    videoWin.OpenVideoWin( mapItem.RelationEntity, VideoWinUseTypes.Main);
+                    videoWin.OpenVideoWin( mapItem.RelationEntity, VideoWinUseTypes.RealTime);
 
-                    tempvideoWin.OpenVideoWin( mapItem.RelationEntity, VideoWinUseTypes.Main);
+                    tempvideoWin.OpenVideoWin( mapItem.RelationEntity, VideoWinUseTypes.RealTime);
                 }
                 catch (Exception ex)
                 {
@@ -732,7 +732,7 @@ namespace BELLETO.View.Main
                 {
                     //通过附加属性找到绑定项
                     var mapPoint = (GISMapData)i.Attributes["ItemDataContext"];
-                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Camera && mapPoint.RelationEntity != null && (mapPoint.RelationEntity.IsOnLine || mapPoint.RelationEntity.IsAllowOperate) && GlobalBinding.Instance.AccessOper.IsPlayRealTime)
+                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && mapPoint.RelationEntity != null && (mapPoint.RelationEntity.IsOnLine || mapPoint.RelationEntity.IsAllowOperate) && GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     {
                         itemLpAddList.Add(mapPoint.RelationEntity);
                         mapPoint.RelationEntity.RelationObject = mapPoint;
@@ -760,7 +760,7 @@ namespace BELLETO.View.Main
                 {
                     //通过附加属性找到绑定项
                     var mapPoint = (GISMapData)i.Attributes["ItemDataContext"];
-                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Camera && mapPoint.RelationEntity != null && mapPoint.IsInLPList)
+                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && mapPoint.RelationEntity != null && mapPoint.IsInLPList)
                     {
                         mapPoint.OnDelLPCmd();
                     }

@@ -1,5 +1,4 @@
 using ValroRio.Event;
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
 
 namespace BELLETO.View.Main

@@ -258,7 +258,7 @@ namespace BELLETO.View.Main
             {
                 switch (_contentModel)
                 {
-                    case ContentModels.THUMB:
+                    case ContentModels.Explorer:
                         SendDragData();
                         _oldpoint = null;
                         //Drag需要弹出
@@ -266,7 +266,7 @@ namespace BELLETO.View.Main
                         //丢失的鼠标点需要确认,否则下边的地图会误操作导致defaultProvider.GetNodes出异常
                         Mouse.Captured.CaptureMouse();
                         break;
-                    case ContentModels.ALL_FEATURES://拖动只能单个操作,禁止多个操作
+                    case ContentModels.Config://拖动只能单个操作,禁止多个操作
                         var p = _myMap.ScreenToMap(e.GetPosition(_myMap));
                         var p1 = (MapPoint)WebMercatorHepler.ToGeographic(p.SpatialReference.WKID, p);
                         double horChange = p1.X - _oldpoint.X;
@@ -318,7 +318,7 @@ namespace BELLETO.View.Main
             foreach (var graphic in _graphicsLayer.SelectedGraphics)
             {
                 var gdata = (GISMapData)graphic.Attributes["ItemDataContext"];
-                if (gdata.RelationEntity != null && gdata.RelationEntity.EntityType == Model.ISDK.EntityTypes.Map)
+                if (gdata.RelationEntity != null && gdata.RelationEntity.EntityType == Model.ISDK.EntityTypes.Encoder)
                 {
                     entitys.Add(gdata.RelationEntity);
                     gdata.RelationEntity.RelationObject = gdata;

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using ValroRio.Event;
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
 using System.Windows.Input;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Controls;
 using ValroRio.Event;
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
 using BELLETO.ViewModel.Base;
 using System.Windows.Input;
@@ -27,7 +26,7 @@ namespace BELLETO.View.Main
         private void GISMapMapEditCtlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             if (_bindingHelper != null) _bindingHelper.CleanData();
-            _bindingHelper = new GISMapDataBindingHelper(this, ContentModels.GISMapExplorer);
+            _bindingHelper = new GISMapDataBindingHelper(this, ContentModels.Explorer);
         }
 
         private void RefreshClick(object sender, RoutedEventArgs e)

@@ -1,4 +1,3 @@
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Main;
 using System.Windows;
 using System.Windows.Controls;

@@ -28,8 +28,8 @@ namespace BELLETO.View.Main
             // defined.
             if (mapSource != null && element != null)
             {
-                if (mapSource.SourceType == GISMapSourceTypes.arcgis) return element.FindResource("ArcGISDataTemplate") as DataTemplate;
-                else if (mapSource.SourceType == GISMapSourceTypes.qinhai) return element.FindResource("QinhaiGISDataTemplate") as DataTemplate;
+                if (mapSource.SourceType == GISMapSourceTypes.ArcGIS) return element.FindResource("ArcGISDataTemplate") as DataTemplate;
+                else if (mapSource.SourceType == GISMapSourceTypes.QinHai) return element.FindResource("QinhaiGISDataTemplate") as DataTemplate;
                 else return element.FindResource("NormalDataTemplate") as DataTemplate;
             }
             else return null;

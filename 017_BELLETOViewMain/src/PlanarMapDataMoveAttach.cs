@@ -81,7 +81,7 @@ namespace BELLETO.View.Main
                     return;
                 }
                 PlanarMapData data = (PlanarMapData)planarItem.DataContext;
-                if (data.EntityDataType == EntityDataTypes.PlanarMapCluster)
+                if (data.EntityDataType == EntityDataTypes.ClusterSymbol)
                     data.IsOpen = false;
             }
         }
@@ -98,7 +98,7 @@ namespace BELLETO.View.Main
                 PlanarMapData data = (PlanarMapData)planarItem.DataContext;
                 // The popup opens only for a cluster icon that holds members and whose cluster
                 // symbol is visible.
-                if (data.EntityDataType == EntityDataTypes.PlanarMapCluster && data.ClusterSymbolSource.Count != 0 && data.ClusterVis == Visibility.Visible)
+                if (data.EntityDataType == EntityDataTypes.ClusterSymbol && data.ClusterSymbolSource.Count != 0 && data.ClusterVis == Visibility.Visible)
                     data.IsOpen = true;
             }
         }
@@ -144,7 +144,7 @@ namespace BELLETO.View.Main
                 foreach (PlanarMapData pt in tmpdata)
                 {
                     // Area icons never join a cluster.
-                    if (pt.EntityDataType == EntityDataTypes.PlanarMapArea)
+                    if (pt.EntityDataType == EntityDataTypes.ChildMap)
                     {
                         continue;
                     }
