@@ -12,6 +12,8 @@ namespace BELLETO.Model.ISDK
             FrameTagA = (MIFrameTagAssist)CreatorCom.CreateObjectByParam(assembly, "MFrameTagAssist", mServer);
             SDKInfosA = (MIGlobalSDKInfos)CreatorCom.CreateObjectByParam(assembly, "GlobalSDKInfos", null);
             UserDataA = (MIUserDataAssist)CreatorCom.CreateObjectByParam(assembly, "MUserDataAssist", mServer);
+            if (KeyboardA == null)
+                KeyboardA = (MIKeyboardControl)CreatorCom.CreateObject(GlobalManager.DefaultM["OtherSDKAssemblyName"], "MKeyboardControl");
         }
 
         /// <summary>

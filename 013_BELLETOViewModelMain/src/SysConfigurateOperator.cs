@@ -32,6 +32,7 @@ namespace BELLETO.ViewModel.Main
             _detailOper = new DetailOperator();
             _saveDirOper = new SaveDirOperator();
             _advancedOper = new AdvancedOperator();
+            _videoShareOper = new VideoShareOperator();
             _controlCommand = new DelegateCommand((param) => ExOptionConfig());
         }
         #endregion
@@ -69,6 +70,7 @@ namespace BELLETO.ViewModel.Main
             _detailOper.OKCommand.Execute(null);
             _saveDirOper.OKCommand.Execute(null);
             _advancedOper.OKCommand.Execute(null);
+            _videoShareOper.OKCommand.Execute(null);
             base.ExOKCommand();
         }
         /// <summary>
@@ -79,6 +81,7 @@ namespace BELLETO.ViewModel.Main
             _detailOper.CancleCommand.Execute(null);
             _saveDirOper.CancleCommand.Execute(null);
             _advancedOper.CancleCommand.Execute(null);
+            _videoShareOper.CancleCommand.Execute(null);
             base.ExCancleCommand();
         }
         #endregion

@@ -93,6 +93,8 @@ namespace BELLETO.ViewModel.Main
         {
             if (e.NewValue == null) return;
             _lastVideoWin = (VideoWin)(object)e.NewValue;
+            if (BELLETO.Model.ISDK.GlobalSDKData.KeyboardA != null && _lastVideoWin.RelationEncoder != null)
+                BELLETO.Model.ISDK.GlobalSDKData.KeyboardA.RelationEncoder = _lastVideoWin.RelationEncoder.EntityItem;
         }
 
         private void OnAudioOpen(bool isCLose)

@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using BELLETO.Model.Common;
+using BELLETO.Model.Data;
+using BELLETO.ViewModel.Main;
+using Xunit;
+
+namespace BELLETO.Tests
+{
+    /// <summary>
+    /// The client's view-model jobs (013), through the deepest code they call that loads under Mono.
+    /// </summary>
+    public class ViewModelMainTests
+    {
+        [Fact]
+        public void TheDeviceTreeSortsNumbersByValueAndPutsDigitsBeforeLetters()
+        {
+            var names = new[] { "cam10", "gate", "cam2", "7", "cam2b", "Cam3" };
+
+            var sorted = names.OrderBy(x => x, new BELLETO.ViewModel.Main.StringComparer()).ToArray();
+
+            Assert.Equal(new[] { "7", "Cam3", "cam2", "cam2b", "cam10", "gate" }, sorted);
+        }
+
+        /// <summary>
+        /// LinkRuleOperator hands each event of the platform to MEventLinkManage.OnEvent, which logs it and runs the
+        /// actions of the armed rules for that event whose time condition holds. (Running an action looks up its
+        /// name among the WPF application's resources, which Mono can't load: the cases here are those that log
+        /// the event and run nothing.)
+        /// </summary>
+        [Fact]
+        public void AnEventNoArmedRuleHoldsForIsLoggedAndRunsNoAction()
+        {
+            var rule = new MLinkRule { IsDefenseChecked = true, EventLink = new MEventLink("VideoLoss", 1) };
+            rule.DateTimeA.DateUnitType = DateUnitTypes.ByOneDay;
+            rule.DateTimeA.OneDayA.OneDay = DateTime.Now.AddDays(-1);
+            var open = new MEAOpenByWin();
+            open.EntityDataList.Add(new MEntityData { ObjName = "cam2" });
+            rule.ActionList.Add(open);
+            var rules = new MLinkRuleAssist(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString(), "EventLinkRuleConfig.xml"));
+            rules.LinkRuleList.Add(rule);
+            var linkManage = new MEventLinkManage(rules);
+            var opened = new ConcurrentQueue<string>();
+            var logged = new ConcurrentQueue<MEventLogData>();
+            Action<EAOpenByWinData> onOpen = d => opened.Enqueue(d.EntityObjName);
+            linkManage.EventLogDataNotify += (s, e) => logged.Enqueue((MEventLogData)s);
+            GlobalManager.EventAggreator.GetEvent<EAOpenByWinEvent>().Subscribe(onOpen);
+            try
+            {
+                linkManage.OnEvent("VideoLoss", "cam1", "{\"msg\":\"no signal\"}", "2026-12-18 10:00:00");
+                linkManage.OnEvent("DoorOpen", "cam1", "", "2026-12-18 10:00:01");
+                rule.DateTimeA.DateUnitType = DateUnitTypes.ByEveryTime;
+                rule.IsDefenseChecked = false;
+                linkManage.OnEvent("VideoLoss", "cam1", "", "2026-12-18 10:00:02");
+                Thread.Sleep(200);
+            }
+            finally
+            {
+                GlobalManager.EventAggreator.GetEvent<EAOpenByWinEvent>().Unsubscribe(onOpen);
+            }
+
+            Assert.Empty(opened);
+            Assert.Equal(new[] { "VideoLoss", "DoorOpen", "VideoLoss" }, logged.Select(l => l.Name).ToArray());
+            Assert.Equal("no signal", logged.First().EventDetail);
+            Assert.All(logged, l => Assert.Equal("", l.ActionName));
+        }
+    }
+}
