@@ -136,52 +136,52 @@ namespace BELLETO.Model.OtherSDK
             switch (cmd)
             {
                 case 96://right
-                    type = PTZControlTypes.Right;
+                    type = PTZControlTypes.PAN_RIGHT;
                     value = int.Parse(params1) * 3;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 97://left
-                    type = PTZControlTypes.Left;
+                    type = PTZControlTypes.PAN_LEFT;
                     value = int.Parse(params1) * 3;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 98://up+
-                    type = PTZControlTypes.Up;
+                    type = PTZControlTypes.TILT_UP;
                     value = int.Parse(params1) * 3;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 99://down+
-                    type = PTZControlTypes.Down;
+                    type = PTZControlTypes.TILT_DOWN;
                     value = int.Parse(params1) * 3;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 86://变倍+
-                    type = PTZControlTypes.ZoomIn;
+                    type = PTZControlTypes.ZOOM_IN;
                     value = int.Parse(params1);
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 87://变倍-
-                    type = PTZControlTypes.ZoomOut;
+                    type = PTZControlTypes.ZOOM_OUT;
                     value = int.Parse(params1) * -1;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 88://变焦+
-                    type = PTZControlTypes.FocusFar;
+                    type = PTZControlTypes.FOCUS_FAR;
                     value = int.Parse(params1);
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 89://变焦-
-                    type = PTZControlTypes.FocusNear;
+                    type = PTZControlTypes.FOCUS_NEAR;
                     value = int.Parse(params1) * -1;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 90://光圈+
-                    type = PTZControlTypes.IrisOpen;
+                    type = PTZControlTypes.IRIS_OPEN;
                     value = int.Parse(params1);
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;
                 case 91://光圈-
-                    type = PTZControlTypes.IrisClose;
+                    type = PTZControlTypes.IRIS_CLOSE;
                     value = int.Parse(params1) * -1;
                     RelationEncoder.EncoderCtrl.PTZCtrl.PTZAdjustSet(type, value);
                     break;

@@ -15,7 +15,7 @@ namespace BELLETO.Model.PVGSDK
         public MIDGZoomControl AddDGZoom(int hwnd,MOSDRect OsdRect)
         {
 
-            NPPlayOSDRect osdrect;
+            NPPlayOSDRect osdrect = new NPPlayOSDRect();
             osdrect.x1 = OsdRect.X;
             osdrect.y1 = OsdRect.Y;
             osdrect.w = OsdRect.Width;

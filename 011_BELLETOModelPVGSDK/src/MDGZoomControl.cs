@@ -21,7 +21,7 @@ namespace BELLETO.Model.PVGSDK
 
         public bool SetDGZoom(MOSDRect osdRect)
         {
-            NPPlayOSDRect osd;
+            NPPlayOSDRect osd = new NPPlayOSDRect();
             osd.x1 = osdRect.X;
             osd.y1 = osdRect.Y;
             osd.w = osdRect.Width;

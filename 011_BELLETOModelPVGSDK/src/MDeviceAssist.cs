@@ -24,10 +24,10 @@ namespace BELLETO.Model.PVGSDK
             _deviceList.Clear();
             if (!IsInitDevFinder)
             {
-                DevFinder.JALNONOR_DF_Init(null, 0, 0);
+                DevFinder.NETPOSA_DF_Init(null, 0, 0);
                 IsInitDevFinder = true;
             }
-            DevFinder.JALNONOR_DF_SearchNetServer((int) type, _callbackOnSearch, 0);
+            DevFinder.NETPOSA_DF_SearchNetServer((int) type, _callbackOnSearch, 0);
             return _deviceList;
         }
 
@@ -47,7 +47,7 @@ namespace BELLETO.Model.PVGSDK
 
         private int OnCallBack_OnSearchMD(int param, string type, string ip, int port, string version)
         {
-            var d = new MDevice {DeviceIP = ip, DevicePort = port, DeviceType = DeviceTypes.MDNencoder};
+            var d = new MDevice {DeviceIP = ip, DevicePort = port, DeviceType = DeviceTypes.MD};
             _deviceList.Add(d);
             return 0;
         }

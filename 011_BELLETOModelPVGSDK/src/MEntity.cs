@@ -45,7 +45,7 @@ namespace BELLETO.Model.PVGSDK
         {
             if (EntityUpdateEvent != null)
             {
-                EntityUpdateEvent(sender, new InfoUpdateEventArgs() { InfoUpdateType = InfoUpdateTypes.ServerOp });
+                EntityUpdateEvent(sender, new InfoUpdateEventArgs() { InfoUpdateType = InfoUpdateTypes.UpdateSingle });
             }
         }
 
@@ -110,7 +110,7 @@ namespace BELLETO.Model.PVGSDK
 
         private EntityTypes GetEntityType(NPNetObjectType objType)
         {
-            EntityTypes entityType = EntityTypes.UnDefined;
+            EntityTypes entityType = EntityTypes.Empty;
             switch (objType)
             {
                 case NPNetObjectType.NPNET_TYPE_SERVER:
@@ -131,19 +131,19 @@ namespace BELLETO.Model.PVGSDK
                     entityType = EntityTypes.PVGGroup;
                     break;
                 case NPNetObjectType.DEFINEORGGROUP:
-                    entityType = EntityTypes.OrgGroup;
+                    entityType = EntityTypes.ORGGroup;
                     break;
                 case NPNetObjectType.DEFINEFAVGROUP:
-                    entityType = EntityTypes.FavGroup;
+                    entityType = EntityTypes.FavoritesGroup;
                     break;
                 case NPNetObjectType.NPNET_TYPE_AUDIO:
-                    entityType = EntityTypes.Audio;
+                    entityType = EntityTypes.AudioTwoWay;
                     break;
                 case NPNetObjectType.NPNET_TYPE_MONITOR:
-                    entityType = EntityTypes.Monitor;
+                    entityType = EntityTypes.Decoder;
                     break;
                 case NPNetObjectType.NPNET_TYPE_ALARMIN:
-                    entityType = EntityTypes.Alarm;
+                    entityType = EntityTypes.AlarmIn;
                     break;
                 case NPNetObjectType.NPNET_TYPE_ALARMOUT:
                     entityType = EntityTypes.AlarmOut;

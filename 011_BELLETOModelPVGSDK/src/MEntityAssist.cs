@@ -426,7 +426,7 @@ namespace BELLETO.Model.PVGSDK
             List<String> delPath = new List<string>();
             foreach (MEntity entity in _entityDic.Values)
             {
-                if (entity.EntityType == EntityTypes.Server || entity.EntityType == EntityTypes.FiltrationServer)
+                if (entity.EntityType == EntityTypes.Server || entity.EntityType == EntityTypes.GatewayServer)
                 {
                     if (entity.ChildEntitys.Count == 0)
                     {
@@ -1172,7 +1172,7 @@ namespace BELLETO.Model.PVGSDK
             {
                 return true;
             }
-            if ((miEntity.EntityType == EntityTypes.FiltrationServer || miEntity.EntityType == EntityTypes.Server))
+            if ((miEntity.EntityType == EntityTypes.GatewayServer || miEntity.EntityType == EntityTypes.Server))
             {
                 return false;
             }

@@ -124,7 +124,7 @@ namespace BELLETO.Model.PVGSDK
 
         private EventGroupTypes GetGroupType(string type)
         {
-            var groupType = EventGroupTypes.None;
+            var groupType = EventGroupTypes.Other;
             if (type.Contains("System_"))
                 groupType = EventGroupTypes.System;
             else if (type.Contains("Encoder_"))
@@ -141,13 +141,13 @@ namespace BELLETO.Model.PVGSDK
         /// <returns></returns>
         private EntityTypes GetEntityModleTypeStr(string type)
         {
-            var eventParamTypeStr = EntityTypes.ALL;
+            var eventParamTypeStr = EntityTypes.Empty;
             if (type.Contains("Encoder_"))
-                eventParamTypeStr = EntityTypes.MEncoder;
+                eventParamTypeStr = EntityTypes.Encoder;
             else if (type.Contains("Alarm_"))
-                eventParamTypeStr = EntityTypes.MAlarmOut;
+                eventParamTypeStr = EntityTypes.AlarmOut;
             else if (type.Contains("Decoder_"))
-                eventParamTypeStr = EntityTypes.MDecoder;
+                eventParamTypeStr = EntityTypes.Decoder;
             return eventParamTypeStr;
         }
 

@@ -98,7 +98,7 @@ namespace BELLETO.Model.PVGSDK
                     if (string.IsNullOrEmpty(user.HandleString))
                         continue;
                     //如果存在通道
-                    if (GlobalSDKData.EntityA.TreeType == EntityTreeTypes.MergeDevice)
+                    if (GlobalSDKData.EntityA.TreeType == EntityTreeTypes.ORG)
                     {
                         str = user.HandleString;
                         orgPVG = string.Empty;

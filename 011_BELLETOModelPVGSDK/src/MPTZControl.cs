@@ -100,15 +100,15 @@ namespace BELLETO.Model.PVGSDK
             var result = -1;
             switch (type)
             {
-                case PTZPresetTypes.Call:
+                case PTZPresetTypes.GOTO_PRESET:
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
                         NPNetPTZCommand.NPNET_PTZ_VIEW, index);
                     break;
-                case PTZPresetTypes.Set:
+                case PTZPresetTypes.SET_PRESET:
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
                         NPNetPTZCommand.NPNET_PTZ_SETVIEW, index);
                     break;
-                case PTZPresetTypes.Del:
+                case PTZPresetTypes.CLE_PRESET:
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
                         NPNetPTZCommand.NPNET_PTZ_SETVIEW, index);
                     break;

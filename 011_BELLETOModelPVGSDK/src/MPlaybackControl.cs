@@ -140,6 +140,11 @@ namespace BELLETO.Model.PVGSDK
             }
         }
 
+        public void PausePlay(bool p)
+        {
+            TimePlayCtrl.IsPlay = !p;
+        }
+
         public bool StopPlay()
         {
             var isok2 = 0;
@@ -151,7 +156,7 @@ namespace BELLETO.Model.PVGSDK
                         isok2 = NP_NetSDK.NP_NET_StopPlaybackStream(Handle);
                         break;
                     }
-                case PlaybackTypes.Client:
+                case PlaybackTypes.Local:
                     {
                         isok2 = NP_FileSDK.NP_FILE_CloseReadableFile(Handle);
                         Handle = -1;
@@ -285,7 +290,7 @@ namespace BELLETO.Model.PVGSDK
             ((MTimePlayControl)TimePlayCtrl).PlaybackType = playbackType;
             ((MTimePlayControl)TimePlayCtrl).Handle = Handle;
             TimePlayCtrl.IsPlay = true;
-            if (PlaybackType == PlaybackTypes.Client)
+            if (PlaybackType == PlaybackTypes.Local)
             {
                 ((MTimePlayControl)TimePlayCtrl).BeginPTS = baseInfo.BeginPTS;
                 _playThread = new Thread(OnPlayThread) { IsBackground = true };

@@ -26,6 +26,14 @@ namespace BELLETO.Model.PVGSDK
     /// </summary>
     public class NP_NetSDK
     {
+        /// <summary>
+        /// 客户端按SDK返回码的形式给出的结果（取值见ErrorHelper的错误代码表）
+        /// </summary>
+        public enum RET
+        {
+            NPERR_TALKBACK_NOT_SUPPORTED = -20001,
+        }
+
         #region 回调方法
         /// <summary>
         /// Handler type for NP_NET_SubscribeEvent, which stays active until

@@ -379,13 +379,13 @@ namespace BELLETO.Model.PVGSDK
         protected void OnRecordUpdateEvent(object sender)
         {
             if (RecordUpdateEvent != null)
-                RecordUpdateEvent(sender, new InfoUpdateEventArgs { InfoUpdateType = InfoUpdateTypes.Record });
+                RecordUpdateEvent(sender, new InfoUpdateEventArgs { InfoUpdateType = InfoUpdateTypes.UpdateSingle });
         }
 
         protected void OnRecordUpdateListEvent(object sender)
         {
             if (RecordUpdateEvent != null)
-                RecordUpdateEvent(sender, new InfoUpdateEventArgs { InfoUpdateType = InfoUpdateTypes.RecordList });
+                RecordUpdateEvent(sender, new InfoUpdateEventArgs { InfoUpdateType = InfoUpdateTypes.UpdateList });
         }
     }
 
@@ -439,13 +439,13 @@ namespace BELLETO.Model.PVGSDK
         {
             switch (PlaybackType)
             {
-                case PlaybackTypes.ServerStream:
+                case PlaybackTypes.Server:
                     {
                         long pos;
                         NP_NetSDK.NP_NET_GetPlaybackStreamPos(Handle, out pos);
                         return pos;
                     }
-                case PlaybackTypes.FileStream:
+                case PlaybackTypes.Local:
                     {
                         long pos;
                         NP_PlaySDK.NP_PLAY_PlayControl(_playhandle, NPPlayControl.NPPLAY_CMD_GETTIME, 0, out pos);
@@ -460,14 +460,14 @@ namespace BELLETO.Model.PVGSDK
         {
             switch (PlaybackType)
             {
-                case PlaybackTypes.ServerStream:
+                case PlaybackTypes.Server:
                     {
                         if (pos == 0)
                             pos = 1;
                         NP_NetSDK.NP_NET_SetPlaybackStreamPos(Handle, pos);
                         break;
                     }
-                case PlaybackTypes.FileStream:
+                case PlaybackTypes.Local:
                     NP_FileSDK.NP_FILE_SetPos(Handle, (int)pos);
                     break;
             }

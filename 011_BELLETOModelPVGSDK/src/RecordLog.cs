@@ -24,7 +24,7 @@ namespace BELLETO.Model.PVGSDK
         {
             try
             {
-                AddServerLog(ServerLogType.OperationLog, operType);
+                AddServerLog(ServerLogType.Operator, operType);
             }
             catch (Exception ex)
             {
@@ -45,7 +45,7 @@ namespace BELLETO.Model.PVGSDK
             //设定日志在服务器的类型 -------event=0;operator=1
             string logInfo = GetLogInfosString(logType, CreateWriteLogInfos((NPNetOperatLogType)operType));
 
-            NPNetLogType netLogType = logType.ToString() == NPNetLogType.NPNET_LOGTYPE_EVENT.ToString() ? NPNetLogType.NPNET_LOGTYPE_EVENT : NPNetLogType.NPNET_LOGTYPE_OPERATOR;
+            NPNetLogType netLogType = logType.ToString() == NPNetLogType.NPNET_LOGTYPE_EVENT.ToString() ? NPNetLogType.NPNET_LOGTYPE_EVENT : NPNetLogType.NPNET_LOGTYPE_OPERAT;
 
             int errorNum = NP_NetSDK.NP_NET_InsertLog(HostServer.Handle, netLogType, logInfo);
 
@@ -60,7 +60,7 @@ namespace BELLETO.Model.PVGSDK
         /// <returns></returns>
         static string GetLogInfosString(ServerLogType logType, MWriteServerLog logInfo)
         {
-            string reStr = logType == ServerLogType.EventLog
+            string reStr = logType == ServerLogType.Event
                                ? SerializeCom.JsonSerialize(logInfo, typeof(MWriteEventLog))
                                : SerializeCom.JsonSerialize(logInfo, typeof(MWriteOperatorLog));
 
