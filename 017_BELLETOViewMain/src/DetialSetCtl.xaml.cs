@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
-using BELLETO.ViewModel.Main.GlobalManage;
 using BELLETO.Model.Data;
 using BELLETO.Model.Common;
 

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
 using BELLETO.ViewModel.Main;
-using ValroRio.Event.Main;
 #endregion
 
 namespace BELLETO.View.Main

@@ -5,7 +5,6 @@
 #region using
 using System.Windows;
 using System.Windows.Controls;
-using ValroRio.Event.Main;
 using BELLETO.ViewModel.Main;
 #endregion
 

@@ -4,7 +4,6 @@
 namespace BELLETO.View.Main
 {
     using BELLETO.ViewModel.Base;
-    using BELLETO.ViewModel.Event;
     using BELLETO.ViewModel.Main;
     using System.Windows.Controls;
 

@@ -7,10 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using ValroRio.Event.ChildData;
 using GeoMap.Gis;
 using BELLETO.ViewModel.Main;
-using ValroRio.Event.Main;
 
 #endregion
 

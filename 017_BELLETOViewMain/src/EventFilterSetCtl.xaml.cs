@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Data;
-using ValroRio.Event.Main;
 using BELLETO.ViewModel.Main;
 using System.Windows;
 using BELLETO.ViewModel.Base;

@@ -6,7 +6,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using ValroRio.Event.Main;
 #endregion
 
 namespace BELLETO.View.Main

@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using BELLETO.ViewModel.Main;
-using ValroRio.Event.Main;
 
 #endregion
 

@@ -9,7 +9,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using BELLETO.View.Common;
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Base;
 using BELLETO.ViewModel.Main;
 

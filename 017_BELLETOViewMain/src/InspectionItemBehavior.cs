@@ -12,8 +12,6 @@ namespace BELLETO.View.Main
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Interactivity;
-    using BELLETO.Logs;
-    using BELLETO.View.Theme.Device;
     using BELLETO.ViewModel.Main;
     using WPFCtl.Complex;
     #endregion

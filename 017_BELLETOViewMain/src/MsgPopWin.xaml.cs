@@ -12,7 +12,6 @@ namespace BELLETO.View.Main {
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Markup;
-    using ValroRio.EventManager;
     using BELLETO.Model.Common;
     using BELLETO.Model.Data;
     using BELLETO.Model.ISDK;

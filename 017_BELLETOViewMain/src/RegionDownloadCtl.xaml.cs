@@ -3,7 +3,6 @@
  */
 using System.Windows;
 using System.Windows.Controls;
-using ValroRio.EventManager;
 using BELLETO.ViewModel.Base;
 using BELLETO.ViewModel.Main;
 using BELLETO.Model.Common;

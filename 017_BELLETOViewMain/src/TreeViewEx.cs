@@ -11,7 +11,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using BELLETO.View.Common;
-using BELLETO.View.Theme.Helper;
 using BELLETO.ViewModel.Base;
 using BELLETO.ViewModel.Main;
 using System.Windows.Data;
