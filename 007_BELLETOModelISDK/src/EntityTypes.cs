@@ -87,11 +87,6 @@ namespace BELLETO.Model.ISDK
         TVWall = 262144,
 
         /// <summary>
-        /// 摄像机（设备下的视频通道）;
-        /// </summary>
-        Camera = 1024,
-
-        /// <summary>
         /// 实体树的根;
         /// </summary>
         Root = 524288,

@@ -122,10 +122,10 @@ namespace BELLETO.Model.PVGSDK
                     entityType = EntityTypes.Root;
                     break;
                 case NPNetObjectType.NPNET_TYPE_DEVICE:
-                    entityType = EntityTypes.Encoder;
+                    entityType = EntityTypes.Device;
                     break;
                 case NPNetObjectType.NPNET_TYPE_CAMERA:
-                    entityType = EntityTypes.Camera;
+                    entityType = EntityTypes.Encoder;
                     break;
                 case NPNetObjectType.DEFINEPVGGROUP:
                     entityType = EntityTypes.PVGGroup;
@@ -277,11 +277,11 @@ namespace BELLETO.Model.PVGSDK
                     int count = 0;
                     foreach (MIEntity entity in _childEntitys)
                     {
-                        if (entity.EntityType != EntityTypes.Camera)
+                        if (entity.EntityType != EntityTypes.Encoder)
                         {
                             count += entity.OnLineCount;
                         }
-                        else if (entity.EntityType == EntityTypes.Camera)
+                        else if (entity.EntityType == EntityTypes.Encoder)
                         {
                             count += entity.IsOnLine ? 1 : 0;
                         }
@@ -311,7 +311,7 @@ namespace BELLETO.Model.PVGSDK
             set
             {
                 _isOnLine = value;
-                if (EntityType == EntityTypes.Encoder)
+                if (EntityType == EntityTypes.Device)
                 {
                     foreach (MIEntity item in ChildEntitys)
                     {
