@@ -118,11 +118,18 @@ namespace BELLETO.Model.Common
         }
 
         /// <summary>
-        /// The JSON of the object's public properties (Json.NET, honouring its attributes)
+        /// The JSON of the object's public properties (Json.NET, honouring its attributes), each object
+        /// with its type ("$type", which the readers' InheritConverter makes it from), a reference back to
+        /// an object being written (a parent) and null values left out
         /// </summary>
         public static string SerializeObject(object source)
         {
-            return JsonConvert.SerializeObject(source);
+            return JsonConvert.SerializeObject(source, new JsonSerializerSettings
+            {
+                TypeNameHandling = TypeNameHandling.Objects,
+                ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
+                NullValueHandling = NullValueHandling.Ignore
+            });
         }
 
         /// <summary>

@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using BELLETO.Model.Common;
+using BELLETO.Model.Data;
+using BELLETO.Model.ISDK;
+using BELLETO.Model.PVGSDK;
+using Xunit;
+
+namespace BELLETO.Tests
+{
+    // 011 against the video platform's stand-in (stubs/PVGSDK): the jobs of the device tree, live video,
+    // PTZ, recordings and user data, through the SDK classes the client creates by name.
+    public class PlatformTests : IDisposable
+    {
+        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "platform-" + Guid.NewGuid().ToString("N"))).FullName;
+        private MIServer _server;
+
+        public void Dispose()
+        {
+            if (_server != null) _server.ServerLogout();
+        }
+
+        [Fact]
+        public void ALoginWithTheRightPasswordGetsASessionAndLogsOut_AWrongOneIsRefused()
+        {
+            Assert.Null(Platform.Login("admin", "wrong"));
+            Assert.Null(Platform.Login("nobody", "admin123"));
+
+            var server = Platform.Login("admin", "admin123");
+            Assert.NotNull(server);
+            Assert.True(server.IsConnected);
+            Assert.Equal("127.0.0.1_9000_admin", server.HandleString);
+            Assert.NotNull(GlobalSDKData.EntityA);
+            Assert.True(server.ServerLogout());
+            Assert.False(server.ServerLogout());
+        }
+
+        [Fact]
+        public void TheDeviceTreeHoldsThePlatformsCamerasUnderTheirGroupsWithTheirStatus()
+        {
+            _server = Platform.LoginWithTree();
+            var root = GlobalSDKData.EntityA.RootEntity;
+            var server = Assert.Single(root.ChildEntitys);
+            Assert.Equal("Stand-in platform", server.Name);
+
+            var gate = Platform.Entity("av/gate/1");
+            var yard = Platform.Entity("av/gate/2");
+            Assert.Equal("Gate camera", gate.Name);
+            Assert.Equal("gate", gate.ParentEntity.Name);
+            Assert.True(gate.IsPTZ);
+            Assert.False(yard.IsPTZ);
+            gate.GetSetState();
+            yard.GetSetState();
+            Assert.True(gate.IsOnLine);
+            Assert.False(yard.IsOnLine);
+            Assert.Null(Platform.Entity("av/gate/9"));
+        }
+
+        [Fact]
+        public void ALiveStreamOpensIntoAVideoWindowAndCloses()
+        {
+            _server = Platform.LoginWithTree();
+            var win = (MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin");
+
+            var video = win.OpenEncoder(Platform.Entity("av/gate/1"));
+            Assert.NotNull(video);
+            Assert.True(Hosts.WaitFor(() => video.StreamInfoCtrl.StreamValue > 0));
+            Assert.True(video.StopPlay());
+        }
+
+        [Fact]
+        public void PTZDirectionsAndPresetsReachTheCameraAndACameraWithoutPTZRefusesThem()
+        {
+            _server = Platform.LoginWithTree();
+            var ptz = Platform.Entity("av/gate/1").EncoderCtrl.PTZCtrl;
+
+            Assert.True(ptz.PTZAdjustSet(PTZControlTypes.PAN_LEFT, true));
+            Assert.Equal(4, LastPtz("av/gate/1").Item1);
+            Assert.Equal(ptz.PTZSpeed, LastPtz("av/gate/1").Item2);
+            Assert.True(ptz.PTZAdjustSet(PTZControlTypes.PAN_LEFT, false));
+            Assert.Equal(Tuple.Create(4, 0), LastPtz("av/gate/1"));
+
+            Assert.True(ptz.PTZPresetSet(PTZPresetTypes.SET_PRESET, 3));
+            Assert.Equal(Tuple.Create(14, 3), LastPtz("av/gate/1"));
+            Assert.True(ptz.PTZPresetSet(PTZPresetTypes.GOTO_PRESET, 3));
+            Assert.Equal(Tuple.Create(13, 3), LastPtz("av/gate/1"));
+
+            Assert.False(Platform.Entity("av/gate/2").EncoderCtrl.PTZCtrl.PTZAdjustSet(PTZControlTypes.TILT_UP, true));
+        }
+
+        private static Tuple<int, int> LastPtz(string camera)
+        {
+            Platform.NP_STANDIN_LastPtz(camera, out int cmd, out int param);
+            return Tuple.Create(cmd, param);
+        }
+
+        [Fact]
+        public void AServerRecordQueryListsTheCamerasRecordingsInTheTimeAsked()
+        {
+            _server = Platform.LoginWithTree();
+            var records = Platform.Entity("av/gate/1").ServerRecordA;
+            var query = new MQueryServerRecordInfo { BeginDateTime = new DateTime(2026, 12, 1), EndDateTime = new DateTime(2026, 12, 1, 9, 30, 0) };
+
+            Assert.True(records.QueryServerRecord(query));
+            var record = Assert.Single(records.ServerRocordList);
+            Assert.Equal(new DateTime(2026, 12, 1, 8, 0, 0), record.BeginDateTime);
+            Assert.Equal(new DateTime(2026, 12, 1, 9, 0, 0), record.EndDateTime);
+
+            query.EndDateTime = new DateTime(2026, 12, 2);
+            Assert.True(records.QueryServerRecord(query));
+            Assert.Equal(2, records.ServerRocordList.Count);
+        }
+
+        [Fact]
+        public void ADownloadedRecordingIsWrittenToAnMbfFileAndPlaysBackAsALocalRecord()
+        {
+            _server = Platform.LoginWithTree();
+            var camera = Platform.Entity("av/gate/1");
+            string file = Path.Combine(_dir, "gate.mbf");
+            var info = new MManageServerRecordInfo
+            {
+                RelationEncoder = camera, LevelID = 0,
+                BeginPlayTime = new DateTime(2026, 12, 1, 8, 59, 40), EndPlayTime = new DateTime(2026, 12, 1, 10, 0, 10),
+                BeginDateTime = new DateTime(2026, 12, 1, 8, 0, 0), EndDateTime = new DateTime(2026, 12, 1, 10, 30, 0)
+            };
+
+            var download = camera.ServerRecordA.DownloadRecord(info, file);
+            Assert.NotNull(download);
+            Assert.True(Hosts.WaitFor(() => download.IsEnd));
+            Assert.True(download.StopRecord());
+            Assert.True(new FileInfo(file).Length > 30 * 512);
+
+            var win = (MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin");
+            var playback = win.OpenLocalRecord(new MRecord { FileUrl = file, BeginDateTime = info.BeginPlayTime, EndDateTime = info.EndPlayTime });
+            Assert.NotNull(playback);
+            Assert.Equal(PlaybackTypes.Local, playback.PlaybackType);
+            Assert.True(playback.StopPlay());
+        }
+
+        [Fact]
+        public void AClientRecordWritesTheLiveStreamToAFileUntilStopped()
+        {
+            _server = Platform.LoginWithTree();
+            var records = Platform.Entity("av/gate/1").ServerRecordA;
+            string file = Path.Combine(_dir, "client.mbf");
+
+            Assert.NotNull(records.StartClientRecord(file));
+            Assert.True(Hosts.WaitFor(() => new FileInfo(file).Length > 3 * 512));
+            Assert.True(records.StopClientRecord());
+            long length = new FileInfo(file).Length;
+            Thread.Sleep(200);
+            Assert.Equal(length, new FileInfo(file).Length);
+            Assert.Null(Platform.Entity("av/gate/1").ServerRecordA.StartClientRecord(Path.Combine(_dir, "missing", "x.mbf")));
+        }
+    
+
+        [Fact]
+        public void FavoritesSavedOnThePlatformAreReadBackAtTheNextLogin()
+        {
+            _server = Platform.LoginWithTree();
+            GlobalSDKData.UserDataA.InitUserData();
+            var favorites = GlobalSDKData.UserDataA.UserData.Favorister;
+            var group = favorites.AddGroup("Entrances", favorites.RootEntity, favorites.RootFavorites);
+            favorites.AddEncoder(Platform.Entity("av/gate/1"), group.Entity, group);
+            GlobalSDKData.UserDataA.AddUserData();
+            Assert.True(_server.ServerLogout());
+
+            _server = Platform.LoginWithTree();
+            GlobalSDKData.UserDataA.InitUserData();
+            var root = GlobalSDKData.UserDataA.UserData.Favorister.RootFavorites;
+            var saved = Assert.Single(root.Child);
+            Assert.Equal("Entrances", saved.Title);
+            Assert.True(saved.IsGroup);
+            var camera = Assert.Single(saved.Child);
+            Assert.Equal("Gate camera", camera.Title);
+            Assert.NotNull(camera.Entity);
+        }
+
+        [Fact]
+        public void AnAlarmFromThePlatformReachesTheEventLinkageWhichMatchesItAgainstTheLinkRules()
+        {
+            _server = Platform.LoginWithTree();
+            var rule = new MLinkRule { Name = "gate motion", IsDefenseChecked = true, EventLink = new MEventLink("ET_Motion", (int)EventTypes.Encoder_Motion) };
+            rule.EventLink.IsNeedParam = true;
+            rule.EventLink.IsAllEntity = false;
+            rule.EventLink.EntityDataList.Add(new MEntityData { ObjName = "av/gate/1" });
+            rule.ActionList.Add(new MEAPTZPreset { PresetIndex = 5 });
+            var rules = new MLinkRuleAssist(Path.Combine(_dir, "EventLinkRuleConfig.xml"));
+            rules.LinkRuleList.Add(rule);
+            var linkage = new MEventLinkManage(rules);
+            var events = new List<EventSubArgs>();
+            var logged = new List<MEventLogData>();
+            linkage.EventLogDataNotify += (data, e) => { lock (logged) logged.Add((MEventLogData)data); };
+            // As the client's LinkRuleOperator joins them: each event the platform sends goes to the linkage
+            // on a task of its own. A matched rule's actions are named from WPF's resources (ResourceCom),
+            // which Mono lacks, so here a match shows as the event not being logged as unmatched.
+            GlobalSDKData.EventA.EventCallBackEvent += args =>
+            {
+                lock (events) events.Add(args);
+                Task.Factory.StartNew(() => { try { linkage.OnEvent(args.EventName, args.ObjName, args.ObjInfo, args.HappenTime); } catch (Exception) { } });
+            };
+
+            Assert.True(GlobalSDKData.EventA.SubscribeControl(_server.Handle, true));
+            Assert.Equal(1, Platform.NP_STANDIN_RaiseEvent("av/gate/1", (int)NPNetEventType.NPNET_EVENT_MOTION, 1, "motion at the gate"));
+            Assert.Equal(1, Platform.NP_STANDIN_RaiseEvent("av/gate/2", (int)NPNetEventType.NPNET_EVENT_MOTION, 1, "motion in the yard"));
+            Assert.Equal(1, Platform.NP_STANDIN_RaiseEvent("io/gate/in1", (int)NPNetEventType.NPNET_EVENT_DEVICE_BROKEN, 1, "broken"));
+
+            Assert.True(Hosts.WaitFor(() => logged.Count == 1));
+            Thread.Sleep(200);
+            Assert.Equal(new[] { "av/gate/1", "av/gate/2" }, events.Select(e => e.ObjName));
+            Assert.All(events, e => Assert.Equal("ET_Motion", e.EventName));
+            Assert.Equal((int)EventTypes.Encoder_Motion, events[0].TypeValue);
+            var yard = Assert.Single(logged);
+            Assert.Equal("av/gate/2", yard.ObjName);
+            Assert.Equal("motion in the yard", yard.EventDetail);
+            Assert.Empty(yard.ActionName);
+
+            Assert.True(GlobalSDKData.EventA.SubscribeControl(_server.Handle, false));
+            Assert.Equal(0, Platform.NP_STANDIN_RaiseEvent("av/gate/1", (int)NPNetEventType.NPNET_EVENT_MOTION, 1, "after"));
+        }
+    }
+}
