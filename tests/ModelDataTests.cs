@@ -87,6 +87,62 @@ namespace BELLETO.Tests
         }
 
         [Fact]
+        public void GISMapSettingsKeepTheSourceLayersPlacedDevicesAndSavedViews()
+        {
+            var file = NewFile("GISMap.xml");
+            var gis = new MGISMapAssist(file);
+            var source = gis.GISMapM.GISMapSource;
+            source.SourceType = GISMapSourceTypes.ArcGIS;
+            source.ArcGISLayerList.Add(new MArcGISLayer { Name = "streets", LayerType = ArcGISLayerTypes.Dynamic, SourceUrl = "http://127.0.0.1/arcgis" });
+            var layer = new MGISMapDataGroup { Name = "city" };
+            var district = new MGISMapDataGroup { Name = "north" };
+            district.MapDataList.Add(new MMapData { ObjName = "cam1", EntityObjectType = EntityDataTypes.Encoder, Longitude = 116.4, Latitude = 39.9, Angle = 45 });
+            layer.ChildGroupList.Add(district);
+            gis.GISMapM.MapEntityLayerList.Add(layer);
+            // A saved view's name stays unset: its setter reaches WPF's Application, which Mono can't load.
+            gis.GISMapM.MapFavoriteList.Add(new MGISMapFavorite { FavoriteType = MGISMapFavoriteTypes.Area, Extent = new System.Windows.Rect(1, 2, 3, 4), Resolution = 0.5 });
+            Assert.True(gis.SaveData());
+
+            var back = new MGISMapAssist(file).GISMapM;
+
+            Assert.Equal(GISMapSourceTypes.ArcGIS, back.GISMapSource.SourceType);
+            var arcLayer = Assert.Single(back.GISMapSource.ArcGISLayerList);
+            Assert.Equal(ArcGISLayerTypes.Dynamic, arcLayer.LayerType);
+            Assert.Equal("http://127.0.0.1/arcgis", arcLayer.SourceUrl);
+            var device = Assert.Single(Assert.Single(Assert.Single(back.MapEntityLayerList).ChildGroupList).MapDataList);
+            Assert.Equal("cam1", device.ObjName);
+            Assert.Equal(EntityDataTypes.Encoder, device.EntityObjectType);
+            Assert.Equal(116.4, device.Longitude);
+            Assert.Equal(45, device.Angle);
+            var view = Assert.Single(back.MapFavoriteList);
+            Assert.Equal(MGISMapFavoriteTypes.Area, view.FavoriteType);
+            Assert.Equal(new System.Windows.Rect(1, 2, 3, 4), view.Extent);
+            Assert.Equal(0.5, view.Resolution);
+        }
+
+        [Fact]
+        public void PlanarMapsKeepTheirImageScaleChildMapsAndPlacedDevices()
+        {
+            var file = NewFile("PlanarMap.xml");
+            var plans = new MPlanarMapAssist(file);
+            var floor = new MPlanarMap { Name = "floor 1", ID = "f1", ImageName = "srv\\PlanarMapManage\\f1.png", Scale = 1.5 };
+            floor.MapDataList.Add(new MMapData { ObjName = "cam1", EntityObjectType = EntityDataTypes.Encoder, Longitude = 120, Latitude = 80 });
+            floor.MapDataList.Add(new MMapData { ObjName = "room", EntityObjectType = EntityDataTypes.ChildMap, DataPath = "r1" });
+            floor.ChildrenList.Add(new MPlanarMap { Name = "room", ID = "r1" });
+            plans.PlanarMapList.Add(floor);
+            Assert.True(plans.SaveData());
+
+            var back = Assert.Single(new MPlanarMapAssist(file).PlanarMapList);
+
+            Assert.Equal("srv\\PlanarMapManage\\f1.png", back.ImageName);
+            Assert.Equal(1.5, back.Scale);
+            Assert.Equal("r1", Assert.Single(back.ChildrenList).ID);
+            Assert.Equal(new[] { 120.0, 80.0 }, new[] { back.MapDataList[0].Longitude, back.MapDataList[0].Latitude });
+            Assert.Equal(EntityDataTypes.ChildMap, back.MapDataList[1].EntityObjectType);
+            Assert.Equal("r1", back.MapDataList[1].DataPath);
+        }
+
+        [Fact]
         public void EventFiltersKeepWhichEventsAreShown()
         {
             var file = NewFile("EventFilterConfig.xml");
