@@ -222,5 +222,60 @@ namespace BELLETO.Tests
             Assert.True(GlobalSDKData.EventA.SubscribeControl(_server.Handle, false));
             Assert.Equal(0, Platform.NP_STANDIN_RaiseEvent("av/gate/1", (int)NPNetEventType.NPNET_EVENT_MOTION, 1, "after"));
         }
+    
+
+        [Fact]
+        public void AnOperatorLogWrittenToTheServerIsFoundByAQueryOverItsTime()
+        {
+            _server = Platform.LoginWithTree();
+            var logs = GlobalSDKData.ServerLogA;
+            // As the client writes one after a capture (MonitorEventLinkOperator).
+            var written = new MAInsertServerOperatorLogInfo { type = 701, time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), server = "127.0.0.1", userName = "admin", level = 100, opt1 = "av/gate/1", clientType = "5", client = "127.0.0.1" };
+            Assert.True(logs.AddServerLog(ServerLogType.Operator, SerializeCom.JsonSerialize(written, typeof(MAInsertServerOperatorLogInfo))));
+
+            var query = new MQueryServerOperatorLogInfo { beginTime = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"), endTime = DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss") };
+            Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out bool isEnd));
+            var log = Assert.Single(logs.OperatorLogList);
+            Assert.Equal("admin", log.UserName);
+            Assert.Equal(100, log.Level);
+            Assert.Equal("127.0.0.1", log.Server);
+            Assert.False(string.IsNullOrEmpty(log.Desciption));
+            Assert.True(logs.QureyServerLog(ServerLogType.Event, query, out isEnd));
+            Assert.Empty(logs.EventLogList);
+
+            query.endTime = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss");
+            query.beginTime = DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss");
+            Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out isEnd));
+            Assert.Empty(logs.OperatorLogList);
+        }
+
+        [Fact]
+        public void AFrameTagAddedOnACameraIsFoundByItsChannelAndIsEditedAndDeleted()
+        {
+            _server = Platform.LoginWithTree();
+            var tags = GlobalSDKData.FrameTagA;
+            Assert.True(tags.AddFreameTag(new MFrameTag { Name = "van", ChannelName = "av/gate/1", VideoTime = "2026-12-01 08:10:00", Description = "white van", Type = 1, Level = 2 }));
+            Assert.False(tags.AddFreameTag(new MFrameTag { Name = "van", ChannelName = "av/gate/9", VideoTime = "2026-12-01 08:10:00", Type = 1 }));
+
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo { channelNames = "av/gate/1" }, out bool isEnd));
+            var tag = Assert.Single(tags.FrameTagList);
+            Assert.Equal("van", tag.Name);
+            Assert.Equal("2026-12-01 08:10:00", tag.VideoTime);
+            Assert.Equal("white van", tag.Description);
+            Assert.Equal("admin", tag.Creator);
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo { channelNames = "av/gate/2" }, out isEnd));
+            Assert.Empty(tags.FrameTagList);
+            Assert.True(tags.GetTagNames(out int count));
+            Assert.Equal(new[] { "van" }, tags.TagNameList);
+
+            tag.Name = "truck";
+            Assert.True(tags.EditFrameTag(tag));
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo(), out isEnd));
+            Assert.Equal("truck", Assert.Single(tags.FrameTagList).Name);
+            Assert.True(tags.DelectFrameTag(tag));
+            Assert.False(tags.DelectFrameTag(tag));
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo(), out isEnd));
+            Assert.Empty(tags.FrameTagList);
+        }
     }
 }

@@ -30,6 +30,7 @@
 #define ERR_OBJECT -20007
 #define ERR_PARAM -20008
 #define ERR_NO_RECORD -20009
+#define ERR_NOT_EXIST -20015
 #define ERR_LOGIN -20020
 #define ERR_NO_KEY -20023
 #define ERR_BUFFER -20033
@@ -100,7 +101,8 @@ static int copy_out(const char *value, char *buf, int len, int *realLen)
     return 0;
 }
 
-/* The value of "key" in a flat JSON object, strings without their quotes; 0 when absent. */
+/* The value of "key" in a flat JSON object, strings without their quotes and escapes; 0 when absent
+ * or null. */
 static int json_value(const char *json, const char *key, char *out, size_t outLen)
 {
     char pattern[128]; snprintf(pattern, sizeof pattern, "\"%s\"", key);
@@ -110,9 +112,11 @@ static int json_value(const char *json, const char *key, char *out, size_t outLe
     if (!p) return 0;
     for (p++; *p == ' '; p++) ;
     size_t n = 0;
-    if (*p == '"') for (p++; *p && *p != '"' && n + 1 < outLen; p++) out[n++] = *p;
+    if (*p == '"')
+        for (p++; *p && *p != '"' && n + 1 < outLen; p++) out[n++] = *p == '\\' && p[1] ? (*++p == 'n' ? '\n' : *p == 't' ? '\t' : *p) : *p;
     else for (; *p && *p != ',' && *p != '}' && *p != ' ' && n + 1 < outLen; p++) out[n++] = *p;
     out[n] = 0;
+    if (!strcmp(out, "null")) return out[0] = 0;
     return 1;
 }
 
@@ -600,8 +604,9 @@ int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, 
     return 0;
 }
 
-/* Frame tags: added tags get an id and their creator; a query (JSON condition) matches the
- * channel and tag names it lists (comma-separated, empty for all) and its tagType (-1 for all). */
+/* Frame tags: added tags get an id and their creator, and can be modified and deleted by id; a query
+ * (JSON condition) matches the channel and tag names it lists (comma-separated, none for all) and its
+ * tagType (-1 for all). */
 int NP_NET_AddTag(int userHD, const char *tagName, const char *tagTime, const char *channelName, const char *description, int tagType, int level)
 {
     Session *s = session(userHD);
@@ -647,6 +652,43 @@ int NP_NET_QueryTag(int userHD, const char *condition, int *recordCountOut, int 
     *recordCountOut = n;
     for (int i = 0; i < n; i++) { if (fn) fn(found[i], userParam); free(found[i]); }
     return 0;
+}
+
+static Tag *tag(long long id)
+{
+    for (int i = 0; i < tagCount; i++)
+        if (tags[i].id == id) return &tags[i];
+    return NULL;
+}
+
+int NP_NET_ModifyTag(int userHD, long long tagId, const char *tagName, const char *description, int level)
+{
+    if (!session(userHD)) return ERR_HANDLE;
+    pthread_mutex_lock(&lock);
+    Tag *t = tag(tagId);
+    if (t) {
+        free(t->name); free(t->description);
+        t->name = dup_text(tagName); t->description = dup_text(description); t->level = level;
+    }
+    pthread_mutex_unlock(&lock);
+    return t ? 0 : ERR_NOT_EXIST;
+}
+
+int NP_NET_DeleteTags(int userHD, const long long *tagIds, int count)
+{
+    if (!session(userHD)) return ERR_HANDLE;
+    if (!tagIds || count < 0) return ERR_PARAM;
+    pthread_mutex_lock(&lock);
+    int missing = 0;
+    for (int i = 0; i < count; i++) {
+        Tag *t = tag(tagIds[i]);
+        if (!t) { missing++; continue; }
+        char *texts[] = {t->name, t->time, t->channel, t->description, t->user, t->created};
+        for (int j = 0; j < 6; j++) free(texts[j]);
+        *t = tags[--tagCount];
+    }
+    pthread_mutex_unlock(&lock);
+    return missing ? ERR_NOT_EXIST : 0;
 }
 
 int NP_NET_GetTagNames(int userHD, int *nameCount, TagNamesFn fn, int userParam)
