@@ -5,6 +5,8 @@ using System.Linq;
 using System.Threading;
 using BELLETO.Model.Common;
 using BELLETO.Model.Data;
+using BELLETO.Model.ISDK;
+using BELLETO.Model.PVGSDK;
 using BELLETO.ViewModel.Main;
 using Xunit;
 
@@ -13,8 +15,33 @@ namespace BELLETO.Tests
     /// <summary>
     /// The client's view-model jobs (013), through the deepest code they call that loads under Mono.
     /// </summary>
-    public class ViewModelMainTests
+    public class ViewModelMainTests : IDisposable
     {
+        private MIServer _server;
+
+        public void Dispose()
+        {
+            if (_server != null) _server.ServerLogout();
+        }
+
+        /// <summary>
+        /// The video-effect panel of a live window sets the player's colours, and its default command puts one back.
+        /// </summary>
+        [Fact]
+        public void TheVideoEffectPanelSetsThePlayersColoursAndPutsOneBackToDefault()
+        {
+            _server = Platform.LoginWithTree();
+            var video = ((MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin")).OpenEncoder(Platform.Entity("av/gate/1"));
+            var effect = new VideoEffectControl(video.VideoEffectCtrl) { Bright = 200, Hue = 50 };
+
+            effect.SetDefaultCmd.Execute(VideoEffectTypes.Bright);
+
+            var onPlayer = new MVideoEffectControl(video.ServerOSD.PlayHandle);
+            Assert.Equal(128, onPlayer.Bright);
+            Assert.Equal(50, onPlayer.Hue);
+            Assert.True(video.StopPlay());
+        }
+
         [Fact]
         public void TheDeviceTreeSortsNumbersByValueAndPutsDigitsBeforeLetters()
         {
