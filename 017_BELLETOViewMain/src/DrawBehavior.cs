@@ -71,7 +71,7 @@ namespace BELLETO.View.Main
         /// The default OSD_NULL disables drawing: a press in this mode returns before recording a
         /// start point.
         /// </summary>
-        public static readonly DependencyProperty DrawModeProperty = DependencyProperty.Register("DrawMode", typeof(OSDTypes), typeof(DrawBehavior), new FrameworkPropertyMetadata( OSDTypes.OSD_NULL ));
+        public static readonly DependencyProperty DrawModeProperty = DependencyProperty.Register("DrawMode", typeof(OSDTypes), typeof(DrawBehavior), new FrameworkPropertyMetadata( OSDTypes.None ));
         /// <summary>
         /// Both commands receive a DrawPoints built from the start point and either the current
         /// point or the final point.
@@ -116,7 +116,7 @@ namespace BELLETO.View.Main
 
         private void ElementPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            if (!IsDraw || DrawMode == OSDTypes.OSD_NULL) return;
+            if (!IsDraw || DrawMode == OSDTypes.None) return;
             _oldPoint = e.GetPosition(_attachElement);
             _ismouseDown = true;
 

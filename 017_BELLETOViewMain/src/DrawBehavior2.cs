@@ -1,6 +1,6 @@
 /*
- * Defines a two-point completion argument and the adorner that carries an overlay drag once
- * DrawBehavior hands it over. While the left button is held, the adorner captures the mouse,
+ * The adorner that carries an overlay drag once DrawBehavior hands it over (its DrawHandler, like
+ * DrawCompletedArgs, is WPFCtl.Complex's). While the left button is held, the adorner captures the mouse,
  * clamps and stores the end point, raises DrawingEvent on each move and repaints. On release, or
  * when OnButtonClick is called, it removes itself from the adorner layer before raising
  * DrawComplatedEvent with a point.
@@ -11,31 +11,10 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using BELLETO.Model.ISDK;
+using WPFCtl.Complex;
 
 namespace BELLETO.View.Main
 {
-    /// <summary>
-    /// 绘图完成事件
-    /// </summary>
-    public class DrawCompletedArgs : EventArgs
-    {
-        public DrawCompletedArgs(Point startPointme, Point endPoint)
-        {
-            StartPoint = startPointme;
-            EndPoint = endPoint;
-        }
-
-        /// <summary>
-        /// 起点
-        /// </summary>
-        public Point StartPoint { get; private set; }
-
-        /// <summary>
-        /// 终点
-        /// </summary>
-        public Point EndPoint { get; private set; }
-    }
-
     public class DrawAdorner : Adorner
     {
         private readonly bool _isControlBorder;
@@ -131,7 +110,7 @@ namespace BELLETO.View.Main
             {
                 // Only text overlays show a rubber-band rectangle. new Rect(a, b) spans any two
                 // corners, e.g. (50,40) to (10,10) gives X 10, Y 10, width 40, height 30.
-                if (_drawMode == OSDTypes.OSD_TEXT)
+                if (_drawMode == OSDTypes.Text)
                     dc.DrawRectangle(Brushes.Transparent, _rubberbandPen, new Rect(_startPoint.Value, _endPoint.Value));
             }
         }

@@ -19,7 +19,7 @@ namespace BELLETO.View.Main
         {
             Entity item = value as Entity;
 
-            if (item.EntityType != EffectiveEntityType.VideoEncoder)
+            if (item.EntityType != BELLETO.Model.ISDK.EntityTypes.Encoder)
             {
                 return Visibility.Collapsed;
             }

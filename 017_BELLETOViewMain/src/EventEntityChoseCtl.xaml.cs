@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using GeoMap.Gis;
 using BELLETO.ViewModel.Main;
 
 #endregion

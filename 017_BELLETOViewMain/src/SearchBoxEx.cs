@@ -192,7 +192,7 @@ namespace BELLETO.View.Main
             }
 
             // In tree mode, Escape returns focus to the box and hides the popup.
-            if (GlobalVMData.SearchType == SearchOrderTypes.ByTree)
+            if (GlobalVMData.SearchType == SearchOrderTypes.Filter)
             {
                 if (e.Key == Key.Escape)
                 {
@@ -247,7 +247,7 @@ namespace BELLETO.View.Main
             // visibility set above.
             foreach (Entity entity in entityList)
             {
-                if (entity.EntityItem.EntityType == EntityTypes.ET_Device) { continue; }
+                if (entity.EntityItem.EntityType == EntityTypes.Device) { continue; }
 
                 // A grouping node is hidden when none of its direct children is visible. Only
                 // direct children are checked, using their ControlVis as it stands at that moment
@@ -304,11 +304,11 @@ namespace BELLETO.View.Main
                 {
                     GetSearchCount(child);
                 }
-                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.ET_Device)
+                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Device)
                 {
                     i++;
                 }
-                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.ET_Device && child.IsOnLine)
+                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Device && child.IsOnLine)
                 {
                     k++;
                 }
@@ -454,7 +454,7 @@ namespace BELLETO.View.Main
            
 
             // In tree mode, Enter applies the query to the tree instead of opening video.
-            if (GlobalVMData.SearchType == SearchOrderTypes.ByTree)
+            if (GlobalVMData.SearchType == SearchOrderTypes.Filter)
             {
                 if (e.Key == Key.Return)
                 {
@@ -582,7 +582,7 @@ namespace BELLETO.View.Main
 
             {
                 if (entity.ControlVis != Visibility.Visible) return false;
-                if (entity.EntityType != EntityTypes.ET_Device)
+                if (entity.EntityType != EntityTypes.Device)
                     return false;
             }
             // An empty query accepts every item that passed the checks above, including items that

@@ -60,11 +60,11 @@ namespace BELLETO.View.Main
                     // is passed unchanged in both cases.
                     if (device.FavoritesData != null)
                     {
-                        videoWindow.OpenVideoWin(device, VideoWinUseTypes.Favorites);
+                        videoWindow.OpenVideoWin(device, VideoWinUseTypes.RealTimeF);
                     }
                     else
                     {
-                        videoWindow.OpenVideoWin(device, VideoWinUseTypes.RealTimeVideo);
+                        videoWindow.OpenVideoWin(device, VideoWinUseTypes.RealTime);
                     }
                     e.Effects = DragDropEffects.All;
                 }

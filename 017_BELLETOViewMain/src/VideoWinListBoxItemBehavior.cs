@@ -118,7 +118,7 @@ namespace BELLETO.View.Main
                     var targetWin = c.DataContext as AVideoWin;
                     var dragEntity = e.Data.GetData(e.Data.GetFormats()[0]) as Entity;
                     // 实时图像拖放
-                    if (dragEntity != null && dragEntity.EntityType == EntityTypes.EPTZ)
+                    if (dragEntity != null && dragEntity.EntityType == EntityTypes.Encoder)
                     {
                         // Live video opens only when the target has an AVideoWin context; Move is
                         // reported either way.
@@ -159,7 +159,7 @@ namespace BELLETO.View.Main
                 {
                     var dragEntity = e.Data.GetData(e.Data.GetFormats()[0]) as Entity;
                     // 实时图像拖放
-                    if (dragEntity != null && dragEntity.EntityType == EntityTypes.EPTZ)
+                    if (dragEntity != null && dragEntity.EntityType == EntityTypes.Encoder)
                         e.Effects = DragDropEffects.Move;
                     else
                     {//历史录像拖放
