@@ -15,6 +15,7 @@ namespace BELLETO.Tests
     internal sealed class Hosts : IDisposable
     {
         private readonly List<Process> _processes = new List<Process>();
+        private readonly List<Process> _stopOnInput = new List<Process>();
 
         public readonly string Dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hosts-" + Guid.NewGuid().ToString("N"))).FullName;
 
@@ -27,8 +28,11 @@ namespace BELLETO.Tests
             return port;
         }
 
-        /// <summary>Starts a program and waits until it prints a line holding <paramref name="ready"/>.</summary>
-        public Process Start(string file, string arguments, string ready)
+        /// <summary>
+        /// Starts a program and waits until it prints a line holding <paramref name="ready"/>. At the end
+        /// a program that stops when its input closes is left to stop, any other is ended.
+        /// </summary>
+        public Process Start(string file, string arguments, string ready, bool stopsWhenInputCloses = false)
         {
             var process = Process.Start(new ProcessStartInfo(file, arguments)
             {
@@ -36,6 +40,7 @@ namespace BELLETO.Tests
                 RedirectStandardInput = true, RedirectStandardOutput = true
             });
             _processes.Add(process);
+            if (stopsWhenInputCloses) _stopOnInput.Add(process);
             var readyTask = System.Threading.Tasks.Task.Run(() =>
             {
                 string line;
@@ -43,9 +48,9 @@ namespace BELLETO.Tests
                     if (line.Contains(ready)) return true;
                 return false;
             });
-            if (!readyTask.Wait(20000) || !readyTask.Result)
+            if (ready != null && (!readyTask.Wait(20000) || !readyTask.Result))
                 throw new InvalidOperationException(file + " " + arguments + " did not start");
-            System.Threading.Tasks.Task.Run(() => process.StandardOutput.ReadToEnd());
+            System.Threading.Tasks.Task.Run(() => { readyTask.Wait(); process.StandardOutput.ReadToEnd(); });
             return process;
         }
 
@@ -65,7 +70,8 @@ namespace BELLETO.Tests
             foreach (var process in _processes)
             {
                 process.StandardInput.Close();
-                if (!process.WaitForExit(5000)) process.Kill();
+                if (!process.WaitForExit(_stopOnInput.Contains(process) ? 5000 : 0)) process.Kill();
+                process.WaitForExit();
                 process.Dispose();
             }
         }

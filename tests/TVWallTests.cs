@@ -42,7 +42,7 @@ namespace BELLETO.Tests
             config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecoderServiceHost.exe.config"));
             config.SelectSingleNode("//appSettings/add[@key='remotingPort']").Attributes["value"].Value = port.ToString();
             config.Save(Path.Combine(_hosts.Dir, "DecoderServiceHost.exe.config"));
-            _hosts.Start("mono", "DecoderServiceHost.exe", port.ToString());
+            _hosts.Start("mono", "DecoderServiceHost.exe", port.ToString(), true);
 
             var decoder = Decoder(MDTypes.MD880, port);
             Assert.True(decoder.ConnectMultiDecoder());
