@@ -33,7 +33,7 @@ namespace BELLETO.Tests
         }
 
         [Fact]
-        public void AScreenOf016IsSplitAndClosedThrough009()
+        public void AScreenOf016IsSplitGetsACameraAndIsClosedThrough009()
         {
             int port = Hosts.FreePort();
             foreach (string file in new[] { "DecoderServiceHost.exe", "Calrolia.DecoderService.dll" })
@@ -54,7 +54,21 @@ namespace BELLETO.Tests
             Assert.True(Hosts.WaitFor(() => channel.ScreenCount == 4));
             Assert.Equal(1, decoder.CreateMDChannel(1).ScreenCount);
 
-            Assert.True(channel.CloseAllScreen());
+            var server = Platform.LoginWithTree();
+            try
+            {
+                var screen = channel.CreateVideoScreen(3);
+                Assert.NotNull(screen.OpenEncoder(Platform.Entity("av/gate/1")));
+                Assert.True(Hosts.WaitFor(() => { channel.GetVideoScreenInfo(); return screen.ScreenInfo.ChannelName == "av/gate/1"; }));
+                Assert.True(string.IsNullOrEmpty(channel.CreateVideoScreen(2).ScreenInfo.ChannelName));
+
+                Assert.True(channel.CloseAllScreen());
+                Assert.True(Hosts.WaitFor(() => { channel.GetVideoScreenInfo(); return string.IsNullOrEmpty(screen.ScreenInfo.ChannelName); }));
+            }
+            finally
+            {
+                server.ServerLogout();
+            }
         }
     
 
