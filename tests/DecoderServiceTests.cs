@@ -1,14 +1,21 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Runtime.Serialization.Formatters.Binary;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Tcp;
 using Calrolia.DecoderService;
 using Calrolia.DecoderService.Commands;
+using BELLETO.Model.ISDK;
+using BELLETO.Model.MDSDK;
+using BELLETO.Model.PVGSDK;
 using Xunit;
 
 namespace BELLETO.Tests
 {
-    // 016: the decoder's TV-wall service: commands queued for the decoder, and its screen/cell bookkeeping.
+    // 016: the decoder's TV-wall service: commands queued for the decoder, and its screen/cell bookkeeping;
+    // 009, its client, playing a recording on a decoder screen.
     public class DecoderServiceTests
     {
         private static TvWallControl FreshDecoder()
@@ -16,37 +23,6 @@ namespace BELLETO.Tests
             DecoderInfo.Instance = new DecoderInfo();
             while (TvManager.DeQueueCmd() != null) { }
             return new TvWallControl();
-        }
-
-        [Fact]
-        public void CommandsFromTheClientAreQueuedForTheDecoderInOrder()
-        {
-            var wall = FreshDecoder();
-            var cell = new VideoCell { CellIndex = 2, OperType = VideoCell.VideoOperType.Play };
-            var screen = new Screen { ScreenIndex = 1, CellCount = 4, OperType = Screen.ScreenOperType.SetCellCount };
-            wall.ExecuteVideoCellCmd(cell);
-            wall.ExecuteScreenCmd(screen);
-
-            Assert.Same(cell, TvManager.DeQueueCmd());
-            Assert.Same(screen, TvManager.DeQueueCmd());
-            Assert.Null(TvManager.DeQueueCmd());
-        }
-
-        [Fact]
-        public void CommandObjectsCrossTheRemotingChannel()
-        {
-            var cell = new VideoCell { DecodreIndex = 1, CellIndex = 3, OperType = VideoCell.VideoOperType.Playback, StartTime = "2020-01-01 08:00:00.000" };
-            cell.AvObjectList.Add(new AvObject("127.0.0.1", 9000, "admin", "pw", "cam 1", 0, "door") { vodType = 2 });
-            var formatter = new BinaryFormatter();
-            var stream = new MemoryStream();
-            formatter.Serialize(stream, cell);
-            stream.Position = 0;
-
-            var copy = (VideoCell)formatter.Deserialize(stream);
-            Assert.Equal(VideoCell.VideoOperType.Playback, copy.OperType);
-            Assert.Equal(3, copy.CellIndex);
-            Assert.Equal("cam 1", copy.AvObjectList[0].AvName);
-            Assert.Equal(2, copy.AvObjectList[0].vodType);
         }
 
         [Fact]
@@ -73,6 +49,46 @@ namespace BELLETO.Tests
             Assert.Equal(1, screen.SingleCellIndex);
             var cell = Assert.Single(screen.CellInfoList);   // the checkpoint camera cell is left out
             Assert.Equal("cam 2", cell.AvName);
+        }
+
+        [Fact]
+        public void ARecordingPlayedOnADecoderScreenIsPausedSpedUpMovedAndStopped()
+        {
+            FreshDecoder();
+            // the service in this process, reached over Remoting as 009 reaches the decoder
+            int port = Hosts.FreePort();
+            ChannelServices.RegisterChannel(new TcpChannel(new Hashtable { ["name"] = "decoder-" + port, ["port"] = port }, null, null), false);
+            RemotingConfiguration.RegisterWellKnownServiceType(typeof(TvWallControl), "TvWallControl", WellKnownObjectMode.Singleton);
+            var decoder = new MMultiDecoder("127.0.0.1", port);
+            Assert.True(decoder.ConnectMultiDecoder());
+            var screen = (MVideoScreen)decoder.CreateMDChannel(1).CreateVideoScreen(2);
+            var server = new MServer { LoginInfo = new MLoginInfo { ServerIP = "127.0.0.1", ServerPort = 9000, UserName = "admin", UserPassword = "pw" } };
+            var camera = new MEntity("Gate camera", NPNetObjectType.NPNET_TYPE_CAMERA, "av/gate/1", server);
+            var begin = new DateTime(2020, 1, 1, 8, 0, 0);
+
+            var playback = screen.OpenServerRecord(new MManageServerRecordInfo { RelationEncoder = camera, BeginPlayTime = begin, EndPlayTime = begin.AddHours(1) });
+            var cell = (VideoCell)TvManager.DeQueueCmd();
+            Assert.Equal(VideoCell.VideoOperType.Playback, cell.OperType);
+            Assert.Equal(1, cell.DecodreIndex);
+            Assert.Equal(2, cell.CellIndex);
+            Assert.Equal("av/gate/1", cell.AvObjectList[0].AvName);
+            Assert.Equal("2020-01-01 08:00:00.000", cell.StartTime);
+            Assert.Equal(VideoCell.VideoOperType.PLAY_Play, ((VideoCell)TvManager.DeQueueCmd()).OperType);
+
+            playback.PausePlay(true);
+            Assert.Equal(VideoCell.VideoOperType.PLAY_Pause, ((VideoCell)TvManager.DeQueueCmd()).OperType);
+            playback.TimePlayCtrl.PlayFast();
+            Assert.Equal(VideoCell.VideoOperType.PLAY_Fast, ((VideoCell)TvManager.DeQueueCmd()).OperType);
+            playback.TimePlayCtrl.CurrentPlayTime = begin.AddSeconds(90);
+            cell = (VideoCell)TvManager.DeQueueCmd();
+            Assert.Equal(VideoCell.VideoOperType.PLAY_SetTime, cell.OperType);
+            Assert.Equal(90000, cell.Play_SetTime);
+
+            Assert.True(screen.StopPlay());
+            cell = (VideoCell)TvManager.DeQueueCmd();
+            Assert.Equal(VideoCell.VideoOperType.Stop, cell.OperType);
+            Assert.Null(cell.AvObjectList);
+            Assert.False(screen.IsOpenWin);
         }
 
         [Fact]
