@@ -8,16 +8,16 @@ namespace BELLETO.Model.PVGSDK
 
         private const string DllImportPath = @".\MDSDK\DevFinder.dll";
 
-        [DllImport(DllImportPath, EntryPoint = "NETPOSA_DF_Init")]
-        public static extern int NETPOSA_DF_Init(string multiIp, int serverPort, int devType);
+        [DllImport(DllImportPath, EntryPoint = "JALNONOR_DF_Init")]
+        public static extern int JALNONOR_DF_Init(string multiIp, int serverPort, int devType);
 
-        [DllImport(DllImportPath, EntryPoint = "NETPOSA_DF_Fini")]
-        public static extern int NETPOSA_DF_Fini();
+        [DllImport(DllImportPath, EntryPoint = "JALNONOR_DF_Fini")]
+        public static extern int JALNONOR_DF_Fini();
 
-        [DllImport(DllImportPath, EntryPoint = "NETPOSA_DF_SetAsServer")]
-        public static extern int NETPOSA_DF_SetAsServer(string ip);
+        [DllImport(DllImportPath, EntryPoint = "JALNONOR_DF_SetAsServer")]
+        public static extern int JALNONOR_DF_SetAsServer(string ip);
 
-        [DllImport(DllImportPath, EntryPoint = "NETPOSA_DF_SearchNetServer")]
-        public static extern int NETPOSA_DF_SearchNetServer(int devType, CallBack_OnSearch fnOnSearch, int context);
+        [DllImport(DllImportPath, EntryPoint = "JALNONOR_DF_SearchNetServer")]
+        public static extern int JALNONOR_DF_SearchNetServer(int devType, CallBack_OnSearch fnOnSearch, int context);
     }
 }

@@ -24,10 +24,10 @@ namespace BELLETO.Model.PVGSDK
             _deviceList.Clear();
             if (!IsInitDevFinder)
             {
-                DevFinder.NETPOSA_DF_Init(null, 0, 0);
+                DevFinder.JALNONOR_DF_Init(null, 0, 0);
                 IsInitDevFinder = true;
             }
-            DevFinder.NETPOSA_DF_SearchNetServer((int) type, _callbackOnSearch, 0);
+            DevFinder.JALNONOR_DF_SearchNetServer((int) type, _callbackOnSearch, 0);
             return _deviceList;
         }
 

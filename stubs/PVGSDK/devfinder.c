@@ -36,11 +36,11 @@ static int search(int wanted, SearchFn onSearch, DiscoverFn onDiscover, int cont
     return found;
 }
 
-int NETPOSA_DF_Init(const char *multiIp, int serverPort, int devType) { devFinderReady = 1; return 0; }
-int NETPOSA_DF_Fini(void) { devFinderReady = 0; return 0; }
-int NETPOSA_DF_SetAsServer(const char *ip) { return devFinderReady ? 0 : ERR_NOT_INIT; }
+int JALNONOR_DF_Init(const char *multiIp, int serverPort, int devType) { devFinderReady = 1; return 0; }
+int JALNONOR_DF_Fini(void) { devFinderReady = 0; return 0; }
+int JALNONOR_DF_SetAsServer(const char *ip) { return devFinderReady ? 0 : ERR_NOT_INIT; }
 
-int NETPOSA_DF_SearchNetServer(int devType, SearchFn fn, int context)
+int JALNONOR_DF_SearchNetServer(int devType, SearchFn fn, int context)
 {
     if (!devFinderReady) return ERR_NOT_INIT;
     return fn ? search(devType, fn, NULL, context) : ERR_PARAM;
