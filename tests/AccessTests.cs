@@ -40,7 +40,7 @@ namespace BELLETO.Tests
             }
             finally
             {
-                config["IsTestAccess"] = before ?? "False";
+                config["IsTestAccess"] = before ?? "True";
             }
         }
     }
