@@ -150,6 +150,7 @@ namespace BELLETO.Tests
             var playback = win.OpenLocalRecord(new MRecord { FileUrl = file, BeginDateTime = info.BeginPlayTime, EndDateTime = info.EndPlayTime });
             Assert.NotNull(playback);
             Assert.Equal(PlaybackTypes.Local, playback.PlaybackType);
+            Assert.True(Hosts.WaitFor(() => playback.TimePlayCtrl.CurrentPlayTime > info.BeginPlayTime));
             Assert.True(playback.StopPlay());
         }
 
@@ -288,6 +289,59 @@ namespace BELLETO.Tests
             Assert.False(tags.DelectFrameTag(tag));
             Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo(), out isEnd));
             Assert.Empty(tags.FrameTagList);
+        }
+    
+
+        [Fact]
+        public void ASearchOfTheLANFindsThePlatformServersAndTheMDDecodersListedThere()
+        {
+            _server = Platform.LoginWithTree();
+            var finder = (MIDeviceAssist)CreatorCom.CreateObject(Platform.Assembly, "MDeviceAssist");
+
+            var server = Assert.Single(finder.SearchDevice(DeviceTypes.PVG));
+            Assert.Equal("127.0.0.1", server.DeviceIP);
+            Assert.Equal(9000, server.DevicePort);
+            Assert.Equal(2, finder.SearchDevice(DeviceTypes.ALL).Count);
+            var decoder = Assert.Single(finder.SearchDeviceMDN());
+            Assert.Equal(30001, decoder.DevicePort);
+        }
+    
+
+        [Fact]
+        public void AServerRecordingPlaysBackAtTheSpeedAskedUntilStopped()
+        {
+            _server = Platform.LoginWithTree();
+            var info = new MManageServerRecordInfo
+            {
+                RelationEncoder = Platform.Entity("av/gate/1"), LevelID = 0,
+                BeginPlayTime = new DateTime(2026, 12, 1, 8, 0, 0), EndPlayTime = new DateTime(2026, 12, 1, 9, 0, 0)
+            };
+            var win = (MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin");
+
+            var playback = win.OpenServerRecord(info);
+            Assert.NotNull(playback);
+            Assert.True(Hosts.WaitFor(() => playback.TimePlayCtrl.CurrentPlayTime > info.BeginPlayTime));
+            Assert.True(playback.TimePlayCtrl.PlayFast());
+            Assert.Equal(2.0, playback.TimePlayCtrl.PlaySpeed);
+            Assert.True(playback.StopPlay());
+            Assert.Null(win.OpenServerRecord(new MManageServerRecordInfo { RelationEncoder = info.RelationEncoder, BeginPlayTime = new DateTime(2026, 11, 1), EndPlayTime = new DateTime(2026, 11, 2) }));
+        }
+
+        [Fact]
+        public void APlatformRecordingStartedAndStoppedOnACameraIsFoundByTheNextQuery()
+        {
+            _server = Platform.LoginWithTree();
+            var records = Platform.Entity("av/gate/2").ServerRecordA;
+            var today = new MQueryServerRecordInfo { BeginDateTime = DateTime.Today, EndDateTime = DateTime.Today.AddDays(1) };
+
+            Assert.True(records.StartServerRecord());
+            Assert.False(records.StartServerRecord());
+            Thread.Sleep(1100);
+            Assert.True(records.StopServerRecord());
+            Assert.False(records.StopServerRecord());
+            Assert.True(records.QueryServerRecord(today));
+            var record = Assert.Single(records.ServerRocordList);
+            Assert.True(record.EndDateTime > record.BeginDateTime);
         }
     }
 }
