@@ -1,4 +1,8 @@
 using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Threading;
+using BELLETO.Model.Common;
 using BELLETO.Model.ISDK;
 using BELLETO.Model.PVGSDK;
 using Newtonsoft.Json;
@@ -42,6 +46,28 @@ namespace BELLETO.Tests
             var data = JsonConvert.DeserializeObject<MIFavoritesData>(
                 "{\"$type\":\"BELLETO.Model.PVGSDK.MFavoritesData, BELLETO.Model.PVGSDK\",\"Title\":\"gate\"}", converter);
             Assert.Equal("gate", data.Title);
+        }
+
+        [Fact]
+        public void ALocalRecordFileGivesItsDurationAndSize_AMissingOneIsInvalid()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".mbf");
+            int writeHD;
+            Assert.Equal(0, NP_FileSDK.NP_FILE_OpenWritbaleFile(file, out writeHD));
+            IntPtr slice = Marshal.AllocHGlobal(16);
+            NP_FileSDK.NP_FILE_WriteData(writeHD, slice, 16);
+            Thread.Sleep(200);
+            NP_FileSDK.NP_FILE_WriteData(writeHD, slice, 16);
+            Marshal.FreeHGlobal(slice);
+            NP_FileSDK.NP_FILE_CloseWritableFile(writeHD);
+
+            var control = (MILocalRecordControl)CreatorCom.CreateObject(Platform.Assembly, "MLocalRecordControl");
+            var begin = new DateTime(2026, 1, 1, 8, 0, 0);
+            var record = new MRecord { FileUrl = file, BeginDateTime = begin };
+            Assert.True(control.GetSetRecordInfo(record));
+            Assert.InRange((record.EndDateTime - begin).TotalMilliseconds, 150, 2000);
+            Assert.Equal((int)new FileInfo(file).Length, record.FileSize);
+            Assert.False(control.GetSetRecordInfo(new MRecord { FileUrl = file + ".gone" }));
         }
     }
 }

@@ -106,3 +106,35 @@ int NP_FILE_SetPos(int readHD, int pos)
         fseek(f->file, size, SEEK_CUR);
     }
 }
+
+/* Walks the slices from the first without moving the reading position: the time of the first
+   (the file's base time) and of the last; ERR_END when the file holds none. */
+static int slice_times(File *f, int64_t *first, int64_t *last)
+{
+    uint32_t size; int64_t at; long keep = ftell(f->file); int n = 0;
+    fseek(f->file, 4, SEEK_SET);
+    while (fread(&size, 4, 1, f->file) == 1 && fread(&at, 8, 1, f->file) == 1 && fseek(f->file, size, SEEK_CUR) == 0) {
+        if (!n++) *first = at;
+        *last = at;
+    }
+    fseek(f->file, keep, SEEK_SET);
+    return n ? 0 : ERR_END;
+}
+
+int NP_FILE_GetBaseTime(int readHD, int64_t *time)
+{
+    File *f = get(readHD, 0); int64_t last;
+    *time = 0;
+    return f ? slice_times(f, time, &last) : ERR_HANDLE;
+}
+
+/* Milliseconds from the first slice to the last. */
+int NP_FILE_GetDuration(int readHD, int *len)
+{
+    File *f = get(readHD, 0); int64_t first, last;
+    *len = 0;
+    if (!f) return ERR_HANDLE;
+    int ret = slice_times(f, &first, &last);
+    if (!ret) *len = (int)(last - first);
+    return ret;
+}

@@ -166,6 +166,9 @@ static Object *object(const char *name)
 
 static int info_int(const Object *o, const char *key) { char v[32]; return json_value(o->info, key, v, sizeof v) ? atoi(v) : 0; }
 
+/* The version of this stand-in, for the About window. */
+int NP_NET_GetSDK_Version(char *infoBuf, int len, int *realLen) { return copy_out("stand-in 1.0", infoBuf, len, realLen); }
+
 int NP_NET_Init(void) { pthread_mutex_lock(&lock); if (!loaded) load_data(); pthread_mutex_unlock(&lock); return loaded ? 0 : ERR_NO_FILE_DATA; }
 
 int NP_NET_Login(int *userHD, const char *ipOrHost, int portNo, const char *userName, const char *passwd)
