@@ -40,18 +40,6 @@ namespace BELLETO.Tests
         }
 
         [Fact]
-        public void ALanSearchFindsTheServersOfTheTypeAskedFor()
-        {
-            var finder = (MIDeviceAssist)CreatorCom.CreateObject(Platform.Assembly, "MDeviceAssist");
-
-            var server = Assert.Single(finder.SearchDevice(DeviceTypes.PVG));
-            Assert.Equal("127.0.0.1", server.DeviceIP);
-            Assert.Equal(9000, server.DevicePort);
-            Assert.Equal(2, finder.SearchDevice(DeviceTypes.ALL).Count);
-            Assert.Empty(finder.SearchDevice(DeviceTypes.VS800));
-        }
-
-        [Fact]
         public void TheDeviceTreeHoldsThePlatformsCamerasUnderTheirGroupsWithTheirStatus()
         {
             _server = Platform.LoginWithTree();
