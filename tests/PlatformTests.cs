@@ -61,7 +61,7 @@ namespace BELLETO.Tests
         }
 
         [Fact]
-        public void ALiveStreamOpensIntoAVideoWindowAndCloses()
+        public void ALiveStreamOpensIntoAVideoWindowIsSnappedAndCloses()
         {
             _server = Platform.LoginWithTree();
             var win = (MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin");
@@ -69,6 +69,9 @@ namespace BELLETO.Tests
             var video = win.OpenEncoder(Platform.Entity("av/gate/1"));
             Assert.NotNull(video);
             Assert.True(Hosts.WaitFor(() => video.StreamInfoCtrl.StreamValue > 0));
+            string snapshot = Path.Combine(_dir, "gate.bmp");
+            Assert.True(video.Capture(snapshot));
+            Assert.True(new FileInfo(snapshot).Length > 0);
             Assert.True(video.StopPlay());
         }
 
@@ -290,6 +293,7 @@ namespace BELLETO.Tests
             Assert.Equal("127.0.0.1", server.DeviceIP);
             Assert.Equal(9000, server.DevicePort);
             Assert.Equal(2, finder.SearchDevice(DeviceTypes.ALL).Count);
+            Assert.Empty(finder.SearchDevice(DeviceTypes.VS800));
             var decoder = Assert.Single(finder.SearchDeviceMDN());
             Assert.Equal(30001, decoder.DevicePort);
         }
