@@ -12,7 +12,7 @@ namespace BELLETO.Tests
 {
     // TV wall (jobs 55-57) on the decoders' stand-ins on 127.0.0.1: 016's decoder service in its
     // example host (stubs/DecoderServiceHost), driven by 009 over Remoting; the WELSANIX decoder's
-    // HTTP stand-in (stubs/WELSANIX/decoder.py), driven by 008.
+    // HTTP stand-in (stubs/WELSANIX/decoder.py), driven by 008; the platform's own monitors (011).
     public class TVWallTests : IDisposable
     {
         private readonly Hosts _hosts = new Hosts();
@@ -99,6 +99,30 @@ namespace BELLETO.Tests
             Assert.Equal(1, new MMDChannel(0, client).ScreenCount);
             Assert.Equal(16, channel.TotleCount);
             Assert.True(channel.CloseAllScreen());
+        }
+    
+
+        [Fact]
+        public void ACameraSwitchedToAPlatformMonitorOccupiesItUntilStopped()
+        {
+            var server = Platform.LoginWithTree();
+            try
+            {
+                var monitor = GlobalSDKData.EntityA.GetEntityByHandle("mo/wall/1@127.0.0.1");
+                var screen = (MIDecoderScreen)CreatorCom.CreateObject(Platform.Assembly, "MDecoderScreen");
+                screen.Decoder = monitor;
+                var video = screen.OpenEncoder(Platform.Entity("av/gate/1"));
+                Assert.NotNull(video);
+                Assert.Equal(new[] { "mo/wall/1" }, GlobalSDKData.EntityA.PVGOccupyedChannel);
+                Assert.Null(screen.OpenEncoder(monitor));
+
+                Assert.True(video.StopPlay());
+                Assert.Empty(GlobalSDKData.EntityA.PVGOccupyedChannel);
+            }
+            finally
+            {
+                server.ServerLogout();
+            }
         }
     }
 }
