@@ -74,6 +74,7 @@ namespace BELLETO.Tests
                 process.WaitForExit();
                 process.Dispose();
             }
+            Directory.Delete(Dir, true);
         }
     }
 }

@@ -29,6 +29,7 @@ namespace BELLETO.Tests
             Assert.True(written.SaveData());
 
             var data = new MLoginDataAssist(path).LoginDataList[0];
+            File.Delete(path);
             var server = (MIServer)CreatorCom.CreateObject(Assembly, "MServer");
             var info = new MLoginInfo { ServerIP = data.ServerIP, ServerPort = data.ServerPort, UserName = data.AccountList[0].UserName, UserPassword = data.AccountList[0].UserPassword };
             if (!server.ServerLogin(info))

@@ -22,6 +22,7 @@ namespace BELLETO.Tests
         public void Dispose()
         {
             if (_server != null) _server.ServerLogout();
+            Directory.Delete(_dir, true);
         }
 
         [Fact]

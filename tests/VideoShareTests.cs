@@ -81,6 +81,7 @@ namespace BELLETO.Tests
             written.NodeInfoList.Add(new MNodeInfo { Name = "lower", Ip = "127.0.0.1", Type = NodeType.Lower, IsCheck = true });
             Assert.True(written.SaveData());
             var nodes = new MNodeInfoAssist(path).NodeInfoList;
+            File.Delete(path);
             string oldPort = GlobalManager.ParamM["LocalPort"];
             GlobalManager.ParamM["LocalPort"] = port.ToString();
             var server = Platform.LoginWithTree();
