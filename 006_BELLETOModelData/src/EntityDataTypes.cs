@@ -38,6 +38,14 @@ namespace BELLETO.Model.Data
         /// <summary>
         /// 聚合符号
         /// </summary>
-        ClusterSymbol
+        ClusterSymbol,
+        /// <summary>
+        /// 解码器（放到地图上的实体按其 EntityTypes 的名称取值）
+        /// </summary>
+        Decoder,
+        /// <summary>
+        /// 对讲
+        /// </summary>
+        AudioTwoWay
     }
 }

@@ -9,7 +9,7 @@ namespace BELLETO.ViewModel.Main {
     /// 平面地图配置的数据操作类型
     /// </summary>
     public class PlanarMapConfigOperator : OperatorControl {
-        private const EntityTypes _entityType = EntityTypes.Encoder | EntityTypes.AlarmIn | EntityTypes.AudioTalk;
+        private const EntityTypes _entityType = EntityTypes.Encoder | EntityTypes.AlarmIn | EntityTypes.AudioTwoWay;
 
         private readonly MPlanarMapAssist _planarMapA;
         private PlanarMapDataOperator _planarMapOper;

@@ -289,7 +289,7 @@ namespace BELLETO.ViewModel.Main
             if (encoder != null
                 && (encoder.EntityType == EntityTypes.Encoder
                 || encoder.EntityType == EntityTypes.AlarmIn
-                || encoder.EntityType == EntityTypes.AudioTalk
+                || encoder.EntityType == EntityTypes.AudioTwoWay
                 ))
             {
                 var mapItem = (PlanarMapItem)CurrentObject;
