@@ -1,11 +1,13 @@
 /*
  * Visual-tree lookups used by the views: the nearest ancestor of a type (optionally with a given
- * name), the first descendant of a type, and every descendant of a type.
+ * name) and the first descendant of a type, through WPFCtl.Common's VisualHelper, and every
+ * descendant of a type.
  */
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using WPFCtl.Common;
 
 namespace BELLETO.View.Common
 {
@@ -16,15 +18,7 @@ namespace BELLETO.View.Common
         /// </summary>
         public static T GetParentObject<T>(DependencyObject obj, string name) where T : FrameworkElement
         {
-            DependencyObject parent = VisualTreeHelper.GetParent(obj);
-            while (parent != null)
-            {
-                var element = parent as T;
-                if (element != null && (string.IsNullOrEmpty(name) || element.Name == name))
-                    return element;
-                parent = VisualTreeHelper.GetParent(parent);
-            }
-            return null;
+            return VisualHelper.GetParentElement<T>(obj, string.IsNullOrEmpty(name) ? null : name);
         }
 
         /// <summary>
@@ -32,13 +26,7 @@ namespace BELLETO.View.Common
         /// </summary>
         public static T FindVisualChild<T>(this DependencyObject obj) where T : DependencyObject
         {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(obj); i++)
-            {
-                DependencyObject child = VisualTreeHelper.GetChild(obj, i);
-                var found = child as T ?? FindVisualChild<T>(child);
-                if (found != null) return found;
-            }
-            return null;
+            return VisualHelper.FindFirstVisualChild<T>(obj);
         }
 
         /// <summary>
