@@ -87,6 +87,8 @@ namespace BELLETO.View.Main
         {
             // The updater starts before any window is chosen, and base.OnStartup runs last.
             _updateOperator.StartUpdate();
+            // The login window already opens dialogs (server search) through the show events.
+            ShowWinManage.InitShowEvent();
 
             AppStartup();
 
