@@ -96,7 +96,7 @@ namespace BELLETO.Tests
             Assert.False(Platform.Entity("av/gate/2").EncoderCtrl.PTZCtrl.PTZAdjustSet(PTZControlTypes.TILT_UP, true));
         }
 
-        private static Tuple<int, int> LastPtz(string camera)
+        internal static Tuple<int, int> LastPtz(string camera)
         {
             Platform.NP_STANDIN_LastPtz(camera, out int cmd, out int param);
             return Tuple.Create(cmd, param);
