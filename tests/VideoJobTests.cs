@@ -49,9 +49,10 @@ namespace BELLETO.Tests
         public void AnIntercomListensAndTalksUntilStopped_ACameraWithoutAudioIsRefused()
         {
             _server = Platform.LoginWithTree();
-            // As VoiceIntercomOperator makes it and opens an audio channel of the camera's device.
+            // As VoiceIntercomOperator makes it and opens the audio channel ("audio/…") of the camera's device.
             var intercom = (IMVoiceIntercom)CreatorCom.CreateObject(Platform.Assembly, "MVoiceIntercom");
-            var audio = Platform.Entity("ai/gate/1");
+            var audio = GlobalSDKData.EntityA.GetEntityByHandle("audio/gate/1@127.0.0.1");
+            Assert.Equal(Platform.Entity("av/gate/1").Host, audio.Host);
 
             Assert.Equal(0, intercom.StartTalk(_server.Handle, audio, (int)AudioOpenMode.Listen));
             Assert.True(intercom.IsAudioUsed);
