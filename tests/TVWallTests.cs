@@ -108,12 +108,13 @@ namespace BELLETO.Tests
             var server = Platform.LoginWithTree();
             try
             {
-                var monitor = GlobalSDKData.EntityA.GetEntityByHandle("mo/wall/1@127.0.0.1");
+                // Found by its object name, as a wall screen (013 TVWallScreen) finds its monitor.
+                var monitor = Platform.Entity("av/wall/1");
                 var screen = (MIDecoderScreen)CreatorCom.CreateObject(Platform.Assembly, "MDecoderScreen");
                 screen.Decoder = monitor;
                 var video = screen.OpenEncoder(Platform.Entity("av/gate/1"));
                 Assert.NotNull(video);
-                Assert.Equal(new[] { "mo/wall/1" }, GlobalSDKData.EntityA.PVGOccupyedChannel);
+                Assert.Equal(new[] { "av/wall/1" }, GlobalSDKData.EntityA.PVGOccupyedChannel);
                 Assert.Null(screen.OpenEncoder(monitor));
 
                 Assert.True(video.StopPlay());
