@@ -111,6 +111,7 @@ namespace BELLETO.ViewModel.Main
             this._entityStateOper.OKCommand.Execute(null);
             this._autoUpdateOper.OKCommand.Execute(null);
             this._DecodeTypeOper.OKCommand.Execute(null);
+            this._keyboardOper.OKCommand.Execute(null);
 
             if (this._defaultLinkOper != null)
             {
@@ -128,6 +129,7 @@ namespace BELLETO.ViewModel.Main
             this._entityStateOper.CancleCommand.Execute(null);
             this._autoUpdateOper.CancleCommand.Execute(null);
             this._DecodeTypeOper.CancleCommand.Execute(null);
+            this._keyboardOper.CancleCommand.Execute(null);
 
             if (this._defaultLinkOper != null)
             {
