@@ -72,7 +72,7 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void ExInitData()
         {
-            _actionCol = new ControlDataCollection();
+            ActionCol = new ControlDataCollection();
             foreach (ActionTypes enumItem in Enum.GetValues(typeof(ActionTypes)))
             {
                 var fieldStr = enumItem.ToString();
