@@ -72,24 +72,35 @@ namespace BELLETO.Tests
         }
     
 
-        [Fact]
-        public void AScreenOfTheWELSANIXDecoderIsSplitAndClosedThrough008()
+        /// <summary>The WELSANIX decoder's stand-in, two screens, and 008's multi-decoder for it.</summary>
+        private BELLETO.Model.WELSANIX.MMultiDecoder WELSANIXDecoder()
         {
             int port = Hosts.FreePort();
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WELSANIX", "decoder.py");
             _hosts.Start("python3", string.Format("\"{0}\" {1} admin secret 2", script, port), "decoder stand-in");
-            var decoder = (BELLETO.Model.WELSANIX.MMultiDecoder)Decoder(MDTypes.MDNew, port);
+            return (BELLETO.Model.WELSANIX.MMultiDecoder)Decoder(MDTypes.MDNew, port);
+        }
 
-            // MMultiDecoder connects through ClientFactory.CreateClientAndConnect, which asks WPF's
-            // Application first (Mono has none): its client is made here as it makes it, with the
-            // decoder's user, and logs in through 008's own TestConnection.
+        /// <summary>
+        /// MMultiDecoder connects through ClientFactory.CreateClientAndConnect, which asks WPF's
+        /// Application first (Mono has none): its client is made here as it makes it, with the
+        /// decoder's user, and logs in through 008's own TestConnection.
+        /// </summary>
+        private static MDClient Client(BELLETO.Model.WELSANIX.MMultiDecoder decoder, string password)
+        {
             var client = ClientFactory.CreateClientNotConnect(decoder.IPAddress, decoder.Port, Dispatcher.CurrentDispatcher);
             typeof(MDClient).GetProperty("UserName").SetValue(client, decoder.UserName);
-            typeof(MDClient).GetProperty("Password").SetValue(client, "wrong");
+            typeof(MDClient).GetProperty("Password").SetValue(client, password);
             ClientFactory.TestConnection(client);
-            Assert.False(client.IsConnected);
-            typeof(MDClient).GetProperty("Password").SetValue(client, decoder.Password);
-            ClientFactory.TestConnection(client);
+            return client;
+        }
+
+        [Fact]
+        public void AScreenOfTheWELSANIXDecoderIsSplitAndClosedThrough008()
+        {
+            var decoder = WELSANIXDecoder();
+            Assert.False(Client(decoder, "wrong").IsConnected);
+            var client = Client(decoder, decoder.Password);
             Assert.True(client.IsConnected);
 
             var channel = new MMDChannel(1, client);
@@ -101,6 +112,49 @@ namespace BELLETO.Tests
             Assert.True(channel.CloseAllScreen());
         }
     
+
+        [Fact]
+        public void ACameraAndARecordingOfThePlatformPlayOnScreensOfTheWELSANIXDecoderThrough008()
+        {
+            var decoder = WELSANIXDecoder();
+            var client = Client(decoder, decoder.Password);
+            var channel = new MMDChannel(1, client);
+            Assert.Equal(1, channel.ScreenCount);
+            channel.ScreenCount = 4;
+            var server = Platform.LoginWithTree();
+            try
+            {
+                var camera = Platform.Entity("av/gate/1");
+                var live = channel.CreateVideoScreen(2);
+                var record = channel.CreateVideoScreen(3);
+                var begin = new DateTime(2026, 12, 1, 8, 0, 0);
+                Assert.NotNull(live.OpenEncoder(camera));
+                var playback = record.OpenServerRecord(new MManageServerRecordInfo { RelationEncoder = camera, BeginPlayTime = begin, EndPlayTime = begin.AddHours(1) });
+                Assert.NotNull(playback);
+
+                // The decoder plays what it was given: the platform's address and user, the camera, the recording's span.
+                var streams = client.Execute(new GetListStreamCommand()).GetChannelStream(1);
+                var played = Assert.Single(streams, s => s.window == 3);
+                Assert.Equal(new object[] { "127.0.0.1", 9000, "admin", "admin123", "av/gate/1", "Gate camera", "2026-12-01 08:00:00.000", "2026-12-01 09:00:00.000" },
+                    new object[] { played.ip, played.port, played.username, played.password, played.channel, played.title, played.begintime, played.endtime });
+                channel.GetVideoScreenInfo();
+                Assert.Equal(StreamType.PVG6_7, live.ScreenInfo.StreamT);
+                Assert.Equal("av/gate/1", live.ScreenInfo.ChannelName);
+                Assert.Equal(StreamType.PVG6_7_RECORD, record.ScreenInfo.StreamT);
+                Assert.InRange(playback.TimePlayCtrl.CurrentPlayTime, begin, begin.AddMinutes(1));
+                playback.TimePlayCtrl.IsPlay = false;
+                Assert.Equal(2, client.Execute(new GetRecordCommand("1", "3")).GetRecord.status);
+
+                Assert.True(live.StopPlay());
+                channel.GetVideoScreenInfo();
+                Assert.True(string.IsNullOrEmpty(live.ScreenInfo.ChannelName));
+                Assert.Equal("av/gate/1", record.ScreenInfo.ChannelName);
+            }
+            finally
+            {
+                server.ServerLogout();
+            }
+        }
 
         [Fact]
         public void ACameraSwitchedToAPlatformMonitorOccupiesItUntilStopped()

@@ -86,6 +86,17 @@ namespace BELLETO.Model.WELSANIX
                     info = GenerationJsonString(cmdQT);
                     break;
 
+                // 平台的实时流与录像流(MVideoScreen.OpenEncoder / OpenServerRecord)：type取StreamType的值，解码器以此列出，MMDChannel据此解析
+                case StreamType.PVG6_7:
+                    var cmdPVG = new { AddStream = new { ip = param[2], port = param[3], username = param[4], password = param[5], channel = param[6], substream = param[7].ToString(), title = param[8], type = (int)_sType, screen = param[0], window = param[1] } };
+                    info = GenerationJsonString(cmdPVG);
+                    break;
+
+                case StreamType.PVG6_7_RECORD:
+                    var cmdPVGRecord = new { AddStream = new { ip = param[2], port = param[3], username = param[4], password = param[5], channel = param[6], substream = param[7].ToString(), begintime = param[8], endtime = param[9], title = param[10], vodtype = param[11], type = (int)_sType, screen = param[0], window = param[1] } };
+                    info = GenerationJsonString(cmdPVGRecord);
+                    break;
+
                 default:
                     break;
             }
