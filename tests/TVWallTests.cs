@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Windows.Threading;
 using System.Xml;
 using BELLETO.Model.Common;
@@ -32,17 +33,28 @@ namespace BELLETO.Tests
             return (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM[type + "AssemblyName"], "MMultiDecoder", param);
         }
 
+        /// <summary>016's example host in a folder of its own, on the given Remoting and cross-platform ports (its settings).</summary>
+        private XmlDocument StartDecoderService(int port, int wcfPort, string ready)
+        {
+            foreach (string file in new[] { "DecoderServiceHost.exe", "Calrolia.DecoderService.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(_hosts.Dir, file));
+            var config = new XmlDocument();
+            string path = Path.Combine(_hosts.Dir, "DecoderServiceHost.exe.config");
+            config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecoderServiceHost.exe.config"));
+            config.SelectSingleNode("//appSettings/add[@key='remotingPort']").Attributes["value"].Value = port.ToString();
+            config.SelectSingleNode("//appSettings/add[@key='CrossPlatformPort']").Attributes["value"].Value = wcfPort.ToString();
+            config.SelectSingleNode("//baseAddresses/add").Attributes["baseAddress"].Value = "http://localhost:" + wcfPort + "/TvWallControlEx";
+            config.Save(path);
+            _hosts.Start("mono", "DecoderServiceHost.exe", ready, true);
+            config.Load(path);
+            return config;
+        }
+
         [Fact]
         public void AScreenOf016IsSplitGetsACameraAndIsClosedThrough009()
         {
             int port = Hosts.FreePort();
-            foreach (string file in new[] { "DecoderServiceHost.exe", "Calrolia.DecoderService.dll" })
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(_hosts.Dir, file));
-            var config = new XmlDocument();
-            config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecoderServiceHost.exe.config"));
-            config.SelectSingleNode("//appSettings/add[@key='remotingPort']").Attributes["value"].Value = port.ToString();
-            config.Save(Path.Combine(_hosts.Dir, "DecoderServiceHost.exe.config"));
-            _hosts.Start("mono", "DecoderServiceHost.exe", port.ToString(), true);
+            StartDecoderService(port, Hosts.FreePort(), port.ToString());
 
             var decoder = Decoder(MDTypes.MD880, port);
             Assert.True(decoder.ConnectMultiDecoder());
@@ -71,6 +83,29 @@ namespace BELLETO.Tests
             }
         }
     
+
+        /// <summary>
+        /// 016's cross-platform service (TvWallControlEx, JSON over HTTP) opens at the base address of the host's
+        /// settings, and 016 rewrites that to the machine's address and CrossPlatformPort. (Mono reads the settings
+        /// once: the rewritten address is the next start's; this start's is the one the test wrote, on localhost.)
+        /// </summary>
+        [Fact]
+        public void The016CrossPlatformServiceAnswersAtTheBaseAddressOfTheHostsSettings()
+        {
+            int wcfPort = Hosts.FreePort();
+            var config = StartDecoderService(Hosts.FreePort(), wcfPort, ":" + wcfPort);
+            string rewritten = config.SelectSingleNode("//baseAddresses/add").Attributes["baseAddress"].Value;
+            Assert.Matches(@"^http://[0-9.]+:" + wcfPort + "/TvWallControlEx$", rewritten);
+
+            using (var web = new WebClient())
+            {
+                string address = "http://localhost:" + wcfPort + "/TvWallControlEx/";
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Equal("4", web.UploadString(address + "GetDecoderScreenCount", "{}"));
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Equal("1", web.UploadString(address + "GetScreenCells", "{\"screenIndex\":2}"));
+            }
+        }
 
         /// <summary>The WELSANIX decoder's stand-in, two screens, and 008's multi-decoder for it.</summary>
         private BELLETO.Model.WELSANIX.MMultiDecoder WELSANIXDecoder()

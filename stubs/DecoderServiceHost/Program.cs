@@ -2,7 +2,8 @@
  * Example host of 016 Calrolia.DecoderService, standing in for the decoder's own host program (the
  * program on the decoder that shows video on its screens; not part of this project). It starts
  * ServiceController, which serves TvWallControl over .NET Remoting on the port from this program's
- * settings (App.config: remotingPort), and does the decoder's part plainly: it shows nothing, but
+ * settings (App.config: remotingPort) and TvWallControlEx over HTTP (system.serviceModel, on
+ * CrossPlatformPort), and does the decoder's part plainly: it shows nothing, but
  * takes the commands the clients queue (TvManager) and keeps what they set in DecoderInfo -- each
  * screen's cell count and what plays in each cell -- which the clients read back. Its screens
  * (screenCount) start with one cell each. It prints what it does and stops when its standard input

@@ -39,6 +39,8 @@ namespace Calrolia.DecoderService.GenericObject
             }
 
             doc.Save(cfg.FilePath);
+            // 配置已在内存中读过：重读服务一节，使本次启动的ServiceHost用新地址
+            ConfigurationManager.RefreshSection("system.serviceModel/services");
         }
 
         private static XmlNode FindNode(XmlNode parentNode, string xpath)
