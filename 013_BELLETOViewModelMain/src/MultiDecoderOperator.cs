@@ -32,7 +32,8 @@ namespace BELLETO.ViewModel.Main
                     foreach (var mMultiDecoderData in _multiDecoderDataA.MultiDecoderDataList)
                     {
                         var mItem = mMultiDecoderData;
-                        ObjectControlS.Add(new MultiDecoder(mItem));
+                        // 浏览时也连接解码器并载入其通道（通道由刷新线程生成，并发布MultiDecoderStateChangedEvent供电视墙屏幕取用）
+                        ObjectControlS.Add(new MultiDecoder(mItem, _multiDecoderDataA, _tvWallLayoutA, ConfigStatusTypes.InBrowser) { ParentObject = this });
                     }
                     break;
                 case ContentModels.Config:
