@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Windows.Threading;
 using System.Xml;
 using BELLETO.Model.Common;
@@ -10,8 +11,9 @@ using Xunit;
 
 namespace BELLETO.Tests
 {
-    // TV wall (jobs 55-57) on the decoders' stand-ins on 127.0.0.1: 016's decoder service in its
-    // example host (stubs/DecoderServiceHost), driven by 009 over Remoting; the WELSANIX decoder's
+    // TV wall (jobs 55-57, 59, 88) on the decoders' stand-ins on this machine: 016's decoder service in its
+    // example host (stubs/DecoderServiceHost), driven by 009 over Remoting, and its cross-platform
+    // service over HTTP; the WELSANIX decoder's
     // HTTP stand-in (stubs/WELSANIX/decoder.py), driven by 008; the platform's own monitors (011).
     public class TVWallTests : IDisposable
     {
@@ -32,17 +34,28 @@ namespace BELLETO.Tests
             return (MIMultiDecoder)CreatorCom.CreateObjectByParam(GlobalManager.DefaultM[type + "AssemblyName"], "MMultiDecoder", param);
         }
 
+        /// <summary>016's example host in a folder of its own, on the given Remoting and cross-platform ports (its settings).</summary>
+        private XmlDocument StartDecoderService(int port, int wcfPort, string ready)
+        {
+            foreach (string file in new[] { "DecoderServiceHost.exe", "Calrolia.DecoderService.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(_hosts.Dir, file));
+            var config = new XmlDocument();
+            string path = Path.Combine(_hosts.Dir, "DecoderServiceHost.exe.config");
+            config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecoderServiceHost.exe.config"));
+            config.SelectSingleNode("//appSettings/add[@key='remotingPort']").Attributes["value"].Value = port.ToString();
+            config.SelectSingleNode("//appSettings/add[@key='CrossPlatformPort']").Attributes["value"].Value = wcfPort.ToString();
+            config.SelectSingleNode("//baseAddresses/add").Attributes["baseAddress"].Value = "http://localhost:" + wcfPort + "/TvWallControlEx";
+            config.Save(path);
+            _hosts.Start("mono", "DecoderServiceHost.exe", ready, true);
+            config.Load(path);
+            return config;
+        }
+
         [Fact]
         public void AScreenOf016IsSplitGetsACameraAndIsClosedThrough009()
         {
             int port = Hosts.FreePort();
-            foreach (string file in new[] { "DecoderServiceHost.exe", "Calrolia.DecoderService.dll" })
-                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, file), Path.Combine(_hosts.Dir, file));
-            var config = new XmlDocument();
-            config.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DecoderServiceHost.exe.config"));
-            config.SelectSingleNode("//appSettings/add[@key='remotingPort']").Attributes["value"].Value = port.ToString();
-            config.Save(Path.Combine(_hosts.Dir, "DecoderServiceHost.exe.config"));
-            _hosts.Start("mono", "DecoderServiceHost.exe", port.ToString(), true);
+            StartDecoderService(port, Hosts.FreePort(), port.ToString());
 
             var decoder = Decoder(MDTypes.MD880, port);
             Assert.True(decoder.ConnectMultiDecoder());
@@ -72,24 +85,58 @@ namespace BELLETO.Tests
         }
     
 
+        /// <summary>
+        /// 016's cross-platform service (TvWallControlEx, JSON over HTTP) opens at the base address of the host's
+        /// settings, and 016 rewrites that to the machine's address and CrossPlatformPort. (Mono reads the settings
+        /// once: the rewritten address is the next start's; this start's is the one the test wrote, on localhost.)
+        /// </summary>
         [Fact]
-        public void AScreenOfTheWELSANIXDecoderIsSplitAndClosedThrough008()
+        public void The016CrossPlatformServiceAnswersAtTheBaseAddressOfTheHostsSettings()
+        {
+            int wcfPort = Hosts.FreePort();
+            var config = StartDecoderService(Hosts.FreePort(), wcfPort, ":" + wcfPort);
+            string rewritten = config.SelectSingleNode("//baseAddresses/add").Attributes["baseAddress"].Value;
+            Assert.Matches(@"^http://[0-9.]+:" + wcfPort + "/TvWallControlEx$", rewritten);
+
+            using (var web = new WebClient())
+            {
+                string address = "http://localhost:" + wcfPort + "/TvWallControlEx/";
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Equal("4", web.UploadString(address + "GetDecoderScreenCount", "{}"));
+                web.Headers[HttpRequestHeader.ContentType] = "application/json";
+                Assert.Equal("1", web.UploadString(address + "GetScreenCells", "{\"screenIndex\":2}"));
+            }
+        }
+
+        /// <summary>The WELSANIX decoder's stand-in, two screens, and 008's multi-decoder for it.</summary>
+        private BELLETO.Model.WELSANIX.MMultiDecoder WELSANIXDecoder()
         {
             int port = Hosts.FreePort();
             string script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "WELSANIX", "decoder.py");
             _hosts.Start("python3", string.Format("\"{0}\" {1} admin secret 2", script, port), "decoder stand-in");
-            var decoder = (BELLETO.Model.WELSANIX.MMultiDecoder)Decoder(MDTypes.MDNew, port);
+            return (BELLETO.Model.WELSANIX.MMultiDecoder)Decoder(MDTypes.MDNew, port);
+        }
 
-            // MMultiDecoder connects through ClientFactory.CreateClientAndConnect, which asks WPF's
-            // Application first (Mono has none): its client is made here as it makes it, with the
-            // decoder's user, and logs in through 008's own TestConnection.
+        /// <summary>
+        /// MMultiDecoder connects through ClientFactory.CreateClientAndConnect, which asks WPF's
+        /// Application first (Mono has none): its client is made here as it makes it, with the
+        /// decoder's user, and logs in through 008's own TestConnection.
+        /// </summary>
+        private static MDClient Client(BELLETO.Model.WELSANIX.MMultiDecoder decoder, string password)
+        {
             var client = ClientFactory.CreateClientNotConnect(decoder.IPAddress, decoder.Port, Dispatcher.CurrentDispatcher);
             typeof(MDClient).GetProperty("UserName").SetValue(client, decoder.UserName);
-            typeof(MDClient).GetProperty("Password").SetValue(client, "wrong");
+            typeof(MDClient).GetProperty("Password").SetValue(client, password);
             ClientFactory.TestConnection(client);
-            Assert.False(client.IsConnected);
-            typeof(MDClient).GetProperty("Password").SetValue(client, decoder.Password);
-            ClientFactory.TestConnection(client);
+            return client;
+        }
+
+        [Fact]
+        public void AScreenOfTheWELSANIXDecoderIsSplitAndClosedThrough008()
+        {
+            var decoder = WELSANIXDecoder();
+            Assert.False(Client(decoder, "wrong").IsConnected);
+            var client = Client(decoder, decoder.Password);
             Assert.True(client.IsConnected);
 
             var channel = new MMDChannel(1, client);
@@ -101,6 +148,49 @@ namespace BELLETO.Tests
             Assert.True(channel.CloseAllScreen());
         }
     
+
+        [Fact]
+        public void ACameraAndARecordingOfThePlatformPlayOnScreensOfTheWELSANIXDecoderThrough008()
+        {
+            var decoder = WELSANIXDecoder();
+            var client = Client(decoder, decoder.Password);
+            var channel = new MMDChannel(1, client);
+            Assert.Equal(1, channel.ScreenCount);
+            channel.ScreenCount = 4;
+            var server = Platform.LoginWithTree();
+            try
+            {
+                var camera = Platform.Entity("av/gate/1");
+                var live = channel.CreateVideoScreen(2);
+                var record = channel.CreateVideoScreen(3);
+                var begin = new DateTime(2026, 12, 1, 8, 0, 0);
+                Assert.NotNull(live.OpenEncoder(camera));
+                var playback = record.OpenServerRecord(new MManageServerRecordInfo { RelationEncoder = camera, BeginPlayTime = begin, EndPlayTime = begin.AddHours(1) });
+                Assert.NotNull(playback);
+
+                // The decoder plays what it was given: the platform's address and user, the camera, the recording's span.
+                var streams = client.Execute(new GetListStreamCommand()).GetChannelStream(1);
+                var played = Assert.Single(streams, s => s.window == 3);
+                Assert.Equal(new object[] { "127.0.0.1", 9000, "admin", "admin123", "av/gate/1", "Gate camera", "2026-12-01 08:00:00.000", "2026-12-01 09:00:00.000" },
+                    new object[] { played.ip, played.port, played.username, played.password, played.channel, played.title, played.begintime, played.endtime });
+                channel.GetVideoScreenInfo();
+                Assert.Equal(StreamType.PVG6_7, live.ScreenInfo.StreamT);
+                Assert.Equal("av/gate/1", live.ScreenInfo.ChannelName);
+                Assert.Equal(StreamType.PVG6_7_RECORD, record.ScreenInfo.StreamT);
+                Assert.InRange(playback.TimePlayCtrl.CurrentPlayTime, begin, begin.AddMinutes(1));
+                playback.TimePlayCtrl.IsPlay = false;
+                Assert.Equal(2, client.Execute(new GetRecordCommand("1", "3")).GetRecord.status);
+
+                Assert.True(live.StopPlay());
+                channel.GetVideoScreenInfo();
+                Assert.True(string.IsNullOrEmpty(live.ScreenInfo.ChannelName));
+                Assert.Equal("av/gate/1", record.ScreenInfo.ChannelName);
+            }
+            finally
+            {
+                server.ServerLogout();
+            }
+        }
 
         [Fact]
         public void ACameraSwitchedToAPlatformMonitorOccupiesItUntilStopped()
