@@ -107,7 +107,7 @@ namespace BELLETO.Tests
         {
             _server = Platform.LoginWithTree();
             var records = Platform.Entity("av/gate/1").ServerRecordA;
-            var query = new MQueryServerRecordInfo { BeginDateTime = new DateTime(2026, 12, 1), EndDateTime = new DateTime(2026, 12, 1, 9, 30, 0) };
+            var query = new MQueryServerRecordInfo { LevelID = 0, BeginDateTime = new DateTime(2026, 12, 1), EndDateTime = new DateTime(2026, 12, 1, 9, 30, 0) };
 
             Assert.True(records.QueryServerRecord(query));
             var record = Assert.Single(records.ServerRocordList);
@@ -238,7 +238,7 @@ namespace BELLETO.Tests
             var written = new MAInsertServerOperatorLogInfo { type = 701, time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), server = "127.0.0.1", userName = "admin", level = 100, opt1 = "av/gate/1", clientType = "5", client = "127.0.0.1" };
             Assert.True(logs.AddServerLog(ServerLogType.Operator, SerializeCom.JsonSerialize(written, typeof(MAInsertServerOperatorLogInfo))));
 
-            var query = new MQueryServerOperatorLogInfo { beginTime = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"), endTime = DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss") };
+            var query = new MQueryServerOperatorLogInfo { userName = "admin", beginTime = DateTime.Now.AddMinutes(-1).ToString("yyyy-MM-dd HH:mm:ss"), endTime = DateTime.Now.AddMinutes(1).ToString("yyyy-MM-dd HH:mm:ss") };
             Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out bool isEnd));
             var log = Assert.Single(logs.OperatorLogList);
             Assert.Equal("admin", log.UserName);
@@ -325,7 +325,7 @@ namespace BELLETO.Tests
         {
             _server = Platform.LoginWithTree();
             var records = Platform.Entity("av/gate/2").ServerRecordA;
-            var today = new MQueryServerRecordInfo { BeginDateTime = DateTime.Today, EndDateTime = DateTime.Today.AddDays(1) };
+            var today = new MQueryServerRecordInfo { LevelID = 0, BeginDateTime = DateTime.Today, EndDateTime = DateTime.Today.AddDays(1) };
 
             Assert.True(records.StartServerRecord());
             Assert.False(records.StartServerRecord());

@@ -2,9 +2,12 @@
  * Stand-in for the video platform's file SDK (np_filesdk.dll, loaded by 011 NP_FileSDK): writes the
  * stream slices a client records or downloads into a real file and reads them back for local
  * playback. The file format is this stand-in's own: "MBF1", then per slice a 4-byte length and an
- * 8-byte time (milliseconds since the file was opened for writing), both in the machine's byte
- * order, then the slice's bytes. Only the NP_FILE_* functions 011 calls are exported.
+ * 8-byte time, both in the machine's byte order, then the slice's bytes. The time is the one a
+ * platform frame carries (frame.h: when it was recorded, milliseconds since the epoch); other data
+ * gets the milliseconds since the file was opened for writing. Only the NP_FILE_* functions 011
+ * calls are exported.
  */
+#include "frame.h"
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -70,7 +73,8 @@ int NP_FILE_WriteData(int writeHD, const void *data, int len)
     File *f = get(writeHD, 1);
     if (!f) return ERR_HANDLE;
     if (!data || len <= 0) return ERR_PARAM;
-    uint32_t size = (uint32_t)len; int64_t at = now_ms() - f->opened;
+    uint32_t size = (uint32_t)len; int64_t at;
+    if (!frame_time(data, len, &at)) at = now_ms() - f->opened;
     int ok = fwrite(&size, 4, 1, f->file) == 1 && fwrite(&at, 8, 1, f->file) == 1 && fwrite(data, 1, size, f->file) == size;
     return ok && fflush(f->file) == 0 ? 0 : ERR_WRITE;
 }
@@ -91,22 +95,6 @@ int NP_FILE_ReadSlice(int readHD, void **data, int32_t *len)
 
 int NP_FILE_Free(void *ptr) { free(ptr); return 0; }
 
-/* Moves reading to the first slice written at or after pos milliseconds. */
-int NP_FILE_SetPos(int readHD, int pos)
-{
-    File *f = get(readHD, 0);
-    uint32_t size; int64_t at;
-    if (!f) return ERR_HANDLE;
-    if (pos < 0) return ERR_PARAM;
-    fseek(f->file, 4, SEEK_SET);
-    for (;;) {
-        long start = ftell(f->file);
-        if (fread(&size, 4, 1, f->file) != 1 || fread(&at, 8, 1, f->file) != 1) return ERR_END;
-        if (at >= pos) return fseek(f->file, start, SEEK_SET);
-        fseek(f->file, size, SEEK_CUR);
-    }
-}
-
 /* Walks the slices from the first without moving the reading position: the time of the first
    (the file's base time) and of the last; ERR_END when the file holds none. */
 static int slice_times(File *f, int64_t *first, int64_t *last)
@@ -119,6 +107,23 @@ static int slice_times(File *f, int64_t *first, int64_t *last)
     }
     fseek(f->file, keep, SEEK_SET);
     return n ? 0 : ERR_END;
+}
+
+/* Moves reading to the first slice pos milliseconds or more after the first. */
+int NP_FILE_SetPos(int readHD, int pos)
+{
+    File *f = get(readHD, 0);
+    uint32_t size; int64_t at, first, last;
+    if (!f) return ERR_HANDLE;
+    if (pos < 0) return ERR_PARAM;
+    if (slice_times(f, &first, &last)) return ERR_END;
+    fseek(f->file, 4, SEEK_SET);
+    for (;;) {
+        long start = ftell(f->file);
+        if (fread(&size, 4, 1, f->file) != 1 || fread(&at, 8, 1, f->file) != 1) return ERR_END;
+        if (at - first >= pos) return fseek(f->file, start, SEEK_SET);
+        fseek(f->file, size, SEEK_CUR);
+    }
 }
 
 int NP_FILE_GetBaseTime(int readHD, int64_t *time)

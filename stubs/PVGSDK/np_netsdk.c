@@ -3,13 +3,17 @@
  * The real library talks to a platform that commands cameras, recorders and monitors; this one is a
  * plain in-process replacement that answers by rule from a small data file, np_platform.txt beside
  * the library (or the file named by NP_PLATFORM_DATA): the platform's address and title, its users,
- * organisation groups, objects (with the JSON info the client parses) and recordings. Logins are
- * checked against it and get session handles; streams give handles and send generated frames from
- * a thread; recordings, transfers, user data, logs and tags the client sets are kept in memory.
+ * organisation groups, objects (with the JSON info the client parses) and recordings (each on a
+ * storage level: 0 the platform's, 1 and up the front device's). Logins are checked against it and
+ * get session handles; streams give handles and send generated frames (frame.h) from a thread, a
+ * recorded one a frame for each second its camera's recordings on the level asked cover, stamped
+ * with that second; recordings, transfers, user data, logs and tags the client sets are kept in
+ * memory.
  * Only the NP_NET_* functions 011 calls are exported, plus NP_STANDIN_* for the tests: raising an
  * event to the subscribed callbacks and reading the PTZ commands a camera got.
  */
 #include "datafile.h"
+#include "frame.h"
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -40,7 +44,6 @@
 #define TYPE_AUDIO 0x40
 #define MAX 256
 #define FRAME_LEN 512
-#define MAX_FRAMES 100
 
 typedef int (*ListObjFn)(const char *, int, int, const char *, const char *);
 typedef void (*OnlineUsersFn)(int, const char *, const char *, const char *, const char *, const char *, const char *, int);
@@ -58,13 +61,13 @@ typedef struct { char name[64], password[64]; int level; char *userData; } User;
 typedef struct { char id[64], title[128], parent[64]; } Group;
 typedef struct { char group[64], addr[64]; } Pvg;
 typedef struct { int type; char name[128]; char *info; int lastCmd, lastParam, ptzCount; char recordStart[32]; } Object;
-typedef struct { char camera[128], begin[32], end[32]; } Record;
+typedef struct { char camera[128], begin[32], end[32]; int level; } Record;
 typedef struct { int used, user; EventFn onEvent; int eventParam; } Session;
 typedef struct { char source[128], target[128], user[64]; } Transfer;
 typedef struct { int type; long long at; char *info; } LogEntry;
 typedef struct { int id, type, level; char *name, *time, *channel, *description, *user, *created; } Tag;
 typedef struct {
-    int used; volatile int stop; int kind, frames, next, end; double speed; int mode, userParam; char object[128];
+    int used; volatile int stop; int kind, level, end; long long from, to, at; double speed; int mode, userParam; char object[128];
     StreamDataFn onData; StreamDataExFn onDataEx; StreamMsgFn onMsg; pthread_t thread;
 } Stream;
 
@@ -146,7 +149,11 @@ static void load_data(void)
         else if (!strcmp(field[0], "group") && groupCount < MAX) { Group *g = &groups[groupCount++]; snprintf(g->id, 64, "%s", field[1]); snprintf(g->title, 128, "%s", field[2]); snprintf(g->parent, 64, "%s", field[3]); }
         else if (!strcmp(field[0], "pvg") && pvgCount < MAX) { snprintf(pvgs[pvgCount].group, 64, "%s", field[1]); snprintf(pvgs[pvgCount++].addr, 64, "%s", field[2]); }
         else if (!strcmp(field[0], "object") && objectCount < MAX) { Object *o = &objects[objectCount++]; o->type = atoi(field[1]); snprintf(o->name, 128, "%s", field[2]); o->info = dup_text(field[3]); o->lastCmd = -1; }
-        else if (!strcmp(field[0], "record") && recordCount < MAX * 4) { Record *r = &records[recordCount++]; snprintf(r->camera, 128, "%s", field[1]); snprintf(r->begin, 32, "%s", field[2]); snprintf(r->end, 32, "%s", field[3]); }
+        else if (!strcmp(field[0], "record") && recordCount < MAX * 4) {
+            Record *r = &records[recordCount++]; char *level = strchr(field[3], '|');
+            if (level) { *level = 0; r->level = atoi(level + 1); }
+            snprintf(r->camera, 128, "%s", field[1]); snprintf(r->begin, 32, "%s", field[2]); snprintf(r->end, 32, "%s", field[3]);
+        }
     }
     fclose(f);
     loaded = 1;
@@ -393,19 +400,19 @@ int NP_NET_StopRecord(int userHD, const char *avPath)
     ret = o->recordStart[0] ? 0 : ERR_NOT_STARTED;
     if (!ret && recordCount < MAX * 4) {
         Record *r = &records[recordCount++];
-        snprintf(r->camera, 128, "%s", o->name); snprintf(r->begin, 32, "%s", o->recordStart); now_text(r->end, 32, 1);
+        snprintf(r->camera, 128, "%s", o->name); snprintf(r->begin, 32, "%s", o->recordStart); now_text(r->end, 32, 1); r->level = 0;
     }
     o->recordStart[0] = 0;
     pthread_mutex_unlock(&lock);
     return ret;
 }
 
-/* Seconds of [begin, end] that the camera's recordings cover. */
-static long long recorded_seconds(const Object *o, const char *begin, const char *end)
+/* Seconds of [b, e) that the camera's recordings on the level cover. */
+static long long recorded_seconds(const char *camera, int level, long long b, long long e)
 {
-    long long b = text_time(begin), e = text_time(end), total = 0;
+    long long total = 0;
     for (int i = 0; i < recordCount; i++) {
-        if (strcmp(records[i].camera, o->name)) continue;
+        if (strcmp(records[i].camera, camera) || records[i].level != level) continue;
         long long rb = text_time(records[i].begin), re = text_time(records[i].end);
         if (rb < b) rb = b;
         if (re > e) re = e;
@@ -424,23 +431,33 @@ int NP_NET_QueryRecord(int userHD, const char *avPath, short vodType, const char
     pthread_mutex_lock(&lock);
     int n = 0; Record found[MAX * 4];
     for (int i = 0; i < recordCount; i++)
-        if (!strcmp(records[i].camera, o->name) && text_time(records[i].begin) < e && text_time(records[i].end) > b) found[n++] = records[i];
+        if (!strcmp(records[i].camera, o->name) && records[i].level == vodType && text_time(records[i].begin) < e && text_time(records[i].end) > b) found[n++] = records[i];
     pthread_mutex_unlock(&lock);
     for (int i = 0; i < n && fn(userParam, userHD, avPath, found[i].begin, found[i].end); i++) ;
     return 0;
 }
 
-/* Sends the stream's frames: live ones until stopped, recorded ones until the range is done. */
+/* Sends the stream's frames: live ones, stamped now, until stopped; recorded ones for each recorded
+ * second of the range, stamped with it, forwards (backwards in mode -1) until the range is done. A
+ * recorded frame's package number is its second in the range. */
 static void *stream_thread(void *arg)
 {
     Stream *s = arg;
     unsigned char frame[FRAME_LEN];
-    while (!s->stop && (s->kind == LIVE || s->kind == AUDIO || s->next < s->frames)) {
-        memset(frame, 0, sizeof frame);
-        snprintf((char *)frame, sizeof frame, "%s frame %d", s->object, s->next);
-        if (s->onDataEx) s->onDataEx(s->userParam, (int)(s - streams) + 1, frame, FRAME_LEN, s->next);
+    int recorded = s->kind == PLAYBACK || s->kind == DOWNLOAD;
+    for (;;) {
+        pthread_mutex_lock(&lock);
+        long long at = s->at;
+        int done = s->stop || (recorded && (at < s->from || at >= s->to));
+        int skip = !done && recorded && !recorded_seconds(s->object, s->level, at, at + 1);
+        if (!done) s->at += recorded && s->mode < 0 ? -1 : 1;
+        pthread_mutex_unlock(&lock);
+        if (done) break;
+        if (skip) continue;
+        struct timespec now; clock_gettime(CLOCK_REALTIME, &now);
+        frame_make(frame, FRAME_LEN, recorded ? at * 1000 : (int64_t)now.tv_sec * 1000 + now.tv_nsec / 1000000, s->object);
+        if (s->onDataEx) s->onDataEx(s->userParam, (int)(s - streams) + 1, frame, FRAME_LEN, recorded ? at - s->from : at);
         else if (s->onData) s->onData(s->userParam, (int)(s - streams) + 1, frame, FRAME_LEN);
-        s->next++;
         usleep(s->kind == DOWNLOAD ? 2000 : (useconds_t)(40000 / (s->speed > 0 ? s->speed : 1)));
     }
     if (!s->stop && s->onMsg) s->onMsg(s->userParam, (int)(s - streams) + 1, 0);
@@ -448,27 +465,27 @@ static void *stream_thread(void *arg)
     return NULL;
 }
 
-static int start_stream(int userHD, int *streamHD, const char *path, int kind, int type, const char *begin, const char *end,
+static int start_stream(int userHD, int *streamHD, const char *path, int kind, int type, int level, const char *begin, const char *end,
                         StreamDataFn onData, StreamDataExFn onDataEx, StreamMsgFn onMsg, int userParam, int64_t firstFrame)
 {
     Object *o;
     *streamHD = 0;
     int ret = check(userHD, path, type, &o);
     if (ret) return ret;
-    int frames = 0;
+    long long from = 0, to = 0;
     if (kind == PLAYBACK || kind == DOWNLOAD) {
+        from = text_time(begin); to = text_time(end);
         pthread_mutex_lock(&lock);
-        long long seconds = recorded_seconds(o, begin, end);
+        long long seconds = recorded_seconds(o->name, level, from, to);
         pthread_mutex_unlock(&lock);
         if (seconds <= 0) return ERR_NO_RECORD;
-        frames = seconds < MAX_FRAMES ? (int)seconds : MAX_FRAMES;
     }
     pthread_mutex_lock(&lock);
     int i = 0;
     while (i < MAX && streams[i].used) i++;
     if (i < MAX) {
         Stream *s = &streams[i];
-        *s = (Stream){1, 0, kind, frames, firstFrame > 0 ? (int)firstFrame : 0, 0, 1.0, 0, userParam};
+        *s = (Stream){1, 0, kind, level, 0, from, to, from + (firstFrame > 0 ? firstFrame : 0), 1.0, 0, userParam};
         snprintf(s->object, sizeof s->object, "%s", o->name);
         s->onData = onData; s->onDataEx = onDataEx; s->onMsg = onMsg;
         pthread_create(&s->thread, NULL, stream_thread, s);
@@ -492,20 +509,20 @@ static int stop_stream(int hd)
 }
 
 int NP_NET_StartStream(int userHD, int *streamHD, const char *avPath, StreamDataFn fnData, void *fnRobbed, int userParam)
-{ return start_stream(userHD, streamHD, avPath, LIVE, TYPE_CAMERA, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
+{ return start_stream(userHD, streamHD, avPath, LIVE, TYPE_CAMERA, 0, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
 int NP_NET_StartStreamByAsync(int userHD, int *streamHD, const char *avPath, StreamDataFn fnData, void *fnRobbed, int userParam)
-{ return start_stream(userHD, streamHD, avPath, LIVE, TYPE_CAMERA, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
+{ return start_stream(userHD, streamHD, avPath, LIVE, TYPE_CAMERA, 0, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
 int NP_NET_StartPlaybackStream(int userHD, int *streamHD, const char *avPath, short vodType, const char *beginTime, const char *endTime,
                                StreamDataFn fnData, void *fnRobbed, StreamMsgFn fnMsg, int userParam)
-{ return start_stream(userHD, streamHD, avPath, PLAYBACK, TYPE_CAMERA, beginTime, endTime, fnData, NULL, fnMsg, userParam, 0); }
+{ return start_stream(userHD, streamHD, avPath, PLAYBACK, TYPE_CAMERA, vodType, beginTime, endTime, fnData, NULL, fnMsg, userParam, 0); }
 int NP_NET_StartDownloadStream(int userHD, int *streamHD, const char *avPath, short vodType, const char *beginTime, const char *endTime,
                                StreamDataFn fnData, void *fnRobbed, StreamMsgFn fnMsg, int userParam)
-{ return start_stream(userHD, streamHD, avPath, DOWNLOAD, TYPE_CAMERA, beginTime, endTime, fnData, NULL, fnMsg, userParam, 0); }
+{ return start_stream(userHD, streamHD, avPath, DOWNLOAD, TYPE_CAMERA, vodType, beginTime, endTime, fnData, NULL, fnMsg, userParam, 0); }
 int NP_NET_StartDownloadStreamEx(int userHD, int *streamHD, const char *avPath, short vodType, const char *beginTime, const char *endTime,
                                  int64_t beginThisPackage, int64_t beginNextPackage, StreamDataExFn fnData, void *fnRobbed, StreamMsgFn fnMsg, int userParam)
-{ return start_stream(userHD, streamHD, avPath, DOWNLOAD, TYPE_CAMERA, beginTime, endTime, NULL, fnData, fnMsg, userParam, beginThisPackage); }
+{ return start_stream(userHD, streamHD, avPath, DOWNLOAD, TYPE_CAMERA, vodType, beginTime, endTime, NULL, fnData, fnMsg, userParam, beginThisPackage); }
 int NP_NET_StartAudio(int userHD, int *audioHD, const char *audioPath, StreamDataFn fnData, int userParam)
-{ return start_stream(userHD, audioHD, audioPath, AUDIO, TYPE_AUDIO, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
+{ return start_stream(userHD, audioHD, audioPath, AUDIO, TYPE_AUDIO, 0, NULL, NULL, fnData, NULL, NULL, userParam, 0); }
 
 int NP_NET_StopStream(int streamHD) { return stop_stream(streamHD); }
 int NP_NET_StopPlaybackStream(int streamHD) { return stop_stream(streamHD); }
@@ -514,15 +531,17 @@ int NP_NET_InputAudioData(int audioHD, int channels, int bitsPerSample, int samp
 { return stream(audioHD) && stream(audioHD)->kind == AUDIO ? 0 : ERR_HANDLE; }
 
 /* Positions are milliseconds into the range: one frame stands for one recorded second. */
-static int get_pos(int hd, int64_t *pos) { Stream *s = stream(hd); if (!s) return ERR_HANDLE; *pos = (int64_t)s->next * 1000; return 0; }
+static int get_pos(int hd, int64_t *pos) { Stream *s = stream(hd); if (!s) return ERR_HANDLE; *pos = (s->at - s->from) * 1000; return 0; }
 int NP_NET_GetPlaybackStreamPos(int streamHD, int64_t *pos) { return get_pos(streamHD, pos); }
 int NP_NET_GetDownloadStreamPos(int streamHD, int64_t *pos) { return get_pos(streamHD, pos); }
 int NP_NET_SetPlaybackStreamPos(int streamHD, int64_t pos)
 {
     Stream *s = stream(streamHD);
     if (!s || s->kind != PLAYBACK) return s ? ERR_NOT_SUPPORTED : ERR_HANDLE;
-    if (pos < 0 || pos / 1000 > s->frames) return ERR_PARAM;
-    s->next = (int)(pos / 1000);
+    if (pos < 0 || s->from + pos / 1000 > s->to) return ERR_PARAM;
+    pthread_mutex_lock(&lock);
+    s->at = s->from + pos / 1000;
+    pthread_mutex_unlock(&lock);
     return 0;
 }
 int NP_NET_SetPlaybackSpeed(int streamHD, double speed)
@@ -567,9 +586,20 @@ int NP_NET_CancelEventSubscription(int userHD)
     return 0;
 }
 
+static int listed(const char *list, const char *name)
+{
+    if (!*list || !*name) return !*list;
+    size_t len = strlen(name);
+    for (const char *p = strstr(list, name); p; p = strstr(p + 1, name))
+        if ((p == list || p[-1] == ',') && (p[len] == 0 || p[len] == ',')) return 1;
+    return 0;
+}
+
 /* Logs: the info the client inserts (a JSON object) is kept with its type and the server's time; a
  * query gives back those of its type whose server time lies in the query's beginTime..endTime (JSON
- * too), from startPos, at most count, each with its "serverTime" put first. */
+ * too), written by its userName and of one of its types (comma-separated "type" values; none or -1
+ * for all) when it names them, from startPos, at most count, each with its "serverTime" put first;
+ * isEnd tells whether none are left after them. */
 int NP_NET_InsertLog(int userHD, int logType, const char *info)
 {
     if (!session(userHD)) return ERR_HANDLE;
@@ -583,18 +613,23 @@ int NP_NET_InsertLog(int userHD, int logType, const char *info)
 
 int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, QueryLogFn fn, int userParam)
 {
-    char begin[64] = "", end[64] = "", text[32];
+    char begin[64] = "", end[64] = "", user[64] = "", types[1024] = "", text[32];
     *isEnd = 1;
     if (!session(userHD)) return ERR_HANDLE;
     json_value(queryInfo, "beginTime", begin, sizeof begin); json_value(queryInfo, "endTime", end, sizeof end);
+    json_value(queryInfo, "userName", user, sizeof user); json_value(queryInfo, "types", types, sizeof types);
+    if (!strcmp(types, "-1")) types[0] = 0;
     int start = json_value(queryInfo, "startPos", text, sizeof text) ? atoi(text) : 0;
     int count = json_value(queryInfo, "count", text, sizeof text) ? atoi(text) : MAX * 4;
     pthread_mutex_lock(&lock);
     int n = 0, skipped = 0; char *found[MAX * 4];
     long long from = text_time(begin), to = text_time(end);
-    for (int i = 0; i < logCount && n < count; i++) {
-        LogEntry *l = &logs[i];
-        if (l->type != logType || (from >= 0 && l->at < from) || (to >= 0 && l->at > to) || skipped++ < start) continue;
+    for (int i = 0; i < logCount; i++) {
+        LogEntry *l = &logs[i]; char by[64] = "", type[32] = "";
+        json_value(l->info, "userName", by, sizeof by); json_value(l->info, "type", type, sizeof type);
+        if (l->type != logType || (from >= 0 && l->at < from) || (to >= 0 && l->at > to) || (*user && strcmp(by, user))
+            || !listed(types, type) || skipped++ < start) continue;
+        if (n == count) { *isEnd = 0; break; }
         time_t at = (time_t)l->at; struct tm tm; char when[32];
         localtime_r(&at, &tm); strftime(when, sizeof when, "%Y-%m-%d %H:%M:%S", &tm);
         char first[64]; size_t size = strlen(l->info) + sizeof first;
@@ -622,15 +657,6 @@ int NP_NET_AddTag(int userHD, const char *tagName, const char *tagTime, const ch
                                         dup_text(description), dup_text(users[s->user].name), dup_text(created)};
     pthread_mutex_unlock(&lock);
     return full ? ERR_TOO_MANY : 0;
-}
-
-static int listed(const char *list, const char *name)
-{
-    if (!*list) return 1;
-    size_t len = strlen(name);
-    for (const char *p = strstr(list, name); p; p = strstr(p + 1, name))
-        if ((p == list || p[-1] == ',') && (p[len] == 0 || p[len] == ',')) return 1;
-    return 0;
 }
 
 int NP_NET_QueryTag(int userHD, const char *condition, int *recordCountOut, int *isEnd, QueryTagFn fn, int userParam)

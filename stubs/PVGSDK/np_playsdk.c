@@ -2,9 +2,11 @@
  * Stand-in for the video platform's player SDK (np_playsdk.dll, loaded by 011 NP_PlaySDK). The real
  * library decodes and renders video into a window; this plain one renders nothing. It keeps players,
  * OSD and zoom handles, the play state, colours and volume the client sets, counts the data put into
- * each player (its play time is 40 ms a slice), and a snapshot writes an 8x8 grey BMP once a player
- * has had data. No hardware decoding is offered. Only the NP_PLAY_* functions 011 calls are exported.
+ * each player (its play time is the recorded time of the last platform frame put in, frame.h), and a
+ * snapshot writes an 8x8 grey BMP once a player has had data. No hardware decoding is offered. Only
+ * the NP_PLAY_* functions 011 calls are exported.
  */
+#include "frame.h"
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -21,7 +23,7 @@
 enum { FREE, PLAYER, OSD, ZOOM };
 enum { CMD_PLAY, CMD_PAUSE, CMD_FAST, CMD_SLOW, CMD_NORMAL, CMD_FULL, CMD_FRAME, CMD_GETTIME, CMD_GETSTATUS, CMD_GETSPEED };
 
-typedef struct { int kind, owner, state, speed, mode, sound, color[4]; int64_t slices, bytes; } Handle;
+typedef struct { int kind, owner, state, speed, mode, sound, color[4]; int64_t slices, bytes, played; } Handle;
 
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 static Handle handles[MAX];
@@ -35,7 +37,7 @@ static int create(int kind, int owner, int *hd)
     if (owner && !get(owner, PLAYER)) return ERR_HANDLE;
     pthread_mutex_lock(&lock);
     for (int i = 0; i < MAX && !*hd; i++)
-        if (handles[i].kind == FREE) { handles[i] = (Handle){kind, owner, CMD_PLAY, 0, 1, 0, {50, 50, 50, 50}, 0, 0}; *hd = i + 1; }
+        if (handles[i].kind == FREE) { handles[i] = (Handle){kind, owner, CMD_PLAY, 0, 1, 0, {50, 50, 50, 50}, 0, 0, 0}; *hd = i + 1; }
     pthread_mutex_unlock(&lock);
     return *hd ? 0 : ERR_TOO_MANY;
 }
@@ -65,6 +67,7 @@ int NP_PLAY_InputData(int playHD, const void *data, int len)
     if (!data || len <= 0) return ERR_PARAM;
     pthread_mutex_lock(&lock);
     h->slices++; h->bytes += len;
+    frame_time(data, len, &h->played);
     pthread_mutex_unlock(&lock);
     return 0;
 }
@@ -79,7 +82,7 @@ int NP_PLAY_PlayControl(int playHD, int cmd, int inParam, int64_t *outParam)
     case CMD_FAST: if (h->speed < 4) h->speed++; break;
     case CMD_SLOW: if (h->speed > -4) h->speed--; break;
     case CMD_NORMAL: h->speed = 0; h->state = CMD_PLAY; break;
-    case CMD_GETTIME: *outParam = h->slices * 40; return 0;
+    case CMD_GETTIME: *outParam = h->played; return 0;
     case CMD_GETSTATUS: *outParam = h->state; return 0;
     case CMD_GETSPEED: break;
     default: return ERR_COMMAND;
