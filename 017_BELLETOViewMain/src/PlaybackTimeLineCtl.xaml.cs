@@ -2,7 +2,8 @@
  * Turns a span drawn on the timeline band into a download. Spans under five seconds are rejected
  * with a message. Otherwise any open download-management window is closed, and OpenManageWin is
  * called on a TimeLineRegionOperator built from the span and the TimePlayControl's encoder and
- * level ID.
+ * level ID. Dragging the band seeks: pressing and releasing run the TimePlayControl's MouseDownCmd
+ * and MouseUpCmd, and the drag moves the band's current time by the time dragged across.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -19,6 +20,22 @@ namespace BELLETO.View.Main
         public PlaybackTimeLineCtl()
         {
             InitializeComponent();
+        }
+
+        private void TimelineBandDragStart(Point point)
+        {
+            (DataContext as TimePlayControl)?.MouseDownCmd.Execute(null);
+        }
+
+        private void TimelineBandDragMove(Point previous, Point point)
+        {
+            double pixels = Band.Orientation == Orientation.Horizontal ? previous.X - point.X : previous.Y - point.Y;
+            Band.CurrentDateTime = Band.CurrentDateTime.AddMilliseconds(pixels / Band.TimeSpanToPixels(TimeSpan.FromMilliseconds(1)));
+        }
+
+        private void TimelineBandDragStop(Point point)
+        {
+            (DataContext as TimePlayControl)?.MouseUpCmd.Execute(null);
         }
 
         private void TimelineBandDrawTimeCompleted(object sender, TimeLineDrawCompletedArgs e)
