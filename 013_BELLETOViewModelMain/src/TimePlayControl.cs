@@ -89,8 +89,8 @@ namespace BELLETO.ViewModel.Main
             var totalTimeMark = new RecordTimeMark { BeginDateTime = _timePlayCtrl.BeginDateTime, EndDateTime = _timePlayCtrl.EndDateTime };
             _totalTime.Add(totalTimeMark);
             _recordCol = new ObservableCollection<RecordTimeMark>();
-            //实时状态回放
-            if (_timePlayCtrl.PlaybackType == PlaybackTypes.Realtime)
+            //服务器录像回放
+            if (_timePlayCtrl.PlaybackType == PlaybackTypes.Server)
             {
                 _queryTagData = new MQueryFrameTagInfo
                 {
