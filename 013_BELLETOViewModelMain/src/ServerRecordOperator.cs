@@ -359,6 +359,9 @@ namespace BELLETO.ViewModel.Main
 
         private void ExCanceDownLoadAllReord()
         {
+            foreach (var download in GlobalBinding.Instance.SysConfigOper.DownloadOper.DownloadList
+                         .Where(d => d.DownloadRecordItem.ObjName == ServerRecordA.RelationEncoder.ObjName).ToArray())
+                download.CancleDownloadCmd.Execute(null);
         }
         #endregion
 
