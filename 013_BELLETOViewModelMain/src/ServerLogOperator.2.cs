@@ -599,7 +599,7 @@ namespace BELLETO.ViewModel.Main
             for (var i = 0; i < each; i++)
             {
                 if (_serverQureyDataCol.Count > 0)
-                    _startCount = _serverQureyDataCol.Count - 1;
+                    _startCount = _serverQureyDataCol.Count;
                 lqinfo.startPos = _startCount;
                 if (!_serverLogA.QureyServerLog(logtype, lqinfo, out isOver))
                     return false;
