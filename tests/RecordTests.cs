@@ -97,7 +97,8 @@ namespace BELLETO.Tests
             Assert.Equal(TimeSpan.FromMinutes(10) - TimeSpan.FromSeconds(1), record.EndDateTime - record.BeginDateTime);
 
             var playback = VideoWin().OpenLocalRecord(record);
-            Assert.True(Hosts.WaitFor(() => playback.TimePlayCtrl.CurrentPlayTime > record.BeginDateTime));
+            // Once the player has had a slice (a snapshot needs one), it plays on the file's time.
+            Assert.True(Hosts.WaitFor(() => playback.Capture(Path.Combine(_dir, "span.bmp"))));
             Assert.InRange(playback.TimePlayCtrl.CurrentPlayTime, record.BeginDateTime, record.EndDateTime);
             Assert.True(playback.StopPlay());
         }
