@@ -28,7 +28,8 @@ namespace BELLETO.ViewModel.Main
         const EntityTypes _groupType = EntityTypes.PVGGroup |
                                        EntityTypes.ORGGroup |
                                        EntityTypes.GatewayServer |
-                                       EntityTypes.Server;
+                                       EntityTypes.Server |
+                                       EntityTypes.Root;
         /// <summary>
         /// _filterType:过滤类型
         /// </summary>
@@ -568,7 +569,7 @@ namespace BELLETO.ViewModel.Main
         {
             if (entity == null) return null;
             Entity temp;
-            if ((int)entity.EntityType == ((int)entity.EntityType & 3))//判断entity是否是组类型
+            if ((entity.EntityType & _groupType) == entity.EntityType)//判断entity是否是组类型
             {
                 temp = ParentOper == null ? new Entity(entity, _entityUseType, _moduleUseType) : new Entity(entity, _entityUseType, ParentOper, _moduleUseType);
                 temp.ParentObject = this;
