@@ -83,7 +83,7 @@ namespace BELLETO.ViewModel.Main
         {
             foreach (Entity entity2 in entity.ObjectControlS)
             {
-                if ((entity2.EntityType == BELLETO.Model.ISDK.EntityTypes.Device) && entity2.IsInitModuleEnd)
+                if ((entity2.EntityType == BELLETO.Model.ISDK.EntityTypes.Encoder) && entity2.IsInitModuleEnd)
                 {
                     entity2.RTEncoderCtrl.AppExit();
                 }
@@ -101,7 +101,7 @@ namespace BELLETO.ViewModel.Main
             if (this._rootEntity != null)
             {
                 this._rootEntity.ControlName = rootEntity.Name;
-                if ((rootEntity.EntityType == BELLETO.Model.ISDK.EntityTypes.Device) && rootEntity.IsPTZ)
+                if ((rootEntity.EntityType == BELLETO.Model.ISDK.EntityTypes.Encoder) && rootEntity.IsPTZ)
                 {
                     this._rootEntity.ControlImageKey = $"Entity{rootEntity.EntityType.ToString()}ExIcoSource";
                 }
@@ -164,7 +164,7 @@ namespace BELLETO.ViewModel.Main
                         continue;
                     }
                     findEntity.ControlName = entity.Name;
-                    if ((entity.EntityType == BELLETO.Model.ISDK.EntityTypes.Device) && entity.IsPTZ)
+                    if ((entity.EntityType == BELLETO.Model.ISDK.EntityTypes.Encoder) && entity.IsPTZ)
                     {
                         findEntity.ControlImageKey = $"Entity{entity.EntityType.ToString()}ExIcoSource";
                     }
@@ -335,7 +335,7 @@ namespace BELLETO.ViewModel.Main
             this.OrderEntity(entity);
             foreach (Entity entity2 in entity.ObjectControlS)
             {
-                if (entity2.EntityType != BELLETO.Model.ISDK.EntityTypes.Device)
+                if (entity2.EntityType != BELLETO.Model.ISDK.EntityTypes.Encoder)
                 {
                     this.UpdateEntityOrder(entity2);
                 }
@@ -347,7 +347,7 @@ namespace BELLETO.ViewModel.Main
             entity.NotifyChange("ChildAllCount");
             foreach (Entity entity2 in entity.ObjectControlS)
             {
-                if (entity2.EntityType != BELLETO.Model.ISDK.EntityTypes.Device)
+                if (entity2.EntityType != BELLETO.Model.ISDK.EntityTypes.Encoder)
                 {
                     this.UpdateEntityOnLineCount(entity2);
                 }

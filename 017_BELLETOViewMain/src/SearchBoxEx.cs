@@ -247,7 +247,7 @@ namespace BELLETO.View.Main
             // visibility set above.
             foreach (Entity entity in entityList)
             {
-                if (entity.EntityItem.EntityType == EntityTypes.Device) { continue; }
+                if (entity.EntityItem.EntityType == EntityTypes.Encoder) { continue; }
 
                 // A grouping node is hidden when none of its direct children is visible. Only
                 // direct children are checked, using their ControlVis as it stands at that moment
@@ -304,11 +304,11 @@ namespace BELLETO.View.Main
                 {
                     GetSearchCount(child);
                 }
-                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Device)
+                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Encoder)
                 {
                     i++;
                 }
-                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Device && child.IsOnLine)
+                if (child.ControlVis == Visibility.Visible && child.EntityItem.EntityType == EntityTypes.Encoder && child.IsOnLine)
                 {
                     k++;
                 }
@@ -582,7 +582,7 @@ namespace BELLETO.View.Main
 
             {
                 if (entity.ControlVis != Visibility.Visible) return false;
-                if (entity.EntityType != EntityTypes.Device)
+                if (entity.EntityType != EntityTypes.Encoder)
                     return false;
             }
             // An empty query accepts every item that passed the checks above, including items that
