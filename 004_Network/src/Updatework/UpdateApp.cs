@@ -169,7 +169,7 @@ namespace Network.Updatework
                 }
                 else
                 {
-                    if (ClientConfig.Version >= ServerConfig.Version)
+                    if (ClientConfig.Version > ServerConfig.Version)
                     {
                         return UpdateNotify.Non;
                     }
