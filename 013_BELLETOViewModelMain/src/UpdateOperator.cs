@@ -242,6 +242,7 @@ namespace BELLETO.ViewModel.Main
             {
                 clientmanage.TempFilePath = _updateTempDir;
             }
+            _updateTempDir = clientmanage.TempFilePath;
             ClientConfig clientconfig = clientmanage.LatestConfig();
             if (clientconfig.UpdateSuccess)
             {
