@@ -11,7 +11,7 @@ namespace Network.Updatework {
         private string _serverIP = string.Empty;
         private string _serverConfigPath = string.Empty;
         private string _tempfilepath = string.Empty;
-        private string _host = "BELLETO.exe";
+        private string _host = "SVCP.exe";
         private List<UpdateFile> _updateFiles;
         public ClientManage()
             : this("client.xml", "127.0.0.1", "serverconfig.xml", "_temp") {
