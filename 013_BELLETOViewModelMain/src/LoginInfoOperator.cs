@@ -55,7 +55,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (serverInfo.ServerIP == changedIp)
                 {
-                    LoginInfo newInfo = new LoginInfo(serverInfo.ServerDataItem);
+                    LoginInfo newInfo = new LoginInfo(serverInfo.ServerDataItem) { ParentObject = this };
                     CurrentObject = newInfo;
                     _loginServerIP = ((LoginInfo)_currentObject).ServerIP;
                     return;
