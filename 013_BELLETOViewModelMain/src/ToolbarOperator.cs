@@ -784,7 +784,7 @@ namespace BELLETO.ViewModel.Main
 
             foreach (var item in files)
             {
-                Layout layout = new Layout(System.IO.Path.GetFileNameWithoutExtension(item.Name));
+                Layout layout = new Layout(System.IO.Path.GetFileNameWithoutExtension(item.Name)) { ParentObject = this };
                 this._objectControlS.Add(layout);
 
                 if (layout.LayoutName == GlobalManager.ParamM["LayoutSaveName", "DefaultLayout"])
@@ -867,7 +867,7 @@ namespace BELLETO.ViewModel.Main
             {
                 GlobalManager.EventAggreator.GetEvent<SaveLayoutEvent>().Publish(_newLayoutName);
 
-                Layout layout = new Layout(_newLayoutName);
+                Layout layout = new Layout(_newLayoutName) { ParentObject = this };
                 if (_currentObject != null)
                 {
                     _currentObject.IsSelected = false;
