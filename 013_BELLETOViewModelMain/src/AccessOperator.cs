@@ -274,14 +274,9 @@ namespace BELLETO.ViewModel.Main
         public bool InitAccessObj()
         {
             if (!IsTestAccess) return true;
-            string strFileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BELLETO.key1");
-            if (File.Exists(strFileName))
-            {
-                MAccess ma = MAccessAssist.VerifyAccess(AppDomain.CurrentDomain.BaseDirectory, "BELLETO");
-                _access = ma;
-                if (ma.IsAccess) return true;
-            }
-            return false;
+            MAccess ma = MAccessAssist.VerifyAccess(AppDomain.CurrentDomain.BaseDirectory, "BELLETO");
+            _access = ma;
+            return ma != null && ma.IsAccess;
         }
     }
 }
