@@ -3,8 +3,8 @@
  * The real library talks to a platform that commands cameras, recorders and monitors; this one is a
  * plain in-process replacement that answers by rule from a small data file, np_platform.txt beside
  * the library (or the file named by NP_PLATFORM_DATA): the platform's address and title, its users,
- * organisation groups, objects (with the JSON info the client parses) and recordings. Logins are
- * checked against it and get session handles; streams give handles and send generated frames from
+ * organisation groups, objects (with the JSON info the client parses), recordings and the users'
+ * enrolled finger veins. Logins (by password or by finger) are checked against it and get session handles; streams give handles and send generated frames from
  * a thread; recordings, transfers, user data, logs and tags the client sets are kept in memory.
  * Only the NP_NET_* functions 011 calls are exported, plus NP_STANDIN_* for the tests: raising an
  * event to the subscribed callbacks and reading the PTZ commands a camera got.
@@ -54,7 +54,7 @@ typedef int (*QueryLogFn)(int, const char *, int);
 typedef int (*QueryTagFn)(const char *, int);
 typedef void (*TagNamesFn)(const char *, int);
 
-typedef struct { char name[64], password[64]; int level; char *userData; } User;
+typedef struct { char name[64], password[64]; int level; char *userData; unsigned char finger[256]; int fingerLen; } User;
 typedef struct { char id[64], title[128], parent[64]; } Group;
 typedef struct { char group[64], addr[64]; } Pvg;
 typedef struct { int type; char name[128]; char *info; int lastCmd, lastParam, ptzCount; char recordStart[32]; } Object;
@@ -129,6 +129,18 @@ static void json_with(char *out, size_t size, const char *first, const char *jso
 
 static char *dup_text(const char *s) { return strdup(s ? s : ""); }
 
+/* A user's enrolled finger vein: the image's bytes in hex, kept without the zero bytes it ends in. */
+static void enroll_finger(const char *name, const char *hex)
+{
+    for (int u = 0; u < userCount; u++) {
+        if (strcmp(users[u].name, name)) continue;
+        int n = 0; unsigned int byte;
+        while (n < (int)sizeof users[u].finger && sscanf(hex + 2 * n, "%2x", &byte) == 1) users[u].finger[n++] = (unsigned char)byte;
+        while (n > 0 && !users[u].finger[n - 1]) n--;
+        users[u].fingerLen = n;
+    }
+}
+
 static void load_data(void)
 {
     char path[1024];
@@ -143,6 +155,7 @@ static void load_data(void)
         for (int i = 1; i < 4; i++) { char *bar = strchr(field[i - 1], '|'); if (!bar) break; *bar = 0; field[i] = bar + 1; }
         if (!strcmp(field[0], "server")) { snprintf(address, sizeof address, "%s", field[1]); port = atoi(field[2]); snprintf(title, sizeof title, "%s", field[3]); }
         else if (!strcmp(field[0], "user") && userCount < MAX) { User *u = &users[userCount++]; snprintf(u->name, 64, "%s", field[1]); snprintf(u->password, 64, "%s", field[2]); u->level = atoi(field[3]); }
+        else if (!strcmp(field[0], "finger")) enroll_finger(field[1], field[2]);
         else if (!strcmp(field[0], "group") && groupCount < MAX) { Group *g = &groups[groupCount++]; snprintf(g->id, 64, "%s", field[1]); snprintf(g->title, 128, "%s", field[2]); snprintf(g->parent, 64, "%s", field[3]); }
         else if (!strcmp(field[0], "pvg") && pvgCount < MAX) { snprintf(pvgs[pvgCount].group, 64, "%s", field[1]); snprintf(pvgs[pvgCount++].addr, 64, "%s", field[2]); }
         else if (!strcmp(field[0], "object") && objectCount < MAX) { Object *o = &objects[objectCount++]; o->type = atoi(field[1]); snprintf(o->name, 128, "%s", field[2]); o->info = dup_text(field[3]); o->lastCmd = -1; }
@@ -171,6 +184,15 @@ int NP_NET_GetSDK_Version(char *infoBuf, int len, int *realLen) { return copy_ou
 
 int NP_NET_Init(void) { pthread_mutex_lock(&lock); if (!loaded) load_data(); pthread_mutex_unlock(&lock); return loaded ? 0 : ERR_NO_FILE_DATA; }
 
+static int open_session(int u, int *userHD)
+{
+    pthread_mutex_lock(&lock);
+    for (int i = 0; i < MAX; i++)
+        if (!sessions[i].used) { sessions[i] = (Session){1, u, NULL, 0}; *userHD = i + 1; break; }
+    pthread_mutex_unlock(&lock);
+    return *userHD ? 0 : ERR_TOO_MANY;
+}
+
 int NP_NET_Login(int *userHD, const char *ipOrHost, int portNo, const char *userName, const char *passwd)
 {
     *userHD = 0;
@@ -179,20 +201,22 @@ int NP_NET_Login(int *userHD, const char *ipOrHost, int portNo, const char *user
     for (int u = 0; u < userCount; u++) {
         if (strcmp(users[u].name, userName ? userName : "")) continue;
         if (strcmp(users[u].password, passwd ? passwd : "")) return ERR_PASSWORD;
-        pthread_mutex_lock(&lock);
-        for (int i = 0; i < MAX; i++)
-            if (!sessions[i].used) { sessions[i] = (Session){1, u, NULL, 0}; *userHD = i + 1; break; }
-        pthread_mutex_unlock(&lock);
-        return *userHD ? 0 : ERR_TOO_MANY;
+        return open_session(u, userHD);
     }
     return ERR_NO_USER;
 }
 
-/* The stand-in holds no finger-vein templates, so no finger matches. */
+/* The finger image (the reader's bytes, the rest of the buffer zero) logs in the user whose enrolled
+ * finger it is; a finger enrolled for nobody is refused. */
 int NP_NET_LoginByFingerModel(int *userHD, const char *ipOrHost, int portNo, const char *domain, const unsigned char *img, int len)
 {
     *userHD = 0;
-    return ipOrHost && !strcmp(ipOrHost, address) && portNo == port ? ERR_LOGIN : ERR_CONNECT;
+    if (!loaded) return ERR_NO_FILE_DATA;
+    if (!ipOrHost || strcmp(ipOrHost, address) || portNo != port) return ERR_CONNECT;
+    while (img && len > 0 && !img[len - 1]) len--;
+    for (int u = 0; img && u < userCount; u++)
+        if (users[u].fingerLen && users[u].fingerLen == len && !memcmp(users[u].finger, img, len)) return open_session(u, userHD);
+    return ERR_LOGIN;
 }
 
 int NP_NET_Logout(int userHD)
