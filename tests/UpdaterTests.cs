@@ -113,6 +113,51 @@ namespace BELLETO.Tests
             Assert.Equal(FileState.Normal, FileAccessHelper.CheckFileState(file));
         }
 
+        // The client's check at start (013 UpdateOperator, on the UpdateApp of client.xml) adds the newer
+        // version to client.xml and offers it; PE3Update, started for it on the same client.xml, finds it
+        // still to download, downloads and copies it. Its own files it leaves in the download folder
+        // client.xml names, for the restarted client's self-update (013 UpdateOperator, which Mono can't
+        // load: WPF fields). Once installed the update is offered no more.
+        [Fact]
+        public void AnUpdateOfferedAtStartIsDownloadedByTheUpdaterAndCopied_ThenNotOfferedAgain()
+        {
+            File.WriteAllText(Path.Combine(_root, "ftp", "pkg", "PE3Update.exe"), "new updater");
+            File.WriteAllText(Path.Combine(ClientDir, "PE3Update.exe"), "old updater");
+            Assert.Equal(UpdateNotify.Server, Updater(3, 2).CheckUpdate());
+
+            var updater = new UpdateApp(ClientXml, User, Password);
+            updater.ErrorEvent += ex => throw new Exception("update failed", ex);
+            Assert.Equal(UpdateNotify.Server, updater.CheckUpdate());
+            updater.StartDownload();
+            updater.StartCopy(ClientDir);
+
+            Assert.Equal("new app", File.ReadAllText(Path.Combine(ClientDir, "app.txt")));
+            Assert.Equal("old updater", File.ReadAllText(Path.Combine(ClientDir, "PE3Update.exe")));
+            Assert.Equal("new updater", File.ReadAllText(Path.Combine(ClientManage.Load(ClientXml).TempFilePath, "PE3Update.exe")));
+            Assert.Equal(UpdateNotify.Non, new UpdateApp(ClientXml, User, Password).CheckUpdate());
+        }
+
+        // After an update PE3Update restarts the host its client.xml names (BrilaViaUpdate.Exit); the
+        // client.xml the client makes at its first start (ClientManage.Load) names the client, SVCP.exe,
+        // here a script in the client's folder that leaves a mark. (The tests above leave the host out:
+        // StartCopy's CloseHost reads every process's name, which under Mono fails for one that ends
+        // meanwhile.)
+        [Fact]
+        public void TheUpdaterRestartsTheClientThatClientXmlNames()
+        {
+            string host = Path.Combine(ClientDir, "SVCP.exe");
+            File.WriteAllText(host, "#!/bin/sh\necho restarted > restarted.txt\n");
+            Start("chmod", "+x \"" + host + "\"").WaitForExit();
+            var updater = new UpdateApp(ClientXml, User, Password);
+
+            string current = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory(ClientDir);
+            try { updater.StartHost(); }
+            finally { Directory.SetCurrentDirectory(current); }
+
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(Path.Combine(ClientDir, "restarted.txt")), 10000), "the client was not restarted");
+        }
+
         [Fact]
         public void AServerWithoutANewerVersionChangesNothing()
         {
