@@ -26,21 +26,28 @@ namespace BELLETO.Tests
             Assert.Equal(access.MacAddress, stored.MacAddress);
         }
 
+        // At start (App.AppStartup) without a licence: the client writes its
+        // BELLETO.key0 beside it, names it for the registration dialog, and refuses.
         [Fact]
-        public void WithTestAccessOnAndNoKeyFileTheClientRefuses()
+        public void WithTestAccessOnAndNoKeyFileTheClientWritesAndNamesAKey0AndRefuses()
         {
             var config = BELLETO.Model.Common.GlobalManager.ConfigM;
             var before = config["IsTestAccess"];
             config["IsTestAccess"] = "True";
+            var key0 = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BELLETO" + MAccess.Key0Extensions);
             try
             {
                 Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "BELLETO.key1")));
+                var access = new AccessOperator();
 
-                Assert.False(new AccessOperator().InitAccessObj());
+                Assert.False(access.InitAccessObj());
+                Assert.True(File.Exists(key0));
+                Assert.Equal(key0, access.FileName);
             }
             finally
             {
                 config["IsTestAccess"] = before ?? "True";
+                File.Delete(key0);
             }
         }
     }
