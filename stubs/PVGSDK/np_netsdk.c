@@ -3,8 +3,8 @@
  * The real library talks to a platform that commands cameras, recorders and monitors; this one is a
  * plain in-process replacement that answers by rule from a small data file, np_platform.txt beside
  * the library (or the file named by NP_PLATFORM_DATA): the platform's address and title, its users,
- * organisation groups, objects (with the JSON info the client parses), recordings and the users'
- * enrolled finger veins. Logins (by password or by finger) are checked against it and get session handles; streams give handles and send generated frames from
+ * organisation groups, objects (with the JSON info the client parses) and recordings. Logins are
+ * checked against it and get session handles; streams give handles and send generated frames from
  * a thread; recordings, transfers, user data, logs and tags the client sets are kept in memory.
  * Only the NP_NET_* functions 011 calls are exported, plus NP_STANDIN_* for the tests: raising an
  * event to the subscribed callbacks and reading the PTZ commands a camera got.
