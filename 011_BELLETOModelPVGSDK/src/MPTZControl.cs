@@ -110,7 +110,7 @@ namespace BELLETO.Model.PVGSDK
                     break;
                 case PTZPresetTypes.CLE_PRESET:
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
-                        NPNetPTZCommand.NPNET_PTZ_SETVIEW, index);
+                        NPNetPTZCommand.NPNET_PTZ_CLEARVIEW, index);
                     break;
             }
             return ErrorHelper.TestErrorNum(result, "预置位操作失败：");

@@ -125,6 +125,7 @@ namespace BELLETO.Model.PVGSDK
         NPNET_PTZ_WIPE = 17, //加热
         NPNET_PTZ_LIGHT = 18, //探照灯
         NPNET_PTZ_POWER = 19, //云台电源
+        NPNET_PTZ_CLEARVIEW = 20, //清除预置位
         NPNET_PTZ_WDR = 29, //WDR
         NPNET_PTZ_POINT = 30, //云台定位;
     };
