@@ -153,7 +153,15 @@ namespace BELLETO.ViewModel.Main
         }
         protected override void ExDelCommand()
         {
+            if (!_ptzCtrl.PTZPresetSet(PTZPresetTypes.CLE_PRESET, PreIndex))
+            {
+                Toolkit.MessageBox.Show(ErrorMsgCom.GetErrorResourceStr());
+                return;
+            }
 
+            _ptzPresetDataItem.ImagePath = string.Empty;
+            _ptzPresetDataA.SaveData();
+            this.NotifyChange();
         }
        
         private ICommand _gotoPresetCmd;

@@ -181,7 +181,8 @@ namespace BELLETO.ViewModel.Main
 
         private void ExCleanCmd()
         {
-          
+            var preset = _currentObject as PTZPreset;
+            if (preset != null) preset.DelCommand.Execute(null);
         }
 
         public override void WinClosed()
