@@ -1,6 +1,7 @@
 /*
  * Whenever the DesignBox resizes, its actual width and height are copied into the DataContext's
- * OSDTextConfigOperator. If the DataContext is any other type, nothing happens.
+ * OSDTextConfigOperator, and the placed texts of the box are set again at their saved points for that size.
+ * If the DataContext is any other type, nothing happens.
  */
 using System.Windows;
 using System.Windows.Controls;
@@ -23,6 +24,7 @@ namespace BELLETO.View.Main
             {
                 report.DesignerWith = ((DesignBox)sender).ActualWidth;
                 report.DesignerHight = ((DesignBox)sender).ActualHeight;
+                foreach (var text in ((OSDTextInfoOperator)((DesignBox)sender).DataContext).ObjectControlS) text.NotifyChange();
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -27,6 +28,11 @@ namespace WPFCtl.Complex
         public DesignBoxItem()
         {
             Focusable = false;
+            // A move on the canvas (DesignerMoveHelper) becomes the item's point, keeping its binding.
+            DependencyPropertyDescriptor.FromProperty(Canvas.LeftProperty, typeof(DesignBoxItem))
+                .AddValueChanged(this, (sender, e) => SetCurrentValue(PointXProperty, Canvas.GetLeft(this)));
+            DependencyPropertyDescriptor.FromProperty(Canvas.TopProperty, typeof(DesignBoxItem))
+                .AddValueChanged(this, (sender, e) => SetCurrentValue(PointYProperty, Canvas.GetTop(this)));
         }
 
         public double PointX
@@ -37,6 +43,7 @@ namespace WPFCtl.Complex
 
         private static void PointXChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            Canvas.SetLeft((UIElement) d, (double) e.NewValue);
         }
 
         public double PointY
@@ -47,6 +54,7 @@ namespace WPFCtl.Complex
 
         public static void PointYChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            Canvas.SetTop((UIElement) d, (double) e.NewValue);
         }
 
         public DesignerMoveHelper DesignerMove { get; set; }
