@@ -512,6 +512,7 @@ namespace BELLETO.ViewModel.Main
             NormalMenuItemControlData editMenu, delMenu;
 
             entity.ContextMenuData.Clear();
+            entity.IsSelectedChanged += (sender, e) => { if (entity.IsSelected) CurrentObject = entity; };
             if (entity.EntityItem.EntityType == EntityTypes.FavoritesGroup)
             {
                 menu = new NormalMenuItemControlData
@@ -659,6 +660,23 @@ namespace BELLETO.ViewModel.Main
         public ICommand OKCommand
         {
             get { return _okCommand ?? (_okCommand = new DelegateCommand(param => ExOKCommand(param))); }
+        }
+
+        /// <summary>
+        /// 打开收藏到分组窗口（设备树的编码器菜单）
+        /// </summary>
+        public void OpenAddEncoderWin(Entity encoder)
+        {
+            NeedAddEntity = encoder;
+            SelectedGroup = (Entity)Group[0];
+            WindowData windowData = new WindowData
+            {
+                WinName = "添加到收藏夹",
+                RefStr = "AddEncoderToFavroites",
+                DataContext = this,
+                IsDialog = false
+            };
+            GlobalManager.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Publish(windowData);
         }
 
         private void ExOKCommand(object sender)

@@ -17,6 +17,21 @@ namespace BELLETO.ViewModel.Main
             
         }
 
+        /// <summary>
+        /// 编码器菜单，启用收藏夹时加上添加到收藏夹
+        /// </summary>
+        public override void InitEncoderContextMenu()
+        {
+            base.InitEncoderContextMenu();
+            if (!IsBuildContextMenu || !GlobalVMData.IsUseFav) return;
+            _relationEncoder.ContextMenuData.Add(new NormalMenuItemControlData
+            {
+                ControlName = "添加到收藏夹",
+                ControlCommand = new DelegateCommand(param =>
+                    ((MonitorManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.MonitorManage]).FavOper.OpenAddEncoderWin(_relationEncoder))
+            });
+        }
+
         protected override AVideoWin GetPlayVideoWin()
         {
             var contentData = (MonitorManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.MonitorManage];
