@@ -34,6 +34,7 @@ namespace BELLETO.Tests
             string snapshot = Path.Combine(_dir, "door.bmp");
 
             // 设置 (PTZPreset.ExAddCommand): the window's snapshot, the set command, the thumbnail saved.
+            Assert.True(Hosts.WaitFor(() => video.StreamInfoCtrl.StreamValue > 0));
             Assert.True(video.Capture(snapshot));
             Assert.True(camera.EncoderCtrl.PTZCtrl.PTZPresetSet(PTZPresetTypes.SET_PRESET, preset.PreIndex));
             Assert.Equal(Tuple.Create(14, 5), PlatformTests.LastPtz("av/gate/1"));
@@ -90,26 +91,28 @@ namespace BELLETO.Tests
         [Fact]
         public void AFavoriteGroupIsAddedFilledRenamedAndEmptiedAndAnotherDeleted_TheNextLoginReadsItBackAndOpensItsCamera()
         {
-            _server = Platform.LoginWithTree();
+            // The favorites are the user's data on the platform: the guard's, so that the administrator's stay as they are.
+            _server = LoginGuardWithTree();
             GlobalSDKData.UserDataA.InitUserData();
             var favorites = GlobalSDKData.UserDataA.UserData.Favorister;
             var root = favorites.RootFavorites;
 
             // As FavoritesOperator.BuildNewGroup, EditGroup and ExDelCommand call them, then AddUserData.
-            var group = favorites.AddGroupNotRefresh("Gates", favorites.RootEntity, root);
+            var group = favorites.AddGroupNotRefresh("Doors", favorites.RootEntity, root);
             var gate1 = favorites.AddEncoderNotRefresh(Platform.Entity("av/gate/1"), group.Entity, group);
             var gate2 = favorites.AddEncoderNotRefresh(Platform.Entity("av/gate/2"), group.Entity, group);
             var other = favorites.AddGroupNotRefresh("Lobby", favorites.RootEntity, root);
-            favorites.ModifyGroupNotRefresh("Entrances", group.Entity, group);
+            favorites.ModifyGroupNotRefresh("Front doors", group.Entity, group);
             favorites.DeleteEncoderNotRefresh(gate2.Entity, group.Entity, gate2);
             favorites.DeleteGroupNotRefresh(favorites.RootEntity, other.Entity, root, other);
             GlobalSDKData.UserDataA.AddUserData();
             Assert.True(_server.ServerLogout());
 
-            _server = Platform.LoginWithTree();
+            _server = LoginGuardWithTree();
             GlobalSDKData.UserDataA.InitUserData();
-            var saved = Assert.Single(GlobalSDKData.UserDataA.UserData.Favorister.RootFavorites.Child);
-            Assert.Equal("Entrances", saved.Title);
+            favorites = GlobalSDKData.UserDataA.UserData.Favorister;
+            var saved = Assert.Single(favorites.RootFavorites.Child, g => g.Title == "Front doors");
+            Assert.DoesNotContain(favorites.RootFavorites.Child, g => g.Title == "Lobby" || g.Title == "Doors");
             Assert.Equal(saved.Entity.HandleString, saved.HandleString);
             var camera = Assert.Single(saved.Child);
             Assert.Equal(gate1.HandleString, camera.HandleString);
@@ -118,6 +121,16 @@ namespace BELLETO.Tests
             var video = ((MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin")).OpenEncoder(camera.Entity);
             Assert.NotNull(video);
             Assert.True(video.StopPlay());
+
+            favorites.DeleteGroupNotRefresh(favorites.RootEntity, saved.Entity, favorites.RootFavorites, saved);
+            GlobalSDKData.UserDataA.AddUserData();
+        }
+
+        private static MIServer LoginGuardWithTree()
+        {
+            var server = Platform.Login("guard", "guard123");
+            Assert.True(GlobalSDKData.EntityA.InitEntitys(EntityTreeTypes.PVG));
+            return server;
         }
     }
 }
