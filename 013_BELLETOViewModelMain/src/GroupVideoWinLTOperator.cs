@@ -29,8 +29,10 @@ namespace BELLETO.ViewModel.Main
 
         protected override void InitPlayContainer()
         {
-            var relationName = ((VMGroup)RelationObject).Name;
-            var videoWinOper = ((VMGroup)RelationObject).Plan.PlanRealTimeOper.VideoWinOper;
+            var group = (VMGroup)RelationObject;
+            var relationName = group.Name;
+            // A plan's group plays in the plan's windows, a group opened on its own in the group's windows.
+            var videoWinOper = group.Plan != null ? group.Plan.PlanRealTimeOper.VideoWinOper : group.GroupVideoWinOper.VideoWinOper;
             if (VideoWinList.Count > 0)
             {
                 foreach (var videoWin in VideoWinList)
