@@ -1,8 +1,15 @@
 // Stand-in for the layers of ESRI.ArcGIS.Client (ArcGIS API for WPF): Layer and its tiled and dynamic
 // map-service kinds. A tiled layer works out which tiles cover a map extent and asks the subclass's
-// GetTileUrl for each; the ArcGIS REST layers only hold their service Url.
+// GetTileUrl for each; the ArcGIS REST layers read their service's description (Url?f=json) and end
+// their initialisation with its full extent and spatial reference (a tiled one also its tiling scheme),
+// or with the failure when the service doesn't answer.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Web.Script.Serialization;
 using System.Windows;
 using ESRI.ArcGIS.Client.Geometry;
 
@@ -16,7 +23,7 @@ namespace ESRI.ArcGIS.Client
 
         public SpatialReference SpatialReference { get; set; }
 
-        public Exception InitializationFailure { get; protected set; }
+        public Exception InitializationFailure { get; protected internal set; }
 
         public bool IsInitialized { get; private set; }
 
@@ -35,14 +42,17 @@ namespace ESRI.ArcGIS.Client
 
         public event EventHandler<EventArgs> InitializationFailed;
 
-        /// <summary>Marks the layer initialized and tells whether it failed.</summary>
+        /// <summary>Marks the layer initialized: tells first whether it failed, then that it is initialized.</summary>
         public virtual void Initialize()
         {
             IsInitialized = true;
-            var handler = InitializationFailure == null ? Initialized : InitializationFailed;
-            if (handler != null)
+            if (InitializationFailure != null && InitializationFailed != null)
             {
-                handler(this, EventArgs.Empty);
+                InitializationFailed(this, EventArgs.Empty);
+            }
+            if (Initialized != null)
+            {
+                Initialized(this, EventArgs.Empty);
             }
         }
 
@@ -123,7 +133,7 @@ namespace ESRI.ArcGIS.Client
         }
     }
 
-    /// <summary>An ArcGIS Server tiled map service; the stand-in reads no service description, so it shows no tiles.</summary>
+    /// <summary>An ArcGIS Server tiled map service: its tiles by the tiling scheme of its description.</summary>
     public class ArcGISTiledMapServiceLayer : TiledMapServiceLayer
     {
         public string Url { get; set; }
@@ -132,11 +142,102 @@ namespace ESRI.ArcGIS.Client
         {
             return string.Format("{0}/tile/{1}/{2}/{3}", Url, level, row, col);
         }
+
+        public override void Initialize()
+        {
+            MapService.Read(this, Url, ReadTileInfo, base.Initialize);
+        }
+
+        private void ReadTileInfo(IDictionary<string, object> service)
+        {
+            var tiling = service.ContainsKey("tileInfo") ? (IDictionary<string, object>)service["tileInfo"] : null;
+            if (tiling == null)
+            {
+                return;
+            }
+            var origin = (IDictionary<string, object>)tiling["origin"];
+            TileInfo = new TileInfo
+            {
+                Width = (int)MapService.Number(tiling["cols"]),
+                Height = (int)MapService.Number(tiling["rows"]),
+                Origin = new MapPoint(MapService.Number(origin["x"]), MapService.Number(origin["y"]), SpatialReference),
+                Lods = ((object[])tiling["lods"]).Select(lod => new Lod { Resolution = MapService.Number(((IDictionary<string, object>)lod)["resolution"]) }).ToArray(),
+                SpatialReference = SpatialReference
+            };
+        }
     }
 
-    /// <summary>An ArcGIS Server dynamic map service; the stand-in draws nothing for it.</summary>
+    /// <summary>An ArcGIS Server dynamic map service; the stand-in draws no image for it.</summary>
     public class ArcGISDynamicMapServiceLayer : Layer
     {
         public string Url { get; set; }
+
+        public override void Initialize()
+        {
+            MapService.Read(this, Url, service => { }, base.Initialize);
+        }
+    }
+
+    /// <summary>The description an ArcGIS Server map service gives at Url?f=json, read as a layer initialises.</summary>
+    internal static class MapService
+    {
+        /// <summary>
+        /// Asks the service for its description (the answer comes on the caller's synchronisation context,
+        /// the map's thread), sets the layer's full extent and spatial reference from it and lets the layer
+        /// read the rest, or sets the failure; then ends the initialisation.
+        /// </summary>
+        public static void Read(Layer layer, string url, Action<IDictionary<string, object>> readRest, Action initialized)
+        {
+            var client = new WebClient { Encoding = Encoding.UTF8 };
+            client.DownloadStringCompleted += (sender, e) =>
+            {
+                client.Dispose();
+                try
+                {
+                    if (e.Error != null)
+                    {
+                        throw e.Error;
+                    }
+                    var service = (IDictionary<string, object>)new JavaScriptSerializer().DeserializeObject(e.Result);
+                    if (service.ContainsKey("error"))
+                    {
+                        throw new WebException((string)((IDictionary<string, object>)service["error"])["message"]);
+                    }
+                    var extent = (IDictionary<string, object>)service["fullExtent"];
+                    layer.SpatialReference = Reference(service.ContainsKey("spatialReference") ? service["spatialReference"] : extent["spatialReference"]);
+                    layer.FullExtent = new Envelope(Number(extent["xmin"]), Number(extent["ymin"]), Number(extent["xmax"]), Number(extent["ymax"]))
+                    {
+                        SpatialReference = extent.ContainsKey("spatialReference") ? Reference(extent["spatialReference"]) : layer.SpatialReference
+                    };
+                    readRest(service);
+                }
+                catch (Exception ex)
+                {
+                    layer.InitializationFailure = ex;
+                }
+                initialized();
+            };
+            try
+            {
+                client.DownloadStringAsync(new Uri(url + "?f=json"));
+            }
+            catch (Exception ex)
+            {
+                client.Dispose();
+                layer.InitializationFailure = ex;
+                initialized();
+            }
+        }
+
+        public static double Number(object value)
+        {
+            return Convert.ToDouble(value, CultureInfo.InvariantCulture);
+        }
+
+        private static SpatialReference Reference(object value)
+        {
+            var reference = (IDictionary<string, object>)value;
+            return new SpatialReference((int)Number(reference["wkid"]));
+        }
     }
 }
