@@ -1,10 +1,11 @@
 // Stand-in for the graphics of ESRI.ArcGIS.Client (ArcGIS API for WPF): Graphic, GraphicsLayer and the
-// clusterer base. The plain map draws no graphics, so the layer's mouse events are only declared; the
-// clusterer groups point graphics that lie close together at the map's resolution and hands each
-// group to OnCreateGraphic.
+// clusterer base. The map places each point graphic's symbol and hands the mouse events of the symbol's
+// element to its layer, which raises them with the graphic; the clusterer groups point graphics that lie
+// close together at the map's resolution and hands each group to OnCreateGraphic.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
@@ -33,11 +34,40 @@ namespace ESRI.ArcGIS.Client
         }
     }
 
-    public class Graphic
+    /// <summary>A geometry with its symbol; it tells when its geometry is replaced or moved.</summary>
+    public class Graphic : INotifyPropertyChanged
     {
         private readonly GraphicAttributes _attributes = new GraphicAttributes();
+        private Geometry.Geometry _geometry;
 
-        public Geometry.Geometry Geometry { get; set; }
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public Geometry.Geometry Geometry
+        {
+            get { return _geometry; }
+            set
+            {
+                if (_geometry != null)
+                {
+                    _geometry.PropertyChanged -= GeometryChanged;
+                }
+                _geometry = value;
+                if (_geometry != null)
+                {
+                    _geometry.PropertyChanged += GeometryChanged;
+                }
+                GeometryChanged(this, null);
+            }
+        }
+
+        private void GeometryChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs("Geometry"));
+            }
+        }
 
         public Symbol Symbol { get; set; }
 
@@ -124,6 +154,29 @@ namespace ESRI.ArcGIS.Client
         public void ClearGraphics()
         {
             Graphics.Clear();
+        }
+
+        /// <summary>Raises the layer's event for a mouse button pressed on a graphic's symbol; a handled one stays handled.</summary>
+        internal void OnMouseButtonDown(Graphic graphic, MouseButtonEventArgs e)
+        {
+            var handler = e.ChangedButton == MouseButton.Left ? MouseLeftButtonDown
+                        : e.ChangedButton == MouseButton.Right ? MouseRightButtonDown : null;
+            if (handler != null)
+            {
+                var args = new GraphicMouseButtonEventArgs(graphic, e);
+                handler(this, args);
+                e.Handled |= args.Handled;
+            }
+        }
+
+        /// <summary>Raises MouseEnter or MouseLeave for the mouse coming onto or leaving a graphic's symbol.</summary>
+        internal void OnMouseEnterOrLeave(Graphic graphic, MouseEventArgs e, bool enter)
+        {
+            var handler = enter ? MouseEnter : MouseLeave;
+            if (handler != null)
+            {
+                handler(this, new GraphicMouseEventArgs(graphic, e));
+            }
         }
     }
 

@@ -1,9 +1,13 @@
 // Stand-in for ESRI.ArcGIS.Client.Map (ArcGIS API for WPF), a map renderer: a plain control that keeps
 // an extent fitted to its size, converts between screen and map points, pans and zooms (by code, by
-// dragging and by the mouse wheel) and draws the tiles of its tiled layers.
+// dragging and by the mouse wheel), draws the tiles of its tiled layers and places the marker symbols of
+// its graphics layers' point graphics at their map positions (a geographic point on a Web Mercator map
+// projected), handing the mouse events of each symbol to its layer.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -11,6 +15,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using ESRI.ArcGIS.Client.Geometry;
+using ESRI.ArcGIS.Client.Projection;
+using ESRI.ArcGIS.Client.Symbols;
 
 namespace ESRI.ArcGIS.Client
 {
@@ -50,25 +56,29 @@ namespace ESRI.ArcGIS.Client
 
         protected override void RemoveItem(int index)
         {
-            this[index].Map = null;
+            _map.Detach(this[index]);
             base.RemoveItem(index);
             _map.InvalidateVisual();
+            _map.PlaceGraphics();
         }
 
         protected override void ClearItems()
         {
             foreach (var layer in this)
             {
-                layer.Map = null;
+                _map.Detach(layer);
             }
             base.ClearItems();
             _map.InvalidateVisual();
+            _map.PlaceGraphics();
         }
     }
 
     public class Map : Control
     {
         private readonly Dictionary<string, BitmapImage> _tiles = new Dictionary<string, BitmapImage>();
+        private readonly Canvas _graphicsCanvas = new Canvas();
+        private readonly Dictionary<Graphic, Control> _graphicElements = new Dictionary<Graphic, Control>();
         private Envelope _extent;
         private Point? _dragStart;
 
@@ -77,6 +87,18 @@ namespace ESRI.ArcGIS.Client
             Layers = new LayerCollection(this);
             Background = Brushes.White;
             ClipToBounds = true;
+            AddVisualChild(_graphicsCanvas);
+        }
+
+        // The canvas of the graphics' symbols is the map's one child, above the tiles it draws itself.
+        protected override int VisualChildrenCount
+        {
+            get { return 1; }
+        }
+
+        protected override Visual GetVisualChild(int index)
+        {
+            return _graphicsCanvas;
         }
 
         public event EventHandler<ExtentEventArgs> ExtentChanging;
@@ -112,6 +134,7 @@ namespace ESRI.ArcGIS.Client
                     layer.Clusterer.ClusterGraphicsAsync(layer.Graphics, Resolution);
                 }
                 InvalidateVisual();
+                PlaceGraphics();
                 if (ExtentChanged != null)
                 {
                     ExtentChanged(this, new ExtentEventArgs(old, _extent));
@@ -177,6 +200,12 @@ namespace ESRI.ArcGIS.Client
         internal void Attach(Layer layer)
         {
             layer.Map = this;
+            var graphicsLayer = layer as GraphicsLayer;
+            if (graphicsLayer != null)
+            {
+                graphicsLayer.Graphics.CollectionChanged += GraphicsChanged;
+                PlaceGraphics();
+            }
             layer.Initialized -= LayerInitialized;
             layer.Initialized += LayerInitialized;
             if (!layer.IsInitialized)
@@ -184,6 +213,82 @@ namespace ESRI.ArcGIS.Client
                 layer.Initialize();
             }
             InvalidateVisual();
+        }
+
+        internal void Detach(Layer layer)
+        {
+            layer.Map = null;
+            var graphicsLayer = layer as GraphicsLayer;
+            if (graphicsLayer != null)
+            {
+                graphicsLayer.Graphics.CollectionChanged -= GraphicsChanged;
+            }
+        }
+
+        private void GraphicsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            PlaceGraphics();
+        }
+
+        private void GraphicChanged(object sender, PropertyChangedEventArgs e)
+        {
+            PlaceGraphics();
+        }
+
+        /// <summary>
+        /// Shows the marker symbol of each point graphic of the graphics layers at the graphic's position on
+        /// the screen, making the symbol's control for a new graphic and dropping those of graphics gone.
+        /// </summary>
+        internal void PlaceGraphics()
+        {
+            var placed = new HashSet<Graphic>();
+            foreach (var layer in Layers.OfType<GraphicsLayer>().Where(l => _extent != null && ActualWidth > 0))
+            {
+                foreach (var graphic in layer.Graphics)
+                {
+                    var point = graphic.Geometry as MapPoint;
+                    var symbol = graphic.Symbol as MarkerSymbol;
+                    if (point == null || symbol == null || symbol.ControlTemplate == null || !placed.Add(graphic))
+                    {
+                        continue;
+                    }
+                    Control element;
+                    if (!_graphicElements.TryGetValue(graphic, out element))
+                    {
+                        element = NewGraphicElement(layer, graphic, symbol);
+                    }
+                    var screen = MapToScreen(OnMap(point));
+                    Canvas.SetLeft(element, screen.X - symbol.OffsetX);
+                    Canvas.SetTop(element, screen.Y - symbol.OffsetY);
+                }
+            }
+            foreach (var gone in _graphicElements.Keys.Where(g => !placed.Contains(g)).ToList())
+            {
+                gone.PropertyChanged -= GraphicChanged;
+                _graphicsCanvas.Children.Remove(_graphicElements[gone]);
+                _graphicElements.Remove(gone);
+            }
+        }
+
+        private Control NewGraphicElement(GraphicsLayer layer, Graphic graphic, MarkerSymbol symbol)
+        {
+            var element = new Control { Template = symbol.ControlTemplate, DataContext = graphic };
+            element.MouseDown += (sender, e) => layer.OnMouseButtonDown(graphic, e);
+            element.MouseEnter += (sender, e) => layer.OnMouseEnterOrLeave(graphic, e, true);
+            element.MouseLeave += (sender, e) => layer.OnMouseEnterOrLeave(graphic, e, false);
+            graphic.PropertyChanged += GraphicChanged;
+            _graphicElements[graphic] = element;
+            _graphicsCanvas.Children.Add(element);
+            return element;
+        }
+
+        /// <summary>A point in the map's units: a geographic one is projected onto a Web Mercator map.</summary>
+        private MapPoint OnMap(MapPoint point)
+        {
+            var map = SpatialReference;
+            bool geographic = point.SpatialReference != null && (point.SpatialReference.WKID == 4326 || point.SpatialReference.WKID == 4490);
+            bool webMercator = map != null && (map.WKID == 102100 || map.WKID == 3857 || map.WKID == 102113);
+            return geographic && webMercator ? (MapPoint)new WebMercator().FromGeographic(point) : point;
         }
 
         private void LayerInitialized(object sender, EventArgs e)

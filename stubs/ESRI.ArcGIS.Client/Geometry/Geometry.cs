@@ -1,10 +1,23 @@
 // Stand-in for ESRI.ArcGIS.Client.Geometry (ArcGIS API for WPF): the geometries the project builds and
-// the arithmetic it does on them.
+// the arithmetic it does on them. A point tells when it is moved, so that the map places its graphic anew.
+using System.ComponentModel;
+
 namespace ESRI.ArcGIS.Client.Geometry
 {
-    public abstract class Geometry
+    public abstract class Geometry : INotifyPropertyChanged
     {
+        public event PropertyChangedEventHandler PropertyChanged;
+
         public SpatialReference SpatialReference { get; set; }
+
+        protected void OnPropertyChanged(string name)
+        {
+            var handler = PropertyChanged;
+            if (handler != null)
+            {
+                handler(this, new PropertyChangedEventArgs(name));
+            }
+        }
 
         /// <summary>The smallest envelope that holds the geometry.</summary>
         public abstract Envelope Extent { get; }
@@ -41,9 +54,27 @@ namespace ESRI.ArcGIS.Client.Geometry
             SpatialReference = spatialReference;
         }
 
-        public double X { get; set; }
+        private double _x, _y;
 
-        public double Y { get; set; }
+        public double X
+        {
+            get { return _x; }
+            set
+            {
+                _x = value;
+                OnPropertyChanged("X");
+            }
+        }
+
+        public double Y
+        {
+            get { return _y; }
+            set
+            {
+                _y = value;
+                OnPropertyChanged("Y");
+            }
+        }
 
         public override Envelope Extent
         {

@@ -1,5 +1,7 @@
-// Stand-in for ESRI.ArcGIS.Client.Symbols (ArcGIS API for WPF): the symbols the project sets up; the plain
-// map draws no graphics, so they only hold their settings.
+// Stand-in for ESRI.ArcGIS.Client.Symbols (ArcGIS API for WPF): the symbols the project sets up. The map
+// shows a marker symbol as a control of its ControlTemplate, with the graphic as its DataContext, placed
+// so that the point (OffsetX, OffsetY) of the control lies on the graphic; the other symbols only hold their settings.
+using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace ESRI.ArcGIS.Client.Symbols
@@ -13,6 +15,8 @@ namespace ESRI.ArcGIS.Client.Symbols
         public double OffsetX { get; set; }
 
         public double OffsetY { get; set; }
+
+        public ControlTemplate ControlTemplate { get; set; }
     }
 
     public class SimpleFillSymbol : Symbol
