@@ -244,6 +244,7 @@ namespace BELLETO.ViewModel.Main
             {
                 _isFullControl = false;
                 LayoutType = _lastLayoutType;
+                SetLayoutCount();
             }
             else
             {

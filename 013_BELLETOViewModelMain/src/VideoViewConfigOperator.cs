@@ -57,7 +57,7 @@ namespace BELLETO.ViewModel.Main
             _videoViewOper.RowCount = _rowNum;
             _videoViewOper.ColumnCount = _columnNum;
             _videoViewOper.LayoutType = WPFCtl.Simple.LayoutTypes.Custom;
-            _videoViewOper.SetLayoutCount();
+            _videoViewOper.LayoutCount = _rowNum * _columnNum;
             base.OnConfigClose();
         }
 

@@ -264,6 +264,7 @@ namespace BELLETO.ViewModel.Main
             if (obj == null || !(obj is LayoutTypes)) return;
             _isFullControl = false;
             LayoutType = (LayoutTypes)obj;
+            LayoutCount = (int)obj;
         }
 
         /// <summary>
