@@ -3,7 +3,7 @@ namespace BELLETO.Model.ISDK
 {
     public enum PlaybackTypes
     {
-        Server, Local, Realtime
+        Server, Local
     }
 
     public enum StreamT

@@ -322,7 +322,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                if (_timePlayCtrl.PlaybackType == PlaybackTypes.Realtime && !_relationEncoder.RTEncoderCtrl.ServerRecordOper.IsFrontDevice)
+                if (_timePlayCtrl.PlaybackType == PlaybackTypes.Server && !_relationEncoder.RTEncoderCtrl.ServerRecordOper.IsFrontDevice)
                     return Visibility.Visible;
                 return Visibility.Collapsed;
             }
