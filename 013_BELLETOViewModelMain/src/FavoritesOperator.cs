@@ -288,7 +288,8 @@ namespace BELLETO.ViewModel.Main
                     else
                     {
                         Entity currentDeleteEntity = null;
-                        string keyStr = entity.Entity.ObjName + "$" + entity.Parent.Title;
+                        // The key holds the group's name of the time the camera came in: a renamed group's camera is found by its entry.
+                        string keyStr = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == entity.Entity).Key ?? string.Empty;
                         ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                         if (currentDeleteEntity != null)
                         {
