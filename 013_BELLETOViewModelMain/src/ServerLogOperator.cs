@@ -532,6 +532,9 @@ namespace BELLETO.ViewModel.Main
                     {
                         _displayOTypeInfos = info.Value;
                         _selectedOpType = info.Key.ToString();
+                        // All types chosen: each one is on the lists a type unchecked is taken off.
+                        _isSelectedAllTypeOpKeys = string.Join(",", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Key));
+                        _isSelectedAllTypeOpValues = string.Join("，", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Value));
 
                     }
                     else
@@ -548,6 +551,8 @@ namespace BELLETO.ViewModel.Main
                     {
                         _displayETypeInfos = info.Value;
                         _selectedEvType = info.Key.ToString();
+                        _isSelectedAllTypeEvKeys = string.Join(",", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Key));
+                        _isSelectedAllTypeEvValues = string.Join("，", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Value));
 
                     }
                     else
