@@ -55,7 +55,7 @@ namespace BELLETO.ViewModel.Main
                         var parent = ObjectControlS.FirstOrDefault(x => ((LocalRecord)x).FilePath == localrec.Remark);
                         if (parent == null)
                         {
-                            var group = new LocalRecord(new MLocalRecord { FilePath = localrec.Remark, BeginDateTime = DateTime.Now, EndDateTime = DateTime.Now, LocalReocrdType = localrec.LocalRecordType }, _moduleUseType, true);
+                            var group = new LocalRecord(new MLocalRecord { FilePath = localrec.Remark, BeginDateTime = DateTime.Now, EndDateTime = DateTime.Now, LocalReocrdType = localrec.LocalRecordType }, _moduleUseType, true) { ParentObject = this };
                             group.ObjectControlS.Add(localrec);
                             ObjectControlS.Add(group);
                         }
@@ -243,7 +243,7 @@ namespace BELLETO.ViewModel.Main
                     ObjectControlS.FirstOrDefault(x => ((LocalRecord) x).FilePath == parentEntityName);
                 if (parent == null)
                 {
-                    LocalRecord group = new LocalRecord(new MLocalRecord { FilePath = localrecord.Remark, BeginDateTime = DateTime.Now, EndDateTime = DateTime.Now, LocalReocrdType = localrecord.LocalRecordType }, _moduleUseType, true);
+                    LocalRecord group = new LocalRecord(new MLocalRecord { FilePath = localrecord.Remark, BeginDateTime = DateTime.Now, EndDateTime = DateTime.Now, LocalReocrdType = localrecord.LocalRecordType }, _moduleUseType, true) { ParentObject = this };
                     group.ObjectControlS.Add(localrecord);
                     try
                     {
