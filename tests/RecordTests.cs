@@ -129,7 +129,7 @@ namespace BELLETO.Tests
             string user = "pager" + Guid.NewGuid().ToString("N").Substring(0, 6);
             for (int i = 0; i < 70; i++)
             {
-                var written = new MAInsertServerOperatorLogInfo { type = i < 60 ? 701 : 315, time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), server = "127.0.0.1", userName = user, opt1 = "av/gate/1", clientType = "5" };
+                var written = new MAInsertServerOperatorLogInfo { type = i < 60 ? 701 : 315, time = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), server = "127.0.0.1", userName = user, opt1 = "av/gate/1", clientType = "5", client = "127.0.0.1" };
                 Assert.True(logs.AddServerLog(ServerLogType.Operator, SerializeCom.JsonSerialize(written, typeof(MAInsertServerOperatorLogInfo))));
             }
             var query = new MQueryServerOperatorLogInfo
@@ -151,6 +151,11 @@ namespace BELLETO.Tests
             query.startPos = 0;
             Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out isEnd));
             Assert.Equal(10, logs.OperatorLogList.Count);
+            // The view's client IP: logs written from another client are not that user's from this one.
+            query.client = "127.0.0.2";
+            Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out isEnd));
+            Assert.Empty(logs.OperatorLogList);
+            query.client = null;
             query.userName = "admin";
             Assert.True(logs.QureyServerLog(ServerLogType.Operator, query, out isEnd));
             Assert.Empty(logs.OperatorLogList);

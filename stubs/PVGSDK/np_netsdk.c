@@ -621,8 +621,9 @@ static int listed(const char *list, const char *name)
 
 /* Logs: the info the client inserts (a JSON object) is kept with its type and the server's time; a
  * query gives back those of its type whose server time lies in the query's beginTime..endTime (JSON
- * too), written by its userName and of one of its types (comma-separated "type" values; none or -1
- * for all) when it names them, from startPos, at most count, each with its "serverTime" put first;
+ * too), written by its userName, from its client and of one of its types (comma-separated "type"
+ * values; none or -1 for all) when it names them, from startPos, at most count, each with its
+ * "serverTime" put first;
  * isEnd tells whether none are left after them. */
 int NP_NET_InsertLog(int userHD, int logType, const char *info)
 {
@@ -637,11 +638,12 @@ int NP_NET_InsertLog(int userHD, int logType, const char *info)
 
 int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, QueryLogFn fn, int userParam)
 {
-    char begin[64] = "", end[64] = "", user[64] = "", types[1024] = "", text[32];
+    char begin[64] = "", end[64] = "", user[64] = "", client[64] = "", types[1024] = "", text[32];
     *isEnd = 1;
     if (!session(userHD)) return ERR_HANDLE;
     json_value(queryInfo, "beginTime", begin, sizeof begin); json_value(queryInfo, "endTime", end, sizeof end);
     json_value(queryInfo, "userName", user, sizeof user); json_value(queryInfo, "types", types, sizeof types);
+    json_value(queryInfo, "client", client, sizeof client);
     if (!strcmp(types, "-1")) types[0] = 0;
     int start = json_value(queryInfo, "startPos", text, sizeof text) ? atoi(text) : 0;
     int count = json_value(queryInfo, "count", text, sizeof text) ? atoi(text) : MAX * 4;
@@ -649,9 +651,11 @@ int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, 
     int n = 0, skipped = 0; char *found[MAX * 4];
     long long from = text_time(begin), to = text_time(end);
     for (int i = 0; i < logCount; i++) {
-        LogEntry *l = &logs[i]; char by[64] = "", type[32] = "";
+        LogEntry *l = &logs[i]; char by[64] = "", from_client[64] = "", type[32] = "";
         json_value(l->info, "userName", by, sizeof by); json_value(l->info, "type", type, sizeof type);
+        json_value(l->info, "client", from_client, sizeof from_client);
         if (l->type != logType || (from >= 0 && l->at < from) || (to >= 0 && l->at > to) || (*user && strcmp(by, user))
+            || (*client && strcmp(from_client, client))
             || !listed(types, type) || skipped++ < start) continue;
         if (n == count) { *isEnd = 0; break; }
         time_t at = (time_t)l->at; struct tm tm; char when[32];
