@@ -465,7 +465,8 @@ namespace BELLETO.ViewModel.Main
 
         private void AddLocalRecord()
         {
-            AddLocalRecord(FilePath);
+            // The end of a download is seen on its timer thread; the local records' list is the UI thread's.
+            Application.Current.Dispatcher.Invoke(new Action(() => AddLocalRecord(FilePath)));
         }
 
         private void AddLocalRecord( string filePath)
