@@ -329,6 +329,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="target">目标文件路径</param>
         private void CopyFile(string source, string target)
         {
+            if (!File.Exists(source)) return;
             if (File.Exists(target))
             {
                 KillProcess( Path.GetFileNameWithoutExtension(target));
