@@ -3,7 +3,8 @@
  * stored as ExceptionLog.xml beside the executable. OnStartup starts the updater, and AppStartup
  * then decides which window opens. A failed dongle check ends the application; a successful access
  * initialisation opens the login window; otherwise the access registration dialog appears, and its
- * Closing handler opens the login window only on a true dialog result.
+ * Closing handler opens the login window on a true dialog result and otherwise (Exit) ends the
+ * application.
  */
 using System;
 using System.Windows;
@@ -135,6 +136,8 @@ namespace BELLETO.View.Main
                 Current.MainWindow = hqWin;
                 hqWin.Show();
             }
+            else
+                Current.Shutdown(0);
         }
         private void AppDispatcherUnhandledException(object sender, System.Windows.Threading.DispatcherUnhandledExceptionEventArgs e)
         {
