@@ -900,7 +900,7 @@ namespace BELLETO.ViewModel.Main
                 MessageBox.Show("当前布局为空");
             else
             {
-                foreach (Layout item in _selectedObjectControlS)
+                foreach (Layout item in _selectedObjectControlS.ToList())
                 {
                     GlobalManager.EventAggreator.GetEvent<RemoveLayoutEvent>().Publish(item.LayoutName);
                     _objectControlS.Remove(item);
