@@ -247,6 +247,7 @@ namespace BELLETO.ViewModel.Main
             if (clientconfig.UpdateSuccess)
             {
                 _updateSelfSuccess = clientconfig.UpdateSelfSuccess;
+                DeleteOldFile();
                 if (Directory.Exists(_updateTempDir))
                 {
                     //未自更新,更新自身文件
@@ -268,7 +269,6 @@ namespace BELLETO.ViewModel.Main
                 }
      
 
-                DeleteOldFile();
                 clientconfig.UpdateSelfSuccess = true;        //完成自动更新
             }
 
@@ -333,7 +333,7 @@ namespace BELLETO.ViewModel.Main
             if (File.Exists(target))
             {
                 KillProcess( Path.GetFileNameWithoutExtension(target));
-                File.Delete(target);
+                File.Move(target, target + ".delete");
             }
             else
             {
