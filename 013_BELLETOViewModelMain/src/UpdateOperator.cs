@@ -247,6 +247,7 @@ namespace BELLETO.ViewModel.Main
             if (clientconfig.UpdateSuccess)
             {
                 _updateSelfSuccess = clientconfig.UpdateSelfSuccess;
+                DeleteOldFile();
                 if (Directory.Exists(_updateTempDir))
                 {
                     //未自更新,更新自身文件
@@ -268,7 +269,6 @@ namespace BELLETO.ViewModel.Main
                 }
      
 
-                DeleteOldFile();
                 clientconfig.UpdateSelfSuccess = true;        //完成自动更新
             }
 
@@ -329,10 +329,11 @@ namespace BELLETO.ViewModel.Main
         /// <param name="target">目标文件路径</param>
         private void CopyFile(string source, string target)
         {
+            if (!File.Exists(source)) return;
             if (File.Exists(target))
             {
                 KillProcess( Path.GetFileNameWithoutExtension(target));
-                File.Delete(target);
+                File.Move(target, target + ".delete");
             }
             else
             {
