@@ -125,7 +125,10 @@ namespace BELLETO.ViewModel.Main
             GlobalManager.ParamM["Keyboard_parity"] = _parityData.SelectedIndex.ToString();
             GlobalManager.ParamM["Keyboard_stopbit"] = _stopBitData.ToString();
             
-            GlobalSDKData.KeyboardA.StartControl();
+            if (_isAllowKeyboardData.IsChecked)
+                GlobalSDKData.KeyboardA.StartControl();
+            else
+                GlobalSDKData.KeyboardA.StopControl();
 
             base.ExOKCommand();
         }
