@@ -51,12 +51,6 @@ namespace BELLETO.Model.Data
                 NotityChangeLog(objInfo, eventName, objName, "", happenTime, false);
                 return;
             }
-            
-            if (!ValidateTimeCondition())
-            {
-                NotityChangeLog(objInfo, eventName, objName, "", happenTime, false);
-                return;
-            }
 
             if(!ValidateEventType(ref doLinkRule, eventName))
             {
@@ -91,32 +85,29 @@ namespace BELLETO.Model.Data
         }
 
         /// <summary>
-        /// 当某条规则的时间条件检测为全部，以及时间条件检测为单日、当天通过的规则
+        /// 规则的时间条件检测为全部，或时间条件检测为单日、每周、每天且当前时间在其时间段内
         /// </summary>
         /// <returns></returns>
-        private bool ValidateTimeCondition()
+        private bool ValidateTimeCondition(MLinkRule linkrule)
         {
-            foreach (var linkrule in _linkRuleA.LinkRuleList.Where(linkrule => linkrule.IsDefenseChecked))
+            if (linkrule.DateTimeA.DateUnitType != DateUnitTypes.ByEveryTime)
             {
-                if (linkrule.DateTimeA.DateUnitType != DateUnitTypes.ByEveryTime)
+                DateTime tempTimeBegin_2 = DateTime.Parse(DateTime.Parse(linkrule.DateTimeA.BeginTime).ToLongTimeString());
+                DateTime tempTimeEnd_2 = DateTime.Parse(DateTime.Parse(linkrule.DateTimeA.EndTime).ToLongTimeString());
+                var intTimeBegin_2 = tempTimeBegin_2.Hour * 3600 + tempTimeBegin_2.Minute * 60 + tempTimeBegin_2.Second;
+                var intTimeCurrent_2 = DateTime.Now.Hour * 3600 + DateTime.Now.Minute * 60 + DateTime.Now.Second;
+                var intTimeEnd_2 = tempTimeEnd_2.Hour * 3600 + tempTimeEnd_2.Minute * 60 + tempTimeEnd_2.Second;
+                if (intTimeBegin_2 - intTimeCurrent_2 > 0 || intTimeEnd_2 - intTimeCurrent_2 < 0)
+                    return false;
+                if (linkrule.DateTimeA.DateUnitType == DateUnitTypes.ByOneDay)
                 {
-                    DateTime tempTimeBegin_2 = DateTime.Parse(DateTime.Parse(linkrule.DateTimeA.BeginTime).ToLongTimeString());
-                    DateTime tempTimeEnd_2 = DateTime.Parse(DateTime.Parse(linkrule.DateTimeA.EndTime).ToLongTimeString());
-                    var intTimeBegin_2 = tempTimeBegin_2.Hour * 3600 + tempTimeBegin_2.Minute * 60 + tempTimeBegin_2.Second;
-                    var intTimeCurrent_2 = DateTime.Now.Hour * 3600 + DateTime.Now.Minute * 60 + DateTime.Now.Second;
-                    var intTimeEnd_2 = tempTimeEnd_2.Hour * 3600 + tempTimeEnd_2.Minute * 60 + tempTimeEnd_2.Second;
-                    if (intTimeBegin_2 - intTimeCurrent_2 > 0 || intTimeEnd_2 - intTimeCurrent_2 < 0)
+                    if (linkrule.DateTimeA.OneDayA.OneDay.ToShortDateString() != DateTime.Now.ToShortDateString())
                         return false;
-                    if (linkrule.DateTimeA.DateUnitType == DateUnitTypes.ByOneDay)
-                    {
-                        if (linkrule.DateTimeA.OneDayA.OneDay.ToShortDateString() != DateTime.Now.ToShortDateString())
-                            return false;
-                    }
-                    else if (linkrule.DateTimeA.DateUnitType == DateUnitTypes.ByWeekDay)
-                    {
-                        if (!linkrule.DateTimeA.WeekDayA.CheckHitDay(DateTime.Now))
-                            return false;
-                    }
+                }
+                else if (linkrule.DateTimeA.DateUnitType == DateUnitTypes.ByWeekDay)
+                {
+                    if (!linkrule.DateTimeA.WeekDayA.CheckHitDay(DateTime.Now))
+                        return false;
                 }
             }
             return true;
@@ -129,7 +120,7 @@ namespace BELLETO.Model.Data
         /// <returns></returns>
         private bool ValidateEventType(ref List<MLinkRule> doLinkRule, string eventName)
         {
-            doLinkRule.AddRange(_linkRuleA.LinkRuleList.Where(mLinkRule => mLinkRule.EventLink.Name == eventName && mLinkRule.IsDefenseChecked));
+            doLinkRule.AddRange(_linkRuleA.LinkRuleList.Where(mLinkRule => mLinkRule.EventLink.Name == eventName && mLinkRule.IsDefenseChecked && ValidateTimeCondition(mLinkRule)));
             if (doLinkRule.Any())
                 return true;
             return false;
