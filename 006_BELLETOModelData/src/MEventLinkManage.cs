@@ -129,6 +129,7 @@ namespace BELLETO.Model.Data
         private void DoLinkRule(List<MLinkRule> doLinkRule,string objName,string eventName,string objInfo,string happenTime)
         {
             var checkEntity = false;
+            var matched = false;
             foreach (var mLinkRule in doLinkRule)
             {
                 checkEntity = false;
@@ -137,6 +138,7 @@ namespace BELLETO.Model.Data
                     if (mLinkRule.EventLink.IsAllEntity)
                     {
                         DetailDoAction(mLinkRule, objName, objInfo, eventName, happenTime, false);
+                        matched = true;
                         continue;
                     }
                     else
@@ -158,6 +160,7 @@ namespace BELLETO.Model.Data
                             continue;
                         Trace.WriteLine("1:" + objName);
                         DetailDoAction(mLinkRule, objName, objInfo, eventName, happenTime, false);
+                        matched = true;
                         continue;
                     }
                 }
@@ -167,12 +170,13 @@ namespace BELLETO.Model.Data
                     {
                         DetailDoAction(mLinkRule, objName, objInfo, eventName, happenTime, false);
                         Trace.WriteLine("2:" + objName);
+                        matched = true;
                         continue;
                     }
                 }
             }
 
-            if (!checkEntity)
+            if (!matched)
             {
                 NotityChangeLog(objInfo, eventName, objName, "", happenTime, false);
             }
