@@ -149,6 +149,30 @@ namespace BELLETO.Tests
         }
     
 
+        /// <summary>
+        /// A camera or recording the decoder refuses (a window the screen's split doesn't have) is not taken
+        /// as playing: 008 reads the reply's code and passes on the decoder's message.
+        /// </summary>
+        [Fact]
+        public void ACameraOrRecordingTheWELSANIXDecoderRefusesIsNotTakenAsPlaying()
+        {
+            var decoder = WELSANIXDecoder();
+            var channel = new MMDChannel(1, Client(decoder, decoder.Password));
+            Assert.Equal(1, channel.ScreenCount);
+            var server = Platform.LoginWithTree();
+            try
+            {
+                var camera = Platform.Entity("av/gate/1");
+                Assert.Null(channel.CreateVideoScreen(2).OpenEncoder(camera));
+                Assert.Equal("'no window 2 on screen 1'", ErrorMsgCom.GetErrorResourceStr());
+                Assert.Null(channel.CreateVideoScreen(3).OpenServerRecord(new MManageServerRecordInfo { RelationEncoder = camera, BeginPlayTime = DateTime.Now.AddHours(-1), EndPlayTime = DateTime.Now }));
+            }
+            finally
+            {
+                server.ServerLogout();
+            }
+        }
+
         [Fact]
         public void ACameraAndARecordingOfThePlatformPlayOnScreensOfTheWELSANIXDecoderThrough008()
         {

@@ -96,9 +96,9 @@ namespace BELLETO.Model.WELSANIX
 
                 AddStreamRelay res = _tvWallControl.Execute<AddStreamRelay>(command);
 
-                if (res == null)
+                if (res == null || (res.code != "0" && res.code != null))
                 {
-                    ErrorMsgCom.SetErrorStr(res.AddStream.msg);
+                    ErrorMsgCom.SetErrorStr(res == null ? null : res.AddStream.msg);
                     ErrorExcute();
                 }
                 else
@@ -228,10 +228,10 @@ namespace BELLETO.Model.WELSANIX
 
                 AddStreamRelay res = _tvWallControl.Execute<AddStreamRelay>(command);
 
-                if (res == null)
+                if (res == null || (res.code != "0" && res.code != null))
                 {
                     //出现错误
-                    ErrorMsgCom.SetErrorStr(res.AddStream.msg);
+                    ErrorMsgCom.SetErrorStr(res == null ? null : res.AddStream.msg);
                     ErrorExcute();
                 }
                 else
