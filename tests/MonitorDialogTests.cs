@@ -11,16 +11,9 @@ namespace BELLETO.Tests
     // The monitor module's dialogs (presets, OSD text settings, favorites) against the platform's stand-in
     // (stubs/PVGSDK). Their view models (013 PTZPreset, OSDTextInfoOperator, FavoritesOperator) are ControlData
     // and don't load under Mono: each test takes the calls they make, in their order, at the layers below.
-    public class MonitorDialogTests : IDisposable
+    public class MonitorDialogTests : PlatformSession
     {
-        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "monitor-" + Guid.NewGuid().ToString("N"))).FullName;
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-            Directory.Delete(_dir, true);
-        }
+        public MonitorDialogTests() : base("monitor") { }
 
         [Fact]
         public void APresetIsSetWithItsSnapshotGoneToAndCleared_TheClearIsNotTheSetCommand()

@@ -9,15 +9,8 @@ namespace BELLETO.Tests
     // The monitor module's device tree against the platform's stand-in (stubs/PVGSDK, the hall's folders and
     // cameras in np_platform.txt). 013's Entity and EntityOperator are ControlData and don't load under Mono:
     // the test starts at the tree of 011 they are built from.
-    public class MonitorTests : IDisposable
+    public class MonitorTests : PlatformSession
     {
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-        }
-
         private static int Cameras(MIEntity folder) =>
             folder.ChildEntitys.Sum(x => x.EntityType == EntityTypes.Encoder ? 1 : Cameras(x));
 

@@ -57,4 +57,26 @@ namespace BELLETO.Tests
         [DllImport("PVGSDK/libnp_netsdk.so")]
         public static extern int NP_STANDIN_LastPtz(string avPath, out int cmd, out int param);
     }
+
+    /// <summary>
+    /// A test class's session on the platform (set by its tests), logged out when each test ends, and,
+    /// when a name is given, a folder of its own in the temporary folder, deleted then.
+    /// </summary>
+    public abstract class PlatformSession : IDisposable
+    {
+        protected readonly string _dir;
+        protected MIServer _server;
+
+        protected PlatformSession(string dirName = null)
+        {
+            if (dirName != null)
+                _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), dirName + "-" + Guid.NewGuid().ToString("N"))).FullName;
+        }
+
+        public void Dispose()
+        {
+            if (_server != null) _server.ServerLogout();
+            if (_dir != null) Directory.Delete(_dir, true);
+        }
+    }
 }

@@ -14,16 +14,9 @@ namespace BELLETO.Tests
 {
     // 011 against the video platform's stand-in (stubs/PVGSDK): the jobs of the device tree, live video,
     // PTZ, recordings and user data, through the SDK classes the client creates by name.
-    public class PlatformTests : IDisposable
+    public class PlatformTests : PlatformSession
     {
-        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "platform-" + Guid.NewGuid().ToString("N"))).FullName;
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-            Directory.Delete(_dir, true);
-        }
+        public PlatformTests() : base("platform") { }
 
         [Fact]
         public void ALoginWithTheRightPasswordGetsASessionAndLogsOut_AWrongOneIsRefused()

@@ -10,16 +10,9 @@ namespace BELLETO.Tests
     // Record query, playback control, download and its cancel, local records and server log paging:
     // the 013 view models that join them don't load under Mono, so these run from the 011 calls those
     // view models make, with the values they pass, against the platform stand-in and its recordings.
-    public class RecordTests : IDisposable
+    public class RecordTests : PlatformSession
     {
-        private readonly string _dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "record-" + Guid.NewGuid().ToString("N"))).FullName;
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-            Directory.Delete(_dir, true);
-        }
+        public RecordTests() : base("record") { }
 
         private static MIVideoWin VideoWin() => (MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin");
 

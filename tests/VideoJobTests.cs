@@ -13,15 +13,8 @@ namespace BELLETO.Tests
     // marks), against the platform's stand-in (stubs/PVGSDK). The video windows (013 VideoWin, OSD,
     // RTEncoderControl) are ControlData and don't load under Mono: each test starts at the deepest layer
     // below them, 011's SDK classes made by name.
-    public class VideoJobTests : IDisposable
+    public class VideoJobTests : PlatformSession
     {
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-        }
-
         private static MIRealTimeControl OpenGateCamera()
         {
             var video = ((MIVideoWin)CreatorCom.CreateObject(Platform.Assembly, "MVideoWin")).OpenEncoder(Platform.Entity("av/gate/1"));

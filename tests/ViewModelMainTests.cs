@@ -15,15 +15,8 @@ namespace BELLETO.Tests
     /// <summary>
     /// The client's view-model jobs (013), through the deepest code they call that loads under Mono.
     /// </summary>
-    public class ViewModelMainTests : IDisposable
+    public class ViewModelMainTests : PlatformSession
     {
-        private MIServer _server;
-
-        public void Dispose()
-        {
-            if (_server != null) _server.ServerLogout();
-        }
-
         /// <summary>
         /// The video-effect panel of a live window sets the player's colours, and its default command puts one back.
         /// </summary>
