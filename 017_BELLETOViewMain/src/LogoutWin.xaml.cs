@@ -70,6 +70,8 @@ namespace BELLETO.View.Main
                 GlobalBinding.Instance.ClearGlobal();
                 GlobalSDKData.ClearData();
                 ShowWinManage.msgPopWinFact.CleanUp();
+                // The login window just opened publishes on the new bus that CleanData leaves.
+                ShowWinManage.InitShowEvent();
                 parent.Close();
             }
         }

@@ -1,9 +1,10 @@
 /*
- * Opens the windows the view models ask for through the event bus. InitShowEvent subscribes once
- * to the five show events; each handler runs on the UI thread and creates the view of this
- * assembly that RefStr names: a window as it is (ShowWindowEvent), a user control inside a
- * WPFWindow (ShowWindowWithCtlEvent), a video window beside the others (ShowVideoWinWithCtlEvent),
- * or a control or a text inside a pop-up notice (ShowMsgPop*Event, through msgPopWinFact).
+ * Opens the windows the view models ask for through the event bus. InitShowEvent subscribes to the
+ * five show events of each new bus (CleanData at 注销 drops the old one); each handler runs on the
+ * UI thread and creates the view of this assembly that RefStr names: a window as it is
+ * (ShowWindowEvent), a user control inside a WPFWindow (ShowWindowWithCtlEvent), a video window
+ * beside the others (ShowVideoWinWithCtlEvent), or a control or a text inside a pop-up notice
+ * (ShowMsgPop*Event, through msgPopWinFact).
  * A dialog whose view model is a ConfigControl gets OK and Cancel under its control, closes on
  * the view model's ConfigClose and asks WinClosing before it closes.
  */
@@ -13,6 +14,7 @@ using System.Windows.Controls;
 using BELLETO.Model.Common;
 using BELLETO.ViewModel.Base;
 using BELLETO.ViewModel.Main;
+using ValroRio.Event;
 using WPFCtl.Complex;
 
 namespace BELLETO.View.Main
@@ -20,15 +22,15 @@ namespace BELLETO.View.Main
     public static class ShowWinManage
     {
         public static readonly MsgPopWinFact msgPopWinFact = new MsgPopWinFact();
-        private static bool _isInit;
+        private static IEventAggregator _subscribedHub;
 
         /// <summary>
-        /// 订阅显示窗口事件（主窗口每次创建时调用，只订阅一次）
+        /// 订阅显示窗口事件（主窗口每次创建时调用，每个事件聚合器只订阅一次）
         /// </summary>
         public static void InitShowEvent()
         {
-            if (_isInit) return;
-            _isInit = true;
+            if (_subscribedHub == GlobalManager.EventAggreator) return;
+            _subscribedHub = GlobalManager.EventAggreator;
             GlobalManager.EventAggreator.GetEvent<ShowWindowEvent>().Subscribe(data =>
                 OnUIThread(() => ShowWin(CreateView(data.RefStr, data.ConstructorParam) as Window, data)));
             GlobalManager.EventAggreator.GetEvent<ShowWindowWithCtlEvent>().Subscribe(data =>
