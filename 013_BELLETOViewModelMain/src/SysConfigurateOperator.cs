@@ -224,7 +224,7 @@ namespace BELLETO.ViewModel.Main
             {
                return _pe3Version;
             }
-            set { _pe3Version = value; }
+            set { _pe3Version = value; NotifyChange(); }
         }
         #endregion
         #region 命令
