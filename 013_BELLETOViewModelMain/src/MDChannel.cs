@@ -47,6 +47,7 @@ namespace BELLETO.ViewModel.Main
 		public MDChannel(MTVWallScreen tvWallScreen, MIMDChannel mdChannelItem)
 		{
 			_tvWallScreenItem = tvWallScreen;
+			_controlName = tvWallScreen.Name;
 			_controlImageKey = "EntityMultiChannelIcoSource";
 			_mdChannelItem = mdChannelItem;
 			_controlCommand = new DelegateCommand(param =>
@@ -63,6 +64,7 @@ namespace BELLETO.ViewModel.Main
 		public MDChannel(MTVWallScreen tvWallScreen, MIMultiDecoder multiDecoder)
 		{
 			_tvWallScreenItem = tvWallScreen;
+			_controlName = tvWallScreen.Name;
 			_controlImageKey = "EntityMultiChannelIcoSource";
 			_multiDecoder = multiDecoder;
 			_controlCommand = new DelegateCommand(param =>

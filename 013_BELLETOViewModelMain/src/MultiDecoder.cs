@@ -110,6 +110,7 @@ namespace BELLETO.ViewModel.Main
                 as MIMultiDecoder;
 
             HandleString = multiDecoderData.ObjName;
+            _controlName = multiDecoderData.Name;
             //进行管理平台判断配置更改的字符串
             _originalHandleString = HandleString;
         }
