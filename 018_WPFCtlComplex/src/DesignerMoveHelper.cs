@@ -188,7 +188,7 @@ namespace WPFCtl.Complex
             }
         }
 
-        //滚动鼠标滚动轮
+        //滚动鼠标滚动轮 (the size is set as current value, keeping a binding of the item's Width/Height)
         private void MouseWheelManage(MouseWheelEventArgs e)
         {
             foreach (object o in _selectedItems)
@@ -207,14 +207,14 @@ namespace WPFCtl.Complex
                     if (designerItem.Width + left + 5 <= _parentContain.ActualWidth)
                     {
                         if (designerItem.Width + 10 < _parentContain.ActualWidth)
-                            designerItem.Width += 10;
-                        else designerItem.Width = _parentContain.ActualWidth;
+                            designerItem.SetCurrentValue(FrameworkElement.WidthProperty, designerItem.Width + 10);
+                        else designerItem.SetCurrentValue(FrameworkElement.WidthProperty, _parentContain.ActualWidth);
                     }
                     if (designerItem.Height + top + 5 <= _parentContain.ActualHeight)
                     {
                         if (designerItem.Height + 10 < _parentContain.ActualHeight)
-                            designerItem.Height += 10;
-                        else designerItem.Height = _parentContain.ActualHeight;
+                            designerItem.SetCurrentValue(FrameworkElement.HeightProperty, designerItem.Height + 10);
+                        else designerItem.SetCurrentValue(FrameworkElement.HeightProperty, _parentContain.ActualHeight);
                     }
                 }
                 else
@@ -222,12 +222,12 @@ namespace WPFCtl.Complex
                     if (designerItem.Width > 15)
                     {
                         Canvas.SetLeft(designerItem, Canvas.GetLeft(designerItem) + 5);
-                        designerItem.Width -= 10;
+                        designerItem.SetCurrentValue(FrameworkElement.WidthProperty, designerItem.Width - 10);
                     }
                     if (designerItem.Height > 15)
                     {
                         Canvas.SetTop(designerItem, Canvas.GetTop(designerItem) + 5);
-                        designerItem.Height -= 10;
+                        designerItem.SetCurrentValue(FrameworkElement.HeightProperty, designerItem.Height - 10);
                     }
                 }
             }
