@@ -33,7 +33,7 @@ namespace BELLETO.ViewModel.Main
             ObjectControlS.Clear();
             foreach (MPlan item in _mPlanA.PlanList)
             {
-                ObjectControlS.Add(new VMPlan(item, _mPlanA) { ParentObject = this });
+                ObjectControlS.Add(new VMPlan(item, _mPlanA) { ParentObject = this, ConfigType = ConfigStatusTypes.Show });
             }
             IsEnabled = ObjectControlS.Count > 0;
             ShowPic = !IsEnabled;

@@ -288,7 +288,7 @@ namespace BELLETO.ViewModel.Main
             ((PlanOperator)ParentObject).IsCanEdit = false;
             if (MPlanItem.PlanType == PlanTypes.VideoWin) PlanRealTimeOper.CurrentObject = null;
       
-            ConfigType = ConfigStatusTypes.Normal;
+            ConfigType = ConfigStatusTypes.Show;
 
             base.ExOKCommand();
         }
@@ -325,7 +325,7 @@ namespace BELLETO.ViewModel.Main
                 controlS.EditObject = (ConfigControl)controlS.CurrentObject;
             }
            
-            ConfigType = ConfigStatusTypes.Normal;
+            ConfigType = ConfigStatusTypes.Show;
             base.ExCancleCommand();
         }
         /// <summary>
