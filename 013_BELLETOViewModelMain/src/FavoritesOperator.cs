@@ -135,7 +135,6 @@ namespace BELLETO.ViewModel.Main
                     {
                         CleanData();
                         ObjectControlS.Clear();
-                        Group.Clear();
                         RootEntityDic.Clear();
                         ChildEntityDic.Clear();
                         MFavorites = GlobalSDKData.UserDataA.UserData.Favorister;
@@ -149,12 +148,9 @@ namespace BELLETO.ViewModel.Main
                         {
                             RootEntityDic.Add(_rootEntity.EntityItem.ObjName, _rootEntity);
                         }
-                        Entity all = new Entity(rootEntity, EntityTypes.Encoder, _modeName) { RelationObject = this };
-                        all.IsSelected = true;
-                        Group.Add(all);
 
                         GetChildEntity(_rootEntity, MFavorites.RootFavorites.Child);
-                        GetChildGroupEntity((Entity)(Group[0]), MFavorites.RootFavorites.Child);
+                        LoadGroup();
                     }));
                 }
                 catch (Exception exp)
@@ -180,6 +176,18 @@ namespace BELLETO.ViewModel.Main
                 OnItemChanged();
                 CountTheOnLineState(_rootEntity);
             });
+        }
+
+        /// <summary>
+        /// 分组树（添加到收藏夹窗口的分组）
+        /// </summary>
+        private void LoadGroup()
+        {
+            Group.Clear();
+            Entity all = new Entity(MFavorites.RootEntity, EntityTypes.Encoder, _modeName) { RelationObject = this };
+            all.IsSelected = true;
+            Group.Add(all);
+            GetChildGroupEntity(all, MFavorites.RootFavorites.Child);
         }
 
         private void GetChildEntity(Entity rootEntity, List<MIFavoritesData> list)
@@ -669,6 +677,7 @@ namespace BELLETO.ViewModel.Main
         public void OpenAddEncoderWin(Entity encoder)
         {
             NeedAddEntity = encoder;
+            LoadGroup();
             SelectedGroup = (Entity)Group[0];
             WindowData windowData = new WindowData
             {
