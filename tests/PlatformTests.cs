@@ -275,6 +275,29 @@ namespace BELLETO.Tests
             Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo(), out isEnd));
             Assert.Empty(tags.FrameTagList);
         }
+
+        [Fact]
+        public void FrameTagsAreFoundByTheirCreatorAndTheirTagAndCreateTimes()
+        {
+            _server = Platform.LoginWithTree();
+            var tags = GlobalSDKData.FrameTagA;
+            Assert.True(tags.AddFreameTag(new MFrameTag { Name = "van", ChannelName = "av/gate/1", VideoTime = "2026-12-01 06:05:00.000", Type = 1, Level = 1 }));
+            Assert.True(tags.AddFreameTag(new MFrameTag { Name = "van", ChannelName = "av/gate/1", VideoTime = "2026-12-01 08:10:00.000", Type = 1, Level = 2 }));
+            var query = new MQueryFrameTagInfo { createUser = "admin", beginTagTime = "2026-12-01 06:00:00.000", endTagTime = "2026-12-01 06:10:00.000" };
+
+            Assert.True(tags.QueryFrameTag(query, out bool isEnd));
+            Assert.Equal("2026-12-01 06:05:00.000", Assert.Single(tags.FrameTagList).VideoTime);
+            query.level = 2;
+            Assert.True(tags.QueryFrameTag(query, out isEnd));
+            Assert.Empty(tags.FrameTagList);
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo { createUser = "guest" }, out isEnd));
+            Assert.Empty(tags.FrameTagList);
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo { endCreateTime = DateTime.Now.AddHours(-1).ToString("yyyy-MM-dd HH:mm:ss.fff") }, out isEnd));
+            Assert.Empty(tags.FrameTagList);
+            Assert.True(tags.QueryFrameTag(new MQueryFrameTagInfo { createUser = "admin" }, out isEnd));
+            Assert.Equal(2, tags.FrameTagList.Count);
+            foreach (var t in tags.FrameTagList.ToArray()) Assert.True(tags.DelectFrameTag(t));
+        }
     
 
         [Fact]

@@ -671,8 +671,9 @@ int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, 
 }
 
 /* Frame tags: added tags get an id and their creator, and can be modified and deleted by id; a query
- * (JSON condition) matches the channel and tag names it lists (comma-separated, none for all) and its
- * tagType (-1 for all). */
+ * (JSON condition) matches the channel and tag names it lists (comma-separated, none for all), its
+ * tagType (-1 for all), its level (1-5; 0 or -1 for all), its createUser and the tag time and create time
+ * ranges it names (begin/endTagTime, begin/endCreateTime). */
 int NP_NET_AddTag(int userHD, const char *tagName, const char *tagTime, const char *channelName, const char *description, int tagType, int level)
 {
     Session *s = session(userHD);
@@ -689,16 +690,24 @@ int NP_NET_AddTag(int userHD, const char *tagName, const char *tagTime, const ch
 
 int NP_NET_QueryTag(int userHD, const char *condition, int *recordCountOut, int *isEnd, QueryTagFn fn, int userParam)
 {
-    char channels[1024] = "", names[1024] = "", text[32];
+    char channels[1024] = "", names[1024] = "", user[64] = "", range[4][64] = {"", "", "", ""}, text[32];
     *recordCountOut = 0; *isEnd = 0;
     if (!session(userHD)) return ERR_HANDLE;
     json_value(condition, "channelNames", channels, sizeof channels); json_value(condition, "tagNames", names, sizeof names);
+    json_value(condition, "createUser", user, sizeof user);
+    json_value(condition, "beginTagTime", range[0], 64); json_value(condition, "endTagTime", range[1], 64);
+    json_value(condition, "beginCreateTime", range[2], 64); json_value(condition, "endCreateTime", range[3], 64);
     int type = json_value(condition, "tagType", text, sizeof text) ? atoi(text) : -1;
+    int level = json_value(condition, "level", text, sizeof text) ? atoi(text) : 0;
+    long long tagFrom = text_time(range[0]), tagTo = text_time(range[1]), createdFrom = text_time(range[2]), createdTo = text_time(range[3]);
     pthread_mutex_lock(&lock);
     int n = 0; char *found[MAX * 4];
     for (int i = 0; i < tagCount; i++) {
-        Tag *t = &tags[i];
-        if (!listed(channels, t->channel) || !listed(names, t->name) || (type != -1 && type != t->type)) continue;
+        Tag *t = &tags[i]; long long at = text_time(t->time), created = text_time(t->created);
+        if (!listed(channels, t->channel) || !listed(names, t->name) || (type != -1 && type != t->type)
+            || (level > 0 && level != t->level) || (*user && strcmp(user, t->user))
+            || (tagFrom >= 0 && at < tagFrom) || (tagTo >= 0 && at > tagTo)
+            || (createdFrom >= 0 && created < createdFrom) || (createdTo >= 0 && created > createdTo)) continue;
         size_t size = 256 + strlen(t->name) + strlen(t->time) + strlen(t->channel) + strlen(t->description) + 2 * strlen(t->user);
         found[n] = malloc(size);
         snprintf(found[n++], size, "{\"id\":%d,\"tagName\":\"%s\",\"tagTime\":\"%s\",\"channelName\":\"%s\",\"description\":\"%s\",\"tagType\":%d,"
