@@ -68,7 +68,11 @@ int NP_FILE_CloseWritableFile(int writeHD) { return close_file(writeHD, 1); }
 int NP_FILE_OpenReadableFile(const char *fileName, int *readHD) { return open_file(fileName, 0, readHD); }
 int NP_FILE_CloseReadableFile(int readHD) { return close_file(readHD, 0); }
 
-int NP_FILE_WriteData(int writeHD, const void *data, int len)
+/* The calls on an open file take the lock its close takes, so a file closed by another thread (a
+   playback stopped while it reads) is never used after it is closed. */
+#define LOCKED(call) { pthread_mutex_lock(&lock); int ret = call; pthread_mutex_unlock(&lock); return ret; }
+
+static int write_data(int writeHD, const void *data, int len)
 {
     File *f = get(writeHD, 1);
     if (!f) return ERR_HANDLE;
@@ -80,7 +84,7 @@ int NP_FILE_WriteData(int writeHD, const void *data, int len)
 }
 
 /* The next slice in memory the caller gives back through NP_FILE_Free; ERR_END after the last. */
-int NP_FILE_ReadSlice(int readHD, void **data, int32_t *len)
+static int read_slice(int readHD, void **data, int32_t *len)
 {
     File *f = get(readHD, 0);
     uint32_t size; int64_t at;
@@ -110,7 +114,7 @@ static int slice_times(File *f, int64_t *first, int64_t *last)
 }
 
 /* Moves reading to the first slice pos milliseconds or more after the first. */
-int NP_FILE_SetPos(int readHD, int pos)
+static int set_pos(int readHD, int pos)
 {
     File *f = get(readHD, 0);
     uint32_t size; int64_t at, first, last;
@@ -126,7 +130,7 @@ int NP_FILE_SetPos(int readHD, int pos)
     }
 }
 
-int NP_FILE_GetBaseTime(int readHD, int64_t *time)
+static int base_time(int readHD, int64_t *time)
 {
     File *f = get(readHD, 0); int64_t last;
     *time = 0;
@@ -134,7 +138,7 @@ int NP_FILE_GetBaseTime(int readHD, int64_t *time)
 }
 
 /* Milliseconds from the first slice to the last. */
-int NP_FILE_GetDuration(int readHD, int *len)
+static int duration(int readHD, int *len)
 {
     File *f = get(readHD, 0); int64_t first, last;
     *len = 0;
@@ -143,3 +147,9 @@ int NP_FILE_GetDuration(int readHD, int *len)
     if (!ret) *len = (int)(last - first);
     return ret;
 }
+
+int NP_FILE_WriteData(int writeHD, const void *data, int len) LOCKED(write_data(writeHD, data, len))
+int NP_FILE_ReadSlice(int readHD, void **data, int32_t *len) LOCKED(read_slice(readHD, data, len))
+int NP_FILE_SetPos(int readHD, int pos) LOCKED(set_pos(readHD, pos))
+int NP_FILE_GetBaseTime(int readHD, int64_t *time) LOCKED(base_time(readHD, time))
+int NP_FILE_GetDuration(int readHD, int *len) LOCKED(duration(readHD, len))
