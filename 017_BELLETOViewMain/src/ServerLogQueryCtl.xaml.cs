@@ -2,7 +2,7 @@
  * Code-behind for the log query control, whose two combo boxes, comboOp and comboEv, act as lists
  * of check boxes. When either combo's data context becomes a LogTypeInfos, its items are rebuilt
  * from that object's ObjectControlS, keeping the first existing item. Picking an item toggles the
- * check box inside that item's container and passes the check box to the view model's CheckLogType
+ * check box inside that item's container and passes the combo box to the view model's CheckLogType
  * command. The drop-down-closed handler forwards its sender to OnCloseDropDown. Both paths need
  * the control's DataContext to be a ServerLogManageContent view model.
  */
@@ -98,13 +98,13 @@ namespace BELLETO.View.Main
             // hold at least one for cts[0] to exist.
             List<CheckBox> cts = UIHelper.GetChildObjects<CheckBox>(selectedItem, typeof(CheckBox));
             CheckBox ck = cts[0];
-            // The check box is flipped before Execute, so the command receives it already in its
-            // new state.
+            // The check box is flipped before Execute, so the command sees the types in their new
+            // state.
             ck.IsChecked = !cts[0].IsChecked;
             // The full name picks the view model class rather than the view class of the same name
             // in this namespace.
             BELLETO.ViewModel.Main.ServerLogManageContent sVMData = this.DataContext as BELLETO.ViewModel.Main.ServerLogManageContent;
-            sVMData.ServerLogOper.ConditionOPer.CheckLogType.Execute(cts[0]);
+            sVMData.ServerLogOper.ConditionOPer.CheckLogType.Execute(comboBox);
         }  
         #endregion
         #endregion
