@@ -15,10 +15,11 @@ namespace BELLETO.View.Main
         {
             InitializeComponent();
             // This must run after InitializeComponent, because MyMap and MyMenu exist only after
-            // it. The setter makes every generated menu item receive MyMap as its
-            // CommandParameter.
+            // it. The setter makes every generated menu item, and each item of a submenu, receive
+            // MyMap as its CommandParameter.
             Setter setter = new Setter(MenuItem.CommandParameterProperty, MyMap);
             MyMenu.ItemContainerStyle.Setters.Add(setter);
+            MyMenu.ItemContainerStyle.Setters.Add(new Setter(MenuItem.ItemContainerStyleProperty, new Style(typeof(MenuItem)) { Setters = { setter } }));
             Loaded += PlanarMapMapEditCtl_Loaded;
         }
 
