@@ -150,7 +150,6 @@ namespace BELLETO.ViewModel.Main
                         }
 
                         GetChildEntity(_rootEntity, MFavorites.RootFavorites.Child);
-                        LoadGroup();
                     }));
                 }
                 catch (Exception exp)
@@ -179,7 +178,7 @@ namespace BELLETO.ViewModel.Main
         }
 
         /// <summary>
-        /// 分组树（添加到收藏夹窗口的分组）
+        /// 分组树（添加到收藏夹窗口的分组，窗口打开时建立）
         /// </summary>
         private void LoadGroup()
         {
