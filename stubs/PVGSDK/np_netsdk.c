@@ -95,6 +95,12 @@ static long long text_time(const char *s)
     return (long long)mktime(&tm);
 }
 
+/* Whether a time lies in from..to, either end left open when it is -1 (no time given). */
+static int within(long long at, long long from, long long to)
+{
+    return (from < 0 || at >= from) && (to < 0 || at <= to);
+}
+
 static int copy_out(const char *value, char *buf, int len, int *realLen)
 {
     int need = (int)strlen(value) + 1;
@@ -654,7 +660,7 @@ int NP_NET_QueryLog(int userHD, int logType, int *isEnd, const char *queryInfo, 
         LogEntry *l = &logs[i]; char by[64] = "", from_client[64] = "", type[32] = "";
         json_value(l->info, "userName", by, sizeof by); json_value(l->info, "type", type, sizeof type);
         json_value(l->info, "client", from_client, sizeof from_client);
-        if (l->type != logType || (from >= 0 && l->at < from) || (to >= 0 && l->at > to) || (*user && strcmp(by, user))
+        if (l->type != logType || !within(l->at, from, to) || (*user && strcmp(by, user))
             || (*client && strcmp(from_client, client))
             || !listed(types, type) || skipped++ < start) continue;
         if (n == count) { *isEnd = 0; break; }
@@ -703,11 +709,10 @@ int NP_NET_QueryTag(int userHD, const char *condition, int *recordCountOut, int 
     pthread_mutex_lock(&lock);
     int n = 0; char *found[MAX * 4];
     for (int i = 0; i < tagCount; i++) {
-        Tag *t = &tags[i]; long long at = text_time(t->time), created = text_time(t->created);
+        Tag *t = &tags[i];
         if (!listed(channels, t->channel) || !listed(names, t->name) || (type != -1 && type != t->type)
             || (level > 0 && level != t->level) || (*user && strcmp(user, t->user))
-            || (tagFrom >= 0 && at < tagFrom) || (tagTo >= 0 && at > tagTo)
-            || (createdFrom >= 0 && created < createdFrom) || (createdTo >= 0 && created > createdTo)) continue;
+            || !within(text_time(t->time), tagFrom, tagTo) || !within(text_time(t->created), createdFrom, createdTo)) continue;
         size_t size = 256 + strlen(t->name) + strlen(t->time) + strlen(t->channel) + strlen(t->description) + 2 * strlen(t->user);
         found[n] = malloc(size);
         snprintf(found[n++], size, "{\"id\":%d,\"tagName\":\"%s\",\"tagTime\":\"%s\",\"channelName\":\"%s\",\"description\":\"%s\",\"tagType\":%d,"
