@@ -34,13 +34,13 @@ namespace ExtendCtl.ArcGIS.Common
 
         public static double DMSToDegree(double d, double m, double s)
         {
-            double result = d;
+            double result = Math.Abs(d);
             if (m > 0)
                 result += m / 60;
             if (s > 0)
                 result += s / 3600;
 
-            return result;
+            return d < 0 ? -result : result;
         }
 
         public static string DegreeToDMS(double degree)
@@ -64,7 +64,7 @@ namespace ExtendCtl.ArcGIS.Common
         public static void DegreeToDMS(double degree, out double d, out double m, out double s)
         {
             d = Convert.ToInt16(Math.Truncate(degree));
-            double residue = degree - d;
+            double residue = Math.Abs(degree - d);
 
             m = Convert.ToInt16(Math.Truncate(residue * 60));
             s = Convert.ToInt16(Math.Round((residue * 60 - m) * 60));
@@ -77,7 +77,7 @@ namespace ExtendCtl.ArcGIS.Common
             if (Math.Abs(m - 60) < double.Epsilon)
             {
                 m = 0;
-                d = d + 1;
+                d = degree < 0 ? d - 1 : d + 1;
             }
         }
     }
