@@ -122,7 +122,8 @@ namespace ExtendCtl.ArcGIS
     {
       try
       {
-        var objPingSender = new System.Net.NetworkInformation.Ping();
+        using (var objPingSender = new System.Net.NetworkInformation.Ping())
+        {
 
         var objPinOptions = new System.Net.NetworkInformation.PingOptions {DontFragment = true};
 
@@ -142,6 +143,7 @@ namespace ExtendCtl.ArcGIS
           }
         }
         return false;
+        }
       }
       catch (Exception)
       {
@@ -155,7 +157,7 @@ namespace ExtendCtl.ArcGIS
     /// <returns></returns>
     public static bool TestPortIsFree(int port)
     {
-      var p = new Process
+      using (var p = new Process
       {
         StartInfo =
         {
@@ -166,11 +168,14 @@ namespace ExtendCtl.ArcGIS
           WindowStyle = ProcessWindowStyle.Hidden,
           RedirectStandardOutput = true
         }
-      };
+      })
+      {
       p.Start();
       var s = p.StandardOutput.ReadToEnd().ToLower();
+      p.WaitForExit();
 
       return s.IndexOf(Environment.MachineName.ToLower() + ":" + port, StringComparison.Ordinal) < 0;
+      }
     }
   }
 }
