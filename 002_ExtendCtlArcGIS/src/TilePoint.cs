@@ -90,7 +90,7 @@ namespace ExtendCtl.ArcGIS
       TilePoint point2 = new TilePoint((long) ((tile.X + 1.0)*num), (long) ((tile.Y + 1.0)*num));
       point1 = MercatorToWGS84(point1);
       point2 = MercatorToWGS84(point2);
-      return new LonLatBounds(new LonLat(point1.Y/100000.0, point1.X/100000.0), new LonLat(point2.Y/100000.0, point2.X/100000.0));
+      return new LonLatBounds(new LonLat(point1.X/100000.0, point1.Y/100000.0), new LonLat(point2.X/100000.0, point2.Y/100000.0));
     }
 
     private static TilePoint MercatorToWGS84(TilePoint point)
