@@ -73,7 +73,7 @@ namespace ExtendCtl.ArcGIS
           BaseResolution = 39135.758482,
           LevelCount = 17,
           LevelOffset = 2,
-          UrlFormat = "http://tile{0}.tianditu.com/DataServer?T=cva_c&X={2}&Y={3}&L={1}",
+          UrlFormat = "http://tile{0}.tianditu.com/DataServer?T=cva_c&X={3}&Y={2}&L={1}",
           ServerEndNum = 7,
           WebSiteUrl = "http://www.tianditu.com",
         };
@@ -89,7 +89,7 @@ namespace ExtendCtl.ArcGIS
           BaseResolution = 39135.758482,
           LevelCount = 17,
           LevelOffset = 2,
-          UrlFormat = "http://tile{0}.tianditu.com/DataServer?T=vec_c&X={2}&Y={3}&L={1}",
+          UrlFormat = "http://tile{0}.tianditu.com/DataServer?T=vec_c&X={3}&Y={2}&L={1}",
           ServerEndNum = 7,
           WebSiteUrl = "http://www.tianditu.com",
         };
