@@ -37,7 +37,7 @@ namespace ExtendCtl.ArcGIS
       }
       catch (Exception)
       {
-        return geometry;
+        throw;
       }
     }
 
