@@ -21,7 +21,7 @@ namespace Network.Updatework {
                 return FileState.NotExist;
             }
             IntPtr vHandle = _lopen(filePath, OF_READWRITE | OF_SHARE_DENY_NONE);
-            if (vHandle == HFILE_ERROR) {
+            if (unchecked((int)vHandle.ToInt64()) == HFILE_ERROR.ToInt32()) {
                 return FileState.Monopoly;
             }
             CloseHandle(vHandle);
