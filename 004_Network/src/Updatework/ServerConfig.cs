@@ -68,6 +68,7 @@ namespace Network.Updatework {
                     xsm.Serialize(stream, this);
                 }
             } catch (Exception) {
+                throw;
             }
         }
 
