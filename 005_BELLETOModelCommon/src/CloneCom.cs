@@ -25,7 +25,7 @@ namespace BELLETO.Model.Common
             }
             catch (Exception)
             {
-                return default(T);
+                throw;
             }
 
         }
