@@ -2,8 +2,8 @@
  * Gives the whole application one shared event aggregator, four XML log stores and four
  * configuration stores. Each is created on the first read of its property and then kept in a
  * private static field. File paths start from the application domain's base directory, so they
- * follow the executable's folder rather than the working directory. The video-play settings and
- * default password read through ParamM on every access. CleanData drops some cached instances so
+ * follow the executable's folder rather than the working directory. The video-play settings read
+ * through ParamM until assigned, and the default password on every access. CleanData drops some cached instances so
  * that their next read builds fresh ones.
  */
 using System;
@@ -191,30 +191,32 @@ namespace BELLETO.Model.Common
         /// 是否使用自定义视频播放次数
         /// </summary>
         private static bool _isCustVideoPlayCount;
+        private static bool _isCustVideoPlayCountAssigned;
         /// <summary>
         /// 是否使用自定义视频播放次数
         /// </summary>
         public static bool IsCustVideoPlayCount
         {
-            // Each read parses ParamM's stored string, so "true" or " False " parse, while "1" or
+            // Until assigned, each read parses ParamM's stored string, so "true" or " False " parse, while "1" or
             // an empty value throw FormatException.
-            get { return System.Boolean.Parse(ParamM["IsCustVideoPlayCount"]); }
-            set { _isCustVideoPlayCount = value; }
+            get { return _isCustVideoPlayCountAssigned ? _isCustVideoPlayCount : System.Boolean.Parse(ParamM["IsCustVideoPlayCount"]); }
+            set { _isCustVideoPlayCount = value; _isCustVideoPlayCountAssigned = true; }
         }
 
         /// <summary>
         /// 自定义视频播放次数
         /// </summary>
         private static int _CustVideoPlayCount;
+        private static bool _CustVideoPlayCountAssigned;
         /// <summary>
         /// 自定义视频播放次数
         /// </summary>
         public static int CustVideoPlayCount
         {
-            // Each read parses key VedioCountSelectedItem: "3" gives 3, while "3x" or a value
+            // Until assigned, each read parses key VedioCountSelectedItem: "3" gives 3, while "3x" or a value
             // beyond Int32 range throws.
-            get { return System.Int32.Parse(ParamM["VedioCountSelectedItem"]); }
-            set { _CustVideoPlayCount = value; }
+            get { return _CustVideoPlayCountAssigned ? _CustVideoPlayCount : System.Int32.Parse(ParamM["VedioCountSelectedItem"]); }
+            set { _CustVideoPlayCount = value; _CustVideoPlayCountAssigned = true; }
         }
 
         private static string _GetDefaultPassWord;
