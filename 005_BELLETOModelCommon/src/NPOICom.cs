@@ -77,7 +77,7 @@ namespace BELLETO.Model.Common
                 {
                     sheet.AutoSizeColumn(i, true);
                 }
-                using (FileStream fileStream = File.OpenWrite(strFilePath))
+                using (FileStream fileStream = File.Create(strFilePath))
                 {
                     workbook.Write(fileStream);
                     fileStream.Close();
