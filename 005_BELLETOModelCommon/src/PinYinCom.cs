@@ -21,8 +21,10 @@ namespace BELLETO.Model.Common
         {
             quanPin = string.Empty;
             firstPin = string.Empty;
-            _pinyinDic.TryGetValue(chineseStr, out quanPin);//先判断字符拼音字典中是否存在
-            _pinyinFirstDic.TryGetValue(chineseStr, out firstPin);//先判断字符拼音首字母字典中是否存在
+            lock (_pinyinDic)
+                _pinyinDic.TryGetValue(chineseStr, out quanPin);//先判断字符拼音字典中是否存在
+            lock (_pinyinFirstDic)
+                _pinyinFirstDic.TryGetValue(chineseStr, out firstPin);//先判断字符拼音首字母字典中是否存在
             if (string.IsNullOrEmpty(quanPin) || string.IsNullOrEmpty(firstPin))
             {
                 foreach (char chatr in chineseStr)
@@ -50,6 +52,8 @@ namespace BELLETO.Model.Common
                         firstPin += chatr.ToString();
                     }
                 }
+                if (quanPin != null) quanPin = quanPin.ToUpper();
+                if (firstPin != null) firstPin = firstPin.ToUpper();
                 //必要的字典维护
                 //全拼
                 lock (_pinyinDic)
@@ -70,14 +74,16 @@ namespace BELLETO.Model.Common
         /// </summary>
         public static void RemoveKey(string chineseStr)
         {
-            if (_pinyinDic.ContainsKey(chineseStr))
-            {
-                _pinyinDic.Remove(chineseStr);
-            }
-            if (_pinyinFirstDic.ContainsKey(chineseStr))
-            {
-                _pinyinFirstDic.Remove(chineseStr);
-            }
+            lock (_pinyinDic)
+                if (_pinyinDic.ContainsKey(chineseStr))
+                {
+                    _pinyinDic.Remove(chineseStr);
+                }
+            lock (_pinyinFirstDic)
+                if (_pinyinFirstDic.ContainsKey(chineseStr))
+                {
+                    _pinyinFirstDic.Remove(chineseStr);
+                }
             if (_pinyinListDic.ContainsKey(chineseStr))
             {
                 _pinyinListDic.Remove(chineseStr);
