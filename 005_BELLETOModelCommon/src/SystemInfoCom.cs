@@ -86,9 +86,13 @@ namespace BELLETO.Model.Common
                     RedirectStandardOutput = true //获取读取标准输出流
                 }
             };
-            process.Start();
-            string netstat = process.StandardOutput.ReadToEnd().ToLower();
-            return netstat.IndexOf(string.Concat(Environment.MachineName.ToLower(), ":", port), StringComparison.Ordinal) < 0;
+            using (process)
+            {
+                process.Start();
+                string netstat = process.StandardOutput.ReadToEnd().ToLower();
+                process.WaitForExit();
+                return netstat.IndexOf(string.Concat(Environment.MachineName.ToLower(), ":", port), StringComparison.Ordinal) < 0;
+            }
         }
         /// <summary>
         /// 判断ip地址是否可用
@@ -97,13 +101,14 @@ namespace BELLETO.Model.Common
         {
             try
             {
-                Ping pingSender = new Ping();
                 PingOptions options = new PingOptions();
                 options.DontFragment = true;
                 string data = "";
                 byte[] buffer = Encoding.UTF8.GetBytes(data);
                 int timeout = 120;
-                PingReply reply = pingSender.Send(strIpOrDName, timeout, buffer, options);
+                PingReply reply;
+                using (Ping pingSender = new Ping())
+                    reply = pingSender.Send(strIpOrDName, timeout, buffer, options);
 
                 if (reply != null)
                 {
@@ -126,8 +131,8 @@ namespace BELLETO.Model.Common
             try
             {
                 HttpWebRequest httpRequest = (HttpWebRequest)WebRequest.Create(url);
-                HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse();
-                return true;
+                using (HttpWebResponse httpResponse = (HttpWebResponse)httpRequest.GetResponse())
+                    return true;
             }
             catch (WebException ex)
             {
