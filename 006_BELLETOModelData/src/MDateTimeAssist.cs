@@ -34,7 +34,7 @@ namespace BELLETO.Model.Data
             if (dt.TimeOfDay < TimeSpan.Parse(BeginTime) || dt.TimeOfDay > TimeSpan.Parse(EndTime))
                 return false;
             if (DateUnitType == DateUnitTypes.ByOneDay)
-                return dt.Day == OneDayA.OneDay.Day;
+                return dt.Year == OneDayA.OneDay.Year && dt.Month == OneDayA.OneDay.Month && dt.Day == OneDayA.OneDay.Day;
             if (DateUnitType == DateUnitTypes.ByEveryDay)
                 return true;
             if (DateUnitType == DateUnitTypes.ByWeekDay)
