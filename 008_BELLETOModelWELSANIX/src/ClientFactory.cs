@@ -24,13 +24,13 @@ namespace BELLETO.Model.WELSANIX
         {
             bool blRet = true;
 
-            if (Application.Current == null)
+            if (appDispatcher == null && Application.Current != null)
             {
-                return null;
+                appDispatcher = Application.Current.Dispatcher;
             }
 
             var cmd = new LoginCommand(username, password);
-            var mdClient = new MDClient(address, port, Application.Current.Dispatcher);
+            var mdClient = new MDClient(address, port, appDispatcher);
             var logRet = mdClient.Execute(cmd);
 
             if (logRet == null)
