@@ -21,6 +21,7 @@ namespace BELLETO.Model.WELSANIX
         {
             CommandName = cmdName;
             Cmd = cmd;
+            _cmdString = cmd;
         }
 
         public virtual T ExCommand(MDHttpResponse mdResponse)
