@@ -14,9 +14,10 @@ namespace BELLETO.Model.WELSANIX
 
         public int GetMaxWindowCountWithChannel(int channelId)
         {
-            if (GetLayout != null)
+            object layoutValue;
+            if (GetLayout != null && GetLayout.TryGetValue(channelId.ToString(), out layoutValue) && layoutValue != null)
             {
-                string layout = GetLayout[channelId.ToString()].ToString();
+                string layout = layoutValue.ToString();
                 if (layout == "1x1")
                 {
                     return 1;
