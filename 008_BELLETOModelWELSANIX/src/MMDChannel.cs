@@ -55,7 +55,7 @@ namespace BELLETO.Model.WELSANIX
             }
             set
             {
-                if (_screenCount == value || _screenCount == 0)
+                if (_screenCount == value)
                     return;
 
                 _screenCount = value;
@@ -67,7 +67,7 @@ namespace BELLETO.Model.WELSANIX
         /// <summary>
         /// Gets TotleCount
         /// </summary>
-        public int TotleCount {  get { InitTotalCount(); return _totleCount; } }
+        public int TotleCount {  get { if (this._videoScreenList.Count == 0) InitTotalCount(); return _totleCount; } }
 
         /// <summary>
         /// 是否创建了电视墙控制对象
@@ -422,6 +422,10 @@ namespace BELLETO.Model.WELSANIX
              if (!this.IsWallControlCreated(this._tvWallControl))
             {
                 return false;
+            }
+            if (this._videoScreenList.Count == 0)
+            {
+                this.InitTotalCount();
             }
             if (this._totleCount == -1)
             {
