@@ -163,8 +163,7 @@ namespace BELLETO.Model.WELSANIX
 
         public bool Stop()
         {
-            PlaybackControl("stop", null);
-            return true;
+            return PlaybackControl("stop", null);
         }
 
         #endregion
