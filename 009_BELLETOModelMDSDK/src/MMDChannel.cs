@@ -30,7 +30,7 @@ namespace BELLETO.Model.MDSDK
             }
             set
             {
-                if (_screenCount == value || _screenCount == 0) return;
+                if (_screenCount == value) return;
                 _screenCount = value;
                 SetSplitScreenCount();
             }
@@ -41,7 +41,7 @@ namespace BELLETO.Model.MDSDK
         {
             get
             {
-                InitTotalCount();
+                if (_videoScreenList.Count == 0) InitTotalCount();
                 return _totleCount;
             }
         }
