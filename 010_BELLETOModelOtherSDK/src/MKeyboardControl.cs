@@ -98,18 +98,23 @@ namespace BELLETO.Model.OtherSDK
                     try
                     {
                         string str = sb.ToString();
-                        List<string> strls = str.Split('\r').ToList();
+                        int end = str.LastIndexOf('\r');
+                        sb.Remove(0, end + 1);
+                        List<string> strls = str.Substring(0, end + 1).Split('\r').ToList();
                         strls.RemoveAll(x => x.Length < 11);
                         for (int i = 0; i < strls.Count; i++)
                         {
-                            string[] strs = strls[i].Split(',');
-                            MKeyboardData data = new MKeyboardData()
+                            try
                             {
-                                Cmd = int.Parse(strs[1]),
-                                Params = strs[2]
-                            };
-                            OnKeyboardDataReveived(data);
-                            sb.Remove(0, 11);
+                                string[] strs = strls[i].Split(',');
+                                MKeyboardData data = new MKeyboardData()
+                                {
+                                    Cmd = int.Parse(strs[1]),
+                                    Params = strs[2]
+                                };
+                                OnKeyboardDataReveived(data);
+                            }
+                            catch { }
                         }
                     }
                     catch { }
