@@ -93,6 +93,8 @@ namespace BELLETO.Model.OtherSDK
             }
             catch (Exception)
             {
+                if (sp != null)
+                    sp.DataReceived -= action;
                 return false;
             }
             return true;
