@@ -61,6 +61,7 @@ namespace BELLETO.Model.PVGSDK
         {
             var control = new CaptureControl {Filename = filename};
             control.PlayStream();
+            if (control.StreamData == null) return false;
             int handle;
             var result = NP_NetSDK.NP_NET_StartStreamByAsync(RelationEncoder.HostServer.Handle,
                 out handle,
@@ -132,12 +133,13 @@ namespace BELLETO.Model.PVGSDK
                 _playhandle = playhandle;
                 StreamInfoCtrl = new MStreamInfoControl();
                 if (StreamData == null) StreamData = OnStreamData;
-                ControlList.Add(this);
+                lock (ControlList) ControlList.Add(this);
             }
         }
 
         private void OnStreamData(int userParam, int streamHD, IntPtr data, int dataLen)
         {
+            if (_playhandle < 0) return;
             NP_PlaySDK.NP_PLAY_InputData(_playhandle, data, dataLen);
             if (Handle < 0) return;
             Task.Factory.StartNew(() =>
@@ -159,6 +161,7 @@ namespace BELLETO.Model.PVGSDK
             //采用锁来保证获取最新图像
             lock (_lockObj)
             {
+                if (_playhandle < 0) return;
                 result = NP_PlaySDK.NP_PLAY_CapturePicture(_playhandle, Filename);
                 if (result == 0) StopPlay();
             }
@@ -167,15 +170,16 @@ namespace BELLETO.Model.PVGSDK
         public bool StopPlay()
         {
             var result = NP_PlaySDK.NP_PLAY_ReleasePlayer(_playhandle);
+            _playhandle = -1;
             var resultClose = NP_NetSDK.NP_NET_StopStream(Handle);
-            if (ControlList.Contains(this)) ControlList.Remove(this);
+            lock (ControlList) ControlList.Remove(this);
             return ErrorHelper.TestErrorNum(result, "") && ErrorHelper.TestErrorNum(resultClose, "");
         }
 
         public void CloseStream()
         {
             NP_PlaySDK.NP_PLAY_ReleasePlayer(_playhandle);
-            if (ControlList.Contains(this)) ControlList.Remove(this);
+            lock (ControlList) ControlList.Remove(this);
         }
 
         #endregion
