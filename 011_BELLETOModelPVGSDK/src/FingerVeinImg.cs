@@ -56,10 +56,10 @@ namespace BELLETO.Model.PVGSDK
         public void SetLED(BELLETO.Model.ISDK.FingerColor color, bool isSet)
         {
             bool iRet = false;
-            iRet = FingerCollectionSDK.fvdev_set_led(FingerColor.COLOR_RED, true);
+            iRet = FingerCollectionSDK.fvdev_set_led((FingerColor)color, isSet);
             GlobalManager.DebugLogM.AddLog(LogTypes.Debug, LogLevels.Trace, DateTime.Now , "SetLED设置LED返回值:" + iRet.ToString());
             if (iRet == false)
-                 FingerCollectionSDK.fvdev_set_led(FingerColor.COLOR_RED, true);
+                 FingerCollectionSDK.fvdev_set_led((FingerColor)color, isSet);
         }
         /// <summary>
         /// 获取指静脉采集数据
