@@ -38,7 +38,7 @@ namespace BELLETO.Model.PVGSDK
                 string typeName = ((jObject["$type"] as JValue).Value as string);
 
                 Type type = System.Type.GetType(typeName);
-                if (type != null && !typeof(T).IsAssignableFrom(type))
+                if (type == null || !typeof(T).IsAssignableFrom(type))
                 {
                     throw new InvalidCastException(string.Format("{0} is not assignable to {1}", typeName, typeof(T)));
                 }
