@@ -213,7 +213,7 @@ namespace BELLETO.Model.PVGSDK
                 return false;
 
             var fileInfo = new FileInfo(currentFileName);
-            if (fileInfo.Length < (1048576 * _maxSize))
+            if (fileInfo.Length < (1048576L * _maxSize))
             {
                 return false;
             }
@@ -226,7 +226,7 @@ namespace BELLETO.Model.PVGSDK
             {
                 #region 修改文件事件
 
-                OnFileTruncationActive(currentFileName);
+                ExOnFileTruncationActive(currentFileName);
 
                 #endregion
 
