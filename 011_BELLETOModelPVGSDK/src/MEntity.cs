@@ -525,6 +525,12 @@ namespace BELLETO.Model.PVGSDK
 
                 //设备状态JSON获取
                 int ur = NP_NetSDK.NP_NET_GetCameraStatus(HostServer.Handle, string.Empty, sb, len, out lenNeed);
+                if (lenNeed >= len)
+                {
+                    len = lenNeed + 1;
+                    sb = new StringBuilder(len);
+                    ur = NP_NetSDK.NP_NET_GetCameraStatus(HostServer.Handle, string.Empty, sb, len, out lenNeed);
+                }
 
                 if (ur == 0)
                 {
@@ -546,6 +552,7 @@ namespace BELLETO.Model.PVGSDK
             }
             catch (Exception)
             {
+                rtnDict = null;
             }
             return rtnDict;
         }
