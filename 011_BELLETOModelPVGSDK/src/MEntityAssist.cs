@@ -459,7 +459,7 @@ namespace BELLETO.Model.PVGSDK
                 }
                 if (entiity.ChildEntitys.Count > 0)
                 {
-                    DelEmptyServerNode(objName, entiity);
+                    if (DelEmptyServerNode(objName, entiity)) return true;
                 }
             }
             return false;
@@ -1315,6 +1315,9 @@ namespace BELLETO.Model.PVGSDK
                 _controlEntityState = null;
             }
             DhasLoop.Clear();
+            EncoderList.Clear();
+            DeviceList.Clear();
+            _mainSubFLowDic.Clear();
         }
     }
 }
