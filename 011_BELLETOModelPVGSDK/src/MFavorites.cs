@@ -212,7 +212,7 @@ namespace BELLETO.Model.PVGSDK
             }
             parent.ChildEntitys.Remove(child);
             parentData.Child.Remove(childData);
-            if (!parentData.Child.Exists(x => x.IsHasGroupChild))
+            if (!parentData.Child.Exists(x => x.IsGroup))
                 parentData.IsHasGroupChild = false;
             OnUpdate();
         }
@@ -228,7 +228,7 @@ namespace BELLETO.Model.PVGSDK
             }
             parent.ChildEntitys.Remove(child);
             parentData.Child.Remove(childData);
-            if (!parentData.Child.Exists(x => x.IsHasGroupChild))
+            if (!parentData.Child.Exists(x => x.IsGroup))
                 parentData.IsHasGroupChild = false;
         }
 
