@@ -148,6 +148,13 @@ namespace BELLETO.Model.PVGSDK
         public bool StopPlay()
         {
             var isok2 = 0;
+            var fileHandle = Handle;
+            if (PlaybackType == PlaybackTypes.Local)
+            {
+                Handle = -1;
+                if (_playThread != null && _playThread != Thread.CurrentThread)
+                    _playThread.Join();
+            }
             var isok = NP_PlaySDK.NP_PLAY_ReleasePlayer(_playhandle);
             switch (PlaybackType)
             {
@@ -158,7 +165,7 @@ namespace BELLETO.Model.PVGSDK
                     }
                 case PlaybackTypes.Local:
                     {
-                        isok2 = NP_FileSDK.NP_FILE_CloseReadableFile(Handle);
+                        isok2 = NP_FileSDK.NP_FILE_CloseReadableFile(fileHandle);
                         Handle = -1;
                         break;
                     }
@@ -235,7 +242,6 @@ namespace BELLETO.Model.PVGSDK
                 if (TimePlayCtrl.IsPlay && TimePlayCtrl.CurrentPlayTime.ToString().Equals(TimePlayCtrl.EndPlayTime.ToString()))
                 {
                     var thread = new Thread(ThreadStop);
-                    Thread.Sleep(6000);
                     thread.Start();
                 }
             }
@@ -249,6 +255,7 @@ namespace BELLETO.Model.PVGSDK
 
         private void ThreadStop(object flag)
         {
+            Thread.Sleep(6000);
             TimePlayCtrl.Stop();
         }
 
@@ -324,7 +331,7 @@ namespace BELLETO.Model.PVGSDK
                             while (true)
                             {
                                 var rest = NP_PlaySDK.NP_PLAY_InputData(_playhandle, buffer, size);
-                                if (rest != -21003)
+                                if (rest != -21003 || Handle == -1)
                                 {
                                     break;
                                 }
