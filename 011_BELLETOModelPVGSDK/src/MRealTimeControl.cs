@@ -124,7 +124,7 @@ namespace BELLETO.Model.PVGSDK
             int status = -1;
             if (GlobalManager.ParamM["CurrentDecoderType"].Equals("cpu") == false)
             {
-                if (IsSupportHwType() != 1)
+                if (IsSupportHwType() != (GlobalManager.ParamM["CurrentDecoderType"].Equals("cuda") ? 1 : 2))
                 {
                     ErrorMsgCom.SetErrorStr("机器不支持选择的硬解类型，请重新设置！");
                     return false;
