@@ -103,7 +103,7 @@ namespace BELLETO.Model.PVGSDK
                     //登录成功，初始化变量
                     GlobalManager.DebugLogM.AddLog(LogTypes.Log, LogLevels.Trace, DateTime.Now, "登录成功");
                     LoginInfo.UserLevel = this.GetUserLevel(Handle);
-                    NP_NetSDK.NP_NET_GetOnlineUsers(Handle, LoginInfo.ServerIP, new NP_NetSDK.CallBack_OnGetOnlineUsers(GetOnlineUsers), 0);
+                    NP_NetSDK.NP_NET_GetOnlineUsers(Handle, LoginInfo.ServerIP, _getOnlineUsers, 0);
                     PVGIHostServerList = new List<MServer>();
                     return true;
                 }
