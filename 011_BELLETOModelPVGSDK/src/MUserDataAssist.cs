@@ -87,7 +87,11 @@ namespace BELLETO.Model.PVGSDK
 
             MUserData data = JsonConvert.DeserializeObject<MUserData>(fromString, new InheritConverter<MIFavoritesData>());
             if (data != null)
+            {
+                data.Parent = this;
+                data.Server = HostServer;
                 UserData = data;
+            }
         }
 
         string SerializeData()
