@@ -36,7 +36,7 @@ namespace BELLETO.Model.PVGSDK
         private void WriteTheErrorLog(int ret, int PlayHD, string MethodName)
         {
             string strError = ErrorHelper.GetError(ret);
-            string method = string.Format(" ret{0} = {2}({1})", ret, _playHD, MethodName);
+            string method = string.Format(" ret{0} = {2}({1})", ret, PlayHD, MethodName);
 
             GlobalManager.DebugLogM.AddLog(
                ValroRio.Log.LogTypes.Entry,
@@ -75,7 +75,7 @@ namespace BELLETO.Model.PVGSDK
             if (ret != 0)
             {
                 WriteTheErrorLog(ret, _playHD, "NP_PLAY_CreatePlayer");
-
+                return ret;
             }
             ret = NP_PlaySDK.NP_PLAY_SetAudioCallback(_playHD, OnAudioDecodeData, userParam);
             if (ret != 0)
@@ -92,10 +92,11 @@ namespace BELLETO.Model.PVGSDK
             if (ret != 0)
             {
                 WriteTheErrorLog(ret, _playHD, "NP_NET_StartTalkBack");
+                NP_PlaySDK.NP_PLAY_ReleasePlayer(_playHD);
             }
             else
             {
-                broadcastList.Add(_sthand);
+                lock (lockObj) { broadcastList.Add(_sthand); }
             }
             return ret;
         }
@@ -115,7 +116,7 @@ namespace BELLETO.Model.PVGSDK
             }
             else
             {
-                broadcastList.Remove(_sthand);
+                lock (lockObj) { broadcastList.Remove(_sthand); }
                 System.Diagnostics.Debug.WriteLine(string.Format("NP_NET_StopTalkBack End Execute at {0}", DateTime.Now.ToString()));
             }
 
@@ -143,17 +144,17 @@ namespace BELLETO.Model.PVGSDK
                 WriteTheErrorLog(ret, _playHD, "NP_NET_StartBroadcast");
                 if (!CloseSystemAudio())
                 {
-                    ret = NP_PlaySDK.NP_PLAY_ReleasePlayer(_playHD);
-                    if (ret != 0)
+                    int releaseRet = NP_PlaySDK.NP_PLAY_ReleasePlayer(_playHD);
+                    if (releaseRet != 0)
                     {
-                        WriteTheErrorLog(ret, _playHD, "NP_PLAY_ReleasePlayer");
+                        WriteTheErrorLog(releaseRet, _playHD, "NP_PLAY_ReleasePlayer");
                     }
                 }
 
             }
             if (ret == 0)
             {
-                broadcastList.Add(_broadcastHD);
+                lock (lockObj) { broadcastList.Add(_broadcastHD); }
             }
             return ret;
 
@@ -172,7 +173,7 @@ namespace BELLETO.Model.PVGSDK
             }
             if (ret == 0)
             {
-                broadcastList.Remove(_broadcastHD);
+                lock (lockObj) { broadcastList.Remove(_broadcastHD); }
             }
 
             return result;
@@ -233,6 +234,13 @@ namespace BELLETO.Model.PVGSDK
                     return false;
                 }
 
+            }
+            else if (inOrOut == (int)AudioCaptureDirect.Audio_Repeater)
+            {
+                if (!StopListen())
+                {
+                    return false;
+                }
             }
             return result;
         }
@@ -386,6 +394,7 @@ namespace BELLETO.Model.PVGSDK
             buf = 0;
             try
             {
+                lock (lockObj)
                 if (broadcastList.Count != 0)
                 {
                     string method;
