@@ -10,7 +10,15 @@ namespace BELLETO.Model.PVGSDK
         private const string libPath = ".\\PVGSDK\\np_filesdk.dll";
 
         [DllImport(libPath, EntryPoint = "NP_FILE_GetSDK_Version")]
-        public static extern int NP_FILE_GetSDK_Version(out string infoBuf, int len, out int realLen);
+        private static extern int NP_FILE_GetSDK_Version_Native(StringBuilder infoBuf, int len, out int realLen);
+
+        public static int NP_FILE_GetSDK_Version(out string infoBuf, int len, out int realLen)
+        {
+            StringBuilder buf = new StringBuilder(len);
+            int ret = NP_FILE_GetSDK_Version_Native(buf, len, out realLen);
+            infoBuf = buf.ToString();
+            return ret;
+        }
 
         [DllImport(libPath, EntryPoint = "NP_FILE_Init")]
         public static extern int NP_FILE_Init();
