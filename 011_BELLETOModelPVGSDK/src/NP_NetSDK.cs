@@ -51,7 +51,7 @@ namespace BELLETO.Model.PVGSDK
         /// cancel returns. Parameters marshal by position, not by name, so their order must follow
         /// the native signature even where it differs from the sibling event delegates.
         /// </summary>
-        public delegate void CallBack_OnEvent2(int ueserParam, int userHD, string objName, Byte data, int datalen);
+        public delegate void CallBack_OnEvent2(int ueserParam, int userHD, string objName, IntPtr data, int datalen);
         /// <summary>
         /// Handler type for NP_NET_SubscribeEventEx, which filters by an object-name string and an
         /// NPNetEventType and is ended by NP_NET_CancelEventSubscriptionEx. Here happenTime is a
@@ -261,7 +261,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="len">令牌长度</param>
         /// <returns>返回NPNetErrorCode类型</returns>
          [DllImport(libPath)]
-        public static extern int NP_NET_LoginByTicket(out int userHD, string ipOrHost, int port, Byte ticket, int len);
+        public static extern int NP_NET_LoginByTicket(out int userHD, string ipOrHost, int port, byte[] ticket, int len);
 
         /// <summary>
         /// 用户退出登录NP。
@@ -319,7 +319,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="realLen">数据的真实长度</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_GetServerTime(int userHD, out string dateTime, int len, out int realLen);
+        public static extern int NP_NET_GetServerTime(int userHD, StringBuilder dateTime, int len, out int realLen);
 
         /// <summary>
         /// 设置服务器当前的时间日期。
@@ -351,7 +351,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="dataLen">返回数据的实际长度</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_GetUserDescription(int userHD, int buf, ref int bufLen, out int dataLen);
+        public static extern int NP_NET_GetUserDescription(int userHD, StringBuilder buf, ref int bufLen, out int dataLen);
 
         /// <summary>
         /// 获取用户登录所用角色的优先级。
@@ -681,7 +681,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="realLen">返回数据的实际长度</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_GetPtzStatus(int userHD, string camPath, out string statusBuf, int bufLen, out int realLen);
+        public static extern int NP_NET_GetPtzStatus(int userHD, string camPath, StringBuilder statusBuf, int bufLen, out int realLen);
         #endregion
 
         #region 视频参数操作
@@ -1056,7 +1056,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="userParam">自定义参数，此参数在回调中返回</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_StartDownloadStreamExp(int userHD, int streamHD, string avPath, string beginTime, string endTime, Callback_OnStreamData fnData, CallBack_OnStreamRobbed fnRobbed, CallBack_OnStreamMsg fnMsg, int userParam);
+        public static extern int NP_NET_StartDownloadStreamExp(int userHD, out int streamHD, string avPath, string beginTime, string endTime, Callback_OnStreamData fnData, CallBack_OnStreamRobbed fnRobbed, CallBack_OnStreamMsg fnMsg, int userParam);
 
         /// <summary>
         /// 停止下载。
