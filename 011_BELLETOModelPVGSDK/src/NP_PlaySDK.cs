@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace BELLETO.Model.PVGSDK
 {
@@ -14,8 +15,16 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="len">版本字符指针长度</param>
         /// <param name="realLen">实际返回的版本长度</param>
         /// <returns>错误码</returns>
+        public static int NP_PLAY_GetSDK_Version([Out] out string infoBuf, int len, [Out] out int realLen)
+        {
+            StringBuilder sb = new StringBuilder(len);
+            int ret = NP_PLAY_GetSDK_Version_Native(sb, len, out realLen);
+            infoBuf = sb.ToString();
+            return ret;
+        }
+
         [DllImport(libPath, EntryPoint = "NP_PLAY_GetSDK_Version")]
-        public static extern int NP_PLAY_GetSDK_Version([Out] out string infoBuf, int len, [Out] out int realLen);
+        private static extern int NP_PLAY_GetSDK_Version_Native(StringBuilder infoBuf, int len, [Out] out int realLen);
 
         /// <summary>
         /// SDK初始化
