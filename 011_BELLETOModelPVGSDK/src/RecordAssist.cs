@@ -223,7 +223,7 @@ namespace BELLETO.Model.PVGSDK
             int result;
             if (!GlobalManager.bDDFlag)
             {
-                result = NP_NetSDK.NP_NET_StartDownloadStreamEx(RelationEncoder.HostServer.Handle, out pHandle, RelationEncoder.ObjName, (short)info.LevelID,
+                result = NP_NetSDK.NP_NET_StartDownloadStreamEx(RelationEncoder.HostServer.Handle, out pHandle, RelationEncoder.ObjName.Split('&')[0], (short)info.LevelID,
                     begindateTime,
                     enddateTime,
                     lastserinum,
