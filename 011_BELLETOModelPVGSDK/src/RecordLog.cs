@@ -92,6 +92,7 @@ namespace BELLETO.Model.PVGSDK
             catch
             {
                 mWriteOperatorLog = null;
+                throw;
             }
 
             return mWriteOperatorLog;
