@@ -97,23 +97,29 @@ namespace BELLETO.Model.VideoShare
                 var xml = xmlDoc.InnerXml;
                 List<MNodeInfo> sender = needSender.FindAll(x => x.Type == NodeType.Superior && x.IsCheck);
                 UdpClient udpc = new UdpClient(0);
-                foreach (MNodeInfo item in sender)
+                try
                 {
-                    string ip = item.Ip.Substring(0, item.Ip.IndexOf(":"));
-                    var port = int.Parse(item.Ip.Substring(item.Ip.IndexOf(":") + 1, item.Ip.Length - item.Ip.IndexOf(":") - 1));
-                    var dgram = Encoding.UTF8.GetBytes(xml);  //消息被转换成Byte类型的数组
-                    var ipAddress = IPAddress.Parse(ip);
-                    IPEndPoint endPoint = new IPEndPoint(ipAddress, port);   //初始化一个远程地址：使用一个IP地址和端口号
+                    foreach (MNodeInfo item in sender)
+                    {
+                        string ip = item.Ip.Substring(0, item.Ip.IndexOf(":"));
+                        var port = int.Parse(item.Ip.Substring(item.Ip.IndexOf(":") + 1, item.Ip.Length - item.Ip.IndexOf(":") - 1));
+                        var dgram = Encoding.UTF8.GetBytes(xml);  //消息被转换成Byte类型的数组
+                        var ipAddress = IPAddress.Parse(ip);
+                        IPEndPoint endPoint = new IPEndPoint(ipAddress, port);   //初始化一个远程地址：使用一个IP地址和端口号
 
-                    byte[] byts = new byte[1];
-                    headConstruct headC = assemblyHead(dgram.Length,ref byts);
+                        byte[] byts = new byte[1];
+                        headConstruct headC = assemblyHead(dgram.Length,ref byts);
 
-                    var _send = MergerArray(byts, dgram);
+                        var _send = MergerArray(byts, dgram);
 
-                    var bts = udpc.Send(_send, _send.Length, endPoint);   //把定义好的数据，发送
-                    Trace.WriteLine(bts);
+                        var bts = udpc.Send(_send, _send.Length, endPoint);   //把定义好的数据，发送
+                        Trace.WriteLine(bts);
+                    }
                 }
-                udpc.Close();
+                finally
+                {
+                    udpc.Close();
+                }
             }
         }
 
@@ -186,11 +192,16 @@ namespace BELLETO.Model.VideoShare
             var nodeList = needReceive as List<MNodeInfo>;
             List<MNodeInfo> receiver = nodeList.FindAll(x => x.Type == NodeType.Lower && x.IsCheck);
             IPEndPoint remoteEP = null;
+            UdpClient client = _udpClient;
+            if (client == null)
+            {
+                return;
+            }
             while (true)
             {
                 try
                 {
-                    var receivedata = _udpClient.Receive(ref remoteEP);  //关键，在udp网络通信
+                    var receivedata = client.Receive(ref remoteEP);  //关键，在udp网络通信
                     if (receivedata == null || receivedata.Length < 16)
                     {
                         continue;
@@ -203,13 +214,24 @@ namespace BELLETO.Model.VideoShare
 
                     foreach (MNodeInfo item in receiver)
                     {
-                        if (ValidateTimeCondition(item.DateTimeA))
+                        try
                         {
-                            ReceiveAction(retMsg, item);
+                            if (ValidateTimeCondition(item.DateTimeA))
+                            {
+                                ReceiveAction?.Invoke(retMsg, item);
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.WriteLine(ex);
                         }
                     }
                 }
                 catch (SocketException)
+                {
+                    return;
+                }
+                catch (ObjectDisposedException)
                 {
                     return;
                 }
