@@ -108,6 +108,7 @@ namespace BELLETO.ViewModel.Main
                 currentStatusInfo = new StatusInfo { StatusType = StatusTypes.Operate, Description = string.Format("开始巡检", "") };
                 GlobalMethod.SetCurrentStatusInfo(currentStatusInfo);
                 OnTimerTick();
+                if (!_isPlay) return;
                 PlayTimer.Start();
                 IsStarted = true;
             }
