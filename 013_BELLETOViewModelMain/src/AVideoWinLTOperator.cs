@@ -55,8 +55,11 @@ namespace BELLETO.ViewModel.Main
                     {
                         if (tempCount < schemeWndCount)
                         {
-                            var lockVideoWin = VideoWinList.FindAll(v=>v.IsLock);
-                            var index = tempCount+lockVideoWin.Count;
+                            var index = 0;
+                            for (int filled = 0; filled < tempCount && index < schemeWndCount; index++)
+                            {
+                                if (!VideoWinList[index].IsLock) filled++;
+                            }
                             for (; index < schemeWndCount; index++)
                             {
                                 if (!VideoWinList[index].IsLock) VideoWinList[index].CloseVideoWin();
