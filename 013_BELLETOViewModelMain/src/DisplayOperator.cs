@@ -169,7 +169,7 @@ namespace BELLETO.ViewModel.Main
             }
             GlobalManager.ParamM[_osdCheckBox.IdentificationTag + "Show"] = _osdCheckBox.IsChecked.ToString();
             var val = _areaUpdown.SelectedItem + 10000 + 3;
-            GlobalManager.ParamM[_areaUpdown.ControlName] = val.ToString();
+            GlobalManager.ParamM[_areaUpdown.ControlNameKey] = val.ToString();
 
             GlobalManager.ParamM[_rdByteBtn.GroupName] = _rdByteBtn.IsChecked.ToString();
 
