@@ -352,8 +352,9 @@ namespace BELLETO.ViewModel.Main
                 {
                     System.IO.File.Delete(_downloadRecordItem.FilePath);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    MessageBox.Show("录像文件删除失败:\n" + _downloadRecordItem.FilePath + "\n" + ex.Message);
                 }
             }
         }
@@ -362,6 +363,8 @@ namespace BELLETO.ViewModel.Main
         {
             if (null != _downloadRecordCtrl)
             {
+                if (null != _displayTimer)
+                    _displayTimer.Stop();
                 if (methodName.Equals("ExCancleDownloadCmd"))
                 {
                     _downloadRecordCtrl.SuspendDownload();
@@ -390,7 +393,7 @@ namespace BELLETO.ViewModel.Main
                                 server = GlobalSDKData.EntityA.HostServer.LoginInfo.ServerIP,
                                 userName = GlobalSDKData.EntityA.HostServer.LoginInfo.UserName,
                                 level = GlobalSDKData.EntityA.HostServer.LoginInfo.UserLevel,
-                                opt1 = string.Format("{0}录像 {1:yyyy-MM-dd hh:mm:ss}---{2:yyyy-MM-dd hh:mm:ss}", _serverRecordA.RelationEncoder.ObjName, BeginDateTime, EndDateTime),
+                                opt1 = string.Format("{0}录像 {1:yyyy-MM-dd HH:mm:ss}---{2:yyyy-MM-dd HH:mm:ss}", _serverRecordA.RelationEncoder.ObjName, BeginDateTime, EndDateTime),
                                 clientType = "5",             //客户端类型 5=WIN
                                 client = GlobalVMData.LocalIPAddress
                             };
@@ -536,7 +539,7 @@ namespace BELLETO.ViewModel.Main
         private void TimeInitData()
         {
             ////启动timer线程
-            if(null == _playTimer || !_playTimer.IsAlive)
+            if(null == _playTimer || (_playTimer.ThreadState & System.Threading.ThreadState.Unstarted) == 0)
             {
                 _playTimer = new Thread(ThreadTime);
                 _playTimer.SetApartmentState(ApartmentState.STA);
@@ -561,6 +564,7 @@ namespace BELLETO.ViewModel.Main
                 });
                 _displayTimer.Enabled = true;
             }
+            _displayTimer.Enabled = true;
         }
 
         private void ThreadTime()
@@ -710,6 +714,8 @@ namespace BELLETO.ViewModel.Main
                     string restr = "您无录像下载权限，请联系配置管理员！";
                     GlobalManager.EventAggreator.GetEvent<ShowMsgPopWithTextEvent>().Publish(
                         new MsgPopData { DataContext = restr });
+                    DownloadStatusType = DownloadStatusTypes.Error;
+                    dlCtrl.DownloadCompleteAndGotoNext(this);
                 }
                 else if (null == _downloadRecordCtrl)
                 {
@@ -730,7 +736,7 @@ namespace BELLETO.ViewModel.Main
                             server = GlobalSDKData.EntityA.HostServer.LoginInfo.ServerIP,
                             userName = GlobalSDKData.EntityA.HostServer.LoginInfo.UserName,
                             level = GlobalSDKData.EntityA.HostServer.LoginInfo.UserLevel,
-                            opt1 = _serverRecordA.RelationEncoder.ObjName + "录像 " + this.BeginDateTime.ToString("yyyy-MM-dd hh:mm:ss") + "---" + this.EndDateTime.ToString("yyyy-MM-dd hh:mm:ss"),
+                            opt1 = _serverRecordA.RelationEncoder.ObjName + "录像 " + this.BeginDateTime.ToString("yyyy-MM-dd HH:mm:ss") + "---" + this.EndDateTime.ToString("yyyy-MM-dd HH:mm:ss"),
                             clientType = "5",             //客户端类型 5=WIN
                             client = GlobalVMData.LocalIPAddress
                         };
