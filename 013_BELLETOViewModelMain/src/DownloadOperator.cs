@@ -154,6 +154,8 @@ namespace BELLETO.ViewModel.Main
                     DownloadControl control = DownloadList.Find(p => p.DownloadStatusType == DownloadStatusTypes.Waiting);
                     if (null != control)
                         control.StartDownload();
+                    else
+                        _isStartDownloading = false;
                 }
             }
             else
