@@ -264,7 +264,7 @@ namespace BELLETO.ViewModel.Main
             {
                 try
                 {
-                    Monitor.Enter(this, ref @lock);
+                    Monitor.Enter(RecordStateDic, ref @lock);
                     Entity objCtrl = null;
                     foreach (string str in RecordStateDic.Keys)
                     {
@@ -282,7 +282,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     if (@lock)
                     {
-                        Monitor.Exit(this);
+                        Monitor.Exit(RecordStateDic);
                     }
                 }
             }
@@ -295,7 +295,7 @@ namespace BELLETO.ViewModel.Main
             {
                 try
                 {
-                    Monitor.Enter(this, ref @lock);
+                    Monitor.Enter(ServerRecordStateDic, ref @lock);
                     Entity objCtrl = null;
                     foreach (string str in ServerRecordStateDic.Keys)
                     {
@@ -312,7 +312,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     if (@lock)
                     {
-                        Monitor.Exit(this);
+                        Monitor.Exit(ServerRecordStateDic);
                     }
                 }
             }
@@ -384,6 +384,7 @@ namespace BELLETO.ViewModel.Main
                 this._cancellationToken = new CancellationTokenSource();
             }
             this.IsLoad = false;
+            CancellationToken token = this._cancellationToken.Token;
             Task task = Task.Factory.StartNew(delegate {
                 try
                 {
@@ -395,6 +396,7 @@ namespace BELLETO.ViewModel.Main
                         }
                         else if (load)
                         {
+                            this.InitSearchCollection();
                             this.GetChildEnitity(this._rootEntity, GlobalSDKData.EntityA.RootEntity.ChildEntitys);
                         }
                         else
@@ -406,7 +408,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 catch (Exception exp)
                 {
-                    if (Application.Current != null)
+                    if (!token.IsCancellationRequested && Application.Current != null)
                     {
                         Application.Current.Dispatcher.Invoke(new Action(delegate {
                             throw exp;
