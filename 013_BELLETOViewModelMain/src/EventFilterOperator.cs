@@ -35,6 +35,7 @@ namespace BELLETO.ViewModel.Main
             //插件没有加载的情况下，使用默认值
             if (_eventFilterA.EventFilterList.Count == 0 || _eventFilterA.EventFilterList.Count != mEvents.Count)
             {
+                _eventFilterA.EventFilterList.Clear();
                 foreach (MEvent evt in mEvents)
                 {
                     EventFilter tt = new EventFilter(evt) { IsChecked = true, ParentObject = this };
