@@ -176,7 +176,8 @@ namespace  BELLETO.ViewModel.Main
         {
             ObjectControlS.Clear();
             _totalLogCount = 0;
-            _isNewEventNotify = false;
+            IsNewEventNotify = false;
+            NotifyChange("LogCountPrompt");
         } 
         #endregion
 
@@ -314,8 +315,9 @@ namespace  BELLETO.ViewModel.Main
                     _totalLogCount++;
                     NotifyChange("LogCountPrompt");
                 }
-                catch
+                catch (Exception ex)
                 {
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
         }
