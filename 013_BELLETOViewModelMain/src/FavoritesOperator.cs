@@ -105,14 +105,21 @@ namespace BELLETO.ViewModel.Main
             }
             else
             {
-                GlobalManager.EventAggreator.GetEvent<GetEntityEvent>().Subscribe(x => { LoadEntitys(); });
+                GlobalManager.EventAggreator.GetEvent<GetEntityEvent>().Subscribe(OnGetEntityEvent);
             }
 
             if (GlobalVMData.IsGetDeviceStatus)
             {
                 GlobalManager.EventAggreator.GetEvent<CameraStatusChangeEvent>()
+                    .Unsubscribe(OnCameraStatusDataChangeEvent);
+                GlobalManager.EventAggreator.GetEvent<CameraStatusChangeEvent>()
                     .Subscribe(OnCameraStatusDataChangeEvent, ThreadOption.UIThread);
             }
+        }
+
+        private void OnGetEntityEvent<T>(T x)
+        {
+            LoadEntitys();
         }
 
         public bool IsRoot
@@ -376,7 +383,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         return;
                     }
-                    string keyStr = item.Entity.ObjName;
+                    string keyStr = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty;
                     ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                     if (currentDeleteEntity==null)
                     {
@@ -404,7 +411,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    ChildEntityDic.Remove(item.Entity.ObjName);
+                    ChildEntityDic.Remove(ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty);
                 }
             }
         }
@@ -505,6 +512,7 @@ namespace BELLETO.ViewModel.Main
                 ControlNameKey = "添加新组",
                 ControlCommand = new DelegateCommand(param => ExAddCommand())
             };
+            ContextMenuData.Add(normalMenu);
             normalMenu = new NormalMenuItemControlData()
             {
                 ControlNameKey = "刷新",
@@ -512,6 +520,7 @@ namespace BELLETO.ViewModel.Main
                 ControlVis = Visibility.Collapsed
 
             };
+            ContextMenuData.Add(normalMenu);
         }
 
         private void AddItemMeun(Entity entity, bool isRoot)
@@ -1061,7 +1070,7 @@ namespace BELLETO.ViewModel.Main
             {
                 CloseEncoderControl(_rootEntity);
                 _rootEntity = null;
-                GlobalManager.EventAggreator.GetEvent<GetEntityEvent>().Unsubscribe(x => { LoadEntitys(); });
+                GlobalManager.EventAggreator.GetEvent<GetEntityEvent>().Unsubscribe(OnGetEntityEvent);
             }
         }
 
@@ -1088,6 +1097,7 @@ namespace BELLETO.ViewModel.Main
         public void ReLoad()
         {
             CleanData();
+            IsLoad = false;
             ObjectControlS.Clear();
             Group.Clear();
             OnItemChanged();
