@@ -125,7 +125,7 @@ namespace BELLETO.ViewModel.Main
                 DateTime dt;
                 if (DateTime.TryParse(_frameTag.VideoTime, out dt))
                     return dt.ToString("yyyy-MM-dd HH:mm:ss");
-                return DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                return string.Empty;
             }
             set
             {
@@ -377,7 +377,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 if (playCtrl.TimePlayCtrl.TimePlayCtrlItem.BeginPlayTime < dt)
                 {
-                    playCtrl.TimePlayCtrl.PlayTime = DateTime.Now.AddMinutes(-10);
+                    playCtrl.TimePlayCtrl.PlayTime = dt;
                 }
                 else if (playCtrl.TimePlayCtrl.TimePlayCtrlItem.BeginPlayTime > dt)
                 {
