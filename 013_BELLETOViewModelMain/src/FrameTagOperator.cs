@@ -652,7 +652,7 @@ namespace BELLETO.ViewModel.Main
             {
                 FileName = "帧标记日志" + frameTagList[0].CreateTime.Replace(":", "_").Replace("-", "_") 
                     + "至" + frameTagList[endFrameTag].CreateTime.Replace(":", "_").Replace("-", "_"),
-                Filter = "日志文件(.xls)|*.xls|日志文件(.xlsm)|*.xlsm"
+                Filter = "日志文件(.xls)|*.xls"
             };
             if (dialog.ShowDialog() == true)
             {
@@ -677,6 +677,7 @@ namespace BELLETO.ViewModel.Main
 
         private void ExGotoCmd()
         {
+            if (_gotoPage < 1 || _gotoPage > _totalPage) return;
             _currentPage = _gotoPage;
             QueryFrameTag();
         }
@@ -707,6 +708,10 @@ namespace BELLETO.ViewModel.Main
             if (currentPageTemp <= _totalPage)
             {
                 _currentPage = currentPageTemp;
+                QueryFrameTag();
+            }
+            else
+            {
                 QueryFrameTag();
             }
         }
