@@ -277,7 +277,7 @@ namespace BELLETO.ViewModel.Main
                     if (haveItem)
                         ContextMenuData.Add(_openEncoderMenu);
                     if (_isShine && !ContextMenuData.Contains(_shineMenuItem)) ContextMenuData.Add(_shineMenuItem);
-                    if (ContextMenuData.Count > 0) ContextMenuData.Add(new SeparatorControlData());
+                    if (haveItem && ContextMenuData.Count > 0) ContextMenuData.Add(new SeparatorControlData());
                     if (haveItem)
                     {
                         ContextMenuData.Add(!IsInLPList ? _addLPListMenu : _delLPListMenu);
@@ -637,7 +637,7 @@ namespace BELLETO.ViewModel.Main
         private void StopSelectedShineEvent(object param)
         {
             Entity entity = (Entity)param;
-            if (entity.HandleString == _relationEntity.HandleString)
+            if (_relationEntity != null && entity.HandleString == _relationEntity.HandleString)
                 StopShine();
         }
         /// <summary>
@@ -667,7 +667,12 @@ namespace BELLETO.ViewModel.Main
         private void RemoveShineMenuItem()
         {
             if (ContextMenuData.Contains(_shineMenuItem))
+            {
+                int shineIndex = ContextMenuData.IndexOf(_shineMenuItem);
+                if (shineIndex > 0 && ContextMenuData[shineIndex - 1] is SeparatorControlData)
+                    _contextMenuData.RemoveAt(shineIndex - 1);
                 _contextMenuData.Remove(_shineMenuItem);
+            }
             if (ParentObject != null && ParentObject.ParentObject != null)
                 ((GISMapDataGroup)ParentObject.ParentObject).TestShineMenuItem();
 
