@@ -158,6 +158,14 @@ namespace BELLETO.ViewModel.Main
                     }
                     //根据从excel中读取的数据获取相应的encoder
                     var entityData = GetEntityFromExcel(excelData);
+                    if (entityData == null)
+                    {
+                        mapparent.Dispatcher.Invoke(new Action(() =>
+                        {
+                            MessageBox.Show("获取设备数据失败。");
+                        }));
+                        return;
+                    }
                     mapparent.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         var map = (Map)mapparent.FindName("MyMap");
@@ -295,10 +303,10 @@ namespace BELLETO.ViewModel.Main
                             //将每一列的数据写入行中
                             if (row != null)
                             {
-                                for (var j = row.FirstCellNum; j < colCount; j++)
+                                for (var j = Math.Max(row.FirstCellNum, headerRow.FirstCellNum); j < colCount; j++)
                                 {
                                     if (row.GetCell(j) != null)
-                                        dataRow[j] = GetCellValue(row.GetCell(j));
+                                        dataRow[j - headerRow.FirstCellNum] = GetCellValue(row.GetCell(j));
                                 }
                             }
                             dt.Rows.Add(dataRow); //将生成好的行添加到新生成的DataTable中
@@ -433,7 +441,8 @@ namespace BELLETO.ViewModel.Main
 
         private void WriteGISMapInputLog(String msg)
         {
-            String logMsg = String.Format("ERROR:{0}_{1}_{2}", DateTime.Now.ToString(), ((GISMapDataGroup)CurrentObject).Name, msg);
+            var group = CurrentObject as GISMapDataGroup;
+            String logMsg = String.Format("ERROR:{0}_{1}_{2}", DateTime.Now.ToString(), group == null ? String.Empty : group.Name, msg);
             WriteLogInfos(logMsg);
         }
 
@@ -522,8 +531,9 @@ namespace BELLETO.ViewModel.Main
             var encoder = param as Entity;
             if (encoder != null)
             {
-                var gisMapLayer = (GISMapDataGroup)CurrentObject;
-                gisMapLayer.GISMapLayerDataOper.AddEntity(point, encoder);
+                var gisMapLayer = CurrentObject as GISMapDataGroup;
+                if (gisMapLayer != null)
+                    gisMapLayer.GISMapLayerDataOper.AddEntity(point, encoder);
             }
         }
 
