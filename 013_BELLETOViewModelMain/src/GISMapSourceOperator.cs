@@ -150,6 +150,7 @@ namespace BELLETO.ViewModel.Main
                 this._gisMapSource.SourceBUrl = gmsOper._gisMapSource.SourceBUrl;
                 this._gisMapA.SaveData();
                 this._customExtent = null;
+                this.ObjectControlS.Clear();
                 InitData();
             }
 
