@@ -234,7 +234,7 @@ namespace BELLETO.ViewModel.Main
                 var encoder = new PngBitmapEncoder();
                 encoder.Frames.Add(BitmapFrame.Create(targetBmp));
 
-                var ms = File.Open(filename, FileMode.OpenOrCreate);
+                var ms = File.Open(filename, FileMode.Create);
                 encoder.Save(ms);
                 ms.Close();
             }
@@ -294,8 +294,8 @@ namespace BELLETO.ViewModel.Main
             {
                 borderRect.X = left.Value;
                 borderRect.Y = top.Value;
-                borderRect.Width = right.Value - left.Value;
-                borderRect.Height = bottom.Value - top.Value;
+                borderRect.Width = right.Value - left.Value + 1;
+                borderRect.Height = bottom.Value - top.Value + 1;
             };
 
             return borderRect;
@@ -521,13 +521,13 @@ namespace BELLETO.ViewModel.Main
                     entityTemp = null;
                     if (item.Entity == null)
                     {
-                        return;
+                        continue;
                     }
                     str = item.Entity.ObjName;
                     ChildEntityDic.TryGetValue(str, out entityTemp);
                     if (entityTemp == null)
                     {
-                        return;
+                        continue;
                     }
                     if (entityTemp.EntityState == EntityStates.RealTime || entityTemp.PlaybackState == EntityStates.Playback)
                     {
