@@ -164,7 +164,9 @@ namespace BELLETO.ViewModel.Main
             {
                 int i;
                 string frontDeviceLevel = GlobalManager.ConfigM[FrontDeviceLevelKey, ""];
-                i = short.Parse(frontDeviceLevel);
+                short s;
+                short.TryParse(frontDeviceLevel, out s);
+                i = s;
 
                 return i;
             }
@@ -176,7 +178,9 @@ namespace BELLETO.ViewModel.Main
             {
                 int i;
                 string serverDeviceLevel = GlobalManager.ConfigM[ServerDeviceLevelKey, ""];
-                i = short.Parse(serverDeviceLevel);
+                short s;
+                short.TryParse(serverDeviceLevel, out s);
+                i = s;
 
                 return i;
             }
@@ -530,6 +534,15 @@ namespace BELLETO.ViewModel.Main
                     }, tempList, ct));
                 }
                 TaskExUpdateState(taskList);
+                try
+                {
+                    Task.WaitAll(taskList.ToArray());
+                }
+                catch (AggregateException)
+                {
+                    ct.ThrowIfCancellationRequested();
+                    throw;
+                }
             }
         }
 
