@@ -126,6 +126,8 @@ namespace BELLETO.ViewModel.Main
                 _dockingOper._isAllClosed = true;
                 _dockingOper.CloseAllDocument();
             }
+            if (_planOper != null)
+                _planOper.CloseAllExplorer();
             _dockingOper = null;
             _planOper = null;
             _groupOper = null;
