@@ -42,6 +42,7 @@ namespace BELLETO.ViewModel.Main
         protected override void InitPlayContainer()
         {
             VideoScreenCol.Clear();
+            if (_useTVWallLayout != null)
             foreach (var tvWallScreen in _useTVWallLayout.ObjectControlS.Intersect(_vmChannelDataList).Cast<TVWallScreen>())
             {
                 foreach (var playScreen in tvWallScreen.ObjectControlS.Cast<VideoScreen>())
