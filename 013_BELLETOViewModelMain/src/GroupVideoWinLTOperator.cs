@@ -9,6 +9,8 @@ namespace BELLETO.ViewModel.Main
     {
         public GroupVideoWinLTOperator() { }
 
+        private int _countedPlayCount;
+
         public override void AddPlayContainer(ControlData controlData)
         {
         }
@@ -37,11 +39,14 @@ namespace BELLETO.ViewModel.Main
             {
                 foreach (var videoWin in VideoWinList)
                 {
+                    if (_countedPlayCount <= 0) break;
+                    _countedPlayCount--;
                     if (GlobalManager.CurrentVideoPlayCount > 0)
                         GlobalManager.CurrentVideoPlayCount--;
                 }
             }
             VideoWinList.Clear();
+            _countedPlayCount = 0;
             if (videoWinOper == null) return;
             var isCustomLoopCount = GlobalVMData.IsCustomLoopCount;
             if (isCustomLoopCount)
@@ -58,6 +63,7 @@ namespace BELLETO.ViewModel.Main
                         if (GlobalManager.IsCustVideoPlayCount)
                         {
                             GlobalManager.CurrentVideoPlayCount++;
+                            _countedPlayCount++;
                         }
                         continue;
                     }
