@@ -285,6 +285,11 @@ namespace BELLETO.ViewModel.Main
                 Xceed.Wpf.Toolkit.MessageBox.Show("联动名称已存在!");
                 return false;
             }
+            if (!PTZCheck())
+            {
+                Xceed.Wpf.Toolkit.MessageBox.Show("错误，调用预置位联动动作中不能包含云台控制的事件源对象。", "错误");
+                return false;
+            }
             return _dateTimeOper.TestDateTime() && _eventOper.TestEvent() && _actionOper.TestAction();
 
         }
