@@ -158,6 +158,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         var group = ObjectControlS.FirstOrDefault(x => ((LocalRecord)x).FilePath == localRecord.Remark);
                         if (group != null) ((LocalRecord)group).ObjectControlS.Remove(localRecord);
+                        else ObjectControlS.Remove(localRecord);
                         _localRecordA.LocalRecordList.Remove(localRecord.LocalRecordItem);
                     }
                 }
@@ -189,7 +190,7 @@ namespace BELLETO.ViewModel.Main
                     ObjectControlS.Remove(localRecord);
                 }
             }
-            GetDefaultLocalRecords();
+            Task.Factory.StartNew(GetDefaultLocalRecords);
         }
         /// <summary>
         /// 将外部录像文件添加到本地列表显示，位于外部文件分类下。
