@@ -263,7 +263,13 @@ namespace BELLETO.ViewModel.Main
                 ErrorMsgCom.SetErrorStr("服务器端口为空");
                 return false;
             }
-            _loginInfoItem.ServerPort = int.Parse(_serverPort);
+            int port;
+            if (!int.TryParse(_serverPort, out port))
+            {
+                ErrorMsgCom.SetErrorStr("服务器端口填写错误");
+                return false;
+            }
+            _loginInfoItem.ServerPort = port;
             if (string.IsNullOrEmpty(UserName))
             {
                 ErrorMsgCom.SetErrorStr("用户名为空");
