@@ -56,6 +56,7 @@ namespace BELLETO.ViewModel.Main
                 }
 
                 List<MainMenuButton> remove = new List<MainMenuButton>();
+                bool selectMonitor = false;
                 foreach (MainMenuButton mb in _objectControlS)
                 {
                     var mt = (ModuleTypes)Enum.Parse(typeof(ModuleTypes), mb.ContentName);
@@ -87,10 +88,15 @@ namespace BELLETO.ViewModel.Main
                         else
                         {
                             //当前菜单选中无权限项时，选择设备管理
-                            MainMenuBTDic.TryGetValue(ModuleTypes.MonitorManage, out MainMenuButton monitor);
-                            this.CurrentObject = monitor;
+                            selectMonitor = true;
                         }
                     }
+                }
+
+                if (selectMonitor)
+                {
+                    MainMenuBTDic.TryGetValue(ModuleTypes.MonitorManage, out MainMenuButton monitor);
+                    this.CurrentObject = monitor;
                 }
 
                 foreach (var r in remove)
