@@ -51,12 +51,16 @@ namespace BELLETO.ViewModel.Main
             GlobalManager.EventAggreator.GetEvent<EACaptureEvent>().Unsubscribe(OnEACaptureEvent);
             GlobalManager.EventAggreator.GetEvent<EAEntityShineEvent>().Unsubscribe(OnMEntityNodeShineEvent);
 
-            foreach (var kvp in _eventClientRecordDic)
+            lock (_lockObj)
             {
-                var timer = kvp.Key;
-                timer.Stop();
-                var clientRecordControl = kvp.Value;
-                clientRecordControl.StopRecord();
+                foreach (var kvp in _eventClientRecordDic)
+                {
+                    var timer = kvp.Key;
+                    timer.Stop();
+                    var clientRecordControl = kvp.Value;
+                    clientRecordControl.StopRecord();
+                }
+                _eventClientRecordDic.Clear();
             }
 
             RefreshMethod();
@@ -177,7 +181,10 @@ namespace BELLETO.ViewModel.Main
                     var filename = saveDir.GetDateTimeFilePath
                         (string.Format("EventLinkRecord_{0}_{1}", data.EventName, encoder.ControlName)) + ".mbf";
                     var clientRecordControl = encoder.EntityItem.ServerRecordA.StartClientRecord(filename);
-                    _eventClientRecordDic.Add(timer, clientRecordControl);
+                    lock (_lockObj)
+                    {
+                        _eventClientRecordDic.Add(timer, clientRecordControl);
+                    }
                 }
             }
         }
@@ -198,7 +205,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         _eventClientRecordDic.Remove(timer);
                         clientRecordControl.StopRecord();
-                        Application.Current.Dispatcher.Invoke(addAction??
+                        Application.Current.Dispatcher.BeginInvoke(addAction??
                             (addAction = () =>
                             {
                                 var control = GlobalBinding.Instance.MainMenuOper[ModuleTypes.MonitorManage] as MonitorManageContent;
@@ -219,6 +226,8 @@ namespace BELLETO.ViewModel.Main
             if (entityModal != null && entityModal.EntityType == EntityTypes.Encoder && entityModal.IsPTZ)
             {
                 var encoder = new Entity(entityModal, EntityTypes.Encoder, "");
+                if (data.PresetIndex > encoder.EncoderCtrl.PresetInfoOper.ObjectControlS.Count)
+                    return;
                 var preset = (PTZPreset)encoder.EncoderCtrl.PresetInfoOper.ObjectControlS[data.PresetIndex - 1];
                 if (preset != null)
                     preset.EventDoGotoPreset();
