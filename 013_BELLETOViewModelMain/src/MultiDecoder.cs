@@ -118,6 +118,7 @@ namespace BELLETO.ViewModel.Main
         protected sealed override void InitData()
         {
             _isLoad = false;
+            CleanData();
             _isExit = false;
             ObjectControlS.Clear();
             Task.Factory.StartNew(() =>
@@ -137,7 +138,7 @@ namespace BELLETO.ViewModel.Main
 
                 _refresh = new Thread(() =>
                 {
-                    while (!_isExit)
+                    while (!_isExit && _refresh == Thread.CurrentThread)
                     {
                         Thread.Sleep(5000);
                         MultiDecoderRefresh();
@@ -527,14 +528,16 @@ namespace BELLETO.ViewModel.Main
             {
                 _isOnline = true;
 
-                var oldControlS = ObjectControlS.Cast<MDChannel>().ToList();
+                var oldControlS = Application.Current != null
+                    ? Application.Current.Dispatcher.Invoke((Func<List<MDChannel>>) (() => ObjectControlS.Cast<MDChannel>().ToList()))
+                    : ObjectControlS.Cast<MDChannel>().ToList();
                 var unLoss = oldControlS.FindAll(x => mdList.Exists(y => y.ChannelID==x.ChannelID));
                 foreach (var item in unLoss)
                 {
                     item.ControlVis = Visibility.Visible;
                 }
                 var more = new List<MIMDChannel>();
-                foreach (var item in ObjectControlS)
+                foreach (var item in oldControlS)
                 {
                     var item1 = (MDChannel)item;
                     if (!unLoss.Exists(y => y.ChannelID == item1.ChannelID))
