@@ -214,6 +214,10 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         public void DisposaOSDText()
         {
+            foreach (MIOSDControl osdCtrl in _osdCtrlList)
+            {
+                osdCtrl.CloseOSD();
+            }
             Reset();
             _playTimer.Stop();
             _relatedVideoWin = null;
