@@ -30,6 +30,7 @@ namespace BELLETO.ViewModel.Main
             get { return _isPTZSwitch; }
             set { _isPTZSwitch = value; 
                 IsPTZSwichChanged();
+                this.NotifyChange();
             }
         }
 
@@ -61,7 +62,7 @@ namespace BELLETO.ViewModel.Main
             if (!_ptzControl.PTZSwitchSet(_switchData.SwitchName, _isPTZSwitch, cmd))
             {
                 Toolkit.MessageBox.Show(  ErrorMsgCom.GetErrorResourceStr());
-                _isPTZSwitch = false;
+                _isPTZSwitch = !_isPTZSwitch;
             }
 
         }
