@@ -15,7 +15,7 @@ namespace BELLETO.ViewModel.Main
         /// <summary>
         /// 硬盘
         /// </summary>
-        public static readonly string LogicalDisk = "LogicalDiks";
+        public static readonly string LogicalDisk = "LogicalDisk";
 
         /// <summary>
         /// 网络
