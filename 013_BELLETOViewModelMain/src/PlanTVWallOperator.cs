@@ -109,6 +109,7 @@ namespace BELLETO.ViewModel.Main
                         MTVWallScreen mPlanWin = layout.TVWallLayoutItem.TVWallScreenList[i];
                         var o = (VMPlanWin)ObjectControlS[i];
                         o.MChannelData = mPlanWin;
+                        o.MPlanWinItem.HandleString = mPlanWin.ObjName;
                         o.HostVis = Visibility.Visible;
                     }
                     for (int i = layoutCount; i < _videoWinCount; i++)
