@@ -215,6 +215,7 @@ namespace BELLETO.ViewModel.Main
 
                 if (_mapData.EntityObjectType == EntityDataTypes.Encoder
                     && GlobalBinding.Instance.AccessOper.IsPlayRealTime
+                    && _relationEntity != null
                     && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
                 {
                     this.ContextMenuData.Add(_openEncoderMenu);
@@ -236,6 +237,7 @@ namespace BELLETO.ViewModel.Main
 
                         if (_mapData.EntityObjectType == EntityDataTypes.Encoder
                             && GlobalBinding.Instance.AccessOper.IsPlayRealTime
+                            && _relationEntity != null
                             && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
                         {
                             this.ContextMenuData.Add(_openEncoderMenu);
@@ -254,7 +256,7 @@ namespace BELLETO.ViewModel.Main
                         .Select(planarMapData => planarMapData.RelationEntity)
                         .ToList();
 
-                    if (lRelatedObjs.Contains(_relationEntity) && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
+                    if (_relationEntity != null && lRelatedObjs.Contains(_relationEntity) && (_relationEntity.IsOnLine || _relationEntity.IsAllowOperate))
                     {
                         if (this.ContextMenuData.Count > 0)
                             this.ContextMenuData.Add(new SeparatorControlData());
@@ -443,6 +445,7 @@ namespace BELLETO.ViewModel.Main
             lRootItem.MPlanarMapItem.MapDataList.Remove(planarMapData.MapDataItem);
             _planarMapA.MMapItemForVMDic.Remove(planarMapData.MapDataItem);
             lRootItem.PanarMapItemOper.ObjectControlS.Remove(planarMapData);
+            planarMapData._planarMapItemOper.SelectedObjectControlS.CollectionChanged -= planarMapData.SelectedObjectControlSCollectionChanged;
 
             lRootItem.SetMapDelState(lItem);
             _planarMapA.IntCount = 0;
@@ -711,6 +714,9 @@ namespace BELLETO.ViewModel.Main
             }
             else if (_mapData.EntityObjectType == EntityDataTypes.Encoder)
             {
+                if (_relationEntity == null)
+                    return;
+
                 if (!_relationEntity.IsOnLine)
                 {
                     var lStatusInfo = new StatusInfo
@@ -810,6 +816,7 @@ namespace BELLETO.ViewModel.Main
             if(lManageContent != null)
                 DelState(_mapData, lManageContent.PlanarMapConfigOper._entityOper);
             ParentObject.ObjectControlS.Remove(this);
+            _planarMapItemOper.SelectedObjectControlS.CollectionChanged -= this.SelectedObjectControlSCollectionChanged;
 
             var lOper = ParentObject as PlanarMapItemOperator;
             if (lOper != null)
