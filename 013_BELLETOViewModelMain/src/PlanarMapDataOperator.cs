@@ -239,9 +239,16 @@ namespace BELLETO.ViewModel.Main
             model.ID = System.Guid.NewGuid().ToString("N");
             _planarMapModelList.Add(model);
             var item = new PlanarMapItem(model, _entityOper, _planarMapA, _contentModel);
-            item.RealColChanged(ObjectControlSCollectionChanged);
             item.SetMsgBlockInitData(item);
-            item.InitMenu(item);
+            if (_contentModel == ContentModels.Config)
+            {
+                item.RealColChanged(ObjectControlSCollectionChanged);
+                item.InitMenu(item);
+            }
+            else if (_contentModel == ContentModels.Explorer)
+            {
+                item.InitExplorerTreeMenu(item);
+            }
             ObjectControlS.Add(item);
             _planarMapA.SaveData();
         }
