@@ -313,7 +313,7 @@ namespace BELLETO.ViewModel.Main
 
                 if (vmParentMapItem != null)
                 {
-                    vmMapItem.MPlanarMapItem.ObjName = vmParentMapItem.MPlanarMapItem.ObjName + "/" + Name;
+                    vmMapItem.MPlanarMapItem.ObjName = vmParentMapItem.MPlanarMapItem.ObjName + "/" + vmMapItem.Name;
 
                     foreach (var data in vmParentMapItem.PanarMapItemOper.ObjectControlS)
                     {
@@ -373,7 +373,7 @@ namespace BELLETO.ViewModel.Main
                             var arr = item.MPlanarMapItem.ObjName.Split('/');
                             item.MPlanarMapItem.ObjName = Name + item.MPlanarMapItem.ObjName.Remove(0, arr[0].Length);
 
-                            foreach (var planarMapData in item.PanarMapItemOper.ObjectControlS)
+                            foreach (var planarMapData in vmMapItem.PanarMapItemOper.ObjectControlS)
                             {
                                 PlanarMapData vmPlanarMapData = (PlanarMapData)planarMapData;
                                 if (vmPlanarMapData.MapDataItem.EntityObjectType == EntityDataTypes.ChildMap &&
