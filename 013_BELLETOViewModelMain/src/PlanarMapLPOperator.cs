@@ -68,7 +68,12 @@ namespace BELLETO.ViewModel.Main
             get { return _planarMapItemCol; }
             set
             {
+                if (_planarMapItemCol != null) _planarMapItemCol.CollectionChanged -= PlanarMapItemColCollectionChanged;
                 _planarMapItemCol = value;
+                if (_planarMapItemCol == null) return;
+                _planarMapItemCol.CollectionChanged += PlanarMapItemColCollectionChanged;
+                InitData();
+                IsPlayEnable = EncoderCol.Count > 0;
             }
         }
 
