@@ -237,7 +237,7 @@ namespace BELLETO.ViewModel.Main
 
         public override void AddFrameTag()
         {
-            if (GlobalBinding.Instance.SysConfigOper.FrameTagOper == null) return;
+            if (GlobalBinding.Instance.SysConfigOper.FrameTagOper == null || _relationEncoder == null) return;
             var tagData = new MFrameTag {Name = "录像帧标记", Level = 1, ChannelName = _relationEncoder.EntityItem.ObjName, VideoTime = _timePlayCtrl.PlayTime.ToString("yyyy-MM-dd HH:mm:ss.fff") };
             GlobalManager.EventAggreator.GetEvent<AddFrameTagEvent>().Publish(tagData);
         }
