@@ -345,7 +345,7 @@ namespace BELLETO.ViewModel.Main
         }
         public void AppExit()
         {
-            if (_clientRecordMenu.IsChecked)
+            if (_clientRecordMenu.IsChecked && _clientRecordCtrl != null)
             {
                 if (_clientRecordCtrl != null)
                     _clientRecordCtrl.StopRecord();
