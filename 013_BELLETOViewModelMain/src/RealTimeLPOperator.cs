@@ -184,7 +184,9 @@ namespace BELLETO.ViewModel.Main
                                 }
                                 else
                                 {
-                                    break;
+                                    //超出指定窗体数，关闭
+                                    if (!winItem.IsLock && winItem.VideoWinUseType == VideoWinUseTypes.LoopTest) winItem.CloseVideoWin();
+                                    continue;
                                 }
                                 //打开同时关闭
                                 if (!winItem.IsLock && winItem.VideoWinUseType == VideoWinUseTypes.LoopTest) winItem.CloseVideoWin();
@@ -324,7 +326,7 @@ namespace BELLETO.ViewModel.Main
             if (e.PropertyName == "LayoutCount")
             {
                 //取消事件绑定
-                var videoWin = (VideoWinOperator)_videoViewOper.CurrentObject;
+                var videoWin = (VideoWinOperator)sender;
                 if (videoWin.LayoutCount == 0) return;
                 videoWin.PropertyChanged -= CurrentOperPropertyChanged;
                 ControlCurrentObjectChanged();
