@@ -270,7 +270,7 @@ namespace BELLETO.ViewModel.Main
         {
             string fileName = Path.GetFileName(FilePath);
             string extension = Path.GetExtension(fileName);
-            if (fileName != null && extension != null)
+            if (fileName != null && !string.IsNullOrEmpty(extension))
                 fileName = fileName.Replace(extension, "");
 
 
