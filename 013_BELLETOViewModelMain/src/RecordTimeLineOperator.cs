@@ -146,6 +146,10 @@ namespace BELLETO.ViewModel.Main
 
         private void GetRecordObject()
         {
+            foreach (var control in recTimeLineBinding.Where(c => !VideoWinOper.ObjectControlS.Contains(c)).ToList())
+            {
+                recTimeLineBinding.Remove(control);
+            }
             foreach (var control in VideoWinOper.ObjectControlS)
             {
                 if ((control as VideoWin).VideoPlayType == VideoPlayTypes.Playback && !recTimeLineBinding.Contains(control))
