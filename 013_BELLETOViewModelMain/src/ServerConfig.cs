@@ -73,6 +73,7 @@ namespace BELLETO.ViewModel.Main
             }
             catch (Exception)
             {
+                throw;
             }
         }
         /// <summary>
