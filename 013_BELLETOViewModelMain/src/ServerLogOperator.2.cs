@@ -232,6 +232,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     Filter = "日志文件(.xls)|*.xls|日志文件(.xlsm)|*.xlsm",
                 };
+            if (_serverQureyRDataCol == null || _serverQureyRDataCol.Count == 0) return;
             var starttime = Convert.ToDateTime(_serverQureyRDataCol.First().Time).ToString("yyyy_MM_dd_HH_mm_ss");
             var endtime =
                 Convert.ToDateTime(_serverQureyRDataCol.Last().Time).ToString("yyyy_MM_dd_HH_mm_ss");
@@ -273,6 +274,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     Filter = "日志文件(.xls)|*.xls|日志文件(.xlsm)|*.xlsm",
                 };
+            if (_serverQureyDataCol == null || _serverQureyDataCol.Count == 0) return;
             var starttime = Convert.ToDateTime(_serverQureyDataCol.First().Time).ToString("yyyy_MM_dd_HH_mm_ss");
             var endtime =
                 Convert.ToDateTime(_serverQureyDataCol.Last().Time).ToString("yyyy_MM_dd_HH_mm_ss");
@@ -568,8 +570,11 @@ namespace BELLETO.ViewModel.Main
                 {
                     try
                     {
-                        CurrentPageChanged(pageNumber);
-                        CurrentPage = pageNumber;
+                        lock (this)
+                        {
+                            CurrentPageChanged(pageNumber);
+                            CurrentPage = pageNumber;
+                        }
                     }
                     catch (Exception ex)
                     {
