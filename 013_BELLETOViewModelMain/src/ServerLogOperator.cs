@@ -604,8 +604,7 @@ namespace BELLETO.ViewModel.Main
                         {
                             if (ss != "-1")
                             {                                
-                                value = ss.Remove(0, 2);
-                                value = value.Remove(value.Length - 1, 1);
+                                value = ss;
                             }
                             else
                               value = ss;
@@ -927,6 +926,12 @@ namespace BELLETO.ViewModel.Main
             int j;
             if (_isOperatorLog)
             {
+                if (_isSelectedAllTypeOpValues == null || _isSelectedAllTypeOpKeys == null)
+                {
+                    var checkedInfos = _oRoot.ObjectControlS.OfType<LogTypeInfos>().Where(x => x.IsChecked || x == infos).ToList();
+                    _isSelectedAllTypeOpValues = string.Join("，", checkedInfos.Select(x => x.Value));
+                    _isSelectedAllTypeOpKeys = string.Join(",", checkedInfos.Select(x => x.Key));
+                }
                 i = _isSelectedAllTypeOpValues.IndexOf(infos.Value);
                 if (i != -1)
                 {
@@ -945,7 +950,7 @@ namespace BELLETO.ViewModel.Main
                 _displayOTypeInfos = _isSelectedAllTypeOpValues;
 
                 p = infos.Key.ToString();
-                j = _isSelectedAllTypeOpKeys.IndexOf(p);
+                j = ("," + _isSelectedAllTypeOpKeys + ",").IndexOf("," + p + ",");
                 if (j != -1)
                 {
                     if (p.Length == _isSelectedAllTypeOpKeys.Length)
@@ -963,6 +968,12 @@ namespace BELLETO.ViewModel.Main
             }
             else
             {
+                if (_isSelectedAllTypeEvValues == null || _isSelectedAllTypeEvKeys == null)
+                {
+                    var checkedInfos = _eRoot.ObjectControlS.OfType<LogTypeInfos>().Where(x => x.IsChecked || x == infos).ToList();
+                    _isSelectedAllTypeEvValues = string.Join("，", checkedInfos.Select(x => x.Value));
+                    _isSelectedAllTypeEvKeys = string.Join(",", checkedInfos.Select(x => x.Key));
+                }
                 i = _isSelectedAllTypeEvValues.IndexOf(infos.Value);
                 if (i != -1)
                 {
@@ -980,7 +991,7 @@ namespace BELLETO.ViewModel.Main
                     _displayETypeInfos = _isSelectedAllTypeEvValues;
                 }
                 p = infos.Key.ToString();
-                j = _isSelectedAllTypeEvKeys.IndexOf(p);
+                j = ("," + _isSelectedAllTypeEvKeys + ",").IndexOf("," + p + ",");
                 if (j != -1)
                 {
                     if (p.Length == _isSelectedAllTypeEvKeys.Length)
