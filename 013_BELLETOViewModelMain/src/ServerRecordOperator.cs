@@ -212,6 +212,8 @@ namespace BELLETO.ViewModel.Main
             get { return _queryRecordCmd ?? (_queryRecordCmd = new DelegateCommand(param => ExQueryRecordCmd())); }
         }
 
+        private readonly object _queryLock = new object();
+
         private void ExQueryRecordCmd()
         {
             ObjectControlS.Clear();
@@ -243,7 +245,7 @@ namespace BELLETO.ViewModel.Main
 
             IsSearchEnd = false;
 
-            Action recordThreadAction = QueryRecordThread;
+            Action recordThreadAction = () => { lock (_queryLock) { QueryRecordThread(); } };
 
             recordThreadAction.BeginInvoke(x =>
             {
@@ -389,6 +391,7 @@ namespace BELLETO.ViewModel.Main
 
         private void QueryRecordThread()
         {
+            _isFrontDevice = GlobalVMData.IsFrontDevice;
             LevelID = GlobalVMData.IsFrontDevice ? GlobalVMData.FrontDeviceLevel : GlobalVMData.ServerDeviceLevel;
             _queryInfo.LevelID = LevelID;
 
