@@ -90,7 +90,7 @@ namespace BELLETO.ViewModel.Main
                     }
 
                     //小于1Kb以b为单位
-                    if (0 < _temp && _temp < 1024)
+                    if (0 <= _temp && _temp < 1024)
                     {
                         _streamValue = _temp.ToString() + _strBByte;
                     }
@@ -102,7 +102,7 @@ namespace BELLETO.ViewModel.Main
                     }
                     //大于1Mb
 
-                    if ((1024 * 1024) <= _temp && _temp < (1024 * 1024 * 1024))
+                    if ((1024 * 1024) <= _temp)
                     {
                         _tempString = string.Format("{0:0.#}", _temp / 1024 / 1024);
                         _streamValue = _tempString + _strMbByte;
