@@ -130,6 +130,8 @@ namespace BELLETO.ViewModel.Main
         {
             byte[] array = new byte[2];
             array = System.Text.Encoding.Default.GetBytes(c);
+            if (array.Length != 2)
+                return c;
             int i = array[0] * 256 + array[1];
             if (i < 45217)
                 return "*";
@@ -195,7 +197,7 @@ namespace BELLETO.ViewModel.Main
             if (2 * digitstr.Length == System.Text.Encoding.Default.GetByteCount(digitstr))
                 return ToDBC(digitstr);
             else
-                return digitstr;
+                return ((int)Char.GetNumericValue(digitchar)).ToString();
         }
 
         /// <summary>
