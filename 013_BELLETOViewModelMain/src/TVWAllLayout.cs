@@ -472,6 +472,7 @@ namespace BELLETO.ViewModel.Main
 
                 TVWallScreen vMChannelData = new TVWallScreen(mChannelData, _tvWallLayoutItem);
                 vMChannelData.ParentObject = this;
+                vMChannelData.CurrentObjectChanged += VMChannelDataCurrentObjectChanged;
                 ObjectControlS.Add(vMChannelData);
             }
         }
@@ -490,6 +491,7 @@ namespace BELLETO.ViewModel.Main
             }
             if (SelectedVideoScreen != null)
                 return SelectedVideoScreen;
+            if (ObjectControlS.Count == 0) return null;
             // ReSharper disable once PossibleInvalidCastException
             return (VideoScreen)((TVWallScreen)ObjectControlS[0]).ObjectControlS[0];   //返回第一个
         }
