@@ -104,10 +104,12 @@ namespace BELLETO.ViewModel.Main
 			if (_lpEncoderOper != null) _lpEncoderOper.CleanData();
 			if (_tvWallLayoutOper != null) _tvWallLayoutOper.CleanData();
 			if (_tvWallLoopTestOper != null) _tvWallLoopTestOper.OnStopCmd();
+			if (_tvWallLoopFavOper != null) _tvWallLoopFavOper.OnStopCmd();
 			_encoderOper = null;
 			_lpEncoderOper = null;
 			_tvWallLayoutOper = null;
 			_tvWallLoopTestOper = null;
+			_tvWallLoopFavOper = null;
 		}
 
 		/// <summary>
