@@ -56,10 +56,8 @@ namespace BELLETO.ViewModel.Main
                     if (!GlobalManager.EventAggreator.GetEvent<DecoderStatusChangedEvent>().Contains(OnDecoderStatusChanged))
                         GlobalManager.EventAggreator.GetEvent<DecoderStatusChangedEvent>().Subscribe(OnDecoderStatusChanged);
 
-                    BELLETO.ViewModel.Main.TVWallScreen.RefreshContextEvent += () =>
-                    {
-                        this.RefreshLayoutContextMenus(false);
-                    };
+                    BELLETO.ViewModel.Main.TVWallScreen.RefreshContextEvent -= OnRefreshContext;
+                    BELLETO.ViewModel.Main.TVWallScreen.RefreshContextEvent += OnRefreshContext;
                     break;
                 case ContentModels.Config:
                     foreach (var mTVWallLayoutItem in _tvWallLayoutA.TVWallLayoutList)
@@ -180,7 +178,13 @@ namespace BELLETO.ViewModel.Main
             {
                 t.CleanData();
             }
+            BELLETO.ViewModel.Main.TVWallScreen.RefreshContextEvent -= OnRefreshContext;
             IsIniFinsh = false;
+        }
+
+        private void OnRefreshContext()
+        {
+            this.RefreshLayoutContextMenus(false);
         }
         /// <summary>
         /// 获取空闲屏幕（解码器解码通道）
@@ -335,7 +339,7 @@ namespace BELLETO.ViewModel.Main
                     if (MDList.Count == 0)
                     {
                         item.Key.IsEnabled = false;
-                        break;
+                        continue;
                     }
                     foreach (NormalMenuItemControlData a in item.Key.ObjectControlS)
                     {
