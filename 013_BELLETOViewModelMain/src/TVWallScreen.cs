@@ -41,6 +41,7 @@ namespace BELLETO.ViewModel.Main
     private Entity _tmpEntity = null;
     private bool _isPvgDeviceEnable;
     private MultiDecoder _currentMd;
+    private CancellationTokenSource _refreshCts;
     public MDChannel HostChannel
     {
       get { return _hostChannel; }
@@ -417,6 +418,8 @@ namespace BELLETO.ViewModel.Main
     }
     public override void CleanData()
     {
+      if (_refreshCts != null)
+        _refreshCts.Cancel();
       foreach (VideoScreen screen in ObjectControlS)
       {
         screen.CleanData();
@@ -490,7 +493,7 @@ namespace BELLETO.ViewModel.Main
       {
         _layoutType = (LayoutTypes)obj;
       }
-      SetScreenCount(GetLayoutIntValue(_layoutType));
+      SetScreenCount(isparse ? count : GetLayoutIntValue(_layoutType));
     }
 
     // 尝试布局,用于切换layout,不会触发setscreencount事件
@@ -850,7 +853,7 @@ namespace BELLETO.ViewModel.Main
     private void RefreshMDScreen()
     {
 
-      if (_hostChannel == null)
+      if (_hostChannel == null || _hostChannel.MDChannelItem == null)
       {
         ErrorProcessing();
       }
@@ -894,13 +897,18 @@ namespace BELLETO.ViewModel.Main
     // RefreshDecoderScreen刷新视图方法:初始化通道,布局,屏幕(RT,MD通过线程初始化,PE通过windowOnload初始化)
     private void RefreshDecoderScreen()
     {
+      if (_refreshCts != null)
+        _refreshCts.Cancel();
+      CancellationTokenSource cts = new CancellationTokenSource();
+      _refreshCts = cts;
+      CancellationToken token = cts.Token;
       System.Threading.Tasks.Task.Factory.StartNew(() =>
       {
-        while (!_tvWallLayoutOper.IsIniFinsh)
+        while (!_tvWallLayoutOper.IsIniFinsh && !token.IsCancellationRequested)
         {
           System.Threading.Thread.Sleep(5);
         }
-        while (_tvWallLayoutOper.IsIniFinsh)
+        while (_tvWallLayoutOper.IsIniFinsh && !token.IsCancellationRequested)
         {
           try
           {
