@@ -582,6 +582,7 @@ namespace BELLETO.ViewModel.Main
             {
                 if (time < RecordCol[i].BeginDateTime && time > RecordCol[i - 1].EndDateTime) return RecordCol[i].BeginDateTime;
             }
+            if (RecordCol.Count > 0 && time < RecordCol[0].BeginDateTime) return RecordCol[0].BeginDateTime;
             return time;
         }
         #endregion
