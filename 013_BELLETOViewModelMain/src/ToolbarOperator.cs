@@ -159,7 +159,9 @@ namespace BELLETO.ViewModel.Main
                 _controlAutoExpandWin.IsEnabled = !SenderObejectAs.IsChecked;
                 if (SenderObejectAs.IsChecked)
                 {
+                    _controlAutoExpandWin.IsCheckedChanged -= control_IsCheckedChanged;
                     _controlAutoExpandWin.IsChecked = false;
+                    _controlAutoExpandWin.IsCheckedChanged += control_IsCheckedChanged;
                 }
             }
         }
@@ -275,6 +277,7 @@ namespace BELLETO.ViewModel.Main
             GlobalVMData.CustVideoPlayCount = _VideoPlaycountUpdown.SelectedItem;
             GlobalManager.IsCustVideoPlayCount = GlobalVMData.IsCustVideoPlayCount;
             GlobalManager.CustVideoPlayCount = GlobalVMData.CustVideoPlayCount;
+            GlobalManager.ParamM["AutoExpandWinShow"] = _controlAutoExpandWin.IsChecked.ToString();
 
             base.ExOKCommand();
 
@@ -315,6 +318,7 @@ namespace BELLETO.ViewModel.Main
                 IsChecked = eventWarn.PlaySoundAction.OpenPlaySound.IsChecked
             };
             _openPlaySound.DefaultChecked = _openPlaySound.IsChecked;
+            eventWarn.PlaySoundAction.OpenPlaySound.IsCheckedChanged -= new EventHandler(PlaySoundActionIsCheckedChanged);
             eventWarn.PlaySoundAction.OpenPlaySound.IsCheckedChanged += new EventHandler(PlaySoundActionIsCheckedChanged);
             this.ObjectControlS.Add(_openPlaySound);
 
@@ -324,6 +328,7 @@ namespace BELLETO.ViewModel.Main
                 IsChecked = eventWarn.LocalLogAction.OpenLocalLog.IsChecked
             };
             _openLocalLog.DefaultChecked = _openLocalLog.IsChecked;
+            eventWarn.LocalLogAction.OpenLocalLog.IsCheckedChanged -= new EventHandler(LocalLogActionIsCheckedChanged);
             eventWarn.LocalLogAction.OpenLocalLog.IsCheckedChanged +=new EventHandler(LocalLogActionIsCheckedChanged);
             this.ObjectControlS.Add(_openLocalLog);
 
@@ -333,6 +338,7 @@ namespace BELLETO.ViewModel.Main
                 IsChecked = eventWarn.WinMsgAction.OpenWinMsg.IsChecked
             };
             _openWinMsg.DefaultChecked = _openWinMsg.IsChecked;
+            eventWarn.WinMsgAction.OpenWinMsg.IsCheckedChanged -= new EventHandler(WinMsgActionIsCheckedChanged);
             eventWarn.WinMsgAction.OpenWinMsg.IsCheckedChanged +=new EventHandler(WinMsgActionIsCheckedChanged);
             this.ObjectControlS.Add(_openWinMsg);
         }
@@ -727,7 +733,7 @@ namespace BELLETO.ViewModel.Main
             string fullpath = string.Format(@"{0}\{1}_{2}_{3}", strpath, entityname, System.DateTime.Now.ToString("yyyyMMddHHmmssfff"), id);
 
             //当文件名存在时
-            while (FileNameExists(fullpath))
+            while (FileNameExistsIn(strpath, fullpath))
             {
                 id++;
                 fullpath = string.Format(@"{0}\{1}_{2}_{3}", strpath, entityname, System.DateTime.Now.ToString("yyyyMMddHHmmssfff"), id);
@@ -749,6 +755,18 @@ namespace BELLETO.ViewModel.Main
             return (from file in files
                     select file.LastIndexOf('.') >= 0 ? file.Substring(0, file.LastIndexOf('.')) : file)
                     .Any(filehead=> filename==filehead);
+        }
+
+        /// <summary>
+        /// 判断指定路径下文件名是否已经存在，不包括扩展名
+        /// </summary>
+        private bool FileNameExistsIn(string dir, string filename)
+        {
+            string[] files = System.IO.Directory.GetFiles(dir);
+
+            return (from file in files
+                    select file.LastIndexOf('.') >= 0 ? file.Substring(0, file.LastIndexOf('.')) : file)
+                    .Any(filehead => filename == filehead);
         }
         #endregion
     }
