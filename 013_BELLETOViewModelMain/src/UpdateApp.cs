@@ -146,7 +146,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    if (this.ServerConfig.Version < this.ClientConfig.Version)
+                    if (this.ServerConfig.Version < this.ClientConfig.Version && this.ServerConfig.Version != -1.0 && this.ClientConfig.DownLoadSuccess)
                     {
                         return UpdateNotify.Non;
                     }
@@ -239,7 +239,10 @@ namespace BELLETO.ViewModel.Main
             if (CheckUpdate() == UpdateNotify.Server)
             {
                 StartDownload();
-                StartCopy();
+                if (this.ClientConfig.DownLoadSuccess)
+                {
+                    StartCopy();
+                }
             }
         }
 
@@ -319,16 +322,19 @@ namespace BELLETO.ViewModel.Main
                     }
                     Process.Start(name);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // ignored
+                    DoErrorEvent(ex);
                 }
             }
         }
 
         public void StartHost()
         {
-            StartHost(ClientManage.Host);
+            foreach (string host in ClientManage.Host.Split(' '))
+            {
+                StartHost(host);
+            }
         }
 
         public void CloseHost()
@@ -406,13 +412,13 @@ namespace BELLETO.ViewModel.Main
                     {
                         continue;
                     }
-                    else if (file.Attributes == FileAttributes.Directory)
+                    else if ((file.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                     {
                         int pos = file.FullName.LastIndexOf("\\");
                         string destname = file.FullName.Substring(pos, file.FullName.Length - pos);
                         CopyFiles(file.FullName, string.Format("{0}{1}", target, destname));
                     }
-                    else if (file.Attributes == FileAttributes.Archive)
+                    else
                     {
                         DoCopyEvent(Path.GetFileName(file.FullName), totalfiles, currentfiles++);
                         CopyFile(file.FullName, Path.Combine(target, Path.GetFileName(file.FullName)));
@@ -431,14 +437,15 @@ namespace BELLETO.ViewModel.Main
             FileSystemInfo[] files = dir.GetFileSystemInfos();
             foreach (FileSystemInfo file in files)
             {
-                if (file.Attributes == FileAttributes.Directory)
+                if ((file.Attributes & FileAttributes.Directory) == FileAttributes.Directory)
                 {
                     DelTempFiles(file.FullName);
                 }
-                else if (file.Attributes == FileAttributes.Archive)
+                else
                 {
                     try
                     {
+                        File.SetAttributes(file.FullName, FileAttributes.Normal);
                         File.Delete(file.FullName);
                     }
                     catch (Exception ex)
