@@ -310,6 +310,10 @@ namespace BELLETO.ViewModel.Main
             {
                 return false;
             }
+            finally
+            {
+                ping.Dispose();
+            }
         }
 
         private void UpdateDone()
