@@ -568,6 +568,7 @@ namespace BELLETO.ViewModel.Main
             var tvmm = (TVWallManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.TVWallManage];
 
             OnTVWallExplorerChanged(tvmm.TVWallExplorerOper);
+            tvmm.TVWallExplorerChanged -= OnTVWallExplorerChanged;
             tvmm.TVWallExplorerChanged += OnTVWallExplorerChanged;
         }
 
@@ -638,25 +639,25 @@ namespace BELLETO.ViewModel.Main
         {
             if (layout == null)
             {
-                _isCanStart = false;
+                IsCanStart = false;
                 return;
             }
 
             if (layout.ObjectControlS.Count == 0)
             {
-                _isCanStart = false;
+                IsCanStart = false;
             }
 
 
             _planTVWallOper = new PlanTVWallOperator(MPlanItem, layout, _groupOper, ConfigType) { ParentObject = this };
             
-            if (_groupOper.ObjectControlS.Count(x => x.ControlVis == Visibility.Visible) == 0)
+            if (layout.ObjectControlS.Count == 0 || _groupOper.ObjectControlS.Count(x => x.ControlVis == Visibility.Visible) == 0)
             {
-                _isCanStart = false;
+                IsCanStart = false;
             }
             else
             {
-                _isCanStart = true;
+                IsCanStart = true;
             }
         }
         /// <summary>
