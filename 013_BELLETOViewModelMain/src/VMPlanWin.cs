@@ -149,6 +149,7 @@ namespace BELLETO.ViewModel.Main
             get { return _mChannelData != null ? _mChannelData.PointX : 0; }
             set
             {
+                if (_mChannelData == null) return;
                 _mChannelData.PointX = value;
                 NotifyChange();
             }
@@ -158,6 +159,7 @@ namespace BELLETO.ViewModel.Main
             get { return _mChannelData != null ? _mChannelData.PointY : 0; }
             set
             {
+                if (_mChannelData == null) return;
                 _mChannelData.PointY = value;
                 NotifyChange();
             }
@@ -168,6 +170,7 @@ namespace BELLETO.ViewModel.Main
             get { return _mChannelData != null ? _mChannelData.Width : 0; }
             set
             {
+                if (_mChannelData == null) return;
                 _mChannelData.Width = value;
                 NotifyChange();
             }
@@ -177,6 +180,7 @@ namespace BELLETO.ViewModel.Main
             get { return _mChannelData != null ? _mChannelData.Height : 0; }
             set
             {
+                if (_mChannelData == null) return;
                 _mChannelData.Height = value;
                 NotifyChange();
             }
