@@ -52,6 +52,7 @@ namespace BELLETO.ViewModel.Main
                 if(element!=null)
                 {
                     element.DataContext = view;
+                    content.Closing += DocumentContentClosing;
                     content.Content = element;
                     element.DataContext = view;
                 }
@@ -115,6 +116,7 @@ namespace BELLETO.ViewModel.Main
                         if (!videoWinOper.DocContentCloseAll())
                         {
                             e.Cancel = true;
+                            return;
                         }
                     _documentOper.RemoveDocument(documentContent);
                 }
