@@ -291,6 +291,7 @@ namespace BELLETO.ViewModel.Main {
                         encoder.RTEncoderCtrl.ServerRecordOper.QueryComplatedByTVWallEvent
                             += open = (sender, e) =>
                             {
+                                encoder.RTEncoderCtrl.ServerRecordOper.QueryComplatedByTVWallEvent -= open;
                                 OpenVideoWinQueryRecordPre(encoder, oldcontrol, (ServerRecordOperator)sender, videoWin);
                                 encoder.RTEncoderCtrl.ServerRecordOper.IsUserdBySendToTVWall = false;
                             };
@@ -932,6 +933,12 @@ namespace BELLETO.ViewModel.Main {
                 EndPlayTime = serverRecord.EndDateTime,
                 LevelID = serverRecord.RecordItem.LevelID
             };
+
+            if (_videoScreenItem == null)
+            {
+                serverRecord.RelationEncoder.PlaybackState = EntityStates.Error;
+                return;
+            }
 
             MIPlaybackControl playbackCtrl = _videoScreenItem.OpenServerRecord(info);
 
