@@ -399,8 +399,9 @@ namespace BELLETO.ViewModel.Main
                 LayoutType = (LayoutTypes)obj;
                 SetLayoutTemplate();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                MessageBox.Show(e.Message);
             }
         }
 
@@ -413,26 +414,27 @@ namespace BELLETO.ViewModel.Main
 
         private void LayoutChanged(int layoutCount)
         {
-            var iCount = ObjectControlS.Count;
+            var winList = _videoWinOper.ObjectControlS;
+            var iCount = winList.Count;
             if (layoutCount >= _videoWinCount)
             {
                 for (var i = 0; i < layoutCount; i++)
                 {
                     if (i < iCount)
-                        ((VideoWin)_objectControlS[i]).HostVis = Visibility.Visible;
+                        ((VideoWin)winList[i]).HostVis = Visibility.Visible;
                     else
                     {
                         var vw = new VideoWin();
-                        _objectControlS.Add(vw);
+                        winList.Add(vw);
                     }
                 }
             }
             else if (layoutCount < _videoWinCount)
             {
                 for (var i = 0; i < layoutCount; i++)
-                    ((VideoWin)_objectControlS[i]).HostVis = Visibility.Visible;
+                    ((VideoWin)winList[i]).HostVis = Visibility.Visible;
                 for (var i = layoutCount; i < _videoWinCount; i++)
-                    ((VideoWin)_objectControlS[i]).HostVis = Visibility.Collapsed;
+                    ((VideoWin)winList[i]).HostVis = Visibility.Collapsed;
             }
             NotifyChange();
         } 
