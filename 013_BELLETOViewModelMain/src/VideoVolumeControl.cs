@@ -46,7 +46,10 @@ namespace BELLETO.ViewModel.Main
         public void SetSoundOpend(bool isSound)
         {
             if (!Equals(_isSoundOpened, isSound))
+            {
                 _isSoundOpened = isSound;
+                NotifyChange(nameof(IsSoundOpened));
+            }
         }
     }
 }
