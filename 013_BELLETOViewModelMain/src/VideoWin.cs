@@ -714,7 +714,7 @@ namespace BELLETO.ViewModel.Main
                 return;
             if (_videoWinUseType == VideoWinUseTypes.RealTime || _videoWinUseType == VideoWinUseTypes.ServerRecord
                 || _videoWinUseType == VideoWinUseTypes.RealTimeF || _videoWinUseType == VideoWinUseTypes.ServerRecordF
-                || _videoWinUseType == VideoWinUseTypes.RealTimeSub || _videoWinUseType == VideoWinUseTypes.LoopTest)
+                || _videoWinUseType == VideoWinUseTypes.RealTimeSub || _videoWinUseType == VideoWinUseTypes.SimpleRT)
             {
                 //减少当前播放的视频数目
                 if (GlobalManager.CurrentVideoPlayCount > 0)
@@ -1008,8 +1008,8 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private void SetWin32ModesDG()
         {
-            if (_dgWinMode != Win32ControlModes.Normal)
-                DGWinMode = Win32ControlModes.Normal;
+            if (_dgWinMode != Win32ControlModes.DGSelf)
+                DGWinMode = Win32ControlModes.DGSelf;
             if (_osd != null)
             {
                 List<DGZoomControl> dgList = _osd.ObjectControlS.Cast<DGZoomControl>().ToList();
@@ -1118,6 +1118,10 @@ namespace BELLETO.ViewModel.Main
             if (_serverRecordOperTemp != null)
             {
                 PlayServerRecord(_serverRecordOperTemp);
+            }
+            else if (_serverRecordTemp != null)
+            {
+                PlayServerRecord(_serverRecordTemp);
             }
             else if (_localRecordTemp != null)
             {
@@ -1417,8 +1421,7 @@ namespace BELLETO.ViewModel.Main
                     SOSDControl = new ServerOSDControl(realTimeControl.ServerOSD);
                 }
                 if (_videoWinUseType == VideoWinUseTypes.RealTime || _videoWinUseType == VideoWinUseTypes.SimpleRT
-                    || _videoWinUseType == VideoWinUseTypes.RealTimeF || _videoWinUseType == VideoWinUseTypes.RealTimeSub
-                    || _videoWinUseType == VideoWinUseTypes.LoopTest)
+                    || _videoWinUseType == VideoWinUseTypes.RealTimeF || _videoWinUseType == VideoWinUseTypes.RealTimeSub)
                 {
                     encoder.RealTimeCount += 1;
                     if (_videoWinUseType == VideoWinUseTypes.SimpleRT)
