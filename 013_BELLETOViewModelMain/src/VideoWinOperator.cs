@@ -100,6 +100,7 @@ namespace BELLETO.ViewModel.Main
         private void OnAudioOpen(bool isCLose)
         {
             var lastVideo = _lastVideoWin as VideoWin;
+            if (lastVideo == null) return;
             if (lastVideo.IsAudioOpen && lastVideo.VoiceIntercom != null)
             {
                 System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
@@ -118,7 +119,7 @@ namespace BELLETO.ViewModel.Main
                     VideoWin lastAudioVideo;
                     foreach (var item in _objectControlS)
                     {
-                        if (((VideoWin)item).IsAudioOpen && ((VideoWin)_lastVideoWin).VoiceIntercom != null)
+                        if (((VideoWin)item).IsAudioOpen && ((VideoWin)item).VoiceIntercom != null)
                         {
                             lastAudioVideo = item as VideoWin;
                             if (((VideoWin)_currentObject).Hwnd != lastAudioVideo.Hwnd)
@@ -294,6 +295,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         ((AVideoWin)_objectControlS[i]).HostVis = Visibility.Visible;
                         OpenWinCheckBoxItems[i].HostVis = Visibility.Visible;
+                        OpenWinCheckBoxItems[i].IsChecked = true;
                         ((VideoWin)_objectControlS[i]).PauseVideoWin(false);
                     }
                     else
@@ -447,6 +449,7 @@ namespace BELLETO.ViewModel.Main
                 {
                     if (BELLETO.Model.Common.GlobalManager.ParamM["VideoOpenMode", "True"] == "True")
                     {
+                        if (_winIndex >= _layoutCount) _winIndex = 0;
                         resAble = _objectControlS[_winIndex] as AVideoWin;
                         _winIndex += 1;
                         if (_winIndex >= _layoutCount) _winIndex = 0;
