@@ -50,7 +50,7 @@ namespace BELLETO.ViewModel.Main.VoiceIntercom
 
             int audioCount = audios == null ? 0 : audios.Count;
 
-            if ((audios.Count <= 0 && audios.Count > 2))
+            if ((audios.Count <= 0 || audios.Count > 2))
                 return -10005;
 
             MIEntity tempAudio_Out = null;
