@@ -34,7 +34,7 @@ namespace BrilaVia
                 case Visibility.Collapsed:
                     return true;
                 case Visibility.Hidden:
-                    return null;
+                    return true;
                 case Visibility.Visible:
                     return false;
             }
