@@ -32,11 +32,11 @@ namespace BrilaVia
             switch (result)
             {
                 case Visibility.Collapsed:
-                    return true;
-                case Visibility.Hidden:
-                    return null;
-                case Visibility.Visible:
                     return false;
+                case Visibility.Hidden:
+                    return false;
+                case Visibility.Visible:
+                    return true;
             }
             return false;
         }
