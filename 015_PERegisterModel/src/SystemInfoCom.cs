@@ -6,6 +6,7 @@ using System.Management;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 
 namespace PERegister.Model
 {
@@ -114,8 +115,10 @@ namespace PERegister.Model
             temp.Start();
             // 得到Netstat命，令输出并用Lower转小写
             string scoped = temp.StandardOutput.ReadToEnd().ToLower();
+            temp.WaitForExit();
+            temp.Dispose();
             // 查找IP信息
-            return scoped.IndexOf(Environment.MachineName.ToLower() + ":" + port, StringComparison.Ordinal) < 0;
+            return !Regex.IsMatch(scoped, Regex.Escape(Environment.MachineName.ToLower() + ":" + port) + @"(?!\d)");
         }
 
         /// <summary>
