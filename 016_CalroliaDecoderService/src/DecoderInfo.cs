@@ -374,6 +374,7 @@ namespace Calrolia.DecoderService
             }
             catch (Exception)
             {
+                return false;
             }
             finally
             {
