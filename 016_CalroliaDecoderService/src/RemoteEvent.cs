@@ -29,7 +29,8 @@ namespace Calrolia.DecoderService
         {
             if (onExecuteRebootCmd != null)
             {
-                onExecuteRebootCmd.BeginInvoke(null, null);  
+                foreach (DelegateExecuteRebootCmd handler in onExecuteRebootCmd.GetInvocationList())
+                    handler.BeginInvoke(null, null);
             }
         }
     }
