@@ -190,7 +190,7 @@ namespace Calrolia.DecoderService
             }
             catch (Exception ex)
             {
-                if (null != host) host.Close();
+                if (null != host) host.Abort();
                 string err = string.Format("启动跨平台服务异常:{0}", ex.Message);
                 LogHelper.WriteErrorLog(err);
                 PrintMessage(err, MessageLevel.MessageLevel2);
