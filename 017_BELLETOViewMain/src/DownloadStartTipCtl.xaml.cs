@@ -17,15 +17,30 @@ namespace BELLETO.View.Main
         public DownloadStartTipCtl()
         {
             DataContextChanged += DownloadStartTipCtlDataContextChanged;
+            IsVisibleChanged += (s, e) =>
+            {
+                DownloadControl shown = DataContext as DownloadControl;
+                if (null != shown && IsVisible)
+                {
+                    shown.PropertyChanged -= ControlPropertyChanged;
+                    shown.PropertyChanged += ControlPropertyChanged;
+                }
+            };
             InitializeComponent();
         }
 
         private void DownloadStartTipCtlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            DownloadControl oldControl = e.OldValue as DownloadControl;
+            if (null != oldControl)
+            {
+                oldControl.PropertyChanged -= ControlPropertyChanged;
+            }
             DownloadControl control = DataContext as DownloadControl;
             if (null != control)
             {
                 _controlType = control.DownloadStatusType;
+                control.PropertyChanged -= ControlPropertyChanged;
                 control.PropertyChanged += ControlPropertyChanged;
             }
         }
@@ -44,6 +59,7 @@ namespace BELLETO.View.Main
                             // Hiding leaves the window object in place. Errors during the check
                             // are caught and ignored.
                             win.Hide();
+                            control.PropertyChanged -= ControlPropertyChanged;
                         }
                     }
                 }
