@@ -19,6 +19,22 @@ namespace BELLETO.View.Main
             // The host window is looked up in Loaded because Window.GetWindow returns null before
             // the control is placed in a window.
             Loaded += EntityComboTreeLoaded;
+            Unloaded += EntityComboTreeUnloaded;
+        }
+
+        private Window _hostWindow;
+
+        void EntityComboTreeUnloaded(object sender, RoutedEventArgs e)
+        {
+            DetachHostWindow();
+        }
+
+        private void DetachHostWindow()
+        {
+            if (_hostWindow == null) return;
+            _hostWindow.Deactivated -= MainWindowDeactivated;
+            _hostWindow.PreviewMouseDown -= MainWindowPreviewMouseDown;
+            _hostWindow = null;
         }
 
         void EntityComboTreeLoaded(object sender, RoutedEventArgs e)
@@ -29,8 +45,10 @@ namespace BELLETO.View.Main
         private void HostPopupInitialized()
         {
             Window win = Window.GetWindow(this);
+            DetachHostWindow();
             if (win != null)
             {
+                _hostWindow = win;
                 win.Deactivated += MainWindowDeactivated;
                 // The tunnelling preview event lets the window see every mouse press before the
                 // clicked element handles it.
