@@ -73,6 +73,14 @@ namespace BELLETO.View.Main
                 }
                 else
                 {
+                    if (_drawObject != null)
+                    {
+                        _drawObject.IsEnabled = false;
+                        _drawObject.DrawComplete -= DrawDrawComplete;
+                        _drawObject.Map = null;
+                    }
+                    if (_mapMeasure != null)
+                        _mapMeasure.IsActivated = false;
                     _drawObject = null;
                     _graphicsLayer = null;
                     _mapMeasure = null;
