@@ -28,6 +28,8 @@ namespace BELLETO.View.Main
             // This reads the IsVirtualizing value set on this control rather than on list, and
             // that value decides which scrolling strategy is wired up.
             var isVirtualizing = (bool)GetValue(VirtualizingStackPanel.IsVirtualizingProperty);
+            if (entityOperator != null) entityOperator.ChildSelectedChangedEvent -= OperChildSelectedChangedEvent;
+            RemoveHandler(ListBoxItem.SelectedEvent, new RoutedEventHandler(ListBoxSelected));
             entityOperator = list.DataContext as EntityOperator;
             if (entityOperator != null && isVirtualizing)
             {
@@ -57,7 +59,7 @@ namespace BELLETO.View.Main
 
         public void BringItemIntoView(ObjectControl entity)
         {
-            if (entity == null) return;
+            if (entity == null || entityOperator == null) return;
 
             var queue = new Stack<ObjectControl>();
             queue.Push(entity);
