@@ -197,16 +197,16 @@ namespace BELLETO.View.Main
         }
 
         /// <summary>
-        /// Nothing happens unless this element holds capture. Otherwise any leftover press flag is
-        /// cleared and capture is released.
+        /// Any leftover press flag is cleared, and capture is released if this element holds
+        /// it.
         /// </summary>
         private static void DelayElementPreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
             FrameworkElement element = (FrameworkElement)sender;
+            if (element != null && (bool)element.Tag)
+                element.Tag = false;
             if (element != null && element.IsMouseCaptured)
             {
-                if ((bool)element.Tag)
-                    element.Tag = false;
                 element.ReleaseMouseCapture();
             }
         } 
