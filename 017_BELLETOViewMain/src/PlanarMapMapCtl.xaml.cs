@@ -83,8 +83,11 @@ namespace BELLETO.View.Main
 
             // Removing before adding keeps the handler attached only once when the same operator
             // is set as DataContext more than once.
-            this.MyPlanarMapLayer.SelectEnd -= pointOpetator.MyPlanarMapLayer_SelectEnd;
-            this.MyPlanarMapLayer.SelectEnd += pointOpetator.MyPlanarMapLayer_SelectEnd;
+            if (pointOpetator != null)
+            {
+                this.MyPlanarMapLayer.SelectEnd -= pointOpetator.MyPlanarMapLayer_SelectEnd;
+                this.MyPlanarMapLayer.SelectEnd += pointOpetator.MyPlanarMapLayer_SelectEnd;
+            }
         }
 
         private void MyPlanarInfoWinIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
