@@ -3,7 +3,7 @@
  * items. Clicking or typing in the box opens the popup and filters the default view of ItemsSource
  * through OnFilter. The filter matches SearchText against the property named by SearchMemberPath
  * or the pinyin fields, and keeps only visible device entities. Enter or a double-click opens
- * real-time video for the selected entity. When GlobalVMData.SearchType is ByTree, Enter in the
+ * real-time video for the selected entity. When GlobalVMData.SearchType is Filter, Enter in the
  * box hides non-matching tree nodes through ControlVis and recounts devices instead; an empty
  * query shows everything again. The template parts must be found in OnApplyTemplate before any
  * handler runs, because the handlers use them directly.
@@ -150,15 +150,13 @@ namespace BELLETO.View.Main
                 _partPopupBorder = executeResult.FindName("PART_PopupBorder", this) as Border;
                 _partShowListBox = executeResult.FindName("PART_ShowListBox", this) as ItemsPresenter;
                 // Window.GetWindow returns null if the control is not yet in a window, and then
-                // the close-on-deactivate and close-on-outside-click handlers are never attached.
-                var mainWindow = Window.GetWindow(this);
-                if (mainWindow != null)
-                {
-                    mainWindow.Deactivated += MainWindowDeactivated;
-                    // A window-level PreviewMouseDown sees every click in the window before child
-                    // elements handle it, so clicks anywhere can close the popup.
-                    mainWindow.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                }
+                // the close-on-deactivate and close-on-outside-click handlers are attached once the
+                // control is loaded into one. They are detached again when it is unloaded.
+                AttachMainWindow();
+                Loaded -= SearchBoxExLoaded;
+                Loaded += SearchBoxExLoaded;
+                Unloaded -= SearchBoxExUnloaded;
+                Unloaded += SearchBoxExUnloaded;
                 PreviewMouseDoubleClick += SearchBoxPreviewMouseDoubleClick;
             }
             base.OnApplyTemplate();
@@ -173,7 +171,9 @@ namespace BELLETO.View.Main
                 // Return with the popup closed leaves the whole method, so none of the later key
                 // handling runs for it.
                 if (!_partShowPopup.IsOpen) { return; }
-                OpenVideo();
+                // In tree mode, Enter in the search box applies the query to the tree in KeyUp.
+                if (!(GlobalVMData.SearchType == SearchOrderTypes.Filter && _partSearchTextBox.IsFocused))
+                    OpenVideo();
             }
 
             // Any key other than an arrow, pressed while focus is inside the list, sends focus
@@ -249,9 +249,8 @@ namespace BELLETO.View.Main
             {
                 if (entity.EntityItem.EntityType == EntityTypes.Encoder) { continue; }
 
-                // A grouping node is hidden when none of its direct children is visible. Only
-                // direct children are checked, using their ControlVis as it stands at that moment
-                // in the loop.
+                // A grouping node is hidden when no visible child is a device or a grouping node
+                // that in turn has such a child, checked through all nested levels.
                 if (!SetTermCollapsed(entity))
                 {
                     entity.ControlVis = Visibility.Collapsed;
@@ -273,11 +272,13 @@ namespace BELLETO.View.Main
         /// <returns></returns>
         private bool SetTermCollapsed(Entity entity)
         {
-            // Returns true as soon as one direct child is visible. An entity with no children
-            // returns false, so an empty group is always hidden.
+            // Returns true as soon as one visible child is a device or a group that in turn has
+            // such a child. An entity with no children returns false, so an empty group is always
+            // hidden.
             foreach (Entity child in entity.ObjectControlS)
             {
-                if (child.ControlVis == Visibility.Visible)
+                if (child.ControlVis == Visibility.Visible
+                    && (child.EntityItem.EntityType == EntityTypes.Encoder || SetTermCollapsed(child)))
                 {
                     return true;
                 }
@@ -335,6 +336,40 @@ namespace BELLETO.View.Main
         #endregion
 
         #region MainWindow事件
+        Window _mainWindow;
+
+        private void AttachMainWindow()
+        {
+            DetachMainWindow();
+            var mainWindow = Window.GetWindow(this);
+            if (mainWindow != null)
+            {
+                _mainWindow = mainWindow;
+                mainWindow.Deactivated += MainWindowDeactivated;
+                // A window-level PreviewMouseDown sees every click in the window before child
+                // elements handle it, so clicks anywhere can close the popup.
+                mainWindow.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+            }
+        }
+
+        private void DetachMainWindow()
+        {
+            if (_mainWindow == null) return;
+            _mainWindow.Deactivated -= MainWindowDeactivated;
+            _mainWindow.RemoveHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+            _mainWindow = null;
+        }
+
+        private void SearchBoxExLoaded(object sender, RoutedEventArgs e)
+        {
+            AttachMainWindow();
+        }
+
+        private void SearchBoxExUnloaded(object sender, RoutedEventArgs e)
+        {
+            DetachMainWindow();
+        }
+
         // 主窗口Deactivated
         private void MainWindowDeactivated(object sender, EventArgs e)
         {
@@ -390,8 +425,11 @@ namespace BELLETO.View.Main
                 // Every edit re-filters the list. The first entry of Items is then selected, which
                 // gives Enter and the arrow keys a starting point.
                 SearchMethod();
-                if (Items != null && Items.Count > 0)
-                    SelectedItem = Items[0];
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    if (Items != null && Items.Count > 0)
+                        SelectedItem = Items[0];
+                }));
             }
         }
 
