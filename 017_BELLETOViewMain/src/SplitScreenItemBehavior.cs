@@ -50,10 +50,9 @@ namespace BELLETO.View.Main
             if(fe != null)
             {
                 VideoScreen videoWindow = fe.DataContext as VideoScreen;
-                // This is a direct cast: first-format data of another type throws
-                // InvalidCastException instead of reaching the None branch. Null data passes the
-                // cast and is rejected below.
-                Entity device = (Entity)e.Data.GetData(e.Data.GetFormats()[0]);
+                // First-format data of another type, or null data, yields null and is rejected
+                // below.
+                Entity device = e.Data.GetData(e.Data.GetFormats()[0]) as Entity;
                 if (device != null && videoWindow != null)
                 {
                     // The presence of FavoritesData alone picks the window mode; the entity itself
