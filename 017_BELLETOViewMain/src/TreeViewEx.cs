@@ -82,6 +82,10 @@ namespace BELLETO.View.Main
             // view.
             bool isVirtualizing = (bool)this.GetValue(VirtualizingStackPanel.IsVirtualizingProperty);
             var viewModelExpOperator = this.DataContext as EntityOperator;
+            var oldOperator = e.OldValue as EntityOperator;
+            if (oldOperator != null)
+                oldOperator.ChildSelectedChangedEvent -= OperChildSelectedChangedEvent;
+            this.RemoveHandler(TreeViewItem.SelectedEvent, new RoutedEventHandler(TreeViewSelected));
 
             if (viewModelExpOperator != null && isVirtualizing)
                 viewModelExpOperator.ChildSelectedChangedEvent += OperChildSelectedChangedEvent;
@@ -169,8 +173,8 @@ namespace BELLETO.View.Main
                 var curControl = rootControl as TreeViewItem;
                 if (curControl != null && !curControl.IsExpanded)
                     curControl.IsExpanded = true;
-                // The item's position among its parent's ObjectControlS; root-level items use 0.
-                int index = curItem.ParentObject != null ? curItem.ParentObject.ObjectControlS.IndexOf(curItem) : 0;
+                // The item's position among its parent's ObjectControlS; root-level items use their position in the tree's Items.
+                int index = curItem.ParentObject != null ? curItem.ParentObject.ObjectControlS.IndexOf(curItem) : this.Items.IndexOf(curItem);
                 var curContainer = rootControl.ItemContainerGenerator.ContainerFromItem(curItem);
                 var presenter = UIHelper.FindVisualChild<CustomVirtualizingStackPanel>(rootControl) as CustomVirtualizingStackPanel;
                 // A missing container or panel means virtualization has not generated it yet, so a
