@@ -18,7 +18,14 @@ namespace BELLETO.View.Main
         {
             InitializeComponent();
             // Needs Application.Current.MainWindow to exist when the toolbar is constructed.
-            Application.Current.MainWindow.Deactivated += MainWindow_Deactivated;
+            Window mainWindow = Application.Current.MainWindow;
+            mainWindow.Deactivated += MainWindow_Deactivated;
+            Loaded += (s, e) =>
+            {
+                mainWindow.Deactivated -= MainWindow_Deactivated;
+                mainWindow.Deactivated += MainWindow_Deactivated;
+            };
+            Unloaded += (s, e) => mainWindow.Deactivated -= MainWindow_Deactivated;
         }
 
         void MainWindow_Deactivated(object sender, EventArgs e)
