@@ -94,9 +94,9 @@ namespace BELLETO.View.Main
             Window TopWindow = Application.Current.MainWindow;
             if (TopWindow == null) return;
             if (!ToolBarGrid.IsDescendantOf(TopWindow)) return;
-            // The origin of this control, not of ToolBarGrid, is mapped to main-window coordinates
-            // and then to screen coordinates.
-            Point realLocation = this.TransformToAncestor(TopWindow).Transform(new Point(0, 0));
+            // The origin of ToolBarGrid is mapped to main-window coordinates and then to screen
+            // coordinates.
+            Point realLocation = ToolBarGrid.TransformToAncestor(TopWindow).Transform(new Point(0, 0));
             double height = ToolBarGrid.ActualHeight;
             double width = ToolBarGrid.ActualWidth;
 
