@@ -29,7 +29,7 @@ namespace WPFCtl.Complex
             IsEditableProperty = DependencyProperty.Register("IsEditable",
                 typeof (bool), typeof (DesignBox), new FrameworkPropertyMetadata(true));
             MoveDistrictModeProperty = DependencyProperty.Register("MoveDistrictMode", typeof (MoveDistrictModes),
-                typeof (DesignBoxItem));
+                typeof (DesignBox));
             DefaultStyleKeyProperty.OverrideMetadata(typeof (DesignBox),
                 new FrameworkPropertyMetadata(typeof (DesignBox)));
         }
