@@ -99,9 +99,7 @@ namespace WPFCtl.Complex
                     case VerticalAlignment.Bottom:
                         if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
-                            if (Math.Abs(designerTop - -0.0) < Double.Epsilon)
-                                deltaVertical = Math.Min(-e.VerticalChange, designerHeight);
-                            else deltaVertical = Math.Min(Math.Max(-designerTop, -e.VerticalChange), designerHeight);
+                            deltaVertical = Math.Min(-e.VerticalChange, designerHeight);
                             if (-deltaVertical > _parentContain.ActualHeight - designerBottom)
                                 deltaVertical = -(_parentContain.ActualHeight - designerBottom);
                         }
@@ -143,9 +141,7 @@ namespace WPFCtl.Complex
                     case HorizontalAlignment.Right:
                         if (MoveDistrictMode == MoveDistrictModes.Boundary)
                         {
-                            if (Math.Abs(designerLeft - -0.0) < Double.Epsilon)
-                                deltaHorizontal = Math.Min(-e.HorizontalChange, designerWidth);
-                            else deltaHorizontal = Math.Min(Math.Max(-designerLeft, -e.HorizontalChange), designerWidth);
+                            deltaHorizontal = Math.Min(-e.HorizontalChange, designerWidth);
                             if (-deltaHorizontal > _parentContain.ActualWidth - designerRight)
                                 deltaHorizontal = -(_parentContain.ActualWidth - designerRight);
                         }
@@ -168,7 +164,7 @@ namespace WPFCtl.Complex
             if (pinfController == null) return false;
             object controller = pinfController.GetValue(designerItem, null);
             PropertyInfo boolEditable = controller.GetType().GetProperty("IsEditable");
-            if (boolEditable == null) return false;
+            if (boolEditable == null || Equals(boolEditable.GetValue(controller, null), false)) return false;
             PropertyInfo parentContain = designerItem.GetType().GetProperty("ParentContain");
             if (parentContain == null) return false;
             object itemsControl = parentContain.GetValue(designerItem, null);
