@@ -41,7 +41,7 @@ namespace WPFCtl.Complex
             SolidColorBrush bsh = new SolidColorBrush(Color.FromArgb(82, 255, 255, 255));
 
             _path = new Path();
-            _path.Stretch = Stretch.Fill;
+            _path.Stretch = Stretch.None;
             _path.Stroke = Brushes.Green;
             _path.StrokeThickness = 2;
             _path.Fill = bsh;
@@ -91,7 +91,8 @@ namespace WPFCtl.Complex
 
             if (_pointCollection.Count > 0)
             {
-                _pathGeometry.AddGeometry(_lineGeometry);
+                _pathGeometry.Figures.Clear();
+                _pathGeometry.Figures.Add(new PathFigure(_pointCollection[0], new PathSegment[] { new PolyLineSegment(_pointCollection, true) }, true));
                 _path.Data = _pathGeometry;
                 _path.ToolTip = _pathGeometry.GetOutlinedPathGeometry().GetArea();
             }
