@@ -155,11 +155,13 @@ namespace WPFCtl.Complex
             else
                 scaleStep = 8;
 
+            if (!(_rubberband.Width > 0) || !(_rubberband.Height > 0))
+                return;
             double ratew = _mapContent.ActualWidth / _rubberband.Width;
             double rateh = _mapContent.ActualHeight / _rubberband.Height;
 
-            double left = (Canvas.GetLeft(_rubberband) - Canvas.GetLeft(_mapContent)) * ratew * scaleStep;
-            double top = (Canvas.GetTop(_rubberband) - Canvas.GetTop(_mapContent)) * rateh * scaleStep;
+            double left = -(Canvas.GetLeft(_rubberband) - Canvas.GetLeft(_mapContent)) * ratew * scaleStep;
+            double top = -(Canvas.GetTop(_rubberband) - Canvas.GetTop(_mapContent)) * rateh * scaleStep;
 
             _mapContent.Width = _mapContent.Width * ratew * scaleStep;
             _mapContent.Height = _mapContent.Height * rateh * scaleStep;
