@@ -161,6 +161,7 @@ namespace WPFCtl.Complex
                 return;
             if (DrawMode == DrawModes.None) return;
             _oldPoint = e.GetPosition(_attachElement);
+            _newPoint = _oldPoint.Value;
             _attachElement.CaptureMouse();
             e.Handled = true;
         }
