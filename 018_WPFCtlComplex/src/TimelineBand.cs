@@ -161,7 +161,7 @@ namespace WPFCtl.Complex
             DependencyProperty.Register("TimelineCount",
             typeof(int),
             typeof(TimelineBand),
-            new FrameworkPropertyMetadata(10, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, TimelineCountChanged));
+            new FrameworkPropertyMetadata(10, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, TimelineCountChanged), IsValidTimelineCount);
         /// <summary>
         /// 显示单元个数
         /// </summary>
@@ -188,6 +188,11 @@ namespace WPFCtl.Complex
             }
         }
 
+
+        private static bool IsValidTimelineCount(object value)
+        {
+            return (int)value >= 2;
+        }
 
         /// <summary>
         /// TimeLineItemTemplate 依赖属性
