@@ -479,10 +479,11 @@ namespace WPFCtl.Complex
                     Thickness margin = dayText.Margin;
                     // Shifts the text left by half its width so it centres on the line. Example: a
                     // 60-wide text with left margin 0 gets left margin -30. The shift starts from
-                    // the current margin, and BlockSizeChanged repeats it whenever the text
+                    // the current margin, and BlockSizeChanged keeps it centred whenever the text
                     // resizes.
                     margin.Left = dayText.Margin.Left - dayText.ActualWidth / 2;
                     dayText.Margin = margin;
+                    dayText.SizeChanged -= BlockSizeChanged;
                     dayText.SizeChanged += BlockSizeChanged;
                 }
 
@@ -516,6 +517,7 @@ namespace WPFCtl.Complex
                     // Replaces the whole margin, which also discards any left shift applied while
                     // horizontal.
                     dayText.Margin = new Thickness(2, 0, 0, 0);
+                    dayText.SizeChanged -= BlockSizeChanged;
                 }
 
                 _currentElement.VerticalAlignment = VerticalAlignment.Top;
@@ -530,8 +532,8 @@ namespace WPFCtl.Complex
         }
 
         /// <summary>
-        /// Hooked only in the horizontal branch of SetCurrent. It shifts the text by half its new
-        /// ActualWidth, starting from its existing margin.
+        /// Hooked only in the horizontal branch of SetCurrent. It moves the text by half the change
+        /// in its width, starting from its existing margin.
         /// </summary>
         private void BlockSizeChanged(object sender, SizeChangedEventArgs e)
         {
@@ -539,7 +541,7 @@ namespace WPFCtl.Complex
             if (control != null)
             {
                 Thickness margin = control.Margin;
-                margin.Left = control.Margin.Left - control.ActualWidth / 2;
+                margin.Left = control.Margin.Left + e.PreviousSize.Width / 2 - e.NewSize.Width / 2;
                 control.Margin = margin;
             }
         }
