@@ -137,15 +137,21 @@ namespace WPFCtl.Complex
 
                 MaxHeight = SystemParameters.WorkArea.Height;
                 Height = SystemParameters.WorkArea.Height;
-                Hide();
-                Show();
+                if (IsVisible)
+                {
+                    Hide();
+                    Show();
+                }
             }
             else
             {
                 MaxHeight = double.PositiveInfinity;
                 Height = SystemParameters.PrimaryScreenHeight;
-                Hide();
-                Show();
+                if (IsVisible)
+                {
+                    Hide();
+                    Show();
+                }
             }
         }
 
@@ -347,14 +353,14 @@ namespace WPFCtl.Complex
             if (this.WindowState == WindowState.Maximized)
             {
                 this.WindowState = WindowState.Normal;
-                _partRestoreBt.Visibility = Visibility.Collapsed;
-                _partMaxBt.Visibility = Visibility.Visible;
+                if (_partRestoreBt != null) _partRestoreBt.Visibility = Visibility.Collapsed;
+                if (_partMaxBt != null) _partMaxBt.Visibility = Visibility.Visible;
             }
             else if (this.WindowState == WindowState.Normal)
             {
                 this.WindowState = WindowState.Maximized;
-                _partRestoreBt.Visibility = Visibility.Visible;
-                _partMaxBt.Visibility = Visibility.Collapsed;
+                if (_partRestoreBt != null) _partRestoreBt.Visibility = Visibility.Visible;
+                if (_partMaxBt != null) _partMaxBt.Visibility = Visibility.Collapsed;
             }
         }
     }
