@@ -18,12 +18,13 @@ namespace WPFCtl.Complex
         private const int GWL_STYLE = -16;
         private const uint WS_CHILD = 0x40000000;
         private const uint SWP_NOMOVE = 0x0002;
+        private const uint SWP_NOSIZE = 0x0001;
         private const int COLOR_3DDKSHADOW = 21;
 
         /// <summary>
         /// The -1 default marks that no window has been built yet. WinModePropertyChanged skips any
-        /// negative handle, so a WinMode set before BuildWindowCore is only recorded, and
-        /// BuildWindowCore applies it later.
+        /// negative or zero handle, so a WinMode set before BuildWindowCore or after
+        /// DestroyWindowCore is only recorded, and BuildWindowCore applies it later.
         /// </summary>
         public static readonly DependencyProperty WinHwndProperty
                                 = DependencyProperty.Register("WinHwnd",
@@ -60,7 +61,7 @@ namespace WPFCtl.Complex
 
         private void WinModePropertyChanged()
         {
-            if((int)WinHwnd < 0) return;
+            if((int)WinHwnd <= 0) return;
 
             // Each mode replaces the entire GWL_STYLE value with a fixed set of flags instead of
             // adding to the current style. A WinMode outside these three cases leaves the style
@@ -93,7 +94,7 @@ namespace WPFCtl.Complex
                  (int)ActualHeight,
                  (uint)(int)hwndParent.Handle, 0, 0, 0);
 
-            Win32API.SetWindowPos(id, 0, 0, 0, 0, 0, SWP_NOMOVE);
+            Win32API.SetWindowPos(id, 0, 0, 0, 0, 0, SWP_NOMOVE | SWP_NOSIZE);
 
             IntPtr theID = new IntPtr(id);
             // WinHwnd is written only when it differs, which avoids a redundant property change.
