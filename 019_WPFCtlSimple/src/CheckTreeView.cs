@@ -55,7 +55,7 @@ namespace WPFCtl.Simple
             {
                 // SelectedItems starts as an empty list so the check handlers have somewhere to
                 // add to. The property-changed callback returns at once for an empty list.
-                SelectedItems = new List<FrameworkElement>();
+                SelectedItems = new List<object>();
                 DescriptorItemModel.AddValueChanged(this, this.ItemsSourceChanged);                    
             }
 
@@ -70,13 +70,13 @@ namespace WPFCtl.Simple
         private void ItemsSourceChanged(object sender, EventArgs e)
         {
             // A new IList source discards the current selection. SelectedItems becomes a new,
-            // empty instance of the source's own collection type, which must therefore have a
-            // public parameterless constructor. A source that is not an IList keeps the old
-            // selection.
+            // empty instance of the source's own collection type (a list for an array), which
+            // must otherwise have a public parameterless constructor. A source that is not an
+            // IList keeps the old selection.
             if (this.ItemsSource is IList)  // 这个时候itemSource已经发生改变
             {
                 Type itemsSourceType = this.ItemsSource.GetType();
-                SelectedItems = (IList)Activator.CreateInstance(itemsSourceType);
+                SelectedItems = itemsSourceType.IsArray ? new List<object>() : (IList)Activator.CreateInstance(itemsSourceType);
             }
         }
 
@@ -191,6 +191,7 @@ namespace WPFCtl.Simple
         /// </summary>
         private void InitSelectedItems(ItemsControl control)
         {
+            if (SelectedItems == null) return;
             foreach (var item in control.Items)
             {
                 CheckTreeViewItem checkTreeViewItem = control.ItemContainerGenerator.ContainerFromItem(item) as CheckTreeViewItem;
@@ -233,7 +234,7 @@ namespace WPFCtl.Simple
             // otherwise the container itself, and never twice.
             Action onAction = () =>
             {
-                if (item != null)
+                if (item != null && SelectedItems != null)
                 {
                     if (item.DataContext != null)
                     {
@@ -262,7 +263,7 @@ namespace WPFCtl.Simple
             // becomes indeterminate keeps whatever entry it had in the list.
             Action offAction = () =>
             {
-                if (item != null)
+                if (item != null && SelectedItems != null)
                 {
                     if (item.DataContext != null)
                     {
