@@ -85,7 +85,7 @@ namespace WPFCtl.Simple
         public static void OnIsEditableChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var etb = d as EditTextBlock;
-            if (etb == null) return;
+            if (etb == null || etb._partBox == null) return;
             // Setting IsEditable from outside opens or commits the editor. LostEditable sets it
             // false itself, which re-enters here once; by then the box is collapsed, so only
             // IsPrepared is cleared.
@@ -144,12 +144,15 @@ namespace WPFCtl.Simple
                 _partBox.GotKeyboardFocus += PartBoxGotKeyboardFocus;
                 _partBox.LostFocus += PartBoxLostFocus;
                 _partBox.LostKeyboardFocus += PartBoxLostKeyboardFocus;
+                if (IsEditable)
+                    SetEditable();
             }
 
             if (Application.Current != null)
             {
                 // Listens on the whole main window so a press anywhere outside this control ends
                 // editing. It assumes a main window exists once the template is applied.
+                Application.Current.MainWindow.PreviewMouseDown -= PartBoxPreviewMouseDown;
                 Application.Current.MainWindow.PreviewMouseDown += PartBoxPreviewMouseDown;
             }
             MouseDoubleClick += EditTextBlockMouseDoubleClick;
@@ -163,6 +166,19 @@ namespace WPFCtl.Simple
             // acted on.
             _timer = new DispatcherTimer { Interval = new TimeSpan(0, 0, 0, 0, GetDoubleClickTime()) };
             _timer.Tick += TimerTick;
+            Loaded += (s, e) =>
+            {
+                if (Application.Current != null && Application.Current.MainWindow != null)
+                {
+                    Application.Current.MainWindow.PreviewMouseDown -= PartBoxPreviewMouseDown;
+                    Application.Current.MainWindow.PreviewMouseDown += PartBoxPreviewMouseDown;
+                }
+            };
+            Unloaded += (s, e) =>
+            {
+                if (Application.Current != null && Application.Current.MainWindow != null)
+                    Application.Current.MainWindow.PreviewMouseDown -= PartBoxPreviewMouseDown;
+            };
         }
         #region 事件
         /// <summary>
