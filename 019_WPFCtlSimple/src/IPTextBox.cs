@@ -77,7 +77,14 @@ namespace WPFCtl.Simple
         protected override void OnPreviewTextInput(TextCompositionEventArgs e)
         {
             base.OnPreviewTextInput(e);
-            char txt = char.Parse(e.Text);
+            if (e.Text.Length != 1)
+            {
+                e.Handled = true;
+                return;
+            }
+
+            char txt = e.Text[0];
+            _oldText = Text;
             // 输入"."表示输入完成，如果有下一个输入框，则光标跳转到下一个输入框
             if (txt == '.' || txt == '。')
             {
