@@ -43,9 +43,40 @@ namespace WPFCtl.Simple
 
         private bool _isUpdata;
 
+        private Window _window;
+
         public LimitTextBox()
         {
             DataObject.AddPastingHandler(this, OnPasting);
+            Loaded += (s, e) =>
+            {
+                if (!DesignerProperties.GetIsInDesignMode(this))
+                {
+                    AttachWindow();
+                }
+            };
+            Unloaded += (s, e) => DetachWindow();
+        }
+
+        private void AttachWindow()
+        {
+            DetachWindow();
+            _window = Window.GetWindow(this);
+            if (_window != null)
+            {
+                _window.Deactivated += MainWindowDeactivated;
+                _window.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+            }
+        }
+
+        private void DetachWindow()
+        {
+            if (_window != null)
+            {
+                _window.Deactivated -= MainWindowDeactivated;
+                _window.RemoveHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+                _window = null;
+            }
         }
 
         /// <summary>
@@ -87,12 +118,7 @@ namespace WPFCtl.Simple
             {
                 var controlTemplate = Template;
                 _partTipPopupBlock = controlTemplate.FindName(PartTipPopupBlock, this) as TextBlock;
-                var window = Window.GetWindow(this);
-                if (window!=null)
-                {
-                    window.Deactivated += MainWindowDeactivated;
-                    window.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                }
+                AttachWindow();
             }
             base.OnApplyTemplate();
         }
@@ -134,7 +160,7 @@ namespace WPFCtl.Simple
             if (e.DataObject.GetDataPresent(typeof(string)))
             {
                 var dataText = (string) e.DataObject.GetData(typeof (string));
-                if (TestRegexText(Text) && TestLimitLenght(Text))
+                if (TestRegexText(dataText) && TestLimitLenght(dataText))
                 {
                 }
                 else
@@ -164,7 +190,10 @@ namespace WPFCtl.Simple
             Match match = Regex.Match(testStr, RegexText);
             if (!match.Success)
             {
-                _partTipPopupBlock.Text = string.IsNullOrEmpty(RegexErrorMes) ? "输入字符不匹配规则" : RegexErrorMes;
+                if (_partTipPopupBlock != null)
+                {
+                    _partTipPopupBlock.Text = string.IsNullOrEmpty(RegexErrorMes) ? "输入字符不匹配规则" : RegexErrorMes;
+                }
                 VisualStateManager.GoToState(this, "ShowTipState",false);
                 return false;
             }
@@ -184,7 +213,10 @@ namespace WPFCtl.Simple
         {
             if (testStr.Length > LimitLenght)
             {
-                _partTipPopupBlock.Text = string.Format("超出限定长度:【{0}】", LimitLenght);
+                if (_partTipPopupBlock != null)
+                {
+                    _partTipPopupBlock.Text = string.Format("超出限定长度:【{0}】", LimitLenght);
+                }
                 VisualStateManager.GoToState(this, "ShowTipState", false);
                 return false;
             }
