@@ -82,9 +82,10 @@ namespace WPFCtl.Simple
         protected override bool IsItemItsOwnContainerOverride(object item)
         {
             // Subscribes again every time this is asked about an item that already has a
-            // container, so one button can end up with several handlers.
+            // container, removing any earlier subscription first so each button has one handler.
             if (ItemContainerGenerator.ContainerFromItem(item) is ToggleButton tb)
             {
+                tb.Checked -= ItemChecked;
                 tb.Checked += ItemChecked;
             }
             return base.IsItemItsOwnContainerOverride(item);
@@ -124,12 +125,14 @@ namespace WPFCtl.Simple
             // No horizontal scroll bar means everything fits, so the arrows are collapsed.
             if (_partScrollContainer.ComputedHorizontalScrollBarVisibility != Visibility.Visible)
             {
-                _partGotoLeft.Visibility = _partGotoRight.Visibility = Visibility.Collapsed;
+                if (_partGotoLeft != null) _partGotoLeft.Visibility = Visibility.Collapsed;
+                if (_partGotoRight != null) _partGotoRight.Visibility = Visibility.Collapsed;
                 BackMargin = new Thickness(backMargin, 0, 0, 0);
             }
             else
             {
-                _partGotoLeft.Visibility = _partGotoRight.Visibility = Visibility.Visible;
+                if (_partGotoLeft != null) _partGotoLeft.Visibility = Visibility.Visible;
+                if (_partGotoRight != null) _partGotoRight.Visibility = Visibility.Visible;
                 // When scrolling is possible, the right margin is set to -1 and the arrows are
                 // shown.
                 BackMargin = new Thickness(backMargin, 0, -1, 0);
@@ -142,7 +145,10 @@ namespace WPFCtl.Simple
             var end = ItemContainerGenerator.ContainerFromItem(Items[Items.Count - 1]) as FrameworkElement;
 
             // The left arrow works only once the view has moved away from the start.
-            _partGotoLeft.IsEnabled = _partScrollContainer.HorizontalOffset != 0.0 ? true : false;
+            if (_partGotoLeft != null)
+                _partGotoLeft.IsEnabled = _partScrollContainer.HorizontalOffset != 0.0 ? true : false;
+            if (_partGotoRight == null)
+                return;
             // The right arrow is disabled once the last item passes the visibility test above.
             if ((end != null) && (end.Visibility == Visibility.Visible))
             {
