@@ -143,9 +143,10 @@ namespace WPFCtl.Simple
             }
             for (int i = 0; i < 4; i++)
             {
-                SourceArray[i] = new CroppedBitmap(BitmapFrame.Create(new Uri(NormalImage.ToString(), UriKind.RelativeOrAbsolute)),
-                                                   new Int32Rect((int)NormalImage.Width * i / 4, 0,
-                                                                 (int)NormalImage.Width / 4, (int)NormalImage.Height));
+                var frame = BitmapFrame.Create(new Uri(NormalImage.ToString(), UriKind.RelativeOrAbsolute));
+                SourceArray[i] = new CroppedBitmap(frame,
+                                                   new Int32Rect(frame.PixelWidth * i / 4, 0,
+                                                                 frame.PixelWidth / 4, frame.PixelHeight));
             }
             Source = SourceArray[0];
         }
