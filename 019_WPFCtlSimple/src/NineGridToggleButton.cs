@@ -181,8 +181,9 @@ namespace WPFCtl.Simple
             }
             for (int i = 0; i < 4; i++)
             {
-                sourceSrray[i] = new CroppedBitmap(BitmapFrame.Create(new Uri(sourceImage.ToString(), UriKind.RelativeOrAbsolute)),
-                                                  new Int32Rect((int)sourceImage.Width * i / 4, 0, (int)sourceImage.Width / 4, (int)sourceImage.Height));
+                BitmapFrame frame = BitmapFrame.Create(new Uri(sourceImage.ToString(), UriKind.RelativeOrAbsolute));
+                sourceSrray[i] = new CroppedBitmap(frame,
+                                                  new Int32Rect(frame.PixelWidth * i / 4, 0, frame.PixelWidth / 4, frame.PixelHeight));
             }
             SetValue(sourceProperty, sourceSrray[0]);
         }
