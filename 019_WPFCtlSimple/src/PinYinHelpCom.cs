@@ -23,7 +23,10 @@ namespace WPFCtl.Simple
         public string GetPinYin(string chineseStr)
         {
             string result;
-            _pinyinDic.TryGetValue(chineseStr, out result);
+            lock (_pinyinDic)
+            {
+                _pinyinDic.TryGetValue(chineseStr, out result);
+            }
             if (!string.IsNullOrEmpty(result))
             {
                 return result;
@@ -61,7 +64,10 @@ namespace WPFCtl.Simple
         public List<string> GetPinYinList(string chineseStr)
         {
             List<string> pinyinList;
-            _pinyinListDic.TryGetValue(chineseStr, out pinyinList);
+            lock (_pinyinListDic)
+            {
+                _pinyinListDic.TryGetValue(chineseStr, out pinyinList);
+            }
             if (pinyinList != null)
             {
                 return pinyinList;
@@ -93,6 +99,7 @@ namespace WPFCtl.Simple
                     }
                     catch (Exception)
                     {
+                        pinyinList = CombineList(new List<string> { str.ToString() }, pinyinList);
                         
                     }
 
@@ -178,6 +185,7 @@ namespace WPFCtl.Simple
                     }
                     catch(Exception)
                     {
+                        pinyinList = CombineList(new List<string> { str.ToString() }, pinyinList);
                         
                     }
 
@@ -193,21 +201,33 @@ namespace WPFCtl.Simple
        
         public void RemoveKey(string chineseStr)
         {
-            if (_pinyinDic.ContainsKey(chineseStr))
+            lock (_pinyinDic)
             {
-                _pinyinDic.Remove(chineseStr);
+                if (_pinyinDic.ContainsKey(chineseStr))
+                {
+                    _pinyinDic.Remove(chineseStr);
+                }
             }
-            if (_pinyinFirstDic.ContainsKey(chineseStr))
+            lock (_pinyinFirstDic)
             {
-                _pinyinFirstDic.Remove(chineseStr);
+                if (_pinyinFirstDic.ContainsKey(chineseStr))
+                {
+                    _pinyinFirstDic.Remove(chineseStr);
+                }
             }
-            if (_pinyinListDic.ContainsKey(chineseStr))
+            lock (_pinyinListDic)
             {
-                _pinyinListDic.Remove(chineseStr);
+                if (_pinyinListDic.ContainsKey(chineseStr))
+                {
+                    _pinyinListDic.Remove(chineseStr);
+                }
             }
-            if (_pinyinFirstListDic.ContainsKey(chineseStr))
+            lock (_pinyinFirstListDic)
             {
-                _pinyinFirstListDic.Remove(chineseStr);
+                if (_pinyinFirstListDic.ContainsKey(chineseStr))
+                {
+                    _pinyinFirstListDic.Remove(chineseStr);
+                }
             }
         }
 
