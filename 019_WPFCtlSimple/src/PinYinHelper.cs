@@ -16,14 +16,14 @@ namespace WPFCtl.Simple
         public static string GetPinYin(string chineseStr)
         {
             string result;
-            _pinyinDic.TryGetValue(chineseStr, out result);
-            if (!string.IsNullOrEmpty(result))
-            {
-                return result;
-            }
-
             lock (_pinyinDic)
             {
+                _pinyinDic.TryGetValue(chineseStr, out result);
+                if (!string.IsNullOrEmpty(result))
+                {
+                    return result;
+                }
+
                 foreach (var c in chineseStr)
                 {
                     try
@@ -84,7 +84,7 @@ namespace WPFCtl.Simple
                     }
                     catch (System.Exception)
                     {
-                        // ignored
+                        result = CombineList(new List<string> { c.ToString() }, result);
                     }
                 }
                 if (!_pinyinListDic.ContainsKey(chineseStr))
@@ -179,9 +179,12 @@ namespace WPFCtl.Simple
 
         public static void RemoveKey(string chineseStr)
         {
-            if (_pinyinDic.ContainsKey(chineseStr))
+            lock (_pinyinDic)
             {
-                _pinyinDic.Remove(chineseStr);
+                if (_pinyinDic.ContainsKey(chineseStr))
+                {
+                    _pinyinDic.Remove(chineseStr);
+                }
             }
             if (_pinyinFirstDic.ContainsKey(chineseStr))
             {
