@@ -352,7 +352,7 @@ namespace WPFCtl.Simple
                 Point uv2 = new Point(rect.Right, rect.Bottom);
                 Point uv3;
                 TryTransform(uv2, out uv3);
-                return new Rect(uv, uv2);
+                return new Rect(p, uv3);
             }
 
             /// <summary>
@@ -368,10 +368,10 @@ namespace WPFCtl.Simple
                 {
                     p.X = uv.X;
                 }
-                else if (uv.X > Left && uv.X < ((Right - Left) / ScaleX) - Left)
+                else if (uv.X > Left && uv.X < Right)
                 {
-                    // With Left 0.25, Right 0.75 and ScaleX 0.5, the band ends at (0.5 / 0.5) -
-                    // 0.25 = 0.75, and uv.X 0.5 maps to (0.25 / 0.5) + 0.25 = 0.75.
+                    // With Left 0.25, Right 0.75 and ScaleX 0.5, the band ends at Right = 0.75,
+                    // and uv.X 0.5 maps to (0.25 / 0.5) + 0.25 = 0.75.
                     p.X = ((uv.X - Left) / ScaleX) + Left;
                 }
                 else if (uv.X <= EdgeX)
@@ -527,7 +527,7 @@ namespace WPFCtl.Simple
                 Point uv2 = new Point(rect.Right, rect.Bottom);
                 Point uv3;
                 TryTransform(uv2, out uv3);
-                return new Rect(uv, uv2);
+                return new Rect(p, uv3);
             }
 
             private double Left
