@@ -151,6 +151,7 @@ namespace WPFCtl.Simple
                     EventInfo eventInfo = SourceItems.GetType().GetEvent("CollectionChanged");
                     if (eventInfo != null)
                     {
+                        eventInfo.RemoveEventHandler(SourceItems, new NotifyCollectionChangedEventHandler(OnCollectionChanged));
                         eventInfo.AddEventHandler(SourceItems, new NotifyCollectionChangedEventHandler(OnCollectionChanged));
                     }
                     InitItemsSource(SourceItems, ref sourceList);
@@ -169,6 +170,23 @@ namespace WPFCtl.Simple
                 var sourceList = ItemsSource as IList;
                 InitItemsSource(e.NewItems, ref sourceList);
                 ItemsSource = sourceList;
+            }
+            else if (e.Action == NotifyCollectionChangedAction.Remove || e.Action == NotifyCollectionChangedAction.Replace)
+            {
+                var sourceList = ItemsSource as IList;
+                if (sourceList != null && e.OldItems != null)
+                {
+                    foreach (var item in e.OldItems)
+                    {
+                        sourceList.Remove(item);
+                    }
+                }
+                InitItemsSource(e.NewItems, ref sourceList);
+                ItemsSource = sourceList;
+            }
+            else if (e.Action == NotifyCollectionChangedAction.Reset)
+            {
+                InitItemsSource();
             }
             _isCollectionChange = true;
         }
@@ -208,6 +226,7 @@ namespace WPFCtl.Simple
                             EventInfo eventInfo = childItems.GetType().GetEvent("CollectionChanged");
                             if (eventInfo != null)
                             {
+                                eventInfo.RemoveEventHandler(childItems, new NotifyCollectionChangedEventHandler(OnCollectionChanged));
                                 eventInfo.AddEventHandler(childItems, new NotifyCollectionChangedEventHandler(OnCollectionChanged));
                             }
                             if (childItems.Count > 0)
@@ -242,16 +261,42 @@ namespace WPFCtl.Simple
                 _partShowListBox = template.FindName("PART_ShowListBox", this) as ItemsPresenter;
 
 
-                var window = Window.GetWindow(this);
-                if (window != null)
-                {
-                    window.Deactivated += MainWindowDeactivated;
-                    window.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                }
+                HookWindow(true);
+                Loaded -= SearchBoxLoadedChanged;
+                Loaded += SearchBoxLoadedChanged;
+                Unloaded -= SearchBoxLoadedChanged;
+                Unloaded += SearchBoxLoadedChanged;
+                PreviewMouseDoubleClick -= SearchBoxPreviewMouseDoubleClick;
                 PreviewMouseDoubleClick += SearchBoxPreviewMouseDoubleClick;
             }
 
             base.OnApplyTemplate();
+        }
+
+        private Window _hookedWindow;
+
+        private void SearchBoxLoadedChanged(object sender, RoutedEventArgs e)
+        {
+            HookWindow(e.RoutedEvent == LoadedEvent);
+        }
+
+        private void HookWindow(bool attach)
+        {
+            if (_hookedWindow != null)
+            {
+                _hookedWindow.Deactivated -= MainWindowDeactivated;
+                _hookedWindow.RemoveHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+                _hookedWindow = null;
+            }
+            if (attach)
+            {
+                _hookedWindow = Window.GetWindow(this);
+                if (_hookedWindow != null)
+                {
+                    _hookedWindow.Deactivated += MainWindowDeactivated;
+                    _hookedWindow.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
+                }
+            }
         }
 
         private void SearchBoxPreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
@@ -406,7 +451,7 @@ namespace WPFCtl.Simple
                 PropertyInfo displayPropty = obj.GetType().GetProperty(SearchMemberPath);
                 if (displayPropty != null)
                 {
-                    var value = displayPropty.GetValue(obj, null).ToString();
+                    var value = Convert.ToString(displayPropty.GetValue(obj, null));
                     if (TestStringMatch(value, SearchText))
                     {
                         if (SearchResultItems != null)
