@@ -77,6 +77,7 @@ namespace WPFCtl.Simple
 		private void PartHeaderLoaded(object sender, RoutedEventArgs e)
 		{
 			// Each check of the expander button resizes this row and its expanded descendants.
+			_partHeader.ExpanderButton.Checked -= ExpanderButtonChecked;
 			_partHeader.ExpanderButton.Checked += ExpanderButtonChecked;
 		}
 
