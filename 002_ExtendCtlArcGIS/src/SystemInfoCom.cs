@@ -174,7 +174,7 @@ namespace ExtendCtl.ArcGIS
       var s = p.StandardOutput.ReadToEnd().ToLower();
       p.WaitForExit();
 
-      return s.IndexOf(Environment.MachineName.ToLower() + ":" + port, StringComparison.Ordinal) < 0;
+      return !System.Text.RegularExpressions.Regex.IsMatch(s, System.Text.RegularExpressions.Regex.Escape(Environment.MachineName.ToLower() + ":" + port) + @"(?!\d)");
       }
     }
   }
