@@ -91,7 +91,7 @@ namespace BELLETO.Model.Common
                 process.Start();
                 string netstat = process.StandardOutput.ReadToEnd().ToLower();
                 process.WaitForExit();
-                return netstat.IndexOf(string.Concat(Environment.MachineName.ToLower(), ":", port), StringComparison.Ordinal) < 0;
+                return !System.Text.RegularExpressions.Regex.IsMatch(netstat, System.Text.RegularExpressions.Regex.Escape(string.Concat(Environment.MachineName.ToLower(), ":", port)) + @"(?!\d)");
             }
         }
         /// <summary>
