@@ -46,7 +46,7 @@ namespace BrilaVia
             }
             IntPtr vHandle = _lopen(filePath, OF_READWRITE | OF_SHARE_DENY_NONE);
             //文件被独占
-            if (vHandle == HFILE_ERROR)
+            if (unchecked((int)vHandle.ToInt64()) == HFILE_ERROR.ToInt32())
             {
                 return FileState.Monopoly;
             }
