@@ -19,6 +19,9 @@ namespace BELLETO.Tests
         {
             Assert.Equal("http://img.ditu.aliyun.com/get_png?v=v6&x=3&y=1&z=5",
                          TileUrl(GCSWGS84Maps.GetMapData(GCSWGS84Types.ALiYun), 2, 1, 3));
+            // Tianditu's DataServer takes the column as X and the row as Y
+            Assert.Matches(@"^http://tile[0-6]\.tianditu\.com/DataServer\?T=vec_c&X=3&Y=1&L=4$",
+                           TileUrl(WGS84WebMercatorMaps.GetMapData(WGS84WebMercatorTypes.WorldVEC), 2, 1, 3));
         }
 
         [Fact]
