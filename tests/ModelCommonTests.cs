@@ -70,6 +70,8 @@ namespace BELLETO.Tests
             Assert.Equal("ZGMA1", firstPin);
             PinYinCom.GetPinYin("中国门A1", out quanPin, out firstPin);
             Assert.Equal("ZGMA1", firstPin);
+            PinYinCom.GetPinYin("门b2", out quanPin, out firstPin);   // a lower-case letter, on the first call too
+            Assert.Equal("MB2", firstPin);
         }
 
         public class TextEvent : CompositePresentationEvent<string> { }
