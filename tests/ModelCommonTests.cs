@@ -142,6 +142,7 @@ namespace BELLETO.Tests
         public void ExcelExportWritesTheMarkedColumnsInTheirOrderUnderTheSheetName()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xls");
+            File.WriteAllBytes(file, new byte[1 << 20]);   // an older, longer export at that path
             NPOICom.ExportDataToExcelFile(file, new List<LogRow>
             {
                 new LogRow { No = 1, Time = "10:00", Message = "alarm in", NotExported = "x" },
@@ -159,6 +160,7 @@ namespace BELLETO.Tests
                 Assert.Equal("", sheet.GetRow(2).GetCell(1).ToString());
                 Assert.Equal(2, sheet.LastRowNum);
             }
+            Assert.True(new FileInfo(file).Length < 1 << 20, "the older file's bytes are left behind");
         }
     }
 }
