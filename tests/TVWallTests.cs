@@ -66,6 +66,9 @@ namespace BELLETO.Tests
             channel.ScreenCount = 4;
             Assert.True(Hosts.WaitFor(() => channel.ScreenCount == 4));
             Assert.Equal(1, decoder.CreateMDChannel(1).ScreenCount);
+            // A split set on a screen not read before reaches the decoder too.
+            decoder.CreateMDChannel(1).ScreenCount = 9;
+            Assert.True(Hosts.WaitFor(() => decoder.CreateMDChannel(1).ScreenCount == 9));
 
             var server = Platform.LoginWithTree();
             try
@@ -144,6 +147,9 @@ namespace BELLETO.Tests
             channel.ScreenCount = 4;
             Assert.Equal(4, channel.ScreenCount);
             Assert.Equal(1, new MMDChannel(0, client).ScreenCount);
+            // A split set on a screen not read before reaches the decoder too.
+            new MMDChannel(0, client).ScreenCount = 9;
+            Assert.Equal(9, new MMDChannel(0, client).ScreenCount);
             Assert.Equal(16, channel.TotleCount);
             Assert.True(channel.CloseAllScreen());
         }
