@@ -215,6 +215,10 @@ namespace BELLETO.Tests
                 channel.GetVideoScreenInfo();
                 Assert.True(string.IsNullOrEmpty(live.ScreenInfo.ChannelName));
                 Assert.Equal("av/gate/1", record.ScreenInfo.ChannelName);
+
+                // The screen's close-all, from a channel that handed out no screens yet, closes what plays on it.
+                Assert.True(new MMDChannel(1, client).CloseAllScreen());
+                Assert.Empty(client.Execute(new GetListStreamCommand()).GetChannelStream(1));
             }
             finally
             {
