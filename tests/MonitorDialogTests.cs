@@ -98,6 +98,7 @@ namespace BELLETO.Tests
             favorites.ModifyGroupNotRefresh("Front doors", group.Entity, group);
             favorites.DeleteEncoderNotRefresh(gate2.Entity, group.Entity, gate2);
             favorites.DeleteGroupNotRefresh(favorites.RootEntity, other.Entity, root, other);
+            Assert.True(root.IsHasGroupChild);
             GlobalSDKData.UserDataA.AddUserData();
             Assert.True(_server.ServerLogout());
 
