@@ -96,6 +96,29 @@ namespace BELLETO.Tests
             Assert.True(playback.StopPlay());
         }
 
+        /// <summary>A download split into files of at most MaxFileSize MB (IsMultipleDownload) stays in one file below that size.</summary>
+        [Fact]
+        public void AFrontDevicesDownloadSplitAt2048MBStaysInOneFile()
+        {
+            _server = Platform.LoginWithTree();
+            string[] settings = { GlobalManager.ParamM["IsMultipleDownload"], GlobalManager.ParamM["MaxFileSize"] };
+            GlobalManager.ParamM["IsMultipleDownload"] = "True";
+            GlobalManager.ParamM["MaxFileSize"] = "2048";
+            try
+            {
+                var front = new DateTime(2026, 12, 1, 11, 0, 0);
+                var download = Platform.Entity("av/gate/1").ServerRecordA.DownloadRecord(Span(1, front, front.AddMinutes(1)), Path.Combine(_dir, "front(0).mbf"));
+                Assert.True(WaitLong(() => download.IsEnd));
+                Assert.True(download.StopRecord());
+                Assert.Single(Directory.GetFiles(_dir));
+            }
+            finally
+            {
+                GlobalManager.ParamM["IsMultipleDownload"] = settings[0];
+                GlobalManager.ParamM["MaxFileSize"] = settings[1];
+            }
+        }
+
         /// <summary>DownloadControl's cancel suspends the download where it is.</summary>
         [Fact]
         public void ACancelledDownloadStopsWritingBeforeItsEnd()
