@@ -268,7 +268,7 @@ namespace BELLETO.Model.PVGSDK
             var beginTime = ServerRecordInfo.BeginPlayTime.ToString(formatStr);
             var endTime = ServerRecordInfo.EndPlayTime.ToString(formatStr);
             var isok = NP_NetSDK.NP_NET_StartPlaybackStream(ServerRecordInfo.RelationEncoder.HostServer.Handle,
-                out var handle, ServerRecordInfo.RelationEncoder.ObjName, (short)ServerRecordInfo.LevelID,
+                out var handle, ServerRecordInfo.RelationEncoder.ObjName.Split('&')[0], (short)ServerRecordInfo.LevelID,
                 beginTime, endTime, StreamData, null, StreamMsg, 0);
             if (!ErrorHelper.TestErrorNum(isok, ""))
             {
