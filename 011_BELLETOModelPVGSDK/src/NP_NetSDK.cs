@@ -249,7 +249,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="realLen">数据的真实长度</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_GetTicket(string ipOrHost, int port, string userName, string passwd, out Byte infoBuf, int len, out int realLen);
+        public static extern int NP_NET_GetTicket(string ipOrHost, int port, string userName, string passwd, byte[] infoBuf, int len, out int realLen);
 
         /// <summary>
         /// 使用Ticket登录NP服务器。
