@@ -73,6 +73,23 @@ namespace BELLETO.Tests
             Assert.True(playback.StopPlay());
         }
 
+        /// <summary>A playback run to its end stops at once; its time line goes back to the start later.</summary>
+        [Fact]
+        public void APlaybackRunToItsEndStopsAtOnceAndItsTimeLineThenEnds()
+        {
+            _server = Platform.LoginWithTree();
+            var span = Span(0, new DateTime(2026, 12, 1, 8, 59, 55), new DateTime(2026, 12, 1, 9, 0, 0));
+            var playback = VideoWin().OpenServerRecord(span);
+            var time = playback.TimePlayCtrl;
+            Assert.True(Hosts.WaitFor(() => time.CurrentPlayTime == span.EndPlayTime));
+            Thread.Sleep(500);
+
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            Assert.True(playback.StopPlay());
+            Assert.InRange(watch.Elapsed, TimeSpan.Zero, TimeSpan.FromSeconds(3));
+            Assert.True(WaitLong(() => time.IsEnd));
+        }
+
         [Fact]
         public void ADownloadedSpanReadsBackAsTheTimeRecordedAndPlaysBackOnIt()
         {
