@@ -54,6 +54,10 @@ namespace BELLETO.Tests
             Assert.True(intercom.StopTalk(false, (int)AudioOpenMode.Listen));
             Assert.False(intercom.StopTalk(false, (int)AudioOpenMode.Listen));
             Assert.NotEqual(0, intercom.StartTalk(_server.Handle, Platform.Entity("av/gate/1"), (int)AudioOpenMode.Listen));
+            // Listen-and-talk stops by its own mode, as it starts.
+            Assert.Equal(0, intercom.StartTalk(_server.Handle, audio, (int)AudioOpenMode.ListenAndTalk));
+            Assert.True(intercom.StopTalk(false, (int)AudioOpenMode.ListenAndTalk));
+            Assert.False(intercom.StopTalk(false, (int)AudioOpenMode.Listen));
         }
 
         [Fact]
