@@ -381,13 +381,13 @@ namespace BELLETO.ViewModel.Main
                     
                     if (item.Entity==null)
                     {
-                        return;
+                        continue;
                     }
                     string keyStr = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty;
                     ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                     if (currentDeleteEntity==null)
                     {
-                        return;
+                        continue;
                     }
                     if (currentDeleteEntity.EntityState == EntityStates.RealTime || currentDeleteEntity.PlaybackState == EntityStates.Playback)
                      {
