@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BELLETO.ViewModel.Base;
 using BELLETO.Model.Common;
 using BELLETO.Model.ISDK;
@@ -523,7 +524,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         continue;
                     }
-                    str = item.Entity.ObjName;
+                    str = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty;
                     ChildEntityDic.TryGetValue(str, out entityTemp);
                     if (entityTemp == null)
                     {
