@@ -307,7 +307,7 @@ namespace BELLETO.ViewModel.Main
                         ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                         if (currentDeleteEntity != null)
                         {
-                            if (GlobalMethod.IsOccupy(this, currentDeleteEntity.EntityItem.ObjName))
+                            if (GlobalMethod.IsOccupy(this, keyStr))
                             {
                                 MessageBox.Show("节点" + currentDeleteEntity.EntityItem.Name + "被占用，无法删除！");
                                 return;
