@@ -722,6 +722,7 @@ namespace BELLETO.ViewModel.Main
                     string restr = "服务器上无此时刻的录像文件\n" + DownloadName;
                     GlobalManager.EventAggreator.GetEvent<ShowMsgPopWithTextEvent>().Publish(
                         new MsgPopData { DataContext = restr });
+                    DownloadStatusType = DownloadStatusTypes.Error;
                     dlCtrl.DownloadCompleteAndGotoNext(this);
                 }
                 else
