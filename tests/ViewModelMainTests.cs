@@ -43,6 +43,8 @@ namespace BELLETO.Tests
             var sorted = names.OrderBy(x => x, new BELLETO.ViewModel.Main.StringComparer()).ToArray();
 
             Assert.Equal(new[] { "7", "Cam3", "cam2", "cam2b", "cam10", "gate" }, sorted);
+            // Full-width digits, as Chinese input gives them, count by their value too.
+            Assert.Equal(new[] { "cam2", "cam\uFF11\uFF11" }, new[] { "cam\uFF11\uFF11", "cam2" }.OrderBy(x => x, new BELLETO.ViewModel.Main.StringComparer()).ToArray());
         }
 
         /// <summary>
