@@ -262,7 +262,10 @@ namespace Network.Updatework
             if (CheckUpdate() == UpdateNotify.Server)
             {
                 StartDownload();
-                StartCopy();
+                if (ClientConfig.DownLoadSuccess)
+                {
+                    StartCopy();
+                }
             }
         }
 
@@ -351,15 +354,19 @@ namespace Network.Updatework
                     }
                     Process.Start(name);
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    DoErrorEvent(ex);
                 }
             }
         }
 
         public void StartHost()
         {
-            StartHost(ClientManage.Host);
+            foreach (var host in ClientManage.Host.Split(new char[] { ' ' }))
+            {
+                StartHost(host);
+            }
         }
 
         public void CloseHost()
