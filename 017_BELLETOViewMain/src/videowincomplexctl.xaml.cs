@@ -67,6 +67,22 @@ namespace BELLETO.View.Main
             // events.
             UserControl.DragLeave += new DragEventHandler(VideoWinComplexCtl_DragLeave);
             UserControl.Drop += new DragEventHandler(VideoWinComplexCtl_Drop);
+            // The application and main-window handlers are dropped on Unloaded and added again on
+            // Loaded, so an unloaded control is not kept alive by them.
+            Window mainWindow = Application.Current.MainWindow;
+            Unloaded += (s, e) => HookWindowEvents(mainWindow, false);
+            base.Loaded += (s, e) => HookWindowEvents(mainWindow, true);
+        }
+
+        private void HookWindowEvents(Window mainWindow, bool hook)
+        {
+            Application.Current.Activated -= Current_Activated;
+            Application.Current.Deactivated -= Current_Deactivated;
+            mainWindow.LocationChanged -= MainWindow_LocationChanged;
+            if (!hook) return;
+            Application.Current.Activated += Current_Activated;
+            Application.Current.Deactivated += Current_Deactivated;
+            mainWindow.LocationChanged += MainWindow_LocationChanged;
         }
 
         #region 拖放事件效果
