@@ -205,7 +205,7 @@ namespace WPFCtl.Simple
                 PropertyInfo displayPropty = item.GetType().GetProperty(SearchMemberPath);
                 if (displayPropty != null)
                 {
-                    var str = displayPropty.GetValue(item, null).ToString();
+                    var str = Convert.ToString(displayPropty.GetValue(item, null));
                     Action action = () =>
                     {
                         _pinYinHelp.GetPinYin(str);
