@@ -116,7 +116,10 @@ namespace WPFCtl.Simple
         public string GetFirstPinYin(string chineseStr)
         {
             string result;
-            _pinyinFirstDic.TryGetValue(chineseStr, out result);
+            lock (_pinyinFirstDic)
+            {
+                _pinyinFirstDic.TryGetValue(chineseStr, out result);
+            }
             if (!string.IsNullOrEmpty(result))
             {
                 return result;
@@ -155,7 +158,10 @@ namespace WPFCtl.Simple
         public List<string> GetFirstPinYinList(string chineseStr)
         {
             List<string> pinyinList;
-            _pinyinFirstListDic.TryGetValue(chineseStr, out pinyinList);
+            lock (_pinyinFirstListDic)
+            {
+                _pinyinFirstListDic.TryGetValue(chineseStr, out pinyinList);
+            }
             if (pinyinList != null)
             {
                 return pinyinList;
