@@ -53,7 +53,10 @@ namespace WPFCtl.Simple
         public static List<string> GetPinYinList(string chineseStr)
         {
             List<string> result;
-            _pinyinListDic.TryGetValue(chineseStr, out result);
+            lock (_pinyinListDic)
+            {
+                _pinyinListDic.TryGetValue(chineseStr, out result);
+            }
             if (result != null)
             {
                 return result;
@@ -98,7 +101,10 @@ namespace WPFCtl.Simple
         public static string GetFirstPinYin(string chineseStr)
         {
             string result;
-            _pinyinFirstDic.TryGetValue(chineseStr, out result);
+            lock (_pinyinFirstDic)
+            {
+                _pinyinFirstDic.TryGetValue(chineseStr, out result);
+            }
             if (!string.IsNullOrEmpty(result))
             {
                 return result;
@@ -135,7 +141,10 @@ namespace WPFCtl.Simple
         public static List<string> GetFirstPinYinList(string chineseStr)
         {
             List<string> result;
-            _pinyinFirstListDic.TryGetValue(chineseStr, out result);
+            lock (_pinyinFirstListDic)
+            {
+                _pinyinFirstListDic.TryGetValue(chineseStr, out result);
+            }
             if (result != null)
             {
                 return result;
@@ -186,17 +195,26 @@ namespace WPFCtl.Simple
                     _pinyinDic.Remove(chineseStr);
                 }
             }
-            if (_pinyinFirstDic.ContainsKey(chineseStr))
+            lock (_pinyinFirstDic)
             {
-                _pinyinFirstDic.Remove(chineseStr);
+                if (_pinyinFirstDic.ContainsKey(chineseStr))
+                {
+                    _pinyinFirstDic.Remove(chineseStr);
+                }
             }
-            if (_pinyinListDic.ContainsKey(chineseStr))
+            lock (_pinyinListDic)
             {
-                _pinyinListDic.Remove(chineseStr);
+                if (_pinyinListDic.ContainsKey(chineseStr))
+                {
+                    _pinyinListDic.Remove(chineseStr);
+                }
             }
-            if (_pinyinFirstListDic.ContainsKey(chineseStr))
+            lock (_pinyinFirstListDic)
             {
-                _pinyinFirstListDic.Remove(chineseStr);
+                if (_pinyinFirstListDic.ContainsKey(chineseStr))
+                {
+                    _pinyinFirstListDic.Remove(chineseStr);
+                }
             }
         }
         /// <summary>
