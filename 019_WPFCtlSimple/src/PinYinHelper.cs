@@ -174,7 +174,7 @@ namespace WPFCtl.Simple
                     }
                     catch (System.Exception)
                     {
-                        // ignored
+                        result = CombineList(new List<string> { c.ToString() }, result);
                     }
                 }
                 if (!_pinyinFirstListDic.ContainsKey(chineseStr))
