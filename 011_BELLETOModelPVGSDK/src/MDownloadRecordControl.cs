@@ -306,7 +306,7 @@ namespace BELLETO.Model.PVGSDK
         public bool ContinueDownload(MIEntity entity, int level)
         {
             var isok = NP_NetSDK.NP_NET_StartPlaybackStream(entity.HostServer.Handle,
-                out var handle, entity.ObjName, (short)level,
+                out var handle, entity.ObjName.Split('&')[0], (short)level,
                 BeginLongDateTime, EndLongDataTime,
                 StreamData, StreamRobbed, StreamMsg, 0);
             if (!ErrorHelper.TestErrorNum(isok, ""))
