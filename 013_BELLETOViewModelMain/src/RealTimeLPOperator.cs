@@ -142,6 +142,8 @@ namespace BELLETO.ViewModel.Main
             }
         }
 
+        private int _countedPlayCount;
+
         /// <summary>
         /// 初始化处理
         /// </summary>
@@ -152,10 +154,13 @@ namespace BELLETO.ViewModel.Main
                 foreach (var item in VideoWinList)
                 {
                     //可用视频播放窗个数减1
+                    if (_countedPlayCount <= 0) break;
+                    _countedPlayCount--;
                     if (GlobalManager.CurrentVideoPlayCount > 0) GlobalManager.CurrentVideoPlayCount--;
                 }
             }
             VideoWinList.Clear();
+            _countedPlayCount = 0;
 
             if (_useVideoWinOper != null)
             {
@@ -180,6 +185,7 @@ namespace BELLETO.ViewModel.Main
                                     if (GlobalManager.IsCustVideoPlayCount)
                                     {
                                         GlobalManager.CurrentVideoPlayCount++;
+                                        _countedPlayCount++;
                                     }
                                 }
                                 else
