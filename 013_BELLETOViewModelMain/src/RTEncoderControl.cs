@@ -550,13 +550,16 @@ namespace BELLETO.ViewModel.Main
         }
         private void WriteRecordStateDic(string objName,bool state)
         {
-            if (!EntityOperator.RecordStateDic.ContainsKey(objName))
+            lock (EntityOperator.RecordStateDic)
             {
-                EntityOperator.RecordStateDic.Add(objName, state);
-            }
-            else
-            {
-                EntityOperator.RecordStateDic[objName] = state;
+                if (!EntityOperator.RecordStateDic.ContainsKey(objName))
+                {
+                    EntityOperator.RecordStateDic.Add(objName, state);
+                }
+                else
+                {
+                    EntityOperator.RecordStateDic[objName] = state;
+                }
             }
         }
         /// <summary>
