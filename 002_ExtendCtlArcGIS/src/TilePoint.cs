@@ -85,9 +85,9 @@ namespace ExtendCtl.ArcGIS
 
     public static LonLatBounds GetTileBound(Tile tile)
     {
-      double num = EARTH_HALF_CIRCUM/Math.Pow(2.0, tile.Level - 1);
-      TilePoint point1 = new TilePoint((long) (tile.X*num), (long) (tile.Y*num));
-      TilePoint point2 = new TilePoint((long) ((tile.X + 1.0)*num), (long) ((tile.Y + 1.0)*num));
+      double tileSize = EARTH_HALF_CIRCUM/Math.Pow(2.0, tile.Level - 1);
+      TilePoint point1 = new TilePoint((long) (tile.X*tileSize), (long) (tile.Y*tileSize));
+      TilePoint point2 = new TilePoint((long) ((tile.X + 1.0)*tileSize), (long) ((tile.Y + 1.0)*tileSize));
       point1 = MercatorToWGS84(point1);
       point2 = MercatorToWGS84(point2);
       return new LonLatBounds(new LonLat(point1.X/100000.0, point1.Y/100000.0), new LonLat(point2.X/100000.0, point2.Y/100000.0));
@@ -96,30 +96,30 @@ namespace ExtendCtl.ArcGIS
     private static TilePoint MercatorToWGS84(TilePoint point)
     {
       TilePoint tilePoint = point;
-      double num1 = point.Y/111319.49079327358;
-      double num2 = point.X/111319.49079327358;
-      double num3 = 57.29577951308232*(2.0*Math.Atan(Math.Exp(num1*Math.PI/180.0)) - 1.5707963267948966);
-      tilePoint.Y = (int) Math.Round(num3*100000.0);
-      tilePoint.X = (int) Math.Round(num2*100000.0);
+      double mercatorYDegrees = point.Y/111319.49079327358;
+      double lon = point.X/111319.49079327358;
+      double lat = 57.29577951308232*(2.0*Math.Atan(Math.Exp(mercatorYDegrees*Math.PI/180.0)) - 1.5707963267948966);
+      tilePoint.Y = (int) Math.Round(lat*100000.0);
+      tilePoint.X = (int) Math.Round(lon*100000.0);
       return tilePoint;
     }
 
     private static Tile TilePointToTile(TilePoint point, int level)
     {
-      double num = EARTH_HALF_CIRCUM/Math.Pow(2.0, level - 1);
-      return new Tile(point.X/num, point.Y/num, level);
+      double tileSize = EARTH_HALF_CIRCUM/Math.Pow(2.0, level - 1);
+      return new Tile(point.X/tileSize, point.Y/tileSize, level);
     }
 
     private static TilePoint WGS84ToMercator(TilePoint point)
     {
       TilePoint tilePoint = point;
-      double d1 = point.X/100000.0;
-      double d2 = point.Y/100000.0;
-      double num1 = d1*20037508.342789244/180.0;
-      double num2 = Math.Log(Math.Tan((90.0 + d2)*Math.PI/360.0))/0.017453292519943295;
-      double num3 = num2*20037508.342789244/180.0;
-      tilePoint.Y = (int) Math.Round(num3);
-      tilePoint.X = (int) Math.Round(num1);
+      double lon = point.X/100000.0;
+      double lat = point.Y/100000.0;
+      double mercatorX = lon*20037508.342789244/180.0;
+      double mercatorYDegrees = Math.Log(Math.Tan((90.0 + lat)*Math.PI/360.0))/0.017453292519943295;
+      double mercatorY = mercatorYDegrees*20037508.342789244/180.0;
+      tilePoint.Y = (int) Math.Round(mercatorY);
+      tilePoint.X = (int) Math.Round(mercatorX);
       return tilePoint;
     }
   }
