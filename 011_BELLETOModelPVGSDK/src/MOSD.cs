@@ -35,7 +35,7 @@ namespace BELLETO.Model.PVGSDK
         private MIOSDControl DrawRect(object osdObject, OSDTypes osdType)
         {
             MOSDRect osdRect = (MOSDRect)osdObject;
-            osdRect.Strokecolor = (uint)OSDParams.OsdRectLineColor;
+            osdRect.Strokecolor = OSDParams.OsdRectLineColor;
             object param = OSDRectInfo(osdRect);
             return CreateOSDControl(param, NPPlayOSDType.NPPLAY_OSD_RECT, osdType);
         }

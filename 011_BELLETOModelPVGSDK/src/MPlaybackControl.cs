@@ -306,9 +306,9 @@ namespace BELLETO.Model.PVGSDK
             ServerRecordInfo = baseInfo;
             TimePlayCtrl.BeginPlayTime = baseInfo.BeginPlayTime;
             TimePlayCtrl.EndPlayTime = baseInfo.EndPlayTime;
-            ((MIRecordBaseInfo)TimePlayCtrl).BeginDateTime = baseInfo.BeginDateTime;
-            ((MIRecordBaseInfo)TimePlayCtrl).EndDateTime = baseInfo.EndDateTime;
-            ((MIRecordBaseInfo)TimePlayCtrl).LevelID = baseInfo.LevelID;
+            TimePlayCtrl.BeginDateTime = baseInfo.BeginDateTime;
+            TimePlayCtrl.EndDateTime = baseInfo.EndDateTime;
+            TimePlayCtrl.LevelID = baseInfo.LevelID;
         }
 
         private void OnPlayThread()
