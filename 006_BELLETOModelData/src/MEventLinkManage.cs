@@ -150,7 +150,7 @@ namespace BELLETO.Model.Data
                                 checkEntity = true;
                                 break;
                             }
-                            else if(mEntityData.ObjName == objName.Split('@')[0].ToString().Trim())
+                            else if(mEntityData.ObjName == objName.Split('@')[0].Trim())
                             {
                                 checkEntity = true;
                                 break;

@@ -77,7 +77,7 @@ namespace BELLETO.Model.WELSANIX
             {
                 Description = encoder.Remark;
                 string aVObjName = encoder.ObjName;
-                aVObjName = aVObjName.Split('&')[0].ToString().Trim();
+                aVObjName = aVObjName.Split('&')[0].Trim();
 
                 MRealTimeControl realTimeControl = null;
 
@@ -167,7 +167,7 @@ namespace BELLETO.Model.WELSANIX
 
             string aVObjName = encoder.ObjName;
 
-            aVObjName = aVObjName.Split('&')[0].ToString();
+            aVObjName = aVObjName.Split('&')[0];
             MMDLoginInfo playbackinfo = new MMDLoginInfo
             {
                 PVGIPAddress = encoder.HostServer.LoginInfo.ServerIP,

@@ -1178,8 +1178,8 @@ namespace BELLETO.Model.PVGSDK
             }
             //去重
             string key = string.Empty, value = string.Empty;
-            key = miEntity.HandleString.ToString().Split(new char[] { '@', '&' })[0].ToString().Trim();
-            value = miEntity.HandleString.ToString().Split(new char[] { '@', '&' })[1].ToString().Trim();
+            key = miEntity.HandleString.Split(new char[] { '@', '&' })[0].Trim();
+            value = miEntity.HandleString.Split(new char[] { '@', '&' })[1].Trim();
             string item;
             if (DhasLoop == null)
             {

@@ -104,7 +104,7 @@ namespace BELLETO.Model.PVGSDK
                         orgPVG = string.Empty;
                         if (user.HandleString.Contains("@"))
                         {
-                            var splitStr = user.HandleString.Split(new char[] { '@' })[1].ToString();
+                            var splitStr = user.HandleString.Split(new char[] { '@' })[1];
                             GlobalSDKData.EntityA.orgPVGInfoDic.TryGetValue(splitStr, out orgPVG);
                         }
                         else
@@ -120,7 +120,7 @@ namespace BELLETO.Model.PVGSDK
                         if (GlobalSDKData.EntityA.GetEntityByHandle(user.HandleString) == null)
                             continue;
                     }
-                 parentHandleString = user.HandleString.Split(new char[] { '&' })[0].ToString();
+                 parentHandleString = user.HandleString.Split(new char[] { '&' })[0];
                     me = new MEntity(user.Title,
                             NPNetObjectType.NPNET_TYPE_CAMERA,
                             parentHandleString,
@@ -271,12 +271,12 @@ namespace BELLETO.Model.PVGSDK
             var localItem = new MEntity(item.Name,
                            NPNetObjectType.NPNET_TYPE_CAMERA,
                            item.ObjName,
-                           item.HostServer) { HandleString = item.HandleString.Split(new char[] { '&' })[0].ToString().Trim(), IsPTZ = item.IsPTZ, IPAddress = item.IPAddress, Place = item.Place };
+                           item.HostServer) { HandleString = item.HandleString.Split(new char[] { '&' })[0].Trim(), IsPTZ = item.IsPTZ, IPAddress = item.IPAddress, Place = item.Place };
                 localItem.ParentEntity = parent;
                 parent.ChildEntitys.Add(localItem);
                 var data = new MFavoritesData();
                 data.Title = item.Name;
-                data.HandleString = item.HandleString.Split(new char[] { '&' })[0].ToString().Trim();
+                data.HandleString = item.HandleString.Split(new char[] { '&' })[0].Trim();
                 
                 data.GroupName = parentData.HandleString;
                 data.Parent = parentData;

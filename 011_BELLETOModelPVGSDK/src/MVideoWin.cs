@@ -22,7 +22,7 @@ namespace BELLETO.Model.PVGSDK
             int ret;
             //去掉通道号
             string encodernameString = encoder.ObjName;
-            encodernameString = encodernameString.Split('&')[0].ToString().Trim();
+            encodernameString = encodernameString.Split('&')[0].Trim();
             ret = NP_NetSDK.NP_NET_StartStream(encoder.HostServer.Handle, out realStreamHandle, encodernameString, video.StreamData, video.StreamRobbed, 0);
             if (!ErrorHelper.TestErrorNum(ret))
             {
@@ -52,7 +52,7 @@ namespace BELLETO.Model.PVGSDK
             int playbackHandle;
             //去掉通道号
             string encodernameString = serverRecordInfo.RelationEncoder.ObjName;
-            encodernameString = encodernameString.Split('&')[0].ToString().Trim();
+            encodernameString = encodernameString.Split('&')[0].Trim();
             int ret = NP_NetSDK.NP_NET_StartPlaybackStream(serverRecordInfo.RelationEncoder.HostServer.Handle, out  playbackHandle, encodernameString,
                 (short)(serverRecordInfo.LevelID), beginPlayTime, endPlayTime, video.StreamData, video.StreamRobbed, video.StreamMsg, 0);
             if (!ErrorHelper.TestErrorNum(ret))

@@ -59,7 +59,7 @@ namespace BELLETO.Model.PVGSDK
             var begindateTime = info.BeginDateTime.ToString("yyyy-MM-dd HH:mm:ss.fff");
             var enddateTime = info.EndDateTime.ToString("yyyy-MM-dd HH:mm:ss.fff");
             string objName = RelationEncoder.ObjName;
-            objName = objName.Split('&')[0].ToString().Trim();
+            objName = objName.Split('&')[0].Trim();
 
             int errorNum = NP_NetSDK.NP_NET_QueryRecord(mHost.Handle, objName, (short)info.LevelID,
                 begindateTime, enddateTime, _recordCallBack, info.LevelID);
@@ -85,12 +85,12 @@ namespace BELLETO.Model.PVGSDK
             var curHost = (MServer) RelationEncoder.HostServer;
             curhandle = curHost.Handle;
             objName = RelationEncoder.ObjName;
-            objName = objName.Split('&')[0].ToString();
+            objName = objName.Split('&')[0];
             int errorNum = NP_NetSDK.NP_NET_StartRecord(curhandle, objName);
 
             if (errorNum == -241)//-------可能能在其上开启服务的录像，试下去掉后面的“@***”字符
             {
-                objName = objName.Split('@')[0].ToString().Trim();
+                objName = objName.Split('@')[0].Trim();
                 errorNum = NP_NetSDK.NP_NET_StartRecord(curhandle, objName);
             }
 
@@ -109,7 +109,7 @@ namespace BELLETO.Model.PVGSDK
             var curHost = (MServer) RelationEncoder.HostServer;
             curhandle = curHost.Handle;
             objName = RelationEncoder.ObjName;
-            objName = objName.Split('&')[0].ToString();
+            objName = objName.Split('&')[0];
             int errorNum = NP_NetSDK.NP_NET_StopRecord(curhandle, objName);
 
             return ErrorHelper.TestErrorNum(errorNum, "");
@@ -140,7 +140,7 @@ namespace BELLETO.Model.PVGSDK
             var curHost = (MServer) RelationEncoder.HostServer;
             curhandle = curHost.Handle;
             objName = RelationEncoder.ObjName;
-            objName = objName.Split('&')[0].ToString();
+            objName = objName.Split('&')[0];
 
             int returnHandle, errorNum;
 
@@ -265,7 +265,7 @@ namespace BELLETO.Model.PVGSDK
                 var curHost = (MServer) RelationEncoder.HostServer;
                 curhandle = curHost.Handle;
                 objName = RelationEncoder.ObjName;
-                objName = objName.Split('&')[0].ToString();
+                objName = objName.Split('&')[0];
 
                 int returnHandle;
                 int errorNum = NP_NetSDK.NP_NET_StartStreamByAsync(curhandle, out returnHandle, objName,
