@@ -184,13 +184,13 @@ namespace BELLETO.Model.Common
                 using (ManagementClass mc = new ManagementClass("Win32_Processor"))
                 {
                     ManagementObjectCollection moc = mc.GetInstances();
-                    string str = "";
+                    string cpuId = "";
                     foreach (var o in moc)
                     {
                         var mo = o;
-                        str = mo["ProcessorId"].ToString().Trim();
+                        cpuId = mo["ProcessorId"].ToString().Trim();
                     }
-                    return str;
+                    return cpuId;
                 }
             }
             catch (Exception ex)

@@ -305,15 +305,15 @@ namespace BELLETO.Model.WELSANIX
 
             try
             {
-                int str = 16;
+                int screenCount = 16;
 
-                    this._totleCount = str;
+                    this._totleCount = screenCount;
 
                 if (this._totleCount == -1)
                 {
                     return;
                 }
-                this.AddVideoScreen(str);
+                this.AddVideoScreen(screenCount);
                 this.GetVideoScreenInfo();
             }
             catch

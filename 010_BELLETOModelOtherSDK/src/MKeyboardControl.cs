@@ -36,12 +36,12 @@ namespace BELLETO.Model.OtherSDK
         public void StartControl()
         {
             StopControl();
-            string str = GlobalManager.ParamM["Keyboard_com", "COM1"];
+            string portName = GlobalManager.ParamM["Keyboard_com", "COM1"];
             int rate = int.Parse(GlobalManager.ParamM["Keyboard_rate", "9600"]);
             Parity parity = (Parity)Enum.Parse(typeof(Parity), GlobalManager.ParamM["Keyboard_parity", "2"]);
             int databit = int.Parse(GlobalManager.ParamM["Keyboard_databit", "7"]);
             StopBits stopbit = (StopBits)Enum.Parse(typeof(StopBits), GlobalManager.ParamM["Keyboard_stopbit", "1"]);
-            ser = SerialHelper.CreateSerialPort(str, rate, parity, databit, stopbit);
+            ser = SerialHelper.CreateSerialPort(portName, rate, parity, databit, stopbit);
             var blResult = ser.OpenEx(true, ser_DataReceived);
             if (!blResult)
                 return;

@@ -20,15 +20,15 @@ namespace Calrolia.DecoderService
         /// </summary>
         public static object DeQueueCmd()
         {
-            object temp = null;
+            object cmdObj = null;
             lock (_syncRoot)
             {
                 if (_cmdQueue.Count > 0)
                 {
-                    temp = _cmdQueue.Dequeue();
+                    cmdObj = _cmdQueue.Dequeue();
                 }
             }
-            return temp;
+            return cmdObj;
         }
 
         internal static void EnQueueCmd(object  cmdObj)

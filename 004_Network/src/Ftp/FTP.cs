@@ -178,19 +178,19 @@ namespace Network.Ftp {
             for (int i = 0; i < dlStrings.Length; i++) {
                 diclist.Add(dlStrings[i], files[i]);
             }
-            string text = null;
+            string details = null;
             string file = null;
             foreach (KeyValuePair<string, string> dl in diclist) {
-                text = dl.Key;
+                details = dl.Key;
                 file = dl.Value;
-                if (text.Substring(0, 1).Trim().Equals("d")) {
+                if (details.Substring(0, 1).Trim().Equals("d")) {
                     string[] info = file.Split('/');
                     file = info[info.Length - 1];
                     if (!IsWithinDirectory(localpath, file)) {
                         continue;
                     }
                     this.FtpDownLoadDirectoryStart(Path.Combine(ftppath, file), Path.Combine(localpath, file));
-                } else if (text.Substring(0, 1).Trim().Equals("-")) {
+                } else if (details.Substring(0, 1).Trim().Equals("-")) {
                     string[] info = file.Split('/');
                     file = info[info.Length - 1];
                     if (!IsWithinDirectory(localpath, file)) {
@@ -227,16 +227,16 @@ namespace Network.Ftp {
             for (int i = 0; i < dlStrings.Length; i++) {
                 diclist.Add(dlStrings[i], files[i]);
             }
-            string text = null;
+            string details = null;
             string file = null;
             foreach (KeyValuePair<string, string> dl in diclist) {
-                text = dl.Key;
+                details = dl.Key;
                 file = dl.Value;
-                if (text.Substring(0, 1).Trim().Equals("d")) {
+                if (details.Substring(0, 1).Trim().Equals("d")) {
                     string[] info = file.Split('/');
                     file = info[info.Length - 1];
                     directorysize = directorysize + this.FtpDirectorySize(Path.Combine(ftppath, file));
-                } else if (text.Substring(0, 1).Trim().Equals("-")) {
+                } else if (details.Substring(0, 1).Trim().Equals("-")) {
                     string[] info = file.Split('/');
                     file = info[info.Length - 1];
                     directorysize = directorysize + this.FtpFileSize(string.Format("{0}/{1}", ftppath, file));
