@@ -1090,12 +1090,12 @@ namespace BELLETO.Model.PVGSDK
             try
             {
                 string strUrl = objInfo.GetSDKValueByKey("url");
-                var num = strUrl.IndexOf(':') + 1;
-                int v = strUrl.IndexOf('/');
-                var Ip = v != -1 ? strUrl.Substring(num, v - num) : strUrl.Substring(num, strUrl.Length - num);
+                var hostStart = strUrl.IndexOf(':') + 1;
+                int hostEnd = strUrl.IndexOf('/');
+                var Ip = hostEnd != -1 ? strUrl.Substring(hostStart, hostEnd - hostStart) : strUrl.Substring(hostStart, strUrl.Length - hostStart);
                 device.IPAddress = Ip;
                 //判断选在PVGIHost结构表中
-                var protocol = strUrl.Substring(0, num - 1);
+                var protocol = strUrl.Substring(0, hostStart - 1);
                 if (protocol.ToLower() == "pvgihost")
                     device.IsPVGIHost = true;
 

@@ -73,7 +73,7 @@ namespace BELLETO.Model.PVGSDK
     
         void InitChildEntity(MIFavoritesData data, MIEntity parent)
         {
-            string str,orgPVG,parentHandleString;
+            string entityHandle,orgPVG,parentHandleString;
               foreach ( var user in data.Child)
             {
                 MIEntity me = null;
@@ -100,7 +100,7 @@ namespace BELLETO.Model.PVGSDK
                     //如果存在通道
                     if (GlobalSDKData.EntityA.TreeType == EntityTreeTypes.ORG)
                     {
-                        str = user.HandleString;
+                        entityHandle = user.HandleString;
                         orgPVG = string.Empty;
                         if (user.HandleString.Contains("@"))
                         {
@@ -111,8 +111,8 @@ namespace BELLETO.Model.PVGSDK
                         {
                             GlobalSDKData.EntityA.orgPVGInfoDic.TryGetValue(FServer.LoginInfo.ServerIP, out orgPVG);
                         }
-                        str = str + "&" + orgPVG;
-                        if (GlobalSDKData.EntityA.GetEntityByHandle(str) == null)
+                        entityHandle = entityHandle + "&" + orgPVG;
+                        if (GlobalSDKData.EntityA.GetEntityByHandle(entityHandle) == null)
                              continue;
                     }
                     else

@@ -39,32 +39,32 @@ namespace BELLETO.Model.PVGSDK
             int result;
             if (isOpen)
             {
-                var t = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
-                var types = type.ToString();
-                if (types == "ZOOM_OUT" || types == "FOCUS_NEAR" || types == "IRIS_CLOSE")
+                var command = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
+                var typeName = type.ToString();
+                if (typeName == "ZOOM_OUT" || typeName == "FOCUS_NEAR" || typeName == "IRIS_CLOSE")
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
-                        (NPNetPTZCommand) t,
+                        (NPNetPTZCommand) command,
                         -PTZSpeed);
                 else
                     result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle, RelationEncoder.ObjName,
-                        (NPNetPTZCommand) t, PTZSpeed);
+                        (NPNetPTZCommand) command, PTZSpeed);
             }
             else
             {
-                var t = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
+                var command = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
                 result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle,
                     RelationEncoder.ObjName,
-                    (NPNetPTZCommand) t, 0);
+                    (NPNetPTZCommand) command, 0);
             }
             return ErrorHelper.TestErrorNum(result, "云台控制失败：");
         }
 
         public bool PTZAdjustSet(PTZControlTypes type, int speed)
         {
-            var t = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
+            var command = (int) Enum.Parse(typeof (PVGPTZControlTypes), type.ToString());
             var result = NP_NetSDK.NP_NET_PtzControl(RelationEncoder.HostServer.Handle,
                 RelationEncoder.ObjName,
-                (NPNetPTZCommand) t, speed);
+                (NPNetPTZCommand) command, speed);
             return ErrorHelper.TestErrorNum(result, "云台控制失败：");
         }
 

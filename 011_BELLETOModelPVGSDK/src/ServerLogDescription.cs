@@ -78,8 +78,8 @@ namespace BELLETO.Model.PVGSDK
                 if (Enum.TryParse(type, out result))
                 {
                     string typeDesc;
-                    string v = DicOperType.TryGetValue(result, out typeDesc) ? typeDesc : ErrorDesc + string.Format("(type:{0})", type);
-                    desc = string.Format(desc, v);
+                    string operDesc = DicOperType.TryGetValue(result, out typeDesc) ? typeDesc : ErrorDesc + string.Format("(type:{0})", type);
+                    desc = string.Format(desc, operDesc);
                 }
                 else
                 {
@@ -92,10 +92,10 @@ namespace BELLETO.Model.PVGSDK
                 if (Enum.TryParse(type, out result))
                 {
                     string typeDesc;
-                    string v = DicOperType.TryGetValue(result, out typeDesc) ? typeDesc : ErrorDesc + string.Format("(type:{0})", type);
+                    string operDesc = DicOperType.TryGetValue(result, out typeDesc) ? typeDesc : ErrorDesc + string.Format("(type:{0})", type);
                     if (!string.IsNullOrWhiteSpace(addInfo))
                         desc = string.Format("{0},{1}", desc, addInfo);
-                    desc = string.Format(desc, devName, v);
+                    desc = string.Format(desc, devName, operDesc);
                 }
                 else
                 {
