@@ -69,7 +69,7 @@ namespace ExtendCtl.ArcGIS
       EachPelsNtu = new double[32];
       int index = 0;
       for (; index < EachPelsNtu.Length; index = index+1)
-        EachPelsNtu[index] = EARTH_HALF_CIRCUM/Math.Pow(2.0, index - 1)/256.0;
+        EachPelsNtu[index] = EARTH_HALF_CIRCUM/Math.Pow(2.0, index - 1)/GRID_PIC_PELS;
     }
 
     public static double GetEachPelsNtu(int scale)
