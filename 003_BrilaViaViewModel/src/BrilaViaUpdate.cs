@@ -187,8 +187,8 @@ namespace BrilaVia.ViewModel
         public UpdateState CheckLocal()
         {
             UpdateState result = UpdateState.Non;
-            UpdateNotify note1 = model.CheckLocal();
-            Enum.TryParse(note1.ToString(), out result);
+            UpdateNotify note = model.CheckLocal();
+            Enum.TryParse(note.ToString(), out result);
             return result;
         }
 
@@ -339,14 +339,14 @@ namespace BrilaVia.ViewModel
                 model.DownLoadEvent += model_DownLoadEvent;
                 model.EndDownloadEvent += model_EndDownloadEvent;
                 model.BeforeDownloadEvent += model_BeforeDownloadEvent;
-                var note1 = model.CheckUpdate();
+                var note = model.CheckUpdate();
                 //有新版本
-                if (note1 == UpdateNotify.Server)
+                if (note == UpdateNotify.Server)
                 {
                     _exceptionLogM.AddLog(LogTypes.Log, LogLevels.Info, DateTime.Now, "准备开始从FTP下载文件");
                     model.StartDownload();
                 }
-                else if (note1 == UpdateNotify.Local)
+                else if (note == UpdateNotify.Local)
                 {
                     Text = "正在准备更新,请勿关闭.";
                     model.StartCopy();

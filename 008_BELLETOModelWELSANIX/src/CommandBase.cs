@@ -50,12 +50,12 @@ namespace BELLETO.Model.WELSANIX
                 string info;
                 if (resp != null)
                 {
-                    T info2 = CmdSerializer.Deserializer<T>(resp.Result, out info);
-                    if (info2 == null)
+                    T result = CmdSerializer.Deserializer<T>(resp.Result, out info);
+                    if (result == null)
                     {
                         return null;
                     }
-                    return info2;
+                    return result;
                 }
                 return null;
             }

@@ -182,8 +182,8 @@ namespace BELLETO.Model.WELSANIX
         /// </summary>
         private void GetListStreamsInfo()
         {
-            ListStreamRelay r1 = null;
-            ListStreamStatusRelay r2 = null;
+            ListStreamRelay streamRelay = null;
+            ListStreamStatusRelay statusRelay = null;
             try
             {
                 foreach (StreamInfos sInfo in _cellObjectDataList)
@@ -191,33 +191,33 @@ namespace BELLETO.Model.WELSANIX
                     sInfo.SInfos = null;
                     sInfo.SStatus = null;
                 }
-                GetListStreamCommand c1 = new GetListStreamCommand();
-                r1 = _tvWallControl.Execute<ListStreamRelay>(c1);
-                GetListStreamStatusCommand c2 = new GetListStreamStatusCommand();
-                r2 = _tvWallControl.Execute<ListStreamStatusRelay>(c2);
-                if (r1 == null || r2 == null)
+                GetListStreamCommand streamCmd = new GetListStreamCommand();
+                streamRelay = _tvWallControl.Execute<ListStreamRelay>(streamCmd);
+                GetListStreamStatusCommand statusCmd = new GetListStreamStatusCommand();
+                statusRelay = _tvWallControl.Execute<ListStreamStatusRelay>(statusCmd);
+                if (streamRelay == null || statusRelay == null)
                 {
                     return;
                 }
-                if (r1.ListStream==null||r2.ListStreamStatus==null)
+                if (streamRelay.ListStream==null||statusRelay.ListStreamStatus==null)
                 {
                     return;
                 }
                
-                foreach (var item in r1.ListStream)
+                foreach (var item in streamRelay.ListStream)
                 {
                     StreamInfos sInfos = _cellObjectDataList.Find(x => x.Window == item.window && x.Screen == item.screen);
                     if (sInfos == null)
                         continue;
                     ListStreamStatusRInfo sStatus = null;
-                    if (r2.ListStreamStatus.All(x => x.screen != item.screen || x.window != item.window))
+                    if (statusRelay.ListStreamStatus.All(x => x.screen != item.screen || x.window != item.window))
                     {
                         sStatus = new ListStreamStatusRInfo() { screen = item.screen, window = item.window };
 
                     }
                     else
                     {
-                        sStatus = r2.ListStreamStatus.First(x => x.screen == item.screen && x.window == item.window);
+                        sStatus = statusRelay.ListStreamStatus.First(x => x.screen == item.screen && x.window == item.window);
                     }
 
                     DateTime.TryParse(item.begintime, out DateTime begintime);

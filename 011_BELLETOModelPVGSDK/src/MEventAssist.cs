@@ -53,10 +53,10 @@ namespace BELLETO.Model.PVGSDK
             {
                 var dr = dt.NewRow();
                 var i = 0;
-                foreach (XmlNode xn1 in xn)
+                foreach (XmlNode childNode in xn)
                 {
-                    var xe2 = (XmlElement) xn1;
-                    dr[i] = xe2.InnerText;
+                    var childElement = (XmlElement) childNode;
+                    dr[i] = childElement.InnerText;
                     i++;
                 }
                 dt.Rows.Add(dr);
