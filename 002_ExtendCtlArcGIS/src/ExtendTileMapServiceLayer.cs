@@ -81,8 +81,7 @@ namespace ExtendCtl.ArcGIS
 
       string resultX = numberX < 0 ? "M" + (-numberX) : numberX.ToString();
       string resultY = numberY < 0 ? "M" + (-numberY) : numberY.ToString();
-      string urlResult = string.Format(MapData.UrlFormat, _random.Next(MapData.ServerBeginNum, MapData.ServerEndNum), levelAdd, resultY, resultX);
-      return urlResult;
+      return string.Format(MapData.UrlFormat, _random.Next(MapData.ServerBeginNum, MapData.ServerEndNum), levelAdd, resultY, resultX);
     }
 
     /// <summary>

@@ -84,8 +84,7 @@ namespace ExtendCtl.ArcGIS
         uint ip2 = uint.Parse(ips[1]);
         uint ip3 = uint.Parse(ips[2]);
         uint ip4 = uint.Parse(ips[3]);
-        var ip = ip1*0x100*0x100*0x100 + ip2*0x100*0x100 + ip3*0x100 + ip4;
-        return ip;
+        return ip1*0x100*0x100*0x100 + ip2*0x100*0x100 + ip3*0x100 + ip4;
       }
       return 0;
     }

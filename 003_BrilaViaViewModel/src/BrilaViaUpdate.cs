@@ -59,8 +59,7 @@ namespace BrilaVia.ViewModel
             {
                 if (model != null && model.ServerConfig != null)
                 {
-                    string target = model.ServerConfig.UpdateFilePath;
-                    return target;
+                    return model.ServerConfig.UpdateFilePath;
                 }
                 return "正在升级，请稍后...";
             }

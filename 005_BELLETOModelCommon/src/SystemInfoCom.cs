@@ -54,8 +54,7 @@ namespace BELLETO.Model.Common
                 uint b = uint.Parse(values[1]);
                 uint c = uint.Parse(values[2]);
                 uint d = uint.Parse(values[3]);
-                uint value = a * 256 * 256 * 256 + b * 256 * 256 + c * 256 + d;
-                return value;
+                return a * 256 * 256 * 256 + b * 256 * 256 + c * 256 + d;
             }
             else
             {
@@ -185,9 +184,8 @@ namespace BELLETO.Model.Common
                 {
                     ManagementObjectCollection moc = mc.GetInstances();
                     string cpuId = "";
-                    foreach (var o in moc)
+                    foreach (var mo in moc)
                     {
-                        var mo = o;
                         cpuId = mo["ProcessorId"].ToString().Trim();
                     }
                     return cpuId;

@@ -16,8 +16,7 @@ namespace BELLETO.Model.PVGSDK
             var result = NP_NetSDK.NP_NET_StartTransfer(encoder.HostServer.Handle, encoder.ObjName, Decoder.ObjName);
             if (ErrorHelper.TestErrorNum(result, ""))
             {
-                var ctrl = new MDecoderRTControl {Decoder = Decoder};
-                return ctrl;
+                return new MDecoderRTControl {Decoder = Decoder};
             }
             return null;
         }

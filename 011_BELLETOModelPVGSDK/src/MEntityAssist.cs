@@ -212,8 +212,7 @@ namespace BELLETO.Model.PVGSDK
             {
                 string userParam;
                 if (!_orgPVGInfoDic.TryGetValue(serverIP, out userParam)) return null;
-                string handleString = strOut + "&" + userParam;
-                return handleString;
+                return strOut + "&" + userParam;
             }
             else return null;
         }

@@ -96,8 +96,7 @@ namespace BELLETO.Model.PVGSDK
 
         string SerializeData()
         {
-            string json = SerializeCom.SerializeObject(UserData);
-            return json;
+            return SerializeCom.SerializeObject(UserData);
         }
 
         void InitFavorites()
