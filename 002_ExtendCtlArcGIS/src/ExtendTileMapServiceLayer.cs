@@ -96,8 +96,8 @@ namespace ExtendCtl.ArcGIS
       level = level + MapData.LevelOffset;
       int max = (int)Math.Pow(2, level - 1);
 
-      int numx = col;
-      int numy = max - row - 1;
+      int tileX = col;
+      int tileY = max - row - 1;
 
       int xyCount = (int)Math.Ceiling((level - 5f) / 4f);
       if (xyCount < 0)
@@ -118,8 +118,8 @@ namespace ExtendCtl.ArcGIS
       for (int i = 0; i < xyCount; i++)
       {
         int xyDiff = 1 << 4 * (xyCount - i);
-        int xC = (numx - xLast * xyDiffLast) / xyDiff;
-        int yC = (numy - yLast * xyDiffLast) / xyDiff;
+        int xC = (tileX - xLast * xyDiffLast) / xyDiff;
+        int yC = (tileY - yLast * xyDiffLast) / xyDiff;
 
         if (xC <= 9)
         {
@@ -141,9 +141,9 @@ namespace ExtendCtl.ArcGIS
         xyDiffLast = xyDiff;
       }
 
-      long format = (numx & 0xFFFFF) + ((numy & 0xFFFFF) * 0x100000L) + ((level & 0xFF) * 1099511627776);
+      long tileId = (tileX & 0xFFFFF) + ((tileY & 0xFFFFF) * 0x100000L) + ((level & 0xFF) * 1099511627776);
 
-      sb.Append(format);
+      sb.Append(tileId);
       sb.Append(".png");
 
       return sb.ToString();

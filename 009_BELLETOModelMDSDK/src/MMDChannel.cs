@@ -86,10 +86,10 @@ namespace BELLETO.Model.MDSDK
 
             try
             {
-               var screenList2=_tvWallControl.GetScreenObjectDataList(screenList.ToArray());
-                if (screenList2 != null && screenList2.Length > 0)
+               var screenDataList=_tvWallControl.GetScreenObjectDataList(screenList.ToArray());
+                if (screenDataList != null && screenDataList.Length > 0)
                 {
-                    _cellObjectDataList = screenList2[0].CellObjectDataList;
+                    _cellObjectDataList = screenDataList[0].CellObjectDataList;
                 }
                 foreach (var cellObjectData in _cellObjectDataList)
                 {
