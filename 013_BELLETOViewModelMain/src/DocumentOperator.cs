@@ -112,7 +112,7 @@ namespace BELLETO.ViewModel.Main
             if (document != null)
             {
                 document.Content.DataContext = null;
-                ((System.Windows.Controls.ContentControl)document.Content).Content = null;
+                document.Content.Content = null;
                 _documents.Remove(document);
                 if (_dockingManager.FindName("_"+content.Name) != null)
                     _dockingManager.UnregisterName("_" + content.Name);

@@ -43,7 +43,7 @@ namespace BELLETO.ViewModel.Main
         public ExVideoWinOperator()
             : base()
         {
-            (_openWins as ObservableCollection<ControlData>).CollectionChanged += OpenWinsCollectionChanged;
+            _openWins.CollectionChanged += OpenWinsCollectionChanged;
             InitMarkData();
         }
 

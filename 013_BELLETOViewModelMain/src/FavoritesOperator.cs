@@ -898,7 +898,7 @@ namespace BELLETO.ViewModel.Main
                 return;
             }
 
-            Entity entity = (Entity)(CurrentObject) as Entity;
+            Entity entity = (Entity)(CurrentObject);
             Entity parentE = (entity.ParentObject as Entity);
             if (entity.EntityType == EntityTypes.FavoritesGroup)
             {

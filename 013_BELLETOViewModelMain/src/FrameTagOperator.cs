@@ -486,7 +486,7 @@ namespace BELLETO.ViewModel.Main
             _tagNameIndex = 0;
 
             //所属摄像机
-            _encoderOper.CurrentObject = _encoderOper.ObjectControlS[0] as ControlData;
+            _encoderOper.CurrentObject = _encoderOper.ObjectControlS[0];
 
             //标记类型
             TagTypeIndex = 0;

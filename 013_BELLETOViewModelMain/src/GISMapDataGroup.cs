@@ -93,7 +93,7 @@ namespace BELLETO.ViewModel.Main
             {
                 gisMapDataGroup.OnExDel();
             }
-            GISMapManageContent gisMapManageContent = (GISMapManageContent)(object)GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMapManage];
+            GISMapManageContent gisMapManageContent = (GISMapManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMapManage];
             GISMapDataGroupOperator gisMapDataGroupOper = gisMapManageContent.GISMapConfigOper.GISMapDataGroupOper;
             GISMapDataGroup parentGroupData = ParentObject as GISMapDataGroup;
             if (parentGroupData == null)//图层组
@@ -335,7 +335,7 @@ namespace BELLETO.ViewModel.Main
         /// <param name="gisMapLayerData"></param>
         public void SetEntityDisPlayD(GISMapDataGroup gisMapLayerData)
         {
-            GISMapManageContent gisMapManageContent = (GISMapManageContent)(object)GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMapManage];
+            GISMapManageContent gisMapManageContent = (GISMapManageContent)GlobalBinding.Instance.MainMenuOper[ModuleTypes.GISMapManage];
             GISMapExplorerOperator gisMapExploreOper = gisMapManageContent.GISMapExploreOper;
             VideoWin videoWin = gisMapExploreOper.RealTimeVideoWin;
             if (gisMapLayerData.IsDisplayEntity)

@@ -58,7 +58,7 @@ namespace BELLETO.ViewModel.Main
             {
                 foreach (var mGroup in _groupA.GroupList)
                 {
-                    var mg = (MGroup)mGroup;
+                    var mg = mGroup;
                     if (_currentPlanType == PlanTypes.VideoWin)
                     {
                         ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, new GroupVideoWinOperator(mg)) { ParentObject = this });
@@ -74,7 +74,7 @@ namespace BELLETO.ViewModel.Main
             {
                 foreach (var mGroup in _groupA.GroupList)
                 {
-                    var mg = (MGroup)mGroup;
+                    var mg = mGroup;
                     ObjectControlS.Add(new VMGroup(mg, _groupA) { ParentObject = this });
                 }
             }
@@ -86,7 +86,7 @@ namespace BELLETO.ViewModel.Main
             ObjectControlS.Clear();
             foreach (var mGroup in _groupA.GroupList)
             {
-                var mg = (MGroup)mGroup;
+                var mg = mGroup;
                 if (_currentPlanType == PlanTypes.VideoWin)
                 {
                     ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, (VMPlan)ParentObject) { ParentObject = this });

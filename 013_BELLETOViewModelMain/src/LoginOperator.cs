@@ -51,7 +51,7 @@ namespace BELLETO.ViewModel.Main
         {
             if (_isFirstLogin && !CheckSameProcess())
             {
-                LoginInfo info = (((ViewModel.Base.ObjectControl)_loginInfoOper).CurrentObject as LoginInfo);
+                LoginInfo info = (_loginInfoOper.CurrentObject as LoginInfo);
                 if (info != null && info.IsAutoLogin && info.IsSavePassword)
                     ExOKCommand();
             }

@@ -37,7 +37,7 @@ namespace BELLETO.ViewModel.Main {
             if (_dockingManager == null) return;
             var activeContent = _dockingManager.ActiveDocument;
             if (activeContent == null) return;
-            var planarMapItem = (activeContent as FrameworkElement).DataContext as PlanarMapItem;
+            var planarMapItem = activeContent.DataContext as PlanarMapItem;
             if (planarMapItem == null) return;
 
             if (planarMapManageContent.PlanarMapExplorerOper.PlanarMapOper.CurrentObject != planarMapItem)
@@ -100,7 +100,7 @@ namespace BELLETO.ViewModel.Main {
         public bool SetActivateDocument(PlanarMapItem planarMapItem) {
             foreach (Document doc in _documentOper.Documents) {
                 var contentPane = doc.Content;
-                var planarMap = (contentPane as FrameworkElement).DataContext as PlanarMapItem;
+                var planarMap = contentPane.DataContext as PlanarMapItem;
                 if (planarMap == null) continue;
                 if (planarMap.MPlanarMapItem.ID != planarMapItem.MPlanarMapItem.ID || contentPane.IsActiveContent) continue;
                 contentPane.Activate();

@@ -1050,7 +1050,7 @@ namespace BELLETO.ViewModel.Main
               sendDecoderMenuItemItem.RelationObject = _hostChannel;
               break;
           }
-          ((ObjectControl)sendTVWallMenuItem).ObjectControlS.Add(sendDecoderMenuItemItem);
+          sendTVWallMenuItem.ObjectControlS.Add(sendDecoderMenuItemItem);
         }
       }
     }

@@ -92,7 +92,7 @@ namespace BELLETO.ViewModel.Main
         private void VideoWinOperatorCurrentObjectChanged(object sender, DataChangedArgs e)
         {
             if (e.NewValue == null) return;
-            _lastVideoWin = (VideoWin)(object)e.NewValue;
+            _lastVideoWin = (VideoWin)e.NewValue;
             if (BELLETO.Model.ISDK.GlobalSDKData.KeyboardA != null && _lastVideoWin.RelationEncoder != null)
                 BELLETO.Model.ISDK.GlobalSDKData.KeyboardA.RelationEncoder = _lastVideoWin.RelationEncoder.EntityItem;
         }
@@ -457,7 +457,7 @@ namespace BELLETO.ViewModel.Main
                     else
                     {
                         if (_lastVideoWin != null)
-                            resAble = (AVideoWin)_lastVideoWin;
+                            resAble = _lastVideoWin;
                         else
                             resAble = (AVideoWin)_objectControlS[0];
                     }
