@@ -56,9 +56,8 @@ namespace BELLETO.ViewModel.Main
             ObjectControlS.Clear();
             if (_contentModel == ContentModels.Explorer)
             {
-                foreach (var mGroup in _groupA.GroupList)
+                foreach (var mg in _groupA.GroupList)
                 {
-                    var mg = mGroup;
                     if (_currentPlanType == PlanTypes.VideoWin)
                     {
                         ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, new GroupVideoWinOperator(mg)) { ParentObject = this });
@@ -72,9 +71,8 @@ namespace BELLETO.ViewModel.Main
             }
             if (_contentModel == ContentModels.Config)
             {
-                foreach (var mGroup in _groupA.GroupList)
+                foreach (var mg in _groupA.GroupList)
                 {
-                    var mg = mGroup;
                     ObjectControlS.Add(new VMGroup(mg, _groupA) { ParentObject = this });
                 }
             }
@@ -84,9 +82,8 @@ namespace BELLETO.ViewModel.Main
         private void InitPlanData()
         {
             ObjectControlS.Clear();
-            foreach (var mGroup in _groupA.GroupList)
+            foreach (var mg in _groupA.GroupList)
             {
-                var mg = mGroup;
                 if (_currentPlanType == PlanTypes.VideoWin)
                 {
                     ObjectControlS.Add(new VMGroup(mg, _groupA, _currentPlanType, (VMPlan)ParentObject) { ParentObject = this });

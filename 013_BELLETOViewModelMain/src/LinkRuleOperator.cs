@@ -162,17 +162,15 @@ namespace BELLETO.ViewModel.Main
                 return;
             if (_isDefenseCheckAll == true)
             {
-                foreach (var item in unItems)
+                foreach (var linkRule in unItems)
                 {
-                    var linkRule = item;
                     linkRule.IsDefenseChecked = true;
                 }
             }
             else if (_isDefenseCheckAll == false)
             {
-                foreach (var item in items)
+                foreach (var linkRule in items)
                 {
-                    var linkRule = item;
                     linkRule.IsDefenseChecked = false;
                 }
             }
@@ -228,9 +226,8 @@ namespace BELLETO.ViewModel.Main
                     IsTestAll = false;
                     return;
                 }
-                foreach (var item in items)
+                foreach (var linkRule in items)
                 {
-                    var linkRule = item;
                     if (!_isTestAll)
                         break;//如果使用户点击时候就停止
                     linkRule.TestLinkRule();

@@ -42,10 +42,9 @@ namespace BELLETO.ViewModel.Main
             var doc = GetDocumentContentByCache(obj);
 
             doc.Content = ContentFactory.GetContent(obj);
-            var mc = doc as DocumentContent;
-            if (!mc.IsFloating)
+            if (!doc.IsFloating)
             {
-                mc.ShowReturn(true);
+                doc.ShowReturn(true);
             }
         }
 
@@ -55,12 +54,11 @@ namespace BELLETO.ViewModel.Main
             var doc = GetDocumentContentByCache(obj);
             
             doc.Content = ContentFactory.GetContent(obj);
-            var mc = doc as DocumentContent;
-            if (!mc.IsFloating)
+            if (!doc.IsFloating)
             {
                 if (obj != null)
                 {
-                    mc.ShowScreen(obj.ScreenKey); 
+                    doc.ShowScreen(obj.ScreenKey); 
                 }
             }
         }

@@ -29,17 +29,15 @@ namespace BELLETO.ViewModel.Main
             switch (_contentModel)
             {
                 case ContentModels.Explorer:
-                    foreach (var mMultiDecoderData in _multiDecoderDataA.MultiDecoderDataList)
+                    foreach (var mItem in _multiDecoderDataA.MultiDecoderDataList)
                     {
-                        var mItem = mMultiDecoderData;
                         // 浏览时也连接解码器并载入其通道（通道由刷新线程生成，并发布MultiDecoderStateChangedEvent供电视墙屏幕取用）
                         ObjectControlS.Add(new MultiDecoder(mItem, _multiDecoderDataA, _tvWallLayoutA, ConfigStatusTypes.InBrowser) { ParentObject = this });
                     }
                     break;
                 case ContentModels.Config:
-                    foreach (var mMultiDecoderData in _multiDecoderDataA.MultiDecoderDataList)
+                    foreach (var mItem in _multiDecoderDataA.MultiDecoderDataList)
                     {
-                        var mItem = mMultiDecoderData;
                         ObjectControlS.Add(new MultiDecoder(mItem, _multiDecoderDataA, _tvWallLayoutA, ConfigStatusTypes.InBrowser)
                         {
                             ParentObject = this

@@ -64,12 +64,11 @@ namespace BELLETO.ViewModel.Main
                     var presetData = new MPTZPresetData();
                     presetData.PreIndex = i;
                     presetData.Name = string.Format("预置位" + i);
-                    var tempData = presetData;
-                    var ptzPreset = new PTZPreset(tempData, _ptzPresetDataA, _ptzCtrl)
+                    var ptzPreset = new PTZPreset(presetData, _ptzPresetDataA, _ptzCtrl)
                                         {
                                             ParentObject = this
                                         };
-                    _ptzPresetDataA.PTZPresetDataList.Add(tempData);
+                    _ptzPresetDataA.PTZPresetDataList.Add(presetData);
                     base.ObjectControlS.Add(ptzPreset);
 
                 }

@@ -30,9 +30,8 @@ namespace BELLETO.ViewModel.Main
         
         protected sealed override void InitData()
         {
-            foreach (var item in _groupOper.ObjectControlS)
+            foreach (var o in _groupOper.ObjectControlS)
             {
-                var o = item;
                 o.ControlVis = Visibility.Collapsed;
             }
             _videoWinOper = new ExVideoWinOperator() { LayoutType = LayoutType, LayoutCount = (int)LayoutType };
@@ -47,9 +46,8 @@ namespace BELLETO.ViewModel.Main
                     o.HandleString = plan.GroupName;
                 }
 
-                foreach (var item in _groupOper.ObjectControlS)
+                foreach (var o in _groupOper.ObjectControlS)
                 {
-                    var o = item;
                     if (o.ControlVis == Visibility.Visible)
                     {
                         _groupOper.CurrentObject = o;

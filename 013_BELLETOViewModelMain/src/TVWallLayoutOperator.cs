@@ -46,9 +46,8 @@ namespace BELLETO.ViewModel.Main
             switch (_contentModel)
             {
                 case ContentModels.Explorer:
-                    foreach (var mTVWallLayoutItem in _tvWallLayoutA.TVWallLayoutList)
+                    foreach (var mItem in _tvWallLayoutA.TVWallLayoutList)
                     {
-                        var mItem = mTVWallLayoutItem;
                         ObjectControlS.Add(new TVWallLayout(mItem, this));
                     }
                     IsEnabled = (ObjectControlS.Count > 0); //没有任何布局的时候屏蔽菜单		
@@ -60,9 +59,8 @@ namespace BELLETO.ViewModel.Main
                     BELLETO.ViewModel.Main.TVWallScreen.RefreshContextEvent += OnRefreshContext;
                     break;
                 case ContentModels.Config:
-                    foreach (var mTVWallLayoutItem in _tvWallLayoutA.TVWallLayoutList)
+                    foreach (var mItem in _tvWallLayoutA.TVWallLayoutList)
                     {
-                        var mItem = mTVWallLayoutItem;
                         ObjectControlS.Add(new TVWallLayout(mItem, _tvWallLayoutA) { ParentObject = this });
                     }
                     break;

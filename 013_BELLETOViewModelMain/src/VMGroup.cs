@@ -401,9 +401,8 @@ namespace BELLETO.ViewModel.Main
             {
                 if (_contentModel == ContentModels.Config)
                 {
-                    foreach (var meitem in _groupItem.MEntityInfoList)
+                    foreach (var mEntity in _groupItem.MEntityInfoList)
                     {
-                        var mEntity = meitem;
                         if (mEntity.EntityObjectType != EntityDataTypes.Encoder)
                             continue;
                         ObjectControl encoderControl;
@@ -422,9 +421,8 @@ namespace BELLETO.ViewModel.Main
                     {
                         _selectedEntitys.Clear();
                     }
-                    foreach (var meitem in _groupItem.MEntityInfoList)
+                    foreach (var mEntity in _groupItem.MEntityInfoList)
                     {
-                        var mEntity = meitem;
                         if (mEntity.EntityObjectType != EntityDataTypes.Encoder)
                             continue;
                         var entityitem = GlobalSDKData.EntityA.GetEntityByObj(mEntity.ObjName);
