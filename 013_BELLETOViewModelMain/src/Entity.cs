@@ -905,14 +905,14 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         internal void TestParentShine()
         {
-            var flag = false;
+            var hasShiningChild = false;
             foreach (Entity child in ObjectControlS)
             {
                 if (child.IsShine)
-                    flag = true;
+                    hasShiningChild = true;
             }
 
-            if (!flag)
+            if (!hasShiningChild)
             {
                 if (ContextMenuData.Contains(_shineMenuItem))
                 {

@@ -358,17 +358,17 @@ namespace BELLETO.ViewModel.Main
                 double boxWidth = box.ActualWidth;//设计器宽度
                 List<MTVWallScreen> list = _tvWallLayoutItem.TVWallScreenList;
                 List<MTVWallScreen> orderList = list.OrderBy(x => x.LayoutIndex).ToList();
-                int num = 1;
+                int gridSize = 1;
                 for (int i = 1; i < int.MaxValue; i++)
                 {
                     if (list.Count <= Math.Pow(i, 2))
                     {
-                        num = i;
+                        gridSize = i;
                         break;
                     }
                 }
-                double width = boxWidth / num - 5;
-                double height = boxHight / num - 5;
+                double width = boxWidth / gridSize - 5;
+                double height = boxHight / gridSize - 5;
                 for (int i = 0; i < orderList.Count; i++)
                 {
                     MTVWallScreen screen = list.Find(x => x.LayoutIndex == orderList[i].LayoutIndex);
@@ -376,16 +376,16 @@ namespace BELLETO.ViewModel.Main
                     {
                         screen.Width = width;
                         screen.Height = height;
-                        screen.PointX = (i % num) * width + 5;
-                        screen.PointY = (i / num) * height + 5;
+                        screen.PointX = (i % gridSize) * width + 5;
+                        screen.PointY = (i / gridSize) * height + 5;
                     }
                     TVWallScreen tvWallScreen = ((TVWallScreen)ObjectControlS.First(x => ((TVWallScreen)x).LayoutIndex == orderList[i].LayoutIndex));
                     if (tvWallScreen != null)
                     {
                         tvWallScreen.Width = width;
                         tvWallScreen.Height = height;
-                        tvWallScreen.PointX = (i % num) * width + 5;
-                        tvWallScreen.PointY = (i / num) * height + 5;
+                        tvWallScreen.PointX = (i % gridSize) * width + 5;
+                        tvWallScreen.PointY = (i / gridSize) * height + 5;
                     }
                 }
             }

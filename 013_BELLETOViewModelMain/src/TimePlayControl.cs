@@ -261,10 +261,10 @@ namespace BELLETO.ViewModel.Main
                     if (!_isAllowNotify)
                     {
                         //上一时间与当前播放时间之差小于_mouseDragTime 并且拖动已经结束
-                        var flag = PlayTime.Subtract(_currentDateTime).Duration().TotalSeconds - _mouseDragTime <= double.Epsilon;
+                        var playTimeCaughtUp = PlayTime.Subtract(_currentDateTime).Duration().TotalSeconds - _mouseDragTime <= double.Epsilon;
                         //拖动结束至今_mouseDragTime秒
-                        var flag1 = DateTime.Now.Subtract(_mouseSetTime).TotalSeconds > _mouseDragTime;
-                        if (flag || flag1) _isAllowNotify = true;
+                        var dragTimeElapsed = DateTime.Now.Subtract(_mouseSetTime).TotalSeconds > _mouseDragTime;
+                        if (playTimeCaughtUp || dragTimeElapsed) _isAllowNotify = true;
                     }
                     if (_isAllowNotify) _currentDateTime = PlayTime;
                 }
