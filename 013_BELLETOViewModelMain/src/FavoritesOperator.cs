@@ -617,7 +617,7 @@ namespace BELLETO.ViewModel.Main
                         }
                         else
                         {
-                            _encoderOper.ObjectControlsDic.TryGetValue(str.HandleString.Split('@')[0].ToString().Trim(), out oControl);
+                            _encoderOper.ObjectControlsDic.TryGetValue(str.HandleString.Split('@')[0].Trim(), out oControl);
                             if (oControl != null)
                             {
                                 oControl.IsCheckedThree = true;
@@ -822,7 +822,7 @@ namespace BELLETO.ViewModel.Main
                     if (mF.Child[i].Entity != null)
                     {
                         if (mF.Child[i].Entity.HandleString ==
-                            item.EntityItem.HandleString.Split('&')[0].ToString().Trim())
+                            item.EntityItem.HandleString.Split('&')[0].Trim())
                         {
                             if (!mF.Child[i].IsGroup)
                             {

@@ -107,7 +107,7 @@ namespace BELLETO.ViewModel.Main
                     encord.EntityItem.FrameTagChangeEvent += EntityItemFrameTagChangeEvent;
                 }
 				else{
-                    var objId = encord.HandleString.Split('&')[0].ToString();
+                    var objId = encord.HandleString.Split('&')[0];
                     var sourceEntity = GlobalSDKData.EntityA.GetEntityByObj(objId);
 					sourceEntity.FrameTagChangeEvent += EntityItemFrameTagChangeEvent;				
                 }
@@ -554,7 +554,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    var objId = _relationEncoder.HandleString.Split('&')[0].ToString();
+                    var objId = _relationEncoder.HandleString.Split('&')[0];
                     var sourceEntity = GlobalSDKData.EntityA.GetEntityByObj(objId);
                     sourceEntity.FrameTagChangeEvent -= EntityItemFrameTagChangeEvent;
                 }
