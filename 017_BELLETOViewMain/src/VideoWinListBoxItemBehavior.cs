@@ -192,8 +192,7 @@ namespace BELLETO.View.Main
             }
             if (items != null)
             {
-                var operatorCtrl = items.DataContext as VideoWinOperator;
-                return operatorCtrl;
+                return items.DataContext as VideoWinOperator;
             }
             return null;
         }

@@ -108,8 +108,7 @@ namespace WPFCtl.Complex
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            var Design = new DesignBoxItem();
-            return Design;
+            return new DesignBoxItem();
         }
 
         protected override bool IsItemItsOwnContainerOverride(object item)

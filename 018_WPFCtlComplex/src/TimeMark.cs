@@ -19,8 +19,7 @@ namespace WPFCtl.Complex
         #region Override
         protected override DependencyObject GetContainerForItemOverride()
         {
-            TimeMarkItem item = new TimeMarkItem();
-            return item;
+            return new TimeMarkItem();
         }
 
         protected override bool IsItemItsOwnContainerOverride(object item)

@@ -25,8 +25,7 @@ namespace WPFCtl.Complex
         {
             get
             {
-                DateTime dt = (DateTime)GetValue(TimeMarkItem.StartDateTimeProperty);
-                return dt;
+                return (DateTime)GetValue(TimeMarkItem.StartDateTimeProperty);
             }
             set
             {
@@ -39,8 +38,7 @@ namespace WPFCtl.Complex
         {
             get
             {
-                DateTime dt = (DateTime)GetValue(TimeMarkItem.EndDateTimeProperty);
-                return dt;
+                return (DateTime)GetValue(TimeMarkItem.EndDateTimeProperty);
             }
             set
             {

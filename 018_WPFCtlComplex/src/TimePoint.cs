@@ -20,8 +20,7 @@ namespace WPFCtl.Complex
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            var item = new TimePointItem();
-            return item;
+            return new TimePointItem();
         }
 
         protected override bool IsItemItsOwnContainerOverride(object item)

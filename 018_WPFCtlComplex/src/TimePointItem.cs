@@ -44,8 +44,7 @@ namespace WPFCtl.Complex
         {
             get
             {
-                DateTime dt = (DateTime)GetValue(TimePointItem.PointDateTimeProperty);
-                return dt;
+                return (DateTime)GetValue(TimePointItem.PointDateTimeProperty);
             }
             set
             {

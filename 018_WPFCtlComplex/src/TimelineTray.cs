@@ -59,8 +59,7 @@ namespace WPFCtl.Complex
         {
             get
             {
-                DataTemplate dataTemplate = (DataTemplate)GetValue(TimelineTray.CurrentItemTemplateProperty);
-                return dataTemplate;
+                return (DataTemplate)GetValue(TimelineTray.CurrentItemTemplateProperty);
             }
             set
             {

@@ -81,8 +81,7 @@ namespace WPFCtl.Simple
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            TreeListViewItem item = new TreeListViewItem();
-            return item;
+            return new TreeListViewItem();
         }
 
         /// <summary>

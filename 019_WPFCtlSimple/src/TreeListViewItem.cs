@@ -141,8 +141,7 @@ namespace WPFCtl.Simple
 
 		protected override DependencyObject GetContainerForItemOverride()
 		{
-			TreeListViewItem container = new TreeListViewItem();
-			return container;
+			return new TreeListViewItem();
 		}
 
 		protected override bool IsItemItsOwnContainerOverride(object item)
