@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BELLETO.Tests
 {
-    // The serial PTZ keyboard (job 82, 010): a pseudo-terminal pair from socat stands for its COM port;
+    // The serial PTZ keyboard (010): a pseudo-terminal pair from socat stands for its COM port;
     // the test types the keyboard's frames at the other end, and the PTZ commands they cause reach the
     // camera on the video platform's stand-in.
     public class KeyboardTests

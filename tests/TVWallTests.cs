@@ -11,7 +11,7 @@ using Xunit;
 
 namespace BELLETO.Tests
 {
-    // TV wall (jobs 55-57, 59, 88) on the decoders' stand-ins on this machine: 016's decoder service in its
+    // TV wall on the decoders' stand-ins on this machine: 016's decoder service in its
     // example host (stubs/DecoderServiceHost), driven by 009 over Remoting, and its cross-platform
     // service over HTTP; the WELSANIX decoder's
     // HTTP stand-in (stubs/WELSANIX/decoder.py), driven by 008; the platform's own monitors (011).
