@@ -361,7 +361,7 @@ namespace BELLETO.View.Main
                     new Envelope(new MapPoint(drawExtentCenter.X, drawExtentCenter.Y - newHeight / 2),
                                  new MapPoint(drawExtentCenter.X, drawExtentCenter.Y + newHeight / 2));
             }
-            _relationMap.ZoomTo((Geometry)newExtent);
+            _relationMap.ZoomTo(newExtent);
         }
 
         #endregion

@@ -51,7 +51,7 @@ namespace BELLETO.View.Main
             DesignBox designBox = sender as DesignBox;
             if (designBox != null)
             {
-                TVWallLayout layoutItem = (designBox as FrameworkElement).DataContext as TVWallLayout;
+                TVWallLayout layoutItem = designBox.DataContext as TVWallLayout;
                 // The data is read only in its first listed format, so the drag source must list
                 // the object to drop first.
                 object dragItem = e.Data.GetData(e.Data.GetFormats()[0]);
@@ -87,7 +87,7 @@ namespace BELLETO.View.Main
             if (designBox != null)
             {
                 object dragItem = e.Data.GetData(e.Data.GetFormats()[0]);
-                TVWallLayout layoutItem = (designBox as FrameworkElement).DataContext as TVWallLayout;
+                TVWallLayout layoutItem = designBox.DataContext as TVWallLayout;
                 if (layoutItem != null && layoutItem.TestAdd(dragItem))
                     e.Effects = DragDropEffects.All;
                 else

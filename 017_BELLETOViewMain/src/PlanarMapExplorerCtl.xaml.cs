@@ -74,7 +74,7 @@ namespace BELLETO.View.Main
         private void PanChecked(object sender, RoutedEventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;
@@ -97,7 +97,7 @@ namespace BELLETO.View.Main
         private void RegionChecked(object sender, RoutedEventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;
@@ -123,7 +123,7 @@ namespace BELLETO.View.Main
         private void RegionZoomIn(object sender, RoutedEventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;
@@ -143,7 +143,7 @@ namespace BELLETO.View.Main
         private void RegionZoomOut(object sender, RoutedEventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;
@@ -166,7 +166,7 @@ namespace BELLETO.View.Main
         private void Measure(object sender, RoutedEventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;
@@ -190,7 +190,7 @@ namespace BELLETO.View.Main
         private void PlanarMapMapObjectActiveContentChanged(object sender, EventArgs e)
         {
             var value = this.PlanarMapMapObject;
-            ManagedContent content = value.ActiveContent as ManagedContent;
+            ManagedContent content = value.ActiveContent;
             if (content == null)
             {
                 return;

@@ -176,7 +176,7 @@ namespace BELLETO.View.Main
                 // The item's position among its parent's ObjectControlS; root-level items use their position in the tree's Items.
                 int index = curItem.ParentObject != null ? curItem.ParentObject.ObjectControlS.IndexOf(curItem) : this.Items.IndexOf(curItem);
                 var curContainer = rootControl.ItemContainerGenerator.ContainerFromItem(curItem);
-                var presenter = UIHelper.FindVisualChild<CustomVirtualizingStackPanel>(rootControl) as CustomVirtualizingStackPanel;
+                var presenter = UIHelper.FindVisualChild<CustomVirtualizingStackPanel>(rootControl);
                 // A missing container or panel means virtualization has not generated it yet, so a
                 // synchronous layout pass runs before the second lookup.
                 if (curContainer == null || presenter == null)
@@ -184,7 +184,7 @@ namespace BELLETO.View.Main
                     rootControl.InvalidateMeasure();
                     rootControl.UpdateLayout();
                 }
-                if (presenter == null) presenter = UIHelper.FindVisualChild<CustomVirtualizingStackPanel>(rootControl) as CustomVirtualizingStackPanel;
+                if (presenter == null) presenter = UIHelper.FindVisualChild<CustomVirtualizingStackPanel>(rootControl);
                 if (presenter != null)
                 {
                     if (index >= 0) presenter.BringIntoView(index);

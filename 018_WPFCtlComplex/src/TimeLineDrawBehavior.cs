@@ -187,7 +187,7 @@ namespace WPFCtl.Complex
                     _newPoint = e.GetPosition(_attachElement);
                     if (IsControlBorder)
                     {
-                        var temp = _attachElement as FrameworkElement;
+                        var temp = _attachElement;
                         if (_newPoint.X < 0)
                             _newPoint.X = 0;
                         else if (_newPoint.X > temp.ActualWidth)

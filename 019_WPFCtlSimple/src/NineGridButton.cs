@@ -120,7 +120,7 @@ namespace WPFCtl.Simple
             for (var i = 0; i < 4; i++)
             {
                 var frame = BitmapFrame.Create(new Uri(NormalImage.ToString(), UriKind.RelativeOrAbsolute));
-                SourceArray[i] = new CroppedBitmap((BitmapSource)frame, new Int32Rect(frame.PixelWidth * i / 4, 0, frame.PixelWidth / 4, frame.PixelHeight));
+                SourceArray[i] = new CroppedBitmap(frame, new Int32Rect(frame.PixelWidth * i / 4, 0, frame.PixelWidth / 4, frame.PixelHeight));
             }
             Source = SourceArray[0];
         }

@@ -32,7 +32,7 @@ namespace OSGeo.OSR
         {
             if (!string.IsNullOrEmpty(wkt))
             {
-                CoordinateSystem = (CoordinateSystem)Factory.CreateFromWkt(wkt);
+                CoordinateSystem = Factory.CreateFromWkt(wkt);
             }
         }
 
@@ -46,7 +46,7 @@ namespace OSGeo.OSR
             {
                 throw new ApplicationException("Unsupported SRS: EPSG:" + epsg);
             }
-            CoordinateSystem = (CoordinateSystem)Factory.CreateFromWkt(wkt);
+            CoordinateSystem = Factory.CreateFromWkt(wkt);
             return 0;
         }
 
