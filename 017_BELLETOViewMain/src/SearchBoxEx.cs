@@ -501,7 +501,7 @@ namespace BELLETO.View.Main
 
                     // The query is trimmed, so a query of only spaces counts as empty and restores
                     // the full tree.
-                    var target = _partSearchTextBox.Text.ToString().Trim();
+                    var target = _partSearchTextBox.Text.Trim();
 
                     // ItemsSource must be a List<Entity> here; the as-cast yields null for any
                     // other type.
