@@ -50,20 +50,20 @@ namespace WPFCtl.Simple
         /// </summary>
         void element_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            FrameworkElement frameworkElement1 = sender as FrameworkElement;
-            if (frameworkElement1 != null)
+            FrameworkElement element = sender as FrameworkElement;
+            if (element != null)
             {
-                if (Double.IsNaN(frameworkElement1.Width))
+                if (Double.IsNaN(element.Width))
                 {
-                    frameworkElement1.Width = frameworkElement1.ActualWidth;
+                    element.Width = element.ActualWidth;
                 }
             }
 
-            if (frameworkElement1 != null)
+            if (element != null)
             {
-                if (Double.IsNaN(frameworkElement1.Height))
+                if (Double.IsNaN(element.Height))
                 {
-                    frameworkElement1.Height = frameworkElement1.ActualHeight;
+                    element.Height = element.ActualHeight;
                 }
             }
         }
