@@ -33,23 +33,23 @@ namespace WPFCtl.Simple
             }
             lock (_pinyinDic)
             {
-                foreach (var str in chineseStr)
+                foreach (var c in chineseStr)
                 {
                     try
                     {
-                        if (!Regex.IsMatch(str.ToString(), "[\\u4e00-\\u9fa5]+$"))
+                        if (!Regex.IsMatch(c.ToString(), "[\\u4e00-\\u9fa5]+$"))
                         {
-                            result += str.ToString();
+                            result += c.ToString();
                             continue;
                         }
-                        var chineseChar = new ChineseChar(str);
+                        var chineseChar = new ChineseChar(c);
                         var pinyin = chineseChar.Pinyins[0];
 
                         result += pinyin.Substring(0, pinyin.Length - 1);
                     }
                     catch
                     {
-                        result += str.ToString();
+                        result += c.ToString();
                     }
                 }
                 if (!_pinyinDic.ContainsKey(chineseStr))
@@ -75,19 +75,19 @@ namespace WPFCtl.Simple
             lock (_pinyinListDic)
             {
                 pinyinList = new List<string>();
-                foreach (var str in chineseStr)
+                foreach (var c in chineseStr)
                 {
                     try
                     {
                         var pinyins = new List<string>(0);
-                        if (!Regex.IsMatch(str.ToString(), "[\\u4e00-\\u9fa5]+$"))
+                        if (!Regex.IsMatch(c.ToString(), "[\\u4e00-\\u9fa5]+$"))
                         {
-                            pinyins.Add(str.ToString());
+                            pinyins.Add(c.ToString());
                             pinyinList = CombineList(pinyins, pinyinList);
                             continue;
                         }
 
-                        var chineseChar = new ChineseChar(str);
+                        var chineseChar = new ChineseChar(c);
                         var pinYin = string.Empty;
                         for (var i = 0; i < chineseChar.PinyinCount; i++)
                         {
@@ -99,7 +99,7 @@ namespace WPFCtl.Simple
                     }
                     catch (Exception)
                     {
-                        pinyinList = CombineList(new List<string> { str.ToString() }, pinyinList);
+                        pinyinList = CombineList(new List<string> { c.ToString() }, pinyinList);
                         
                     }
 
@@ -126,23 +126,23 @@ namespace WPFCtl.Simple
             }
             lock (_pinyinFirstDic)
             {
-                foreach (var str in chineseStr)
+                foreach (var c in chineseStr)
                 {
                     try
                     {
-                        if (!Regex.IsMatch(str.ToString(), "[\\u4e00-\\u9fa5]+$"))
+                        if (!Regex.IsMatch(c.ToString(), "[\\u4e00-\\u9fa5]+$"))
                         {
-                            result += str.ToString();
+                            result += c.ToString();
                             continue;
                         }
-                        var chineseChar = new ChineseChar(str);
+                        var chineseChar = new ChineseChar(c);
                         var pinyin = chineseChar.Pinyins[0];
 
                         result += pinyin.Substring(0, 1);
                     }
                     catch
                     {
-                        result += str.ToString();
+                        result += c.ToString();
                     }
                 }
 
@@ -169,18 +169,18 @@ namespace WPFCtl.Simple
             lock (_pinyinFirstListDic)
             {
                 pinyinList = new List<string>();
-                foreach (var str in chineseStr)
+                foreach (var c in chineseStr)
                 {
                     try
                     {
                         var pinyins = new List<string>(0);
-                        if (!Regex.IsMatch(str.ToString(), "[\\u4e00-\\u9fa5]+$"))
+                        if (!Regex.IsMatch(c.ToString(), "[\\u4e00-\\u9fa5]+$"))
                         {
-                            pinyins.Add(str.ToString());
+                            pinyins.Add(c.ToString());
                             pinyinList = CombineList(pinyins, pinyinList);
                             continue;
                         }
-                        var chineseChar = new ChineseChar(str);
+                        var chineseChar = new ChineseChar(c);
                         
                         for (var i = 0; i < chineseChar.PinyinCount; i++)
                         {
@@ -191,7 +191,7 @@ namespace WPFCtl.Simple
                     }
                     catch(Exception)
                     {
-                        pinyinList = CombineList(new List<string> { str.ToString() }, pinyinList);
+                        pinyinList = CombineList(new List<string> { c.ToString() }, pinyinList);
                         
                     }
 
