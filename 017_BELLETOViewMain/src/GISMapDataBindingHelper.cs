@@ -523,22 +523,22 @@ namespace BELLETO.View.Main
 
         private void CheckLayInfo(Layer layer)
         {
-            var layer1 = layer as TiledLayer;
-            if (layer1 == null) return;
+            var tiledLayer = layer as TiledLayer;
+            if (tiledLayer == null) return;
             //先默认按照4326处理，以后在根据实际情况处理
-            if (layer1.TileInfo!=null)
+            if (tiledLayer.TileInfo!=null)
             {
-                if (layer1.TileInfo.SpatialReference==null )
+                if (tiledLayer.TileInfo.SpatialReference==null )
                 {
-                    layer1.TileInfo.SpatialReference=new SpatialReference(4326);
+                    tiledLayer.TileInfo.SpatialReference=new SpatialReference(4326);
                 }
 
             }
 
             //同样在处理fullextent
-            if (layer1.FullExtent!=null)
+            if (tiledLayer.FullExtent!=null)
             {
-                layer1.FullExtent.SpatialReference = new SpatialReference(4326);
+                tiledLayer.FullExtent.SpatialReference = new SpatialReference(4326);
             }
 
 
@@ -688,12 +688,12 @@ namespace BELLETO.View.Main
             var mp2 = _myMap.ScreenToMap(mpoint2);
          
 
-            bool b11 = !TestPointIn(fullExtent, mp1);
-            bool b12 = !TestPointIn(fullExtent, mp2);
+            bool leftCornerOutside = !TestPointIn(fullExtent, mp1);
+            bool rightCornerOutside = !TestPointIn(fullExtent, mp2);
            
             MapPoint mp = null;
             var fext = _myMap.Extent.GetCenter();
-            if (b11 && b12 )
+            if (leftCornerOutside && rightCornerOutside )
             {
                 double x = fext.X;
 
@@ -703,13 +703,13 @@ namespace BELLETO.View.Main
                 var y = fext.Y + (mp1.Y - fullExtent.YMax);
                 mp = new MapPoint(x, y);
             }
-            else if (b11)
+            else if (leftCornerOutside)
             {
 
                 var x = fext.X + (mp1.X - fullExtent.XMin);
                 mp = new MapPoint(x, fext.Y);
             }
-            else if (b12)
+            else if (rightCornerOutside)
             {
                 var x = fext.X + (mp2.X - fullExtent.XMax);
                 mp = new MapPoint(x, fext.Y);
