@@ -779,8 +779,8 @@ namespace BELLETO.View.Main
             if (graphicList == null) return;
             foreach (var graphicItem in graphicList)
             {
-                var mapPoint = (GISMapData)graphicItem.Attributes["ItemDataContext"];
-                if ((object)mapPoint == (object)mapData)
+                var itemData = (GISMapData)graphicItem.Attributes["ItemDataContext"];
+                if ((object)itemData == (object)mapData)
                 {
                     PanTo(graphicItem);
                     break;
