@@ -780,7 +780,7 @@ namespace BELLETO.View.Main
             foreach (var graphicItem in graphicList)
             {
                 var itemData = (GISMapData)graphicItem.Attributes["ItemDataContext"];
-                if ((object)itemData == (object)mapData)
+                if (itemData == mapData)
                 {
                     PanTo(graphicItem);
                     break;
