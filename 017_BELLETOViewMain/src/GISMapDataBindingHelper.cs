@@ -583,20 +583,20 @@ namespace BELLETO.View.Main
                     foreach (var graphicItem in graphicItemList)
                     {
                         //通过附加属性找到绑定项
-                        var mapPoint = (GISMapData)graphicItem.Attributes["ItemDataContext"];
-                        if (!op.ObjectControlS.Contains(mapPoint))
+                        var itemData = (GISMapData)graphicItem.Attributes["ItemDataContext"];
+                        if (!op.ObjectControlS.Contains(itemData))
                         {
-                            mapPoint.OpenEncoderEvent -= GISMapEntityItemOpenEncoderEvent;
-                            mapPoint.AddLPListEvent -= GISMapEntityItemAddLPListEvent;
-                            mapPoint.DelLPListEvent -= GISMapEntityItemDelLPListEvent;
-                            mapPoint.GotoEntityItemEvent -= GISMapEntityItemGotoEntityItemEvent;
+                            itemData.OpenEncoderEvent -= GISMapEntityItemOpenEncoderEvent;
+                            itemData.AddLPListEvent -= GISMapEntityItemAddLPListEvent;
+                            itemData.DelLPListEvent -= GISMapEntityItemDelLPListEvent;
+                            itemData.GotoEntityItemEvent -= GISMapEntityItemGotoEntityItemEvent;
 
                             _graphicsLayer.Graphics.Remove(graphicItem);
                             graphicList.Remove(graphicItem);
                         }
                         else
                         {
-                            addList.Add(mapPoint);
+                            addList.Add(itemData);
                         }
                     }
                 }
@@ -731,11 +731,11 @@ namespace BELLETO.View.Main
                 foreach (var i in _graphicsLayer.SelectedGraphics)
                 {
                     //通过附加属性找到绑定项
-                    var mapPoint = (GISMapData)i.Attributes["ItemDataContext"];
-                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && mapPoint.RelationEntity != null && (mapPoint.RelationEntity.IsOnLine || mapPoint.RelationEntity.IsAllowOperate) && GlobalBinding.Instance.AccessOper.IsPlayRealTime)
+                    var itemData = (GISMapData)i.Attributes["ItemDataContext"];
+                    if (itemData.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && itemData.RelationEntity != null && (itemData.RelationEntity.IsOnLine || itemData.RelationEntity.IsAllowOperate) && GlobalBinding.Instance.AccessOper.IsPlayRealTime)
                     {
-                        itemLpAddList.Add(mapPoint.RelationEntity);
-                        mapPoint.RelationEntity.RelationObject = mapPoint;
+                        itemLpAddList.Add(itemData.RelationEntity);
+                        itemData.RelationEntity.RelationObject = itemData;
                     }
                 }
                 if (itemLpAddList.Count == 1)
@@ -759,10 +759,10 @@ namespace BELLETO.View.Main
                 foreach (var i in _graphicsLayer.SelectedGraphics)
                 {
                     //通过附加属性找到绑定项
-                    var mapPoint = (GISMapData)i.Attributes["ItemDataContext"];
-                    if (mapPoint.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && mapPoint.RelationEntity != null && mapPoint.IsInLPList)
+                    var itemData = (GISMapData)i.Attributes["ItemDataContext"];
+                    if (itemData.MapDataItem.EntityObjectType == EntityDataTypes.Encoder && itemData.RelationEntity != null && itemData.IsInLPList)
                     {
-                        mapPoint.OnDelLPCmd();
+                        itemData.OnDelLPCmd();
                     }
                 }
             }
@@ -817,8 +817,8 @@ namespace BELLETO.View.Main
                 var graphicListB = _graphicsLayer.SelectedGraphics.ToList();
                 foreach (var item in graphicListB)
                 {
-                    var mapPoint = (GISMapData)item.Attributes["ItemDataContext"];
-                    mapPoint.OnDelCommand();
+                    var itemData = (GISMapData)item.Attributes["ItemDataContext"];
+                    itemData.OnDelCommand();
                 }
                 _isItemUpdata = false;
 
@@ -879,15 +879,15 @@ namespace BELLETO.View.Main
 
             foreach (var graphicItem in _graphicsLayer.SelectedGraphics)
             {
-                var mapPoint = (GISMapData)graphicItem.Attributes["ItemDataContext"];
-                var element = mapPoint.RelationElement;
+                var itemData = (GISMapData)graphicItem.Attributes["ItemDataContext"];
+                var element = itemData.RelationElement;
                 if (element == null) continue;
                 var cp = element.FindName("ParentContent") as FrameworkElement;
                 if (cp != null)
                 {
                     var rotateAt = (RotateTransform)cp.RenderTransform;
                     rotateAt.Angle += (double)sender;
-                    mapPoint.Angle = rotateAt.Angle;
+                    itemData.Angle = rotateAt.Angle;
                 }
             }
         }
