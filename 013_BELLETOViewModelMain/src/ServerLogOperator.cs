@@ -1,1015 +1,777 @@
+using System.Windows;
+using System.Windows.Input;
+using BELLETO.Model.Common;
+using BELLETO.Model.ISDK;
+using BELLETO.ViewModel.Base;
+using Xceed.Wpf.Toolkit;
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.Linq;
-using NPOI.SS.UserModel;
-using BELLETO.ViewModel.Base;
-using BELLETO.Model.ISDK;
-using BELLETO.Model.Common;
-using Xceed.Wpf.Toolkit;
-using System.Windows.Controls;
-using System.Windows.Input;
-
+using System.Threading.Tasks;
+using System.Windows.Threading;
+using Application = System.Windows.Application;
+using MessageBox = Xceed.Wpf.Toolkit.MessageBox;
 
 namespace BELLETO.ViewModel.Main
 {
     /// <summary>
-    /// 日志类型信息类。
+    /// 服务器日志运算器
     /// </summary>
-    public class LogTypeInfos : ConfigControl
+    public class ServerLogOperator : ConfigControl
     {
+        private const string _frontPageDesc = "上一页";
+        private const string _nextPageDesc = "下一页";
+        private const int _maxTryCount = 3;
+        private const int _pageSize = 50;
+        private readonly MIServerLogAssist _serverLogA;
+        private ObservableCollection<ServerLog> _serverQureyDataCol;
+        private int _currentPage = 0;
+        private int _startCount = 0;
+        private int _totlePageCount = 0;
+        private LogConditionOperator _conditionOper;
+        private int _pagesCount;
+        private bool _isHaveResult;
+        private bool _isLoad = true;
 
-        private int _key;
         /// <summary>
-        /// 键。
+        /// 当前服务器的日志信息
         /// </summary>
-        public int Key
+        public ServerLogOperator()
         {
-            get { return _key; }
+            _serverLogA = GlobalSDKData.ServerLogA;
+            _serverQureyDataCol = new ObservableCollection<ServerLog>();
+            _conditionOper = new LogConditionOperator{ParentObject = this,UserLevel =GlobalSDKData.EntityA.HostServer.LoginInfo.UserLevel};
+            _conditionOper.CreateTypes(_serverLogA);
+            _conditionOper.IsTypeChanged += ConditionOperIsTypeChanged;
+        }
+
+        //事件&数据结构的查询方式不同
+        private void ConditionOperIsTypeChanged(object sender, EventArgs e)
+        {
+            InitialiseData();
+        }
+
+        /// <summary>
+        /// 日志查询的条件
+        /// </summary>
+        public LogConditionOperator ConditionOPer
+        {
+            get { return _conditionOper; }
             set
             {
-                _key = value;
-                NotifyChange();
-            }
-        }
-
-        private string _value;
-        /// <summary>
-        /// 值。
-        /// </summary>
-        public string Value
-        {
-            get { return _value; }
-            set
-            {
-                _value = value;
-                NotifyChange();
-            }
-        }
-
-        private bool isOperator;
-        public bool IsOperator
-        {
-            get { return isOperator; }
-        }
-        /// <summary>
-        /// 日志类型信息初始化。
-        /// </summary>
-        /// <param name="value">值。</param>
-        /// <param name="key">键。</param>
-        /// <param name="logType"> True为操作日志，False为事务日志。</param>
-        public LogTypeInfos(int key, string value, bool logType)
-        {
-            _key = key;
-            _value = value;
-            base.IsChecked = false;
-            isOperator = logType;
-        }
-    }
-
-    /// <summary>
-    /// Server日志信息类。
-    /// <remarks>为Sheet单表定义，表中的每一条数据在Excel中对应一列。</remarks>
-    /// </summary>
-    public abstract class ServerLog : ConfigControl
-    {
-        protected readonly MServerLog _serverLog;
-
-        protected ServerLog(MServerLog serverLog)
-        {
-            if (serverLog != null) _serverLog = serverLog;
-        }
-
-        private long _index;
-        /// <summary>
-        /// 行号。
-        /// </summary>
-        [ExcelColumn(CellType.Numeric, ColumnName = "行号", Index = 0)]
-        public long Index
-        {
-            get
-            {
-                return _index;
-            }
-            set
-            {
-                _index = value;
+                _conditionOper = value;
                 NotifyChange();
             }
         }
 
         /// <summary>
-        /// 服务器名。
+        /// 日志控制计数器
         /// </summary>
-        [ExcelColumn(CellType.String, ColumnName = "服务器名", Index = 1)]
-        public string Server
+        public int CurrentPage
         {
-            get
-            {
-                return _serverLog.Server;
-            }
+            get { return _currentPage; }
             set
             {
-                _serverLog.Server = value;
+                _currentPage = value;
                 NotifyChange();
             }
         }
 
         /// <summary>
-        /// 日志时间。
+        /// 可分页数量
         /// </summary>
-        [ExcelColumn(CellType.String, ColumnName = "日志时间", Index = 2)]
-        public string Time
+        public int PagesCount
         {
             get
             {
-                return _serverLog.Time;
-            }
-            set
-            {
-                _serverLog.Time = value;
-                NotifyChange();
-            }
-        }
-
-        /// <summary>
-        /// 操作ip。
-        /// </summary>
-        [ExcelColumn(CellType.String, ColumnName = "操作电脑IP", Index = 5)]
-        public string client
-        {
-            get
-            {
-                return _serverLog.client;
-            }
-        }
-
-        /// <summary>
-        /// 详细描述。
-        /// </summary>
-        [ExcelColumn(CellType.String, ColumnName = "详细描述", Index = 6)]
-        public string Desciption
-        {
-            get
-            {
-                return _serverLog.Desciption;
-            }
-        }
-    }
-
-    [ExcelSheetAttribute("事件日志")]
-    public class ServerEventLog : ServerLog
-    {
-        MEventLog EventLog
-        {
-            get { return (MEventLog)_serverLog; }
-        }
-        public ServerEventLog(MEventLog miServerlog) :
-            base(miServerlog)
-        {
-           
-        }
-    }
-
-
-
-    /// <summary>
-    /// Server日志查询条件操作器。
-    /// </summary>
-    public class LogConditionOperator : ConfigControl
-    {
-        private const EntityTypes _entityType = EntityTypes.Encoder;
-
-
-        private ButtonControlData _allEntitySelectO;
-        private ButtonControlData _allEntitySelectE;
-        // 一级分类全选字符串
-        private string _isSelectedAllTypeOpKeys;
-        private string _isSelectedAllTypeEvKeys;
-        private string _isSelectedAllTypeOpValues;  // 操作类型一级分类全选字符串
-        private string _isSelectedAllTypeEvValues;      // 事件类型一级分类全选字符串
-
-        public LogConditionOperator()
-        {
-            _isOperatorLog = true;
-
-            DateTime dt;
-            dt = DateTime.Now;
-            dt = dt.AddDays(-10);
-            _beginTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-            dt = DateTime.Now;
-            _endTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-            dt = DateTime.Now;
-            dt = dt.AddDays(-10);
-            _beginTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-            dt = DateTime.Now;
-            _endTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
-        }
-
-        private bool _isOperatorLog;
-        /// <summary>
-        /// 是否是操作日志。
-        /// </summary>
-        public bool IsOperatorLog
-        {
-            get { return _isOperatorLog; }
-            set
-            {
-                _isOperatorLog = value;
-                ExIsTypeChanged();
-                NotifyChange("IsOperatorLog");
-            }
-        }
-
-        private bool _isEventLog;
-        /// <summary>
-        /// 是否是事务日志。
-        /// </summary>
-        public bool IsEventLog
-        {
-            get { return _isEventLog; }
-            set
-            {
-                _isEventLog = value;
-                ExIsTypeChanged();
-                NotifyChange("IsEventLog");
-            }
-        }
-
-        private string _beginTimeO;
-        /// <summary>
-        /// 查询操作日志的开始时间。
-        /// </summary>
-        public string BeginTimeO
-        {
-            get
-            {
-                return _beginTimeO;
-            }
-            set
-            {
-                DateTime dt;
-                if (DateTime.TryParse(value, out dt)) _beginTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-                NotifyChange();
-            }
-        }
-
-        private string _endTimeO;
-        /// <summary>
-        /// 查询操作日志的结束时间。
-        /// </summary>
-        public string EndTimeO
-        {
-            get
-            {
-                return _endTimeO;
-            }
-            set
-            {
-                DateTime dt;
-                if (DateTime.TryParse(value, out dt)) _endTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-                NotifyChange();
-            }
-        }
-
-        private EntityOperator _entityOperO;
-        /// <summary>
-        /// 操作日志实体操作器（选择查询实体的操作器）。
-        /// </summary>
-        public EntityOperator EntityOperO
-        {
-            get
-            {
-                if (_entityOperO == null)
+                if (_totlePageCount > 0)
                 {
-                    _allEntitySelectO = new ButtonControlData()
-                    {
-                        ControlName = "全部"
-                    };
-                    _entityOperO = new EntityOperator(_allEntitySelectO, _entityType);
-                }
-                return _entityOperO;
-            }
-            set
-            {
-                _entityOperO = value;
-                NotifyChange();
-            }
-        }
-
-        private string _userName;
-        /// <summary>
-        /// 操作者名。
-        /// </summary>
-        public string UserName
-        {
-            get { return _userName; }
-            set
-            {
-                _userName = value;
-                NotifyChange();
-            }
-        }
-
-        private int _userLevel;
-        /// <summary>
-        /// 待查的最高日志级别（0，1，2，3，4）。
-        /// </summary>
-        public int UserLevel
-        {
-            get { return _userLevel; }
-            set
-            {
-                _userLevel = value;
-                NotifyChange();
-            }
-        }
-
-        private string _selectedOpType;
-        /// <summary>
-        /// 已选的所有操作时间类型。
-        /// </summary>
-        public string SelectedOpType
-        {
-            get { return _selectedOpType; }
-        }
-
-        private string _displayOTypeInfos;
-        /// <summary>
-        /// 已选的所有操作时间类型的显示字符串
-        /// </summary>
-        public string DisplayOTypeInfos
-        {
-            get { return _displayOTypeInfos; }
-            set
-            {
-                if (string.IsNullOrWhiteSpace(value)) return;
-                _displayOTypeInfos = value;
-                NotifyChange();
-            }
-        }
-
-        private string _clientIp;
-        /// <summary>
-        /// 用ip表示的输入法操作的终端。
-        /// </summary>
-        public string ClientIP
-        {
-            get { return _clientIp; }
-            set
-            {
-                if (value == "...")
-                {
-                    _clientIp = "";
+                    return _pagesCount = _totlePageCount;
                 }
                 else
                 {
-                    _clientIp = value;
+                    _pagesCount = 1;
+                    return _pagesCount;
                 }
-                NotifyChange();
             }
         }
 
-
-        private string _beginTimeE;
         /// <summary>
-        /// 查询事务日志的开始时间。
+        /// 日志符合条件的总页码
         /// </summary>
-        public string BeginTimeE
+        public int TotlePageCount
         {
-            get
-            {
-                return _beginTimeE;
-            }
+            get { return _totlePageCount; }
             set
             {
-                DateTime dt;
-                if (DateTime.TryParse(value, out dt)) _beginTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
+                _totlePageCount = value;
                 NotifyChange();
+                NotifyChange("PagesCount");
             }
         }
 
-        private string _endTimeE;
         /// <summary>
-        /// 查询事务日志的结束时间。
+        /// 是否有匹配条件的日志
         /// </summary>
-        public string EndTimeE
+        public bool IsHaveResult
         {
-            get
-            {
-                return _endTimeE;
-            }
+            get { return _isHaveResult; }
             set
             {
-                DateTime dt;
-                if (DateTime.TryParse(value, out dt)) _endTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
-                NotifyChange();
+                _isHaveResult = value;
+                NotifyChange("IsHaveResult");
             }
         }
 
-        private LogTypeInfos _oRoot;
+        private ObservableCollection<ButtonControlData> _pageControlDataCollection;
         /// <summary>
-        /// 操作日志类型对象的根。
+        /// 日志记录分页控制控件的数据集合类
         /// </summary>
-        public LogTypeInfos ORoot
+        public ObservableCollection<ButtonControlData> PageControlDataCollection
         {
-            get { return _oRoot; }
+            get { return _pageControlDataCollection ?? (_pageControlDataCollection = new ObservableCollection<ButtonControlData>()); }
             set
             {
-                _oRoot = value;
+                _pageControlDataCollection = value;
                 NotifyChange();
             }
         }
 
-        private LogTypeInfos _eRoot;
+
+        private ObservableCollection<ServerLog> _serverQureyRDataCol;
         /// <summary>
-        /// 事务日志类型对象的根。
+        /// 查询出来的日志记录
         /// </summary>
-        public LogTypeInfos ERoot
+        public ObservableCollection<ServerLog> ServerQureyRDataCol
         {
-            get { return _eRoot; }
+            get { return _serverQureyRDataCol ?? (_serverQureyRDataCol = new ObservableCollection<ServerLog>()); }
             set
             {
-                _eRoot = value;
+                _serverQureyRDataCol = value;
                 NotifyChange();
             }
         }
 
-        private EntityOperator _entityOperE;
-        /// <summary>
-        /// 事务日志实体操作器（选择查询实体的操作器）。
-        /// </summary>
-        public EntityOperator EntityOperE
+        public bool IsLoad
         {
-            get
+            get { return _isLoad; }
+            set
             {
-                if (_entityOperE == null)
+                _isLoad = value;
+                NotifyChange("IsLoad");
+            }
+        }
+
+        public ICommand _qureyCmd;
+
+        /// <summary>
+        /// 查询日志命令
+        /// </summary>
+        public ICommand QureyCmd
+        {
+            get { return _qureyCmd ?? (_qureyCmd = new DelegateCommand(param => ExQureyCmd())); }
+        }
+
+        private void ExQureyCmd()
+        {
+            //执行当前查询命令时需同步刷新控件
+            //1.判断是否存在操作命令
+            IsLoad = false;
+            if (!_conditionOper.TestData())
+            {
+                IsLoad = true;
+                return;
+            }
+
+            InitialiseData();
+            Task.Factory.StartNew(() =>
+            {
+                try
                 {
-                    _allEntitySelectE = new ButtonControlData()
-                    {
-                        ControlName = "全部"
-                    };
-
-                    _entityOperE = new EntityOperator(_allEntitySelectE, _entityType);
-                }
-                return _entityOperE;
-            }
-            set
-            {
-                _entityOperE = value;
-                NotifyChange();
-            }
-        }
-
-        private string _selectedEvType;
-        /// <summary>
-        /// 已选的所有事件类型。
-        /// </summary>
-        public string SelectedEvType
-        {
-            get { return _selectedEvType; }
-        }
-
-        private string _displayETypeInfos;
-        /// <summary>
-        /// 已选的所有事件类型的显示字符串
-        /// </summary>
-        public string DisplayETypeInfos
-        {
-            get { return _displayETypeInfos; }
-            set
-            {
-                if (string.IsNullOrWhiteSpace(value)) return;
-                _displayETypeInfos = value;
-                NotifyChange();
-            }
-        }
-
-        public event EventHandler IsTypeChanged;
-        private void ExIsTypeChanged()
-        {
-            if (IsTypeChanged != null) IsTypeChanged(null, null);
-        }
-
-        #region 日志类型。
-
-        private ICommand _checkLogType;
-        /// <summary>
-        /// 日志类型选择命令。
-        /// </summary>
-        public ICommand CheckLogType
-        {
-            get
-            {
-                if (_checkLogType == null)
-                {
-                    _checkLogType = new BELLETO.ViewModel.Base.DelegateCommand(param => ExSelectedLogType(param));
-                }
-                return _checkLogType;
-            }
-        }
-
-        private void ExSelectedLogType(object sender)
-        {
-            ComboBox combox = sender as ComboBox;
-            if (combox == null) return;
-            LogTypeInfos info = combox.DataContext as LogTypeInfos;
-
-            IsSelectedAll(combox.DataContext);    
-        }
-
-        // 当选择事件类型中的一级分类全时调用
-        private void IsSelectedAll(object sender)
-        {
-            LogTypeInfos info = sender as LogTypeInfos;
-            if (info.IsCheckAll.HasValue)
-            {
-                if (info.IsOperator)
-                {
-                    if (info.IsCheckAll.Value)
-                    {
-                        _displayOTypeInfos = info.Value;
-                        _selectedOpType = info.Key.ToString();
-                        // All types chosen: each one is on the lists a type unchecked is taken off.
-                        _isSelectedAllTypeOpKeys = string.Join(",", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Key));
-                        _isSelectedAllTypeOpValues = string.Join("，", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Value));
-
-                    }
+                    if (!QureyData())
+                        Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show(ErrorMsgCom.GetErrorResourceStr())));
                     else
                     {
-                        _displayOTypeInfos = null;
-                        _selectedOpType = null;
-                        _isSelectedAllTypeOpKeys = null;
-                        _isSelectedAllTypeOpValues = null;
-                    }
-                }
-                else
-                {
-                    if (info.IsCheckAll.Value)
-                    {
-                        _displayETypeInfos = info.Value;
-                        _selectedEvType = info.Key.ToString();
-                        _isSelectedAllTypeEvKeys = string.Join(",", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Key));
-                        _isSelectedAllTypeEvValues = string.Join("，", info.ObjectControlS.Cast<LogTypeInfos>().Select(t => t.Value));
-
-                    }
-                    else
-                    {
-                        _displayETypeInfos = null;
-                        _selectedEvType = null;
-                        _isSelectedAllTypeEvKeys = null;
-                        _isSelectedAllTypeEvValues = null;
-                    }
-                }
-            }
-            NotifyChange();
-        }
-
-        // 创建查询查询存储类
-        public MAQueryServerLogInfo CreateQueryInfo()
-        {
-            MAQueryServerLogInfo queryInfo;
-
-            #region 事件日志
-            if (_isEventLog)
-            {
-                // 从二级二级分类列表中拿到已选的类型值
-
-                string types0;
-                if (string.IsNullOrWhiteSpace(_selectedEvType) ||
-                    _selectedEvType.Contains(int.MaxValue.ToString()))
-                {
-                    types0 = null;
-                }
-                else
-                {
-                    types0 = _selectedEvType;
-                }
-                string types = types0;
-
-                // 更改为多事件查询！ 多事件用逗号隔开 
-                string types1 = null;
-                if (!string.IsNullOrWhiteSpace(types))
-                {
-                    string[] types_m = types.Split(',');                    
-                    string value = string.Empty;
-                    List<string> ev_types = new List<string>(0);
-                    if (types == "-1")
-                        types1 = types;
-                    else
-                    {
-                        foreach (var ss in types_m)
+                        if (!_isHaveResult) Application.Current.Dispatcher.BeginInvoke(new Action(() => MessageBox.Show("无匹配当前查询条件的日志记录！")));
+                        else
                         {
-                            if (ss != "-1")
-                            {                                
-                                value = ss;
-                            }
-                            else
-                              value = ss;
-                            ev_types.Add(value);
+                            CurrentPageChanged(1);
+                            CurrentPage = 1;
                         }
-                        types1 = string.Join(",", ev_types);
                     }
                 }
-
-                string objValue;
-                if (_entityOperE.CurrentObject != _allEntitySelectE)
+                catch (Exception ex)
                 {
-                    Entity entity = (Entity)_entityOperE.CurrentObject;
-                    if (entity.EntityType != _entityType)
-                    {
-                        ErrorMsgCom.SetErrorStr("请选择摄像机通道！");
-                        return null;
-                    }
-
-                    objValue = entity.EntityItem.ObjName;
+                    Trace.WriteLine("ServerLog:" + ex.Message);
                 }
-                else
+                finally
                 {
-                    objValue = null;
+                    IsLoad = true;
                 }
-
-                queryInfo = new MQueryServerEventLogInfo()
-                {
-                    obj = objValue,
-                    beginTime = _beginTimeE,
-                    endTime = _endTimeE,
-                    types = types1
-                };
-
             }
-            #endregion
-            #region 操作日志
-            else
-            {
-                string types;
-                if (string.IsNullOrWhiteSpace(_selectedOpType) ||
-                    _selectedOpType.Contains(int.MaxValue.ToString()))
-                {
-                    types = null;
-                }
-                else
-                {
-                    types = _selectedOpType;
-                }
-
-                string objValue;
-                if (_entityOperO.CurrentObject != _allEntitySelectO)
-                {
-                    Entity entity = (Entity)_entityOperO.CurrentObject;
-                    if (entity.EntityType != _entityType)
-                    {
-                        ErrorMsgCom.SetErrorStr("请选择摄像机通道！");
-                        return null;
-                    }
-
-                    objValue = entity.EntityItem.ObjName;
-
-                }
-                else
-                {
-                    objValue = null;
-                }
-
-                queryInfo = new MQueryServerOperatorLogInfo()
-                {                    
-                    opt1 = objValue,
-                    userName = _userName,
-                    level = _userLevel,
-                    beginTime = _beginTimeO,
-                    endTime = _endTimeO,
-                    types = types,
-                    client = _clientIp
-                };
-
-
-            }
-            #endregion
-
-            return queryInfo;
+            );
         }
 
-        // 重置日志条件
-        public void ResetData()
+        private ICommand _exportCmd;
+
+        /// <summary>
+        /// 导出当前日志清单
+        /// </summary>
+        public ICommand ExportCmd
         {
+            get { return _exportCmd ?? (_exportCmd = new DelegateCommand(param => ExExportCmd())); }
+        }
 
-            DateTime dt;
+        private void ExExportCmd()
+        {
+            var fileame = "";
 
-            if (_isEventLog)
+            var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+                {
+                    Filter = "日志文件(.xls)|*.xls|日志文件(.xlsm)|*.xlsm",
+                };
+            if (_serverQureyRDataCol == null || _serverQureyRDataCol.Count == 0) return;
+            var starttime = Convert.ToDateTime(_serverQureyRDataCol.First().Time).ToString("yyyy_MM_dd_HH_mm_ss");
+            var endtime =
+                Convert.ToDateTime(_serverQureyRDataCol.Last().Time).ToString("yyyy_MM_dd_HH_mm_ss");
+            if (_conditionOper.IsOperatorLog)
             {
-                dt = DateTime.Now;
-                dt = dt.AddDays(-10);
-                BeginTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-                dt = DateTime.Now;
-                EndTimeE = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-                EntityOperE.CurrentObject = _allEntitySelectE;
+                saveFileDialog.FileName = string.Format("PVG操作日志({0}至{1})", endtime, starttime);
             }
             else
             {
-                dt = DateTime.Now;
-                dt = dt.AddDays(-10);
-                BeginTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-                dt = DateTime.Now;
-                EndTimeO = dt.ToString("yyyy-MM-dd HH:mm:ss");
-
-
-                UserName = "";
-
-                EntityOperO.CurrentObject = _allEntitySelectO;
-                ClientIP = string.Empty;
-
+                saveFileDialog.FileName = string.Format("PVG事件日志({0}至{1})", endtime, starttime);
             }
 
+            if (saveFileDialog.ShowDialog() == true)
+            {
+                fileame = saveFileDialog.FileName;
+            }
+            if (fileame != "")
+            {
+                var list = _serverQureyRDataCol.ToList();
+                SaveExcel(fileame, list);
+            }
+        }
+
+        private ICommand _exportAllCmd;
+
+        /// <summary>
+        /// 导出当前全部的日志清单
+        /// </summary>
+        public ICommand ExportAllCmd
+        {
+            get { return _exportAllCmd ?? (_exportAllCmd = new DelegateCommand(param => ExExportAllCmd())); }
+        }
+
+        private void ExExportAllCmd()
+        {
+            var fileame = "";
+
+            var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+                {
+                    Filter = "日志文件(.xls)|*.xls|日志文件(.xlsm)|*.xlsm",
+                };
+            if (_serverQureyDataCol == null || _serverQureyDataCol.Count == 0) return;
+            var starttime = Convert.ToDateTime(_serverQureyDataCol.First().Time).ToString("yyyy_MM_dd_HH_mm_ss");
+            var endtime =
+                Convert.ToDateTime(_serverQureyDataCol.Last().Time).ToString("yyyy_MM_dd_HH_mm_ss");
+            if (_conditionOper.IsOperatorLog)
+            {
+                saveFileDialog.FileName = string.Format("PVG操作日志({0}至{1})", endtime, starttime);
+            }
+            else
+            {
+                saveFileDialog.FileName = string.Format("PVG事件日志({0}至{1})", endtime, starttime);
+            }
+
+            if (saveFileDialog.ShowDialog() == true)
+            {
+                fileame = saveFileDialog.FileName;
+            }
+            if (fileame != "")
+            {
+                var list = _serverQureyDataCol.ToList();
+                SaveExcel(fileame, list)
+                    ;
+            }
+        }
+
+        private ICommand _clearCmd;
+
+        /// <summary>
+        /// 清除日志记录命令
+        /// </summary>
+        public ICommand ClearCmd
+        {
+            get { return _clearCmd ?? (_clearCmd = new DelegateCommand(param => ExClearQureyDataCmd())); }
+        }
+
+        private void ExClearQureyDataCmd()
+        {
+            //清除日志记录
+            _serverQureyDataCol.Clear();
+            _serverQureyRDataCol.Clear();
+            _pageControlDataCollection = new ObservableCollection<ButtonControlData>();
+            CurrentPageChanged(0);
+            CurrentPage = 0;
+            _totlePageCount = 0;
+            NotifyChange();
+        }
+
+        private ICommand _resetCmd;
+
+        /// <summary>
+        /// 清除查询条件命令
+        /// </summary>
+        public ICommand ResetCmd
+        {
+            get { return _resetCmd ?? (_resetCmd = new DelegateCommand(param => ExClearConditionCmd())); }
+        }
+
+        private void ExClearConditionCmd()
+        {
+            _startCount = 0;
+            //清除查询条件
+            _conditionOper.CreateTypes(_serverLogA);
+            _conditionOper.ResetData();
+        }
+
+        private ICommand _gotoPageCmd;
+        /// <summary>
+        /// 是否跳转到指定页码
+        /// </summary>
+        public ICommand GotoPageCmd
+        {
+            get { return _gotoPageCmd ?? (_gotoPageCmd = new DelegateCommand(param => ExControlCommand(param))); }
+        }
+
+        /// <summary>
+        /// 首页
+        /// </summary>
+        private ICommand _firstPageCmd;
+        public ICommand FirstPageCmd
+        {
+            get
+            {
+                return _firstPageCmd ?? (_firstPageCmd = new DelegateCommand(param =>
+                {
+                    GotoPage(1);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// 尾页
+        /// </summary>
+        private ICommand _lastPageCmd;
+        public ICommand LastPageCmd
+        {
+            get
+            {
+                return _lastPageCmd ?? (_lastPageCmd = new DelegateCommand(param =>
+                {
+                    GotoPage(_totlePageCount);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// 计数符合条件的总页码
+        /// </summary>
+        /// <param name="logCount"></param>
+        private void MathTotlePageCount(int logCount)
+        {
+            // 计数总页码
+            var totle = logCount / _pageSize + (logCount % _pageSize == 0 ? 0 : 1);
+            if (totle == 0)
+            {
+                _isHaveResult = false;
+                TotlePageCount = 0;
+            }
+            else
+            {
+                _isHaveResult = true;
+                TotlePageCount = totle;
+            }
+        }
+
+        /// <summary>
+        /// 初始化数据
+        /// </summary>
+        private void InitialiseData()
+        {
+            ExClearQureyDataCmd();
+        }
+
+        /// <summary>
+        /// 页码变更通知
+        /// </summary>
+        /// <param name="page">当前页码.赋值0表示清除数据</param>
+        private void CurrentPageChanged(int page)
+        {
+            if (page == 0)
+            {
+                _isHaveResult = false;
+                NotifyChange("IsHaveResult");
+                return;
+            }
+            if (_totlePageCount == 0)
+            {
+                _isHaveResult = false;
+                NotifyChange("IsHaveResult");
+                return;
+            }
+            _isHaveResult = true;
+            BindingUI(page);
+            if (_totlePageCount == 1) //  页数为1
+            {
+                foreach (var controdata in PageControlDataCollection)
+                {
+                    var tmpData = controdata;
+
+                    if (tmpData.ControlName == _frontPageDesc || tmpData.ControlName == _nextPageDesc)
+                        tmpData.IsEnabled = false;
+                    else
+                        tmpData.IsEnabled = true;
+
+                }
+            }
+            else if (_totlePageCount == page) // 最后一页
+            {
+                foreach (var controdata in PageControlDataCollection)
+                {
+                    var tmpData = controdata;
+                    tmpData.IsEnabled = tmpData.ControlName != _nextPageDesc;
+                }
+            }
+            else if (page == 1) // 第一页
+            {
+                foreach (var controdata in PageControlDataCollection)
+                {
+                    var tmpData = controdata;
+                    tmpData.IsEnabled = tmpData.ControlName != _frontPageDesc;
+                }
+            }
+            else // 中间页
+            {
+                foreach (var controdata in PageControlDataCollection)
+                {
+                    var tmpData = controdata;
+                    tmpData.IsEnabled = true;
+                }
+            }
+
+            foreach (var controdata in PageControlDataCollection)
+            {
+                var tmpData = controdata;
+                tmpData.IsSelected = tmpData.ControlName == page.ToString();
+            }
 
             NotifyChange();
         }
 
-        // 检查查询日志信息
-        public bool TestData()
+        /// <summary>
+        /// 生成绑定页码的按钮
+        /// </summary>
+        /// <param name="page">当前页码</param>
+        private void BindingUI(int page)
         {
-            if (_isEventLog)
+            _pageControlDataCollection = new ObservableCollection<ButtonControlData>();
+            var count = page < 3 ? 3 : page;
+            var title = _totlePageCount < count + 2 ? _totlePageCount : count + 2;
+            for (var i = (count - 2); i <= title; i++)
             {
-                if (DateTime.Parse(_beginTimeE) > DateTime.Parse(_endTimeE))
-                {
-                    MessageBox.Show("开始时间必须小于结束时间 ！");
-                    return false;
-                }
+                AddPageButton(i.ToString(), i, true);
+            }
+            if (_pageControlDataCollection.All(x => x.ControlName != _nextPageDesc))
+            {
+                var nextButton = AddPageButton(_nextPageDesc, int.MaxValue, true);
+                nextButton.Margin = new Thickness(5, 0, 0, 0);
+            }
+            if (_pageControlDataCollection.All(x => x.ControlName != _frontPageDesc))
+            {
+                var frontButton = AddPageButton(_frontPageDesc, int.MinValue, false);
+                frontButton.Margin = new Thickness(0, 0, 5, 0);
+            }
+            //获取当前页的数据项目
+            var pagerecord = _serverQureyDataCol.Skip(_pageSize * (page - 1)).Take(_pageSize);
+            _serverQureyRDataCol = new ObservableCollection<ServerLog>(pagerecord);
+        }
 
-                if ((DateTime.Parse(_endTimeE) - DateTime.Parse(_beginTimeE)).TotalDays > 30)
+        private void SaveExcel(string filename, List<ServerLog> collection)
+        {
+            try
+            {
+                if (_conditionOper.IsEventLog)
                 {
-                    MessageBox.Show("开始时间与结束时间间隔需小于30天 ！");
-                    return false;
+                    NPOICom.ExportDataToExcelFile(filename, collection.Cast<ServerEventLog>().ToList());
                 }
+                else
+                {
+                    NPOICom.ExportDataToExcelFile(filename, collection.Cast<ServerOperatorLog>().ToList());
+                }
+            }
+            catch (Exception ex)
+            {
+                System.Windows.MessageBox.Show("Excel操作失败：" + ex.Message, "系统提示", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
 
+
+        private void ExControlCommand(object args)
+        {
+            var param = int.Parse(args.ToString());
+
+            if (param == int.MinValue)
+            {
+                GotoPage(--_currentPage);
+            }
+            else if (param == int.MaxValue)
+            {
+                GotoPage(++_currentPage);
             }
             else
             {
-                if (DateTime.Parse(BeginTimeO) > DateTime.Parse(EndTimeO))
+                GotoPage(param);
+            }
+        }
+
+        /// <summary>
+        /// 添加页码按钮
+        /// </summary>
+        /// <param name="name">按钮名</param>
+        /// <param name="pageNumber">要跳转的页码</param>
+        /// <param name="isNextButton">是否为最后一位</param>
+        /// <returns></returns>
+        private ButtonControlData AddPageButton(string name, int pageNumber, bool isNextButton)
+        {
+            var obj = new ButtonControlData { ControlName = name, ControlCommand = new DelegateCommand(param => ExControlCommand(pageNumber)) };
+            if (Application.Current != null)
+                Application.Current.Dispatcher.Invoke(new Action(() =>
                 {
-                    MessageBox.Show("开始时间必须小于结束时间 ！");
+                    if (isNextButton)
+                        _pageControlDataCollection.Add(obj);
+                    else
+                        _pageControlDataCollection.Insert(0, obj);
+                }));
+            return obj;
+        }
+
+        /// <summary>
+        /// 转至指定的页码
+        /// </summary>
+        /// <param name="pageNumber">要跳转的页码</param>
+        private void GotoPage(int pageNumber)
+        {
+            Task.Factory.StartNew(() =>
+                {
+                    try
+                    {
+                        lock (this)
+                        {
+                            CurrentPageChanged(pageNumber);
+                            CurrentPage = pageNumber;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Trace.WriteLine("ServerLog:" + ex.Message);
+                    }
+                });
+        }
+
+        private bool QureyData(int newData = 5)
+        {
+            var isOver = false;
+
+            //根据日志类型确认存放容器
+            var logtype = _conditionOper.IsOperatorLog ? ServerLogType.Operator : ServerLogType.Event;
+
+            var lqinfo = _conditionOper.CreateQueryInfo();
+            if (lqinfo == null) return false;
+            lqinfo.count = _pageSize; // 一次新查询日志的量
+            //确认可查询的次数
+            var each = newData;
+
+            var totlecount = 0;
+            var trycount = 0;
+
+            #region 每次查询newData次
+
+            for (var i = 0; i < each; i++)
+            {
+                if (_serverQureyDataCol.Count > 0)
+                    _startCount = _serverQureyDataCol.Count;
+                lqinfo.startPos = _startCount;
+                if (!_serverLogA.QureyServerLog(logtype, lqinfo, out isOver))
                     return false;
+                int headcount;
+
+                if (logtype == ServerLogType.Event)
+                {
+                    if (_serverLogA.EventLogList.Count == 0)
+                    {
+                        trycount++;
+                        if (trycount < _maxTryCount)
+                        {
+                            i--;
+                            continue;
+                        }
+                        break;
+                    }
+                    trycount = 0;
+                    totlecount++;
+                    headcount = _serverLogA.EventLogList.Count;
+                    Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
+                    {
+                        foreach (var temp in _serverLogA.EventLogList)
+                        {
+                            var servertemp = new ServerEventLog(temp);
+                            servertemp.Index = _serverQureyDataCol.Count + 1 + _pageSize * _totlePageCount;
+                            _serverQureyDataCol.Add(servertemp);
+                        }
+                    }));
+
+                    if (headcount < _pageSize || headcount <= 0)
+                    {
+                        break;
+                    }
                 }
-                if ((DateTime.Parse(_endTimeO) - DateTime.Parse(_beginTimeO)).TotalDays > 30)
+                else // 因日志类型不同
                 {
-                    MessageBox.Show("开始时间与结束时间间隔需小于30天 ！");
-                    return false;
+                    if (_serverLogA.OperatorLogList.Count == 0)
+                    {
+                        trycount++;
+                        if (trycount < _maxTryCount)
+                        {
+                            i--;
+                            continue;
+                        }
+                        break;
+                    }
+                    trycount = 0;
+                    totlecount++;
+                    headcount = _serverLogA.OperatorLogList.Count;
+                    Dispatcher.CurrentDispatcher.Invoke(new Action(() =>
+                    {
+                        foreach (var temp in _serverLogA.OperatorLogList)
+                        {
+                            var servertemp = new ServerOperatorLog(temp);
+                            servertemp.Index = _serverQureyDataCol.Count + 1 + _pageSize * _totlePageCount;
+                            _serverQureyDataCol.Add(servertemp);
+                        }
+                    }));
+
+                    if (headcount < _pageSize || headcount <= 0)
+                    {
+                        break;
+                    }
                 }
-                if (UserLevel < 0)
+
+                if (isOver)
                 {
-                    MessageBox.Show("最高日志等级必须大于0 ！");
-                    return false;
+                    if (logtype == ServerLogType.Operator)
+                        Debug.WriteLine(isOver);
+                    break;
                 }
             }
+            #endregion
+
+            MathTotlePageCount(totlecount);
 
             return true;
         }
 
-        // 创建日志类型
-        public void CreateTypes(MIServerLogAssist assist)
+        /// <summary>
+        /// 加载日志记录
+        /// </summary>
+        /// <returns></returns>
+        private bool QureyData()
         {
-            // 最大范围的查询(查全部信息)
-            _oRoot = new LogTypeInfos(int.MaxValue, "全部类型", true)
-            {
-                ParentObject = this
-            };
+            lock (this)
 
-            Dictionary<int, string> dic = assist.GetOperationTypes(false);
-            foreach (KeyValuePair<int, string> item in dic)
-            {
-                LogTypeInfos infos = new LogTypeInfos(item.Key, item.Value, true)
+                //根据日志类型确认存放容器
                 {
-                    ParentObject = _oRoot,
-                };
-                infos.IsCheckedChanged += logOInfos_IsCheckedChanged;
-                _oRoot.ObjectControlS.Add(infos);
-            }
-            // 默认全选
-            _oRoot.IsCheckAll = true;
-            _displayOTypeInfos = _oRoot.Value;
-            _selectedOpType = _oRoot.Key.ToString();
+                    var logtype = _conditionOper.IsOperatorLog ? ServerLogType.Operator : ServerLogType.Event;
 
+                    var lqinfo = _conditionOper.CreateQueryInfo();
+                    if (lqinfo == null) return false;
+                    var OverMaxQureyCount = false;
+                    if (!_serverLogA.QureyServerLog(logtype, lqinfo, out OverMaxQureyCount))
+                        return false;
 
-            //事务日志类型初始化
-            _eRoot = new LogTypeInfos(int.MaxValue, "全部类型", false)
-            {
-                ParentObject = this
-            };
-            Dictionary<int, string> dic2 = assist.GetOperationTypes(true);
-            foreach (KeyValuePair<int, string> item in dic2)
-            {
-                LogTypeInfos infos = new LogTypeInfos(item.Key, item.Value, false)
-                {
-                    ParentObject = _eRoot,
-                };
-                infos.IsCheckedChanged += logEInfos_IsCheckedChanged;
-                _eRoot.ObjectControlS.Add(infos);
-            }
-            _eRoot.IsCheckAll = true;
-            _displayETypeInfos = _eRoot.Value;
-            _selectedEvType = _eRoot.Key.ToString();
-
+                    Application.Current.Dispatcher.Invoke(new Action(() =>
+                        {
+                            switch (logtype)
+                            {
+                                case ServerLogType.Event:
+                                    foreach (var temp in _serverLogA.EventLogList)
+                                    {
+                                        var servertemp = new ServerEventLog(temp);
+                                        _serverQureyDataCol.Add(servertemp);
+                                    }
+                                    break;
+                                case ServerLogType.Operator:
+                                    foreach (var temp in _serverLogA.OperatorLogList)
+                                    {
+                                        var servertemp = new ServerOperatorLog(temp);
+                                        _serverQureyDataCol.Add(servertemp);
+                                    }
+                                    break;
+                            }
+                            UpdateSort();
+                        }));
+                    MathTotlePageCount(_serverQureyDataCol.Count);
+                    return true;
+                }
         }
 
-        #region CheckedChanged
-
-        private void logEInfos_IsCheckedChanged(object sender, EventArgs e)
+        /// <summary>
+        /// 按时间排序
+        /// </summary>
+        private void UpdateSort()
         {
-
-            if (_eRoot.IsCheckAll.HasValue && _eRoot.IsCheckAll.Value)
+            //按照日志时间排序
+            _serverQureyDataCol = new ObservableCollection<ServerLog>(SortData(null, _serverQureyDataCol));
+            for (var i = 0; i < _serverQureyDataCol.Count; i++)
             {
-                IsSelectedAll(_eRoot);
-            }
-            else
-            {
-                LogTypeInfos dl = sender as LogTypeInfos;
-                if (dl.IsChecked)
-                {
-                    if (string.IsNullOrWhiteSpace(_isSelectedAllTypeEvValues))
-                    {
-                        _isSelectedAllTypeEvValues = string.Format("{0}", dl.Value);
-                    }
-                    else
-                        _isSelectedAllTypeEvValues = string.Format("{0}，{1}", _isSelectedAllTypeEvValues, dl.Value);
-                    _displayETypeInfos = _isSelectedAllTypeEvValues;
-
-                    if (string.IsNullOrWhiteSpace(_isSelectedAllTypeEvKeys))
-                    {
-                        _isSelectedAllTypeEvKeys = string.Format("{0}", dl.Key);
-                    }
-                    else
-                        _isSelectedAllTypeEvKeys = string.Format("{0},{1}", _isSelectedAllTypeEvKeys, dl.Key);
-                    _selectedEvType = _isSelectedAllTypeEvKeys;
-
-                }
-                else
-                {
-                    ExLogTypeString(dl);
-                }
-                NotifyChange();
-            }
-
-        }
-
-        private void logOInfos_IsCheckedChanged(object sender, EventArgs e)
-        {
-            if (_oRoot.IsCheckAll.HasValue && _oRoot.IsCheckAll.Value)
-            {
-                IsSelectedAll(_oRoot);
-            }
-            else
-            {
-                LogTypeInfos dl = sender as LogTypeInfos;
-                if (dl.IsChecked)
-                {
-                    if (string.IsNullOrWhiteSpace(_isSelectedAllTypeOpValues))
-                    {
-                        _isSelectedAllTypeOpValues = string.Format("{0}", dl.Value);
-                    }
-                    else
-                        _isSelectedAllTypeOpValues = string.Format("{0}，{1}", _isSelectedAllTypeOpValues, dl.Value);
-                    _displayOTypeInfos = _isSelectedAllTypeOpValues;
-
-                    if (string.IsNullOrWhiteSpace(_isSelectedAllTypeOpKeys))
-                    {
-                        _isSelectedAllTypeOpKeys = string.Format("{0}", dl.Key);
-                    }
-                    else
-                        _isSelectedAllTypeOpKeys = string.Format("{0},{1}", _isSelectedAllTypeOpKeys, dl.Key);
-                    _selectedOpType = _isSelectedAllTypeOpKeys;
-
-                }
-                else
-                {
-                    ExLogTypeString(dl);
-                }
-                NotifyChange();
+                _serverQureyDataCol[i].Index = i + 1;
             }
         }
 
-
-        // 当事件发生变化时（从选中变为未选中，从未选中变为选中）
-        public void OnCloseDropDown(object sender)
+        /// <summary>
+        /// 根据RULE规则进行排序
+        /// </summary>
+        /// <param name="rule"></param>
+        /// <param name="list">The list.</param>
+        /// <returns>
+        /// IList{ServerLog}.
+        /// </returns>
+        private IList<ServerLog> SortData(object rule, IList<ServerLog> list)
         {
-            ComboBox comBo = sender as ComboBox;
-            if (comBo == null) return;
-            LogTypeInfos info = comBo.DataContext as LogTypeInfos;
-
-            if (info == null) return;
-            if (info.IsCheckAll.HasValue && !info.IsCheckAll.Value)
+            if (_delegateComparisonLogTime == null)
             {
-                info.IsCheckAll = true;
-
-                if (info.IsOperator)
-                {
-                    _displayOTypeInfos = info.Value;
-                    _selectedOpType = info.Key.ToString();
-                }
-                else
-                {
-                    _displayETypeInfos = info.Value;
-                    _selectedEvType = info.Key.ToString();
-                }
+                _delegateComparisonLogTime = ExComparisonLogTime;
             }
-            NotifyChange();
+            var array = list.ToArray();
+            Array.Sort(array, _delegateComparisonLogTime);
+            return array;
         }
 
-        // 在已选与未选描述中进行字符修改
-        private void ExLogTypeString(LogTypeInfos infos)
+        Comparison<ServerLog> _delegateComparisonLogTime;
+
+        private int ExComparisonLogTime(ServerLog first, ServerLog second)
         {
-            int i;
-            string p;
-            int j;
-            if (_isOperatorLog)
-            {
-                if (_isSelectedAllTypeOpValues == null || _isSelectedAllTypeOpKeys == null)
-                {
-                    var checkedInfos = _oRoot.ObjectControlS.OfType<LogTypeInfos>().Where(x => x.IsChecked || x == infos).ToList();
-                    _isSelectedAllTypeOpValues = string.Join("，", checkedInfos.Select(x => x.Value));
-                    _isSelectedAllTypeOpKeys = string.Join(",", checkedInfos.Select(x => x.Key));
-                }
-                i = _isSelectedAllTypeOpValues.IndexOf(infos.Value);
-                if (i != -1)
-                {
-                    // 如果仅剩一个时
-                    if (infos.Value.Length == _isSelectedAllTypeOpValues.Length)
-                    {
-                        _isSelectedAllTypeOpValues = _isSelectedAllTypeOpValues.Remove(i, infos.Value.Length);
-                    }
-                    else if (i + infos.Value.Length >= _isSelectedAllTypeOpValues.Length)
-                    {
-                        _isSelectedAllTypeOpValues = _isSelectedAllTypeOpValues.Remove(i - 1, infos.Value.Length + 1);
-                    }
-                    else
-                        _isSelectedAllTypeOpValues = _isSelectedAllTypeOpValues.Remove(i, infos.Value.Length + 1);
-                }
-                _displayOTypeInfos = _isSelectedAllTypeOpValues;
+            DateTime firsttime;
+            DateTime.TryParse(first.Time, out firsttime);
+            DateTime secondtime;
+            DateTime.TryParse(second.Time, out secondtime);
 
-                p = infos.Key.ToString();
-                j = ("," + _isSelectedAllTypeOpKeys + ",").IndexOf("," + p + ",");
-                if (j != -1)
-                {
-                    if (p.Length == _isSelectedAllTypeOpKeys.Length)
-                    {
-                        _isSelectedAllTypeOpKeys = _isSelectedAllTypeOpKeys.Remove(j, p.Length);
-                    }
-                    else if (j + p.Length >= _isSelectedAllTypeOpKeys.Length)
-                    {
-                        _isSelectedAllTypeOpKeys = _isSelectedAllTypeOpKeys.Remove(j - 1, p.Length + 1);
-                    }
-                    else
-                        _isSelectedAllTypeOpKeys = _isSelectedAllTypeOpKeys.Remove(j, p.Length + 1);
-                    _selectedOpType = _isSelectedAllTypeOpKeys;
-                }
-            }
-            else
-            {
-                if (_isSelectedAllTypeEvValues == null || _isSelectedAllTypeEvKeys == null)
-                {
-                    var checkedInfos = _eRoot.ObjectControlS.OfType<LogTypeInfos>().Where(x => x.IsChecked || x == infos).ToList();
-                    _isSelectedAllTypeEvValues = string.Join("，", checkedInfos.Select(x => x.Value));
-                    _isSelectedAllTypeEvKeys = string.Join(",", checkedInfos.Select(x => x.Key));
-                }
-                i = _isSelectedAllTypeEvValues.IndexOf(infos.Value);
-                if (i != -1)
-                {
-                    // 如果仅剩一个 
-                    if (infos.Value.Length == _isSelectedAllTypeEvValues.Length)
-                    {
-                        _isSelectedAllTypeEvValues = _isSelectedAllTypeEvValues.Remove(i, infos.Value.Length);
-                    }
-                    else if (i + infos.Value.Length >= _isSelectedAllTypeEvValues.Length)
-                    {
-                        _isSelectedAllTypeEvValues = _isSelectedAllTypeEvValues.Remove(i - 1, infos.Value.Length + 1);
-                    }
-                    else
-                        _isSelectedAllTypeEvValues = _isSelectedAllTypeEvValues.Remove(i, infos.Value.Length + 1);
-                    _displayETypeInfos = _isSelectedAllTypeEvValues;
-                }
-                p = infos.Key.ToString();
-                j = ("," + _isSelectedAllTypeEvKeys + ",").IndexOf("," + p + ",");
-                if (j != -1)
-                {
-                    if (p.Length == _isSelectedAllTypeEvKeys.Length)
-                    {
-                        _isSelectedAllTypeEvKeys = _isSelectedAllTypeEvKeys.Remove(j, p.Length);
-                    }
-                    else if (j + p.Length >= _isSelectedAllTypeEvKeys.Length)
-                    {
-                        _isSelectedAllTypeEvKeys = _isSelectedAllTypeEvKeys.Remove(j - 1, p.Length + 1);
-                    }
-                    else
-                        _isSelectedAllTypeEvKeys = _isSelectedAllTypeEvKeys.Remove(j, p.Length + 1);
-                    _selectedEvType = _isSelectedAllTypeEvKeys;
-                }
-            }
+            var dcompare = DateTime.Compare(secondtime, firsttime);
+            return dcompare;
         }
-        #endregion
-
-        #endregion
     }
 }
