@@ -748,13 +748,7 @@ namespace BELLETO.ViewModel.Main
         /// <returns>存在则返回true，不存在则返回false</returns>
         private bool FileNameExists(string filename)
         {
-            //获取该路径下文件的名称
-            string[] files = System.IO.Directory.GetFiles(_path);
-
-            //选择文件名称
-            return (from file in files
-                    select file.LastIndexOf('.') >= 0 ? file.Substring(0, file.LastIndexOf('.')) : file)
-                    .Any(filehead=> filename==filehead);
+            return FileNameExistsIn(_path, filename);
         }
 
         /// <summary>
@@ -762,11 +756,13 @@ namespace BELLETO.ViewModel.Main
         /// </summary>
         private bool FileNameExistsIn(string dir, string filename)
         {
+            //获取该路径下文件的名称
             string[] files = System.IO.Directory.GetFiles(dir);
 
+            //选择文件名称
             return (from file in files
                     select file.LastIndexOf('.') >= 0 ? file.Substring(0, file.LastIndexOf('.')) : file)
-                    .Any(filehead => filename == filehead);
+                    .Any(filehead=> filename==filehead);
         }
         #endregion
     }
