@@ -190,8 +190,7 @@ namespace BELLETO.Model.Common
         /// <summary>
         /// 是否使用自定义视频播放次数
         /// </summary>
-        private static bool _isCustVideoPlayCount;
-        private static bool _isCustVideoPlayCountAssigned;
+        private static bool? _isCustVideoPlayCount;
         /// <summary>
         /// 是否使用自定义视频播放次数
         /// </summary>
@@ -199,15 +198,14 @@ namespace BELLETO.Model.Common
         {
             // Until assigned, each read parses ParamM's stored string, so "true" or " False " parse, while "1" or
             // an empty value throw FormatException.
-            get { return _isCustVideoPlayCountAssigned ? _isCustVideoPlayCount : System.Boolean.Parse(ParamM["IsCustVideoPlayCount"]); }
-            set { _isCustVideoPlayCount = value; _isCustVideoPlayCountAssigned = true; }
+            get { return _isCustVideoPlayCount ?? System.Boolean.Parse(ParamM["IsCustVideoPlayCount"]); }
+            set { _isCustVideoPlayCount = value; }
         }
 
         /// <summary>
         /// 自定义视频播放次数
         /// </summary>
-        private static int _CustVideoPlayCount;
-        private static bool _CustVideoPlayCountAssigned;
+        private static int? _CustVideoPlayCount;
         /// <summary>
         /// 自定义视频播放次数
         /// </summary>
@@ -215,8 +213,8 @@ namespace BELLETO.Model.Common
         {
             // Until assigned, each read parses key VedioCountSelectedItem: "3" gives 3, while "3x" or a value
             // beyond Int32 range throws.
-            get { return _CustVideoPlayCountAssigned ? _CustVideoPlayCount : System.Int32.Parse(ParamM["VedioCountSelectedItem"]); }
-            set { _CustVideoPlayCount = value; _CustVideoPlayCountAssigned = true; }
+            get { return _CustVideoPlayCount ?? System.Int32.Parse(ParamM["VedioCountSelectedItem"]); }
+            set { _CustVideoPlayCount = value; }
         }
 
         private static string _GetDefaultPassWord;
