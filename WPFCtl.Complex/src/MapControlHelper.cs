@@ -354,12 +354,12 @@ namespace WPFCtl.Complex
 
         public void ZoomIn(object sender, ExecutedRoutedEventArgs e)
         {
-            MapZoomTool(-50, parentMap.CenterPoint);
+            MapZoomTool(+50, parentMap.CenterPoint);
         }
 
         public void ZoomOut(object sender, ExecutedRoutedEventArgs e)
         {
-            MapZoomTool(+50, parentMap.CenterPoint);
+            MapZoomTool(-50, parentMap.CenterPoint);
         }
 
         public void Optimum(object sender, ExecutedRoutedEventArgs e)
