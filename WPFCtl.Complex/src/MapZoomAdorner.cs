@@ -157,8 +157,8 @@ namespace WPFCtl.Complex
 
             if (!(_rubberband.Width > 0) || !(_rubberband.Height > 0))
                 return;
-            double ratew = _mapContent.ActualWidth / _rubberband.Width;
-            double rateh = _mapContent.ActualHeight / _rubberband.Height;
+            double ratew = d > 0 ? _rubberband.Width / _mapContent.ActualWidth : _mapContent.ActualWidth / _rubberband.Width;
+            double rateh = d > 0 ? _rubberband.Height / _mapContent.ActualHeight : _mapContent.ActualHeight / _rubberband.Height;
 
             double left = -(Canvas.GetLeft(_rubberband) - Canvas.GetLeft(_mapContent)) * ratew * scaleStep;
             double top = -(Canvas.GetTop(_rubberband) - Canvas.GetTop(_mapContent)) * rateh * scaleStep;
