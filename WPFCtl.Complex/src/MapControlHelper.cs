@@ -20,6 +20,7 @@ namespace WPFCtl.Complex
         bool _ismousedown;
         Point _oldpoint;
         Point? _dragStartPoint;
+        double _baseProportion;
 
         public MapControlHelper(PlanarMap obj, MoveDistrictModes mode)
         {
@@ -283,10 +284,12 @@ namespace WPFCtl.Complex
             {
                 parentMap.MapProportion = 1;
             }
+            if (_baseProportion.Equals(0.0))
+                _baseProportion = parentMap.MapProportion;
 
             double prop = _mapContent.Width / parentMap.ActualWidth;
 
-            parentMap.MapProportion = parentMap.MapProportion * prop;
+            parentMap.MapProportion = _baseProportion * prop;
         }
 
         void SetZoomPositions(double oldscale, double newscale, Point point)
