@@ -264,7 +264,7 @@ namespace BELLETO.View.Main
                         //Drag需要弹出
                         ShowPopup(true);
                         //丢失的鼠标点需要确认,否则下边的地图会误操作导致defaultProvider.GetNodes出异常
-                        Mouse.Captured.CaptureMouse();
+                        Mouse.Captured?.CaptureMouse();
                         break;
                     case ContentModels.Config://拖动只能单个操作,禁止多个操作
                         var p = _myMap.ScreenToMap(e.GetPosition(_myMap));
