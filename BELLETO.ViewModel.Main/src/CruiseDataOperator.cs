@@ -253,16 +253,18 @@ namespace BELLETO.ViewModel.Main
         {
             while (_isStartCruise)
             {
-                int LoucCount = ((CruiseData)CurrentObject).LoucsCollection.Count;
+                var cruise = CurrentObject as CruiseData;
+                if (cruise == null) break;
+                int LoucCount = cruise.LoucsCollection.Count;
                 for (int i = 0; i < LoucCount; i++)
                 {
-                    if (!_isStartCruise)
+                    if (!_isStartCruise || cruise != CurrentObject)
                     {
                         break;
                     }
                     _ptzCtrl.PTZPresetSet(PTZPresetTypes.GOTO_PRESET,
-                                          ((CruiseData) CurrentObject).LoucsCollection[i].PreIndex);
-                    Thread.Sleep(((CruiseData)CurrentObject).LoucsCollection[i].TimeSpan * 1000);
+                                          cruise.LoucsCollection[i].PreIndex);
+                    Thread.Sleep(cruise.LoucsCollection[i].TimeSpan * 1000);
                 }
             }
         }
