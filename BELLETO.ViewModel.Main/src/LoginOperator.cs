@@ -462,7 +462,7 @@ namespace BELLETO.ViewModel.Main
                         GlobalManager.DebugLogM.AddLog(ValroRio.Log.LogTypes.Debug, ValroRio.Log.LogLevels.Info, DateTime.Now, "获取指静脉成功");
                         fingerOper.CloseFingerDev();
                         _FingerGrabFlag = false;
-                        ExOKCommand();
+                        Application.Current.Dispatcher.BeginInvoke(new Action(ExOKCommand));
                         break;
                     }
                 }
