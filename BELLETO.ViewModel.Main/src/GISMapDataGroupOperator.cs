@@ -280,7 +280,7 @@ namespace BELLETO.ViewModel.Main
         {
             try
             {
-                IWorkbook workbook = new HSSFWorkbook(excelStream);
+                IWorkbook workbook = WorkbookFactory.Create(excelStream);
                 {
                     //只有一个sheet
                     var sheet = workbook.GetSheetAt(0);
@@ -337,7 +337,7 @@ namespace BELLETO.ViewModel.Main
                     try
                     {
                         //暂时不支持自定义函数
-                        var eva = new HSSFFormulaEvaluator(cell.Sheet.Workbook);
+                        var eva = WorkbookFactory.CreateFormulaEvaluator(cell.Sheet.Workbook);
                         eva.EvaluateInCell(cell);
                         return cell.ToString();
                     }
