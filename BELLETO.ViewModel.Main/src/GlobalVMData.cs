@@ -140,9 +140,7 @@ namespace BELLETO.ViewModel.Main
         {
             get
             {
-                string pvgType = GlobalManager.ConfigM[PVGTypeKey, "OtherSDK"];
-                string key = pvgType + "AssemblyName";
-                return GlobalManager.DefaultM[key];
+                return GlobalManager.DefaultM["OtherSDKAssemblyName"];
             }
         }
 
