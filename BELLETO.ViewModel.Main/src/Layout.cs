@@ -81,10 +81,13 @@ namespace BELLETO.ViewModel.Main
                 this.IsChecked = false;
                 this.IsSelected = false;
 
-                if (GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout != null && GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout != this)
+                if (GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout != this)
                 {
-                    GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout.IsEnabled = true;
-                    GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout.IsSelected = true;
+                    if (GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout != null)
+                    {
+                        GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout.IsEnabled = true;
+                        GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout.IsSelected = true;
+                    }
                     GlobalBinding.Instance.SysConfigOper.LayoutOper.CurentLayout = this;
                 }
             }

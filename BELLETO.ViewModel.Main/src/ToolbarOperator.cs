@@ -891,6 +891,7 @@ namespace BELLETO.ViewModel.Main
                 layout.IsSelected = true;
                 layout.IsEnabled = false;
                 _currentObject = layout;
+                CurentLayout = layout;
 
                 this._objectControlS.Add(layout);
                 GlobalManager.ParamM["LayoutSaveName"] = layout.LayoutName;
