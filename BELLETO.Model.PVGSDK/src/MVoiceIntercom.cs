@@ -388,10 +388,9 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="samplesPerSec">8000</param>
         /// <param name="buf">作为验证用的，验证码缓冲区</param>
         /// <param name="size"></param>
-        private void OnAudioInDataCallBack(int channels, int bitsPerSample, int samplesPerSec, out byte buf, int size,
+        private void OnAudioInDataCallBack(int channels, int bitsPerSample, int samplesPerSec, IntPtr buf, int size,
             int userParam)
         {
-            buf = 0;
             try
             {
                 lock (lockObj)
@@ -401,7 +400,7 @@ namespace BELLETO.Model.PVGSDK
                     int ret;
                     foreach (var handle in broadcastList)
                     {
-                        ret = NP_NetSDK.NP_NET_InputAudioData(handle, channels, bitsPerSample, samplesPerSec, out buf,
+                        ret = NP_NetSDK.NP_NET_InputAudioData(handle, channels, bitsPerSample, samplesPerSec, buf,
                             size);
                         if (ret != 0)
                         {

@@ -1345,7 +1345,7 @@ namespace BELLETO.Model.PVGSDK
         /// <param name="size">数据大小</param>
         /// <returns>返回NPNetErrorCode类型</returns>
         [DllImport(libPath)]
-        public static extern int NP_NET_InputAudioData(int audioHD, int channels, int bitsPerSample, int samplesPerSec, out byte buf, int size);
+        public static extern int NP_NET_InputAudioData(int audioHD, int channels, int bitsPerSample, int samplesPerSec, IntPtr buf, int size);
 
         /// <summary>
         /// 停止对讲(停止接收音频数据)。

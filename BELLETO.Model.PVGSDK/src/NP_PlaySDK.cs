@@ -483,7 +483,7 @@ namespace BELLETO.Model.PVGSDK
 
         public delegate void Callback_OnAudioDecodeData(int playHD, ref NPPlayPcmFrame pcmFrame, int userParam);
 
-        public delegate void Callback_OnAudioInData(int channels, int bitsPerSample, int samplesPerSec, out byte buf,
+        public delegate void Callback_OnAudioInData(int channels, int bitsPerSample, int samplesPerSec, IntPtr buf,
             int size, int userParam);
 
         public delegate void Callback_OnDecodeData(int playHD, IntPtr buf, int len, int userParam);
