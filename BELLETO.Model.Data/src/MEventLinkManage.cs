@@ -236,8 +236,9 @@ namespace BELLETO.Model.Data
                     ObjName = objName,
                     EntityData = mEntityData,
                 };
-                maAction.EventLogData = eventLogData;
-                maAction.ExAction();
+                var action = maAction.DeepCopy();
+                action.EventLogData = eventLogData;
+                action.ExAction();
             }
             catch (Exception e)
             {
