@@ -1242,8 +1242,8 @@ namespace BELLETO.Model.PVGSDK
             {
                 ServerIP = strLoginIP,
                 ServerPort = 2100,
-                UserName = "admin",
-                UserPassword = "admin"
+                UserName = GlobalManager.ParamM["PVGIHostUserName", "admin"],
+                UserPassword = GlobalManager.ParamM["PVGIHostUserPassword", "admin"]
             };
             if (serverStruct.ServerLogin(loginInfo))
             {
