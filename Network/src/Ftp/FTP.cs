@@ -150,6 +150,8 @@ namespace Network.Ftp {
                 ftpFileNames.Append("\n");
                 curLine = ftpFileStreadm.ReadLine();
             }
+            ftpFileStreadm.Close();
+            ftpWebResponse.Close();
             if (ftpFileNames.Length == 0) {
                 return new string[0];
             }
