@@ -190,6 +190,8 @@ namespace BELLETO.ViewModel.Main
                 datas.Append("\n");
                 tmpStr = stream.ReadLine(); ;
             }
+            stream.Close();
+            ftpResponse.Close();
             if (datas.Length == 0)
             {
                 return new string[0];
