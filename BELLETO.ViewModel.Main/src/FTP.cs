@@ -226,7 +226,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var onlyFile in onlyFiles)
                 {
                     file = Path.GetFileName(onlyFile);
-                    if (string.Equals(file, dirFile.Substring(dirFile.Length - file.Length), StringComparison.CurrentCultureIgnoreCase))
+                    if (dirFile.EndsWith(" " + file, StringComparison.CurrentCultureIgnoreCase))
                     {
                         fileName = file;
                         break;
@@ -287,7 +287,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var onlyFile in onlyFiles)
                 {
                     file = Path.GetFileName(onlyFile);
-                    if (string.Equals(file, dirFile.Substring(dirFile.Length - file.Length), StringComparison.CurrentCultureIgnoreCase))
+                    if (dirFile.EndsWith(" " + file, StringComparison.CurrentCultureIgnoreCase))
                     {
                         fileName = file;
                         break;
