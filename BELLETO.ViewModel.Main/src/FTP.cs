@@ -190,6 +190,8 @@ namespace BELLETO.ViewModel.Main
                 datas.Append("\n");
                 tmpStr = stream.ReadLine(); ;
             }
+            stream.Close();
+            ftpResponse.Close();
             if (datas.Length == 0)
             {
                 return new string[0];
@@ -224,7 +226,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var onlyFile in onlyFiles)
                 {
                     file = Path.GetFileName(onlyFile);
-                    if (string.Equals(file, dirFile.Substring(dirFile.Length - file.Length), StringComparison.CurrentCultureIgnoreCase))
+                    if (dirFile.EndsWith(" " + file, StringComparison.CurrentCultureIgnoreCase))
                     {
                         fileName = file;
                         break;
@@ -285,7 +287,7 @@ namespace BELLETO.ViewModel.Main
                 foreach (var onlyFile in onlyFiles)
                 {
                     file = Path.GetFileName(onlyFile);
-                    if (string.Equals(file, dirFile.Substring(dirFile.Length - file.Length), StringComparison.CurrentCultureIgnoreCase))
+                    if (dirFile.EndsWith(" " + file, StringComparison.CurrentCultureIgnoreCase))
                     {
                         fileName = file;
                         break;
