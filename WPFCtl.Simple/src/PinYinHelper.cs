@@ -19,11 +19,14 @@ namespace WPFCtl.Simple
             lock (_pinyinDic)
             {
                 _pinyinDic.TryGetValue(chineseStr, out result);
-                if (!string.IsNullOrEmpty(result))
-                {
-                    return result;
-                }
+            }
+            if (!string.IsNullOrEmpty(result))
+            {
+                return result;
+            }
 
+            lock (_pinyinDic)
+            {
                 foreach (var c in chineseStr)
                 {
                     try
