@@ -16,25 +16,18 @@ namespace BELLETO.View.Main
         public EntityComTreeCtl()
         {
             InitializeComponent();
+            _windowHook = new HostWindowHook(this, MainWindowDeactivated, MainWindowPreviewMouseDown);
             // The host window is looked up in Loaded because Window.GetWindow returns null before
             // the control is placed in a window.
             Loaded += EntityComboTreeLoaded;
             Unloaded += EntityComboTreeUnloaded;
         }
 
-        private Window _hostWindow;
+        private readonly HostWindowHook _windowHook;
 
         void EntityComboTreeUnloaded(object sender, RoutedEventArgs e)
         {
-            DetachHostWindow();
-        }
-
-        private void DetachHostWindow()
-        {
-            if (_hostWindow == null) return;
-            _hostWindow.Deactivated -= MainWindowDeactivated;
-            _hostWindow.PreviewMouseDown -= MainWindowPreviewMouseDown;
-            _hostWindow = null;
+            _windowHook.Detach();
         }
 
         void EntityComboTreeLoaded(object sender, RoutedEventArgs e)
@@ -44,16 +37,9 @@ namespace BELLETO.View.Main
 
         private void HostPopupInitialized()
         {
-            Window win = Window.GetWindow(this);
-            DetachHostWindow();
-            if (win != null)
-            {
-                _hostWindow = win;
-                win.Deactivated += MainWindowDeactivated;
-                // The tunnelling preview event lets the window see every mouse press before the
-                // clicked element handles it.
-                win.PreviewMouseDown += MainWindowPreviewMouseDown;
-            }
+            // The tunnelling preview event lets the window see every mouse press before the
+            // clicked element handles it.
+            _windowHook.Attach();
         }
 
         private void MainWindowDeactivated(object sender, System.EventArgs e)

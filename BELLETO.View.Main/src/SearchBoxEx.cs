@@ -152,11 +152,9 @@ namespace BELLETO.View.Main
                 // Window.GetWindow returns null if the control is not yet in a window, and then
                 // the close-on-deactivate and close-on-outside-click handlers are attached once the
                 // control is loaded into one. They are detached again when it is unloaded.
-                AttachMainWindow();
-                Loaded -= SearchBoxExLoaded;
-                Loaded += SearchBoxExLoaded;
-                Unloaded -= SearchBoxExUnloaded;
-                Unloaded += SearchBoxExUnloaded;
+                if (_windowHook == null)
+                    _windowHook = new HostWindowHook(this, MainWindowDeactivated, MainWindowPreviewMouseDown);
+                _windowHook.AttachWhileLoaded();
                 PreviewMouseDoubleClick += SearchBoxPreviewMouseDoubleClick;
             }
             base.OnApplyTemplate();
@@ -336,39 +334,9 @@ namespace BELLETO.View.Main
         #endregion
 
         #region MainWindow事件
-        Window _mainWindow;
-
-        private void AttachMainWindow()
-        {
-            DetachMainWindow();
-            var mainWindow = Window.GetWindow(this);
-            if (mainWindow != null)
-            {
-                _mainWindow = mainWindow;
-                mainWindow.Deactivated += MainWindowDeactivated;
-                // A window-level PreviewMouseDown sees every click in the window before child
-                // elements handle it, so clicks anywhere can close the popup.
-                mainWindow.AddHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-            }
-        }
-
-        private void DetachMainWindow()
-        {
-            if (_mainWindow == null) return;
-            _mainWindow.Deactivated -= MainWindowDeactivated;
-            _mainWindow.RemoveHandler(UIElement.PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-            _mainWindow = null;
-        }
-
-        private void SearchBoxExLoaded(object sender, RoutedEventArgs e)
-        {
-            AttachMainWindow();
-        }
-
-        private void SearchBoxExUnloaded(object sender, RoutedEventArgs e)
-        {
-            DetachMainWindow();
-        }
+        // A window-level PreviewMouseDown sees every click in the window before child elements
+        // handle it, so clicks anywhere can close the popup.
+        HostWindowHook _windowHook;
 
         // 主窗口Deactivated
         private void MainWindowDeactivated(object sender, EventArgs e)

@@ -43,40 +43,12 @@ namespace WPFCtl.Simple
 
         private bool _isUpdata;
 
-        private Window _window;
+        private readonly HostWindowHook _windowHook;
 
         public LimitTextBox()
         {
             DataObject.AddPastingHandler(this, OnPasting);
-            Loaded += (s, e) =>
-            {
-                if (!DesignerProperties.GetIsInDesignMode(this))
-                {
-                    AttachWindow();
-                }
-            };
-            Unloaded += (s, e) => DetachWindow();
-        }
-
-        private void AttachWindow()
-        {
-            DetachWindow();
-            _window = Window.GetWindow(this);
-            if (_window != null)
-            {
-                _window.Deactivated += MainWindowDeactivated;
-                _window.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-            }
-        }
-
-        private void DetachWindow()
-        {
-            if (_window != null)
-            {
-                _window.Deactivated -= MainWindowDeactivated;
-                _window.RemoveHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                _window = null;
-            }
+            _windowHook = new HostWindowHook(this, MainWindowDeactivated, MainWindowPreviewMouseDown);
         }
 
         /// <summary>
@@ -118,7 +90,7 @@ namespace WPFCtl.Simple
             {
                 var controlTemplate = Template;
                 _partTipPopupBlock = controlTemplate.FindName(PartTipPopupBlock, this) as TextBlock;
-                AttachWindow();
+                _windowHook.AttachWhileLoaded();
             }
             base.OnApplyTemplate();
         }

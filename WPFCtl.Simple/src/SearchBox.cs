@@ -261,11 +261,9 @@ namespace WPFCtl.Simple
                 _partShowListBox = template.FindName("PART_ShowListBox", this) as ItemsPresenter;
 
 
-                HookWindow(true);
-                Loaded -= SearchBoxLoadedChanged;
-                Loaded += SearchBoxLoadedChanged;
-                Unloaded -= SearchBoxLoadedChanged;
-                Unloaded += SearchBoxLoadedChanged;
+                if (_windowHook == null)
+                    _windowHook = new HostWindowHook(this, MainWindowDeactivated, MainWindowPreviewMouseDown);
+                _windowHook.AttachWhileLoaded();
                 PreviewMouseDoubleClick -= SearchBoxPreviewMouseDoubleClick;
                 PreviewMouseDoubleClick += SearchBoxPreviewMouseDoubleClick;
             }
@@ -273,31 +271,7 @@ namespace WPFCtl.Simple
             base.OnApplyTemplate();
         }
 
-        private Window _hookedWindow;
-
-        private void SearchBoxLoadedChanged(object sender, RoutedEventArgs e)
-        {
-            HookWindow(e.RoutedEvent == LoadedEvent);
-        }
-
-        private void HookWindow(bool attach)
-        {
-            if (_hookedWindow != null)
-            {
-                _hookedWindow.Deactivated -= MainWindowDeactivated;
-                _hookedWindow.RemoveHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                _hookedWindow = null;
-            }
-            if (attach)
-            {
-                _hookedWindow = Window.GetWindow(this);
-                if (_hookedWindow != null)
-                {
-                    _hookedWindow.Deactivated += MainWindowDeactivated;
-                    _hookedWindow.AddHandler(PreviewMouseDownEvent, new MouseButtonEventHandler(MainWindowPreviewMouseDown));
-                }
-            }
-        }
+        private HostWindowHook _windowHook;
 
         private void SearchBoxPreviewMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
