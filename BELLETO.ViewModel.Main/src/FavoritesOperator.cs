@@ -302,8 +302,7 @@ namespace BELLETO.ViewModel.Main
                     else
                     {
                         Entity currentDeleteEntity = null;
-                        // The key holds the group's name of the time the camera came in: a renamed group's camera is found by its entry.
-                        string keyStr = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == entity.Entity).Key ?? string.Empty;
+                        string keyStr = GlobalMethod.ChildEntityKey(ChildEntityDic, entity.Entity);
                         ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                         if (currentDeleteEntity != null)
                         {
@@ -383,7 +382,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         continue;
                     }
-                    string keyStr = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty;
+                    string keyStr = GlobalMethod.ChildEntityKey(ChildEntityDic, item.Entity);
                     ChildEntityDic.TryGetValue(keyStr, out currentDeleteEntity);
                     if (currentDeleteEntity==null)
                     {
@@ -411,7 +410,7 @@ namespace BELLETO.ViewModel.Main
                 }
                 else
                 {
-                    ChildEntityDic.Remove(ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty);
+                    ChildEntityDic.Remove(GlobalMethod.ChildEntityKey(ChildEntityDic, item.Entity));
                 }
             }
         }

@@ -400,6 +400,15 @@ namespace BELLETO.ViewModel.Main
             }
         }
 
+        /// <summary>
+        /// The key a favourite camera's entity stands under in a favourites' ChildEntityDic, found by its entry:
+        /// the key holds the group's name of the time the camera came in, so a renamed group's camera is found too.
+        /// </summary>
+        public static string ChildEntityKey(Dictionary<string, Entity> childEntityDic, MIEntity entity)
+        {
+            return childEntityDic.FirstOrDefault(x => x.Value.EntityItem == entity).Key ?? string.Empty;
+        }
+
         public static bool IsOccupy(object sender, string objName)
         {
             Entity entityTemp = null;
@@ -524,7 +533,7 @@ namespace BELLETO.ViewModel.Main
                     {
                         continue;
                     }
-                    str = ChildEntityDic.FirstOrDefault(x => x.Value.EntityItem == item.Entity).Key ?? string.Empty;
+                    str = ChildEntityKey(ChildEntityDic, item.Entity);
                     ChildEntityDic.TryGetValue(str, out entityTemp);
                     if (entityTemp == null)
                     {
